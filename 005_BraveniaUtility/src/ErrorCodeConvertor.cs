@@ -1,0 +1,46 @@
+using System;
+namespace Bravenia.Utility
+{
+    public class ErrorCodeConvertor : System.IDisposable 
+    {
+        #region Constructor
+        public ErrorCodeConvertor()
+        {
+        }
+        #endregion
+        #region Dispose
+        private void LocalDispose()
+        {
+         
+        }
+
+        protected new virtual void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                this.LocalDispose();
+                return;
+            }
+        }
+        /// <summary>
+        /// Hides any inherited Dispose; calling through IDisposable reaches this method because the
+        /// class implements the interface directly.
+        /// </summary>
+        public new void Dispose()
+        {
+            this.Dispose(true);
+            System.GC.SuppressFinalize(this);
+        }
+        #endregion
+        #region public method
+        /// <summary>
+        /// Returns an empty string for every code; the argument is not read.
+        /// </summary>
+        public string PlayerErrorToString(uint drpError)
+        {
+            string errorText = "";
+            return errorText;
+        }
+        #endregion
+    }
+}

@@ -1,0 +1,44 @@
+using System;
+namespace Bravenia.Utility
+{
+    internal partial class ManagedString : System.IDisposable
+    {
+        /// <summary>
+        /// The unmanaged buffer starts null and is created on demand; Dispose frees it through
+        /// FreeUnManagedString.
+        /// </summary>
+        public unsafe ManagedString(string str)
+		{
+			m_str	= str;
+			m_pTStr = null;
+		}
+        #region Dispose
+        private void LocalDispose()
+        {
+            this.FreeUnManagedString();
+        }
+        /// <summary>
+        /// Only the disposing path frees the buffer; no finalizer is declared here, so an
+        /// undisposed instance keeps it.
+        /// </summary>
+        protected new virtual void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                this.LocalDispose();
+                return;
+            }
+        }
+        public new void Dispose()
+        {
+            this.Dispose(true);
+            System.GC.SuppressFinalize(this);
+        }
+        #endregion
+
+        #region private member
+        private string m_str;
+        private unsafe ushort* m_pTStr;
+        #endregion
+    }
+}

@@ -1,0 +1,270 @@
+using System;
+using Microsoft.Win32;
+
+namespace Bravenia.Utility
+{
+    public partial class RegistryEditor
+    {
+        #region private member
+
+        private const string SOFTWARE                   = "Software";
+        private const string COMPANYNNAME               = "Sony Corporation";
+        private const string PELVOVAN_VP_Common             = "PELVOVAN VP Common";
+        private const string Click_to_Disc_Editor       = "Click to Disc Editor";
+        private const string PELVOVAN_Disc_AuthoringServer  = "PELVOVAN Disc Authoring Server";
+        private const string STR_PELVOVAN_Disc_AuthoringServer_Menu_Data  = "PELVOVAN Disc Authoring Server Menu Data";
+        private const string VERSION                    = "1.0";
+
+        private const string UI_MainWindow              = @"UI\MainWindow";
+        private const string UI_ContentPlay             = @"UI\ContentPlay";
+        private const string UI_ListPlay                = @"UI\ListPlay";
+        private const string UI_OnlineAlbumList         = @"UI\OnlineAlbumList";
+        private const string UI_ChapterThumbnailEditor  = @"UI\ChapterThumbnailEditor";
+        private const string UI_TemplateSelectBDJ       = @"UI\TemplateSelectBDJ";
+        private const string UI_TemplateSelectDVD       = @"UI\TemplateSelectDVD";
+        private const string UI_DiscPreviewEditor       = @"UI\DiscPreviewEditor";
+        private const string UI_ContentEditor           = @"UI\ContentEditor";
+        private const string UI_VideoEditor             = @"UI\VideoEditor";
+        private const string UI_MaterialTray            = @"UI\MaterialTray";
+        private const string Common                     = "Common";
+
+        private const string UI                         = "UI";
+        private const string BDJ_STR                    = "BD-J";
+        private const string DVD_STR                    = "DVD-Video";
+        private const string PATH                       = @"\";
+        private const string ENTER                      = "\n";
+        
+
+        private const string ApplicationDir             = "ApplicationDir";
+        private const string App                        = "App";
+        private const string m_ControlPanel             = "Control Panel";
+        private const string m_International            = @"International";
+        private const string m_sShortDate               = @"sShortDate";
+        private const string m_sTimeFormat              = "sTimeFormat";
+        #endregion
+        #region Constructor
+        public RegistryEditor()
+        {
+        }
+        #endregion
+
+        #region public method
+        /// <summary>
+        /// Looks up a value by name, case-insensitively, under the key path built for the project
+        /// and module. The user hive is tried first, then the machine hive. Returns an empty string
+        /// if neither has the value.
+        /// </summary>
+        public string ReadValue(PelvovanProject pelvovanProject, Enum braveniaModule, string name)
+        {
+            RegistryKey rKey;
+            string retValue = null;
+            string[] sSubKeyNames, sValueNames;
+            int i, j, n, h, q;
+            string rString;
+            string[] mvArr, cuArr, gezArr;
+            RegistryKey currentUser;
+            RegistryKey localMachine = null;
+
+            localMachine = null;
+            rKey = null;
+            sSubKeyNames = null;
+            sValueNames = null;
+            gezArr = null;
+            mvArr = null;
+            cuArr = null;
+
+            retValue = String.Empty;
+            string sSubhKey = String.Empty;
+
+            // Fills sSubhKey with the relative key path that both hives share.
+            CreateRegistryPath(pelvovanProject, braveniaModule, ref sSubhKey);
+            currentUser = Registry.CurrentUser;
+            localMachine = Registry.LocalMachine;
+            // Opens the key writable even though the method only reads; this can fail where a
+            // read-only open would succeed.
+            rKey = currentUser.OpenSubKey(sSubhKey, true);
+
+            if (rKey != null)
+            {
+                sSubKeyNames = rKey.GetSubKeyNames();
+                sValueNames = rKey.GetValueNames();
+
+                // An empty user key falls through to the machine hive, just as a missing one does.
+                if (sSubKeyNames.Length > 0 || sValueNames.Length > 0)
+                {
+                    i = 0;
+
+                    while(i < sValueNames.Length)
+                    {
+                        // Names are compared ignoring case; GetValueKind and GetValue then use the
+                        // caller's spelling, which the registry also matches without regard to
+                        // case.
+                        if (sValueNames[i].ToUpper() == name.ToUpper())
+                        {
+                            RegistryValueKind rKind = rKey.GetValueKind(name);
+
+                            // Each string of a multi-string value is followed by a newline, so
+                            // {"a","b"} gives "a\nb\n", with a trailing newline.
+                            if( rKind == RegistryValueKind.MultiString )
+                            {
+                                gezArr = (string[])rKey.GetValue(name);
+                                for (h = 0; h < gezArr.Length; h++)
+                                {
+                                    retValue += gezArr[h];
+                                    retValue += ENTER;
+                                }
+                            }
+                            else
+                            {
+                                // Any other kind is turned into text with ToString, so a DWORD of
+                                // 5 gives "5".
+                                retValue = rKey.GetValue(name).ToString();
+                            }
+                            rString = retValue;
+                            return rString;
+                        }
+                        i++;
+                    }
+                }
+
+                // Used only when the user key exists but lacks the value; the machine key is
+                // opened read-only.
+                rKey = localMachine.OpenSubKey(sSubhKey, false);
+                if( rKey != null )
+                {
+                    sSubKeyNames = rKey.GetSubKeyNames();
+                    sValueNames = rKey.GetValueNames();
+                    j = 0;
+                    while( j < sValueNames.Length )
+                    {
+                        if (sValueNames[j].ToUpper() == name.ToUpper())
+                        {
+                            RegistryValueKind rKind = rKey.GetValueKind(name);
+
+                            if (rKind == RegistryValueKind.MultiString)
+                            {
+                                mvArr = (string[])rKey.GetValue(name);
+                                for (n = 0; n < mvArr.Length; n++)
+                                {
+                                    retValue += mvArr[n];
+                                    retValue += ENTER;
+                                }
+                            }
+                            else
+                            {
+                                retValue = rKey.GetValue(name).ToString();
+                            }
+                            rString = retValue;
+                            return rString;
+                        }
+                        j++;
+                    }
+                }
+            }
+            else
+            {
+                // There is no user key, so only the machine hive is searched.
+                rKey = localMachine.OpenSubKey(sSubhKey, false);
+                if (rKey != null)
+                {
+                    sSubKeyNames = rKey.GetSubKeyNames();
+                    sValueNames = rKey.GetValueNames();
+
+                    // The machine key must have at least one subkey or value before the lookup
+                    // runs.
+                    if (sSubKeyNames.Length > 0 || sValueNames.Length > 0)
+                    {
+                        q = 0;
+                        while( q < sValueNames.Length )
+                        {
+                            if (sValueNames[q].ToUpper() == name.ToUpper())
+                            {
+                                RegistryValueKind rKind = rKey.GetValueKind(name);
+
+                                if (rKind == RegistryValueKind.MultiString)
+                                {
+                                    cuArr = (string[])rKey.GetValue(name);
+                                    for (int i1 = 0; i1 < cuArr.Length; i1++)
+                                    {
+                                        retValue += cuArr[i1];
+                                        retValue += ENTER;
+                                    }
+                                }
+                                else
+                                {
+                                    retValue = rKey.GetValue(name).ToString();
+                                }
+                                rString = retValue;
+                                return rString;
+                            }
+                            q++;
+                        }
+                    }
+                }
+            }
+            // Reached only when neither hive has the name, and then retValue is still empty.
+            rString = retValue;
+            return rString;
+        }
+
+        /// <summary>
+        /// Returns the user's short date pattern from Control Panel\International, or null if that
+        /// value is missing.
+        /// </summary>
+        public string GetRegEditCurrentSystemShortDate()
+        {
+            RegistryKey m_IntKey, m_UserKey, rKey = null;
+            string sShortDate;
+            m_UserKey = null;
+            m_IntKey = null;
+            sShortDate = null;
+
+            rKey = Registry.CurrentUser;
+            m_UserKey = rKey.OpenSubKey(m_ControlPanel);
+            // Assumes Control Panel exists; if it did not, this line would throw.
+            m_IntKey = m_UserKey.OpenSubKey(m_International);
+            sShortDate = String.Empty;
+            if (m_IntKey != null)
+            {
+                sShortDate = (string)m_IntKey.GetValue(m_sShortDate);
+            }
+            // Close runs outside the null check, so a missing International key throws here.
+            m_IntKey.Close();
+            m_UserKey.Close();
+            // Closing the root handle the registry class hands out does not affect later uses of
+            // Registry.CurrentUser.
+            rKey.Close();
+
+            string retString = sShortDate;
+            return retString;
+        }
+        /// <summary>
+        /// Same lookup as GetRegEditCurrentSystemShortDate, but reads sTimeFormat; the local is
+        /// named sShortDate even so.
+        /// </summary>
+        public string GetRegEditCurrentSystemTimeFormat()
+        {
+            RegistryKey m_IntKey, m_UserKey, rKey = null;
+            string sShortDate;
+            m_UserKey = null;
+            m_IntKey = null;
+            sShortDate = null;
+
+            rKey = Registry.CurrentUser;
+            m_UserKey = rKey.OpenSubKey(m_ControlPanel);
+            m_IntKey = m_UserKey.OpenSubKey(m_International);
+            sShortDate = String.Empty;
+            if (m_IntKey != null)
+            {
+                sShortDate = (string)m_IntKey.GetValue(m_sTimeFormat);
+            }
+            m_IntKey.Close();
+            m_UserKey.Close();
+            rKey.Close();
+
+            string retString = sShortDate;
+            return retString;
+        }
+        #endregion
+    }
+}

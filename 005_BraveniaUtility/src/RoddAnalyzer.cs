@@ -1,0 +1,60 @@
+using System;
+
+namespace Bravenia.Utility
+{
+    /// <summary>
+    /// Position data for one content item: latitude, longitude and the name of the map datum.
+    /// </summary>
+    public class RoddContentInfo
+    {
+        public double m_Latitude;
+        public double m_Longitude;
+        public string m_MapDatum;
+
+        public RoddContentInfo()
+        {
+        }
+    }
+
+    public partial class RoddAnalyzer : System.IDisposable
+    {
+        #region member
+        /// <summary>
+        /// Native XML parser; it stays null until something outside this constructor sets it.
+        /// </summary>
+        private unsafe XmlAnalyzer* m_pxmlParser;
+        #endregion
+        #region Constructor
+        public unsafe RoddAnalyzer()
+		{
+			m_pxmlParser = null;
+		}
+        #endregion
+
+        #region Dispose
+        private void LocalDispose()
+        {
+            this.FreeSingletonInstance();
+        }
+
+        /// <summary>
+        /// Both paths end in FreeSingletonInstance, so the shared parser is released whether
+        /// disposed or finalized.
+        /// </summary>
+        protected new virtual void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                this.LocalDispose();
+                return;
+            }
+            this.FreeSingletonInstance();
+        }
+        public new void Dispose()
+        {
+            this.Dispose(true);
+            System.GC.SuppressFinalize(this);
+        }
+        #endregion
+    }
+}

@@ -1,0 +1,130 @@
+using System;
+using System.Collections.Generic;
+
+namespace Bravenia.Utility
+{
+    /// <summary>
+    /// One media entry, keyed by file path. The defaults are orientation 0 and no mirroring.
+    /// </summary>
+    public class VMPContentInfo
+    {
+        public string m_FilePath;
+        public int m_Orientation;
+        public bool m_Mirror;
+
+        public VMPContentInfo()
+        {
+        }
+    }
+
+    public partial class VMPFileAnalyzer : System.IDisposable
+    {
+        #region private member
+        private unsafe XmlAnalyzer* m_pxmlParser;
+        private string m_sTempFile;
+        private unsafe ushort* m_sAspect;
+        #endregion
+        #region Constructor
+        public unsafe VMPFileAnalyzer()
+		{
+			 m_pxmlParser = null;
+		}
+        #endregion
+        #region Dispose
+        private void LocalFinalize()
+        {
+        }
+        #endregion
+        #region 
+        /// <summary>
+        /// Parses a project file and adds its content entries to retList. Returns false for an
+        /// empty name, a file that cannot be opened, or a failed parse. On success the input file
+        /// is deleted.
+        /// </summary>
+        public unsafe bool VMPFileParser(string strFilename, Dictionary<string, VMPContentInfo> retList)
+        {
+            VMPContentInfo cVmp;
+            bool retValue;
+            string szTempFile = null;
+            cVmp = null;
+
+            // Only String.Empty is rejected here; a null name goes on to OpenFile.
+            if (String.Empty == strFilename)
+            {
+                retValue = false;
+            }
+            else if (!OpenFile(strFilename))
+            {
+                retValue = false;
+            }
+            else
+            {
+                // The result is not checked, so a failed aspect read does not stop the parse.
+                bool getAspectty = GetAspectFromVmp();
+
+                szTempFile = String.Empty;
+                bool parseProject = parserVMSProjectFile(strFilename, ref szTempFile);
+                if (!parseProject)
+                {
+                    retValue = false;
+                }
+                else
+                {
+                    // Kept so that DeleteTempFile can remove this file later.
+                    m_sTempFile = szTempFile;
+                    cVmp = new VMPContentInfo();
+                    cVmp.m_FilePath = szTempFile;
+                    cVmp.m_Orientation = 0;
+                    cVmp.m_Mirror = false;
+                    // A path already in the dictionary keeps its existing entry instead of
+                    // throwing on Add.
+                    if (!retList.ContainsKey(cVmp.m_FilePath))
+                    {
+                        retList.Add(cVmp.m_FilePath, cVmp);
+                    }
+                    // Both readers use the parser state left by the project parse above, so they
+                    // must run after it.
+                    GetStillInfo(m_pxmlParser, retList);
+                    GetVideoInfo(m_pxmlParser, retList);
+                    // Deletes the caller's input file, not the temporary one; that is removed only
+                    // by DeleteTempFile.
+                    System.IO.File.Delete(strFilename);
+                    retValue = true;
+                }
+            }
+
+            return retValue;
+        }
+
+        /// <summary>
+        /// Deletes the file only if OpenFile succeeds on it; a null or missing path is skipped.
+        /// </summary>
+        public void DeleteTempFile()
+        {
+            if (OpenFile(m_sTempFile))
+            {
+                System.IO.File.Delete(m_sTempFile);
+            }
+        }
+        #endregion
+
+        #region Dispose
+        protected new virtual void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                this.LocalDispose();
+                return;
+            }
+            this.LocalFinalize();
+        }
+        public new void Dispose()
+        {
+            this.Dispose(true);
+            System.GC.SuppressFinalize(this);
+        }
+        #endregion
+
+    }
+
+}

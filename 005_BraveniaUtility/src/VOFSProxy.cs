@@ -1,0 +1,42 @@
+using System;
+
+namespace Bravenia.Utility
+{
+    public partial class VOFSProxy:IDisposable
+    {
+        #region private member
+        private unsafe CVOFSHelper* m_pVOFS;
+        #endregion
+
+        #region public method
+        /// <summary>
+        /// Dereferences m_pVOFS without a check, so it must already be set before Start is called.
+        /// </summary>
+        public unsafe bool Start(string appName, bool isWindows7)
+        {
+            bool retValue = m_pVOFS->Start(appName, isWindows7);
+            return retValue;
+        }
+        #endregion
+ 
+        #region Dispose
+        /// <summary>
+        /// The disposing path returns early, so LocalFinalize runs only when disposing is false.
+        /// </summary>
+        protected new virtual void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                this.LocalDispose();
+                return;
+            }
+            this.LocalFinalize();
+        }
+        public new void Dispose()
+        {
+            this.Dispose(true);
+            System.GC.SuppressFinalize(this);
+        }
+        #endregion
+    }
+}

@@ -1,0 +1,166 @@
+using System;
+using System.Runtime.InteropServices;
+using System.Runtime.CompilerServices;
+using Bravenia.Utility.Volume;
+using System.Collections.Generic;
+namespace Bravenia.Utility.Volume
+{
+    internal partial class MixerVolumeControl:IMixerVolumeController, System.IDisposable
+    {
+        #region member
+        /// <summary>
+        /// Native mixer proxy. The getters dereference it only after Initialization succeeds.
+        /// </summary>
+        private unsafe CMixerVolumeControlProxy* m_pProxy;
+        private int m_MinVolume;
+        private int m_MaxVolume;
+        private int m_Volume;
+        private bool m_IsMuting;
+        private VolumeEventHandler m_VolumeEventHandler;
+        #endregion
+        #region Constructor
+        public MixerVolumeControl()
+		{
+			// Minimum -1 and maximum 0 mark the range as unset until the setters store real
+			// bounds.
+			m_MinVolume = -1;
+			m_MaxVolume = 0;
+		}
+        #endregion
+    
+        #region dispose
+        private void LocalDispose()
+        {
+            this.LocalFinalize();
+        }
+        /// <summary>
+        /// With disposing true, LocalDispose calls LocalFinalize, so both paths run the same
+        /// cleanup.
+        /// </summary>
+        protected new virtual void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                this.LocalDispose();
+                return;
+            }
+            this.LocalFinalize();
+        }
+        public new void Dispose()
+        {
+            this.Dispose(true);
+            System.GC.SuppressFinalize(this);
+        }
+        #endregion
+        #region get/set property
+        /// <summary>
+        /// A new value is stored only if Initialization succeeds; otherwise it is dropped without
+        /// any error.
+        /// </summary>
+        public virtual int MinVolume
+        {
+            set
+            {
+                if(!this.Initialization()) return;
+           
+                m_MinVolume = value;
+            }
+        }
+        public virtual int MaxVolume
+        {
+            set
+            {
+                if (!this.Initialization()) return;
+            
+                m_MaxVolume = value;
+            }
+        }
+       
+        public virtual unsafe bool IsMuting
+        {
+            [return: MarshalAs(UnmanagedType.U1)]
+            get
+            {
+                // If initialization fails, the last cached value is returned instead of querying
+                // the proxy.
+                if (!this.Initialization())
+                {
+                    return m_IsMuting;
+                }
+                // Refreshes the cache from the device so that the setter's equality check sees the
+                // current state.
+                m_IsMuting = m_pProxy->GetMute();
+
+                return m_IsMuting;
+            }
+            [param: MarshalAs(UnmanagedType.U1)]
+            set
+            {
+                 if( !this.Initialization() ) return;
+                 // Skips the native call when the cached value already matches. If the device
+                 // changed elsewhere and no get has run since, the cache can be stale and the set
+                 // is skipped.
+                 if (m_IsMuting == value)
+                 {
+                     return;
+                 }
+                 m_IsMuting = value;
+                 m_pProxy->SetMute(value);
+            }
+        }
+        #endregion
+        #region evnet
+        /// <summary>
+        /// The public event forwards to the private one, whose add and remove accessors take the
+        /// object lock.
+        /// </summary>
+        public virtual event VolumeEventHandler OnVolumeChangedEvent
+        {
+            add
+            {
+                m_EventHandler += value;
+            }
+            remove
+            {
+                m_EventHandler -= value;
+            }
+        }
+       
+        [SpecialName]
+        public virtual void raise_OnVolumeChangedEvent(object Sender, IVolumeEventArgs IVolumeEventArgs)
+        {
+            // Passes this as the sender whatever Sender was given.
+            this.raise_m_EventHandler(this, IVolumeEventArgs);
+        }
+        /// <summary>
+        /// Synchronized accessors lock this instance, so concurrent subscribe and unsubscribe
+        /// cannot lose handlers.
+        /// </summary>
+        private event VolumeEventHandler m_EventHandler
+        {
+            [MethodImpl(MethodImplOptions.Synchronized)]
+            add
+            {
+                m_VolumeEventHandler = (VolumeEventHandler)System.Delegate.Combine(m_VolumeEventHandler, value);
+            }
+            [MethodImpl(MethodImplOptions.Synchronized)]
+            remove
+            {
+                m_VolumeEventHandler = (VolumeEventHandler)System.Delegate.Remove(m_VolumeEventHandler, value);
+            }
+        }
+        [SpecialName]
+        protected void raise_m_EventHandler(object value0, IVolumeEventArgs value1)
+        {
+            // Copies the delegate to a local first, so a handler removed between the check and the
+            // call cannot cause a null call.
+            VolumeEventHandler volumeEventHandler = null;
+            volumeEventHandler = m_VolumeEventHandler;
+            if (volumeEventHandler != null)
+            {
+                volumeEventHandler(value0, value1);
+            }
+        }
+        #endregion
+    }
+}

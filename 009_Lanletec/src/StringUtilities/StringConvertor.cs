@@ -1,0 +1,191 @@
+#define TRACE
+using System;
+using Microsoft.VisualC;
+using System.Diagnostics;
+
+namespace StringUtilities
+{
+    abstract partial class StringConvertorBase : IDisposable
+    { 
+        protected 
+            unsafe std.NativeVector* m_vec_hglobal;
+        protected unsafe std.NativeVector* m_vec_bstr;
+
+        /// <summary>
+        /// Initializes the native vectors. Every path that fails to set m_String disposes them
+        /// again.
+        /// </summary>
+        protected unsafe StringConvertorBase() {
+            InternalInit();
+        }
+
+        private void Destroy()
+        {
+            InternalCleanUp();
+        }
+        /// <summary>
+        /// Runs only from the finalizer path, meaning Dispose was never called. It still frees the
+        /// native vectors and logs a trace line.
+        /// </summary>
+        private void OoooOoops()
+        {
+            InternalCleanUp();			
+            Trace.WriteLine("Finalizer should not have got called");
+        }
+
+        protected virtual void Dispose(bool disposing)
+        {
+            if(disposing)
+            {
+                Destroy();
+            }
+            else
+            {
+                OoooOoops();
+            }
+        }
+        public void Dispose()
+        {
+            Dispose(true);
+            GC.SuppressFinalize(this);
+        }
+    }
+
+    class StringConvertor : StringConvertorBase
+    {
+        protected String m_String;
+
+        /// <summary>
+        /// When the argument is null, the exception propagates after the finally block has already
+        /// released the base resources. No half-built object is left holding native vectors.
+        /// </summary>
+        public unsafe StringConvertor(char* s)
+        {
+            bool theException = false;
+            try
+            {
+                if(s == null)
+                {
+                    throw new Exception("You need to pass a non-null BSTR");
+                }
+                m_String = new string(s);
+
+                // This flag is set only after the copy succeeds, so the finally block disposes the
+                // base only on failure.
+                theException = true;
+            }
+            finally
+            {
+                if(!theException)
+                {
+                    base.Dispose(true);
+                }
+            }
+        }
+
+        public StringConvertor(char[] s)
+        {
+            bool theException = false;
+            try
+            {
+                if(s == null)
+                {
+                    throw new Exception("You need to pass a non-null Char array");
+                }
+                m_String = new string(s);
+                theException = true;
+            }
+            finally
+            {
+                if(!theException)
+                {
+                    base.Dispose(true);
+                }
+            }
+        }
+
+        public unsafe StringConvertor(ushort* s)
+        {
+            bool theException = false;
+            try
+            {
+                if(s == null)
+                {
+                    throw new Exception("You need to pass a non-null __wchar_t*");
+                }
+                // A wide-char pointer is reinterpreted as a UTF-16 char pointer. Both are 16-bit
+                // units, and the string is read up to the terminating zero.
+                m_String = new string((char*)s);
+                theException = true;
+            }
+            finally
+            {
+                if(!theException)
+                {
+                    base.Dispose(true);
+                }
+
+            }
+        }
+
+        /// <summary>
+        /// The string is stored before the null check, so on failure m_String is null and the base
+        /// has already been disposed.
+        /// </summary>
+        public StringConvertor(string s)
+        {
+            m_String = s;
+            bool theExecption = false;
+
+            try
+            {
+                if(!(m_String == null))
+                {
+                    theExecption = true;
+                }
+                else
+                {
+
+                    throw new Exception("You need to pass a non-null String");
+
+                }
+            }
+            finally
+            {
+                if(!theExecption)
+                {
+                    base.Dispose(true);
+                }
+            }
+        }
+
+        public override string ToString()
+        {
+            String result;
+            result = m_String;
+            return result;
+        }
+
+        [System.Runtime.CompilerServices.SpecialName]
+        public string op_Implicit()
+        {
+            String result;
+            result = m_String;
+            return result;
+        }
+
+        /// <summary>
+        /// Returns a new array on each call. Changes to it do not affect m_String.
+        /// </summary>
+        public char[] CharArray
+        {
+            get
+            {
+                char[] result;
+                result = m_String.ToCharArray();
+                return result;
+            }
+        }
+
+    }
+}

@@ -1,0 +1,277 @@
+namespace ATL
+{
+    /// <summary>
+    /// Size fixes the native footprint at 4 bytes so pointer arithmetic and copies agree with the
+    /// engine's layout.
+    /// </summary>
+    [System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Sequential, Size = 4)]
+    internal unsafe struct PackedWord
+    {
+        public static void PackedWordCopy(PackedWord* destination, PackedWord* source)
+        {
+            Module1.CopyPackedWord(destination, source);
+        }
+
+        public static void PackedWordDestroy(PackedWord* target)
+        {
+            Module1.DestroyPackedWord(target);
+        }
+    }
+}
+
+namespace std
+{
+    internal unsafe struct NativeAssignable
+    {
+        public static void NativeAssignableCopy(NativeAssignable* destination, NativeAssignable* source)
+        {
+            Module1.CopyNativeAssignable(destination, source);
+        }
+    }
+}
+
+[System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Sequential, Size = 52)]
+internal unsafe struct FILE_OUTPUT_FORMAT
+{
+    public static void OutputFormatCopy(FILE_OUTPUT_FORMAT* destination, FILE_OUTPUT_FORMAT* source)
+    {
+        Module1.CopyOutputFormat(destination, source);
+    }
+
+    public static void OutputFormatDestroy(FILE_OUTPUT_FORMAT* target)
+    {
+        Module1.ResetOutputFormat(target);
+    }
+};
+
+[System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Sequential, Size = 16)]
+internal unsafe struct FILE_INPUT_FORMAT
+{
+    public static void InputFormatCopy(FILE_INPUT_FORMAT* destination, FILE_INPUT_FORMAT* source)
+    {
+        Module1.CopyInputFormat(destination, source);
+    }
+
+    public static void InputFormatDestroy(FILE_INPUT_FORMAT* target)
+    {
+        Module1.ResetInputFormat(target);
+    }
+}
+
+/// <summary>
+/// The 36-byte native layout must match the engine's notification argument exactly, because native
+/// code reads and writes it through pointers.
+/// </summary>
+[System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Sequential, Size = 36)]
+public unsafe struct tagMSNotifyArg
+{
+    public static void NotifyArgCopy(tagMSNotifyArg* destination, tagMSNotifyArg* source)
+    {
+        Module1.CopyNotifyArg(destination, source);
+    }
+
+    public static void NotifyArgDestroy(tagMSNotifyArg* target)
+    {
+        Module1.DestroyNotifyArg(target);
+    }
+};
+
+namespace Bravenia.Logic.Convertor
+{
+    using System;
+    using System.Runtime.InteropServices;
+    using Bravenia.Utility;
+
+    /// <summary>
+    /// Owns one native divider and one native callback; both are deleted together when the wrapper
+    /// is disposed.
+    /// </summary>
+    public class MidFileManagerWrapper : IDisposable
+    {
+        private IMidFileManageCallbackWrapper m_pNotify;
+
+        private unsafe MidFileManageCallback* m_pCallback;
+
+        private unsafe CFileDivider* m_pFileDivider;
+
+        private PowerManager m_powerManager;
+
+        /// <summary>
+        /// 销毁中间文件管理器
+        /// </summary>
+        /// <returns></returns>
+        private unsafe void UnInit()
+        {
+            // The native divider is freed before the callback it may still call into, so a late
+            // notification cannot reach a deleted callback object.
+            if(0 != (int)m_pFileDivider)
+            {
+                CFileDivider* pFileDivider = m_pFileDivider;
+                if (pFileDivider != null)
+                {
+                    // The second argument 1 asks the native deleting destructor to free the memory
+                    // as well as destroy the object.
+                    Module1.DeleteFileDivider(pFileDivider, 1u);
+                }
+                // Nulling the field makes a second Dispose skip the delete instead of freeing the
+                // same pointer twice.
+                m_pFileDivider = null;
+            }
+
+            if (null != m_pCallback)
+            {
+                MidFileManageCallback* pCallback = m_pCallback;
+                if (pCallback != null)
+                {
+                    Module1.DeleteMidFileCallback(pCallback, 1u);
+                }
+                m_pCallback = null;
+            }
+        }
+
+        /// <summary>
+        /// 开始转换。
+        /// </summary>
+        public unsafe void StartConvert()
+        {
+            // The screen is held awake before the run begins, so a long conversion is not
+            // interrupted by the display sleeping.
+            m_powerManager.PreventScreen();
+            m_pFileDivider->Start();
+        }
+
+        /// <summary>
+        /// 停止转换。
+        /// </summary>
+        public unsafe void StopConvert()
+        {
+            // The native run is stopped first and only then is the screen allowed to sleep again,
+            // mirroring the order used when starting.
+            m_pFileDivider->Stop();
+            m_powerManager.AllowScreen();
+        }
+
+        /// <summary>
+        /// 分配非托管字串空间
+        /// </summary>
+        /// <param name="s"></param>
+        /// <returns></returns>
+        private unsafe ushort* GetUnmanagedString(string s)
+        {
+            // StringToHGlobalAuto allocates unmanaged memory that the garbage collector never
+            // frees; the caller owns it and must release it with Marshal.FreeHGlobal.
+            ushort* destination = (ushort*)Marshal.StringToHGlobalAuto(s).ToPointer();
+            return destination;
+        }
+
+        /// <summary>
+        /// Dispose(bool executing)由用户的代码直接调用Dispose时executing值为true，此时托管和非托管的资源都可以被释放。
+        /// </summary>
+        /// <param name="executing">Specifies whether or not managed objects should be released.</param>
+        protected virtual void Dispose(bool executing)
+        {
+            // Native objects are released only on an explicit Dispose call; with no finalizer
+            // declared here, an undisposed instance keeps its native memory.
+            if (executing)
+            {
+                //
+                // Call UnInit() to perform resource cleanup on managed objects
+                // This section is executing because the method was explicitly invoked
+                //
+                UnInit();
+            }
+        }
+
+        /// <summary>
+        /// Public explicit implementation of Dispose method.
+        /// Cleanly shuts down of all resources associated with this master block
+        /// </summary>
+        public void Dispose()
+        {
+            Dispose(true);
+            // The garbage collector is told to skip finalization, since the native objects have
+            // already been released.
+            GC.SuppressFinalize(this);
+        }
+    }
+}
+
+namespace std
+{
+    internal unsafe struct NativeRelocatable
+    {
+        public static void NativeRelocatableMove(NativeRelocatable* destination, NativeRelocatable* source)
+        {
+            Module1.MoveNativeRelocatable(destination, source);
+        }
+    }
+}
+
+namespace Bravenia.Logic.Convertor
+{
+    #region 中间文件管理器回调包装器
+
+    /// <summary>
+    /// 通知参数
+    /// </summary>
+    public struct msNotifyArg
+    {
+        /// <summary>
+        /// 根据通知类型解释此参数
+        /// </summary>
+        public UInt32 ulStatus;
+
+        /// <summary>
+        /// 错误代码
+        /// </summary>
+        public UInt32 ulErrorCode;
+
+        /// <summary>
+        /// 当前文件进度值 0~1000
+        /// </summary>
+        public UInt32 ulSinglePercent;
+
+        /// <summary>
+        /// 总进度值 0~1000
+        /// </summary>
+        public UInt32 ulWholePercent;
+
+        /// <summary>
+        /// 文件总数
+        /// </summary>
+        public UInt32 ulFilesNum;
+
+        /// <summary>
+        /// 已完成文件数
+        /// </summary>
+        public UInt32 ulFinishedFilesNum;
+
+        /// <summary>
+        /// 剩余时间
+        /// </summary>
+        public UInt32 ulRemainTime;
+
+        /// <summary>
+        /// 转换中的原始文件名
+        /// </summary>
+        public string fileConverting;
+
+        /// <summary>
+        /// 设置进度是否向右
+        /// </summary>
+        public bool bGifRight;
+    };
+
+    /// <summary>
+    /// 中间文件管理器回调包装器接口
+    /// </summary>
+    public interface IMidFileManageCallbackWrapper
+    {
+        /// <summary>
+        /// 状态已发生变化，请立即刷新
+        /// </summary>
+        /// <param name="arg">参数</param>
+        void OnNotifyStatus(msNotifyArg arg);
+    };
+    #endregion
+}
