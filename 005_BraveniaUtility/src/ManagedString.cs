@@ -12,6 +12,25 @@ namespace Bravenia.Utility
 			m_str	= str;
 			m_pTStr = null;
 		}
+        /// <summary>
+        /// The string as a native UTF-16 buffer, created on the first call and kept until Dispose.
+        /// </summary>
+        public unsafe ushort* GetUnManagedString()
+        {
+            if (m_pTStr == null && m_str != null)
+            {
+                m_pTStr = (ushort*)System.Runtime.InteropServices.Marshal.StringToHGlobalUni(m_str);
+            }
+            return m_pTStr;
+        }
+        private unsafe void FreeUnManagedString()
+        {
+            if (m_pTStr != null)
+            {
+                System.Runtime.InteropServices.Marshal.FreeHGlobal((IntPtr)m_pTStr);
+                m_pTStr = null;
+            }
+        }
         #region Dispose
         private void LocalDispose()
         {

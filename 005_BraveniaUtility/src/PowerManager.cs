@@ -48,6 +48,56 @@ namespace Bravenia.Utility
 			return m_pThis;
 		}
         #endregion
+        #region public method
+        /// <summary>
+        /// Adds the observer to the list that the power subject notifies.
+        /// </summary>
+        public unsafe void Attcach(IPowerObserverCLI observer)
+        {
+            PowerProxyNode* pNode = NativeModule.CreatePowerProxyNode(observer);
+            pNode->m_pNext = m_pProxyList;
+            m_pProxyList = pNode;
+            m_pPower->m_pProxyList = m_pProxyList;
+        }
+        /// <summary>
+        /// Removes the observer's node from the list; an observer not attached is ignored.
+        /// </summary>
+        public unsafe void Detach(IPowerObserverCLI observer)
+        {
+            PowerProxyNode* pPrev = null;
+            for (PowerProxyNode* pNode = m_pProxyList; pNode != null; pPrev = pNode, pNode = pNode->m_pNext)
+            {
+                if (NativeModule.GetObserver(pNode) == observer)
+                {
+                    if (pPrev == null)
+                        m_pProxyList = pNode->m_pNext;
+                    else
+                        pPrev->m_pNext = pNode->m_pNext;
+                    NativeModule.delete(pNode);
+                    break;
+                }
+            }
+            m_pPower->m_pProxyList = m_pProxyList;
+        }
+        /// <summary>
+        /// Keeps the display and the system on until AllowScreen.
+        /// </summary>
+        public void PreventScreen()
+        {
+            SystemPower.SetThreadExecutionState(SystemPower.ES_CONTINUOUS | SystemPower.ES_DISPLAY_REQUIRED | SystemPower.ES_SYSTEM_REQUIRED);
+        }
+        public void AllowScreen()
+        {
+            SystemPower.SetThreadExecutionState(SystemPower.ES_CONTINUOUS);
+        }
+        /// <summary>
+        /// False keeps the system from sleeping on its idle timer; true allows it again.
+        /// </summary>
+        public void AllowTimerPower(bool allow)
+        {
+            SystemPower.SetThreadExecutionState(allow ? SystemPower.ES_CONTINUOUS : SystemPower.ES_CONTINUOUS | SystemPower.ES_SYSTEM_REQUIRED);
+        }
+        #endregion
         #region base Dispose
         protected new virtual void Dispose(bool disposing)
         {

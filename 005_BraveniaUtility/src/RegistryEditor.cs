@@ -48,6 +48,65 @@ namespace Bravenia.Utility
         }
         #endregion
 
+        #region private method
+        /// <summary>
+        /// Builds the key path that both hives share:
+        /// Software\company\project[\version][\module]. The disc editor's settings sit under its
+        /// version key, its install path at the product key itself; General adds no module key.
+        /// </summary>
+        private void CreateRegistryPath(PelvovanProject pelvovanProject, Enum braveniaModule, ref string sSubhKey)
+        {
+            sSubhKey = SOFTWARE + PATH + COMPANYNNAME + PATH;
+            switch (pelvovanProject)
+            {
+                case PelvovanProject.PELVOVAN_VP_Common:
+                    sSubhKey += PELVOVAN_VP_Common;
+                    break;
+                case PelvovanProject.Click_to_Disc_Editor:
+                    sSubhKey += Click_to_Disc_Editor + PATH + VERSION;
+                    break;
+                case PelvovanProject.Click_to_Disc_Editor_InstallPath:
+                    sSubhKey += Click_to_Disc_Editor;
+                    break;
+                case PelvovanProject.PELVOVAN_Disc_AuthoringServer:
+                    sSubhKey += PELVOVAN_Disc_AuthoringServer;
+                    break;
+                case PelvovanProject.PELVOVAN_Disc_AuthoringServer_Menu_Data:
+                    sSubhKey += STR_PELVOVAN_Disc_AuthoringServer_Menu_Data;
+                    break;
+            }
+
+            string sModule = braveniaModule.ToString();
+            if (braveniaModule is BraveniaModule)
+            {
+                switch ((BraveniaModule)braveniaModule)
+                {
+                    case BraveniaModule.General:                    sModule = String.Empty; break;
+                    case BraveniaModule.UI_MainWindow:              sModule = UI_MainWindow; break;
+                    case BraveniaModule.UI_ContentPlay:             sModule = UI_ContentPlay; break;
+                    case BraveniaModule.UI_ListPlay:                sModule = UI_ListPlay; break;
+                    case BraveniaModule.UI_OnlineAlbumList:         sModule = UI_OnlineAlbumList; break;
+                    case BraveniaModule.UI_ChapterThumbnailEditor:  sModule = UI_ChapterThumbnailEditor; break;
+                    case BraveniaModule.UI_TemplateSelectBDJ:       sModule = UI_TemplateSelectBDJ; break;
+                    case BraveniaModule.UI_TemplateSelectDVD:       sModule = UI_TemplateSelectDVD; break;
+                    case BraveniaModule.UI_DiscPreviewEditor:       sModule = UI_DiscPreviewEditor; break;
+                    case BraveniaModule.UI_ContentEditor:           sModule = UI_ContentEditor; break;
+                    case BraveniaModule.UI_VideoEditor:             sModule = UI_VideoEditor; break;
+                    case BraveniaModule.UI_MaterialTray:            sModule = UI_MaterialTray; break;
+                    case BraveniaModule.UI:                         sModule = UI; break;
+                    case BraveniaModule.Common:                     sModule = Common; break;
+                    case BraveniaModule.App:                        sModule = App; break;
+                    case BraveniaModule.BD_J:                       sModule = BDJ_STR; break;
+                    case BraveniaModule.DVD_Video:                  sModule = DVD_STR; break;
+                }
+            }
+            if (sModule.Length > 0)
+            {
+                sSubhKey += PATH + sModule;
+            }
+        }
+        #endregion
+
         #region public method
         /// <summary>
         /// Looks up a value by name, case-insensitively, under the key path built for the project
@@ -221,16 +280,20 @@ namespace Bravenia.Utility
 
             rKey = Registry.CurrentUser;
             m_UserKey = rKey.OpenSubKey(m_ControlPanel);
-            // Assumes Control Panel exists; if it did not, this line would throw.
-            m_IntKey = m_UserKey.OpenSubKey(m_International);
+            if (m_UserKey != null)
+            {
+                m_IntKey = m_UserKey.OpenSubKey(m_International);
+            }
             sShortDate = String.Empty;
             if (m_IntKey != null)
             {
                 sShortDate = (string)m_IntKey.GetValue(m_sShortDate);
+                m_IntKey.Close();
             }
-            // Close runs outside the null check, so a missing International key throws here.
-            m_IntKey.Close();
-            m_UserKey.Close();
+            if (m_UserKey != null)
+            {
+                m_UserKey.Close();
+            }
             // Closing the root handle the registry class hands out does not affect later uses of
             // Registry.CurrentUser.
             rKey.Close();
@@ -252,14 +315,20 @@ namespace Bravenia.Utility
 
             rKey = Registry.CurrentUser;
             m_UserKey = rKey.OpenSubKey(m_ControlPanel);
-            m_IntKey = m_UserKey.OpenSubKey(m_International);
+            if (m_UserKey != null)
+            {
+                m_IntKey = m_UserKey.OpenSubKey(m_International);
+            }
             sShortDate = String.Empty;
             if (m_IntKey != null)
             {
                 sShortDate = (string)m_IntKey.GetValue(m_sTimeFormat);
+                m_IntKey.Close();
             }
-            m_IntKey.Close();
-            m_UserKey.Close();
+            if (m_UserKey != null)
+            {
+                m_UserKey.Close();
+            }
             rKey.Close();
 
             string retString = sShortDate;

@@ -32,6 +32,17 @@ namespace Bravenia.Utility
         #endregion
 
         #region Dispose
+        /// <summary>
+        /// Releases the parser this analyzer holds.
+        /// </summary>
+        private unsafe void FreeSingletonInstance()
+        {
+            if (m_pxmlParser != null)
+            {
+                NativeModule.delete(m_pxmlParser);
+                m_pxmlParser = null;
+            }
+        }
         private void LocalDispose()
         {
             this.FreeSingletonInstance();

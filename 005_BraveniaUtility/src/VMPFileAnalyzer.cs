@@ -34,6 +34,107 @@ namespace Bravenia.Utility
         private void LocalFinalize()
         {
         }
+        private unsafe void LocalDispose()
+        {
+            if (m_pxmlParser != null)
+            {
+                NativeModule.delete(m_pxmlParser);
+                m_pxmlParser = null;
+            }
+            if (m_sAspect != null)
+            {
+                System.Runtime.InteropServices.Marshal.FreeHGlobal((IntPtr)m_sAspect);
+                m_sAspect = null;
+            }
+        }
+        #endregion
+        #region private method
+        /// <summary>
+        /// True if the file can be opened for reading; an XML file is also loaded into the parser.
+        /// </summary>
+        private unsafe bool OpenFile(string strFilename)
+        {
+            if (String.IsNullOrEmpty(strFilename) || !System.IO.File.Exists(strFilename))
+            {
+                return false;
+            }
+            if (m_pxmlParser == null)
+            {
+                m_pxmlParser = NativeModule.CreateXmlAnalyzer();
+            }
+            try
+            {
+                NativeModule.Load(m_pxmlParser, strFilename);
+            }
+            catch (System.IO.IOException)
+            {
+                return false;
+            }
+            return true;
+        }
+        /// <summary>
+        /// Reads the aspect attribute of the project element into m_sAspect.
+        /// </summary>
+        private unsafe bool GetAspectFromVmp()
+        {
+            System.Xml.XmlDocument document = NativeModule.GetDocument(m_pxmlParser);
+            if (document == null || document.DocumentElement == null || !document.DocumentElement.HasAttribute("aspect"))
+            {
+                return false;
+            }
+            if (m_sAspect != null)
+            {
+                System.Runtime.InteropServices.Marshal.FreeHGlobal((IntPtr)m_sAspect);
+            }
+            m_sAspect = (ushort*)System.Runtime.InteropServices.Marshal.StringToHGlobalUni(document.DocumentElement.GetAttribute("aspect"));
+            return true;
+        }
+        private unsafe void GetStillInfo(XmlAnalyzer* pxmlParser, Dictionary<string, VMPContentInfo> retList)
+        {
+            GetContentInfo(pxmlParser, "still", retList);
+        }
+        private unsafe void GetVideoInfo(XmlAnalyzer* pxmlParser, Dictionary<string, VMPContentInfo> retList)
+        {
+            GetContentInfo(pxmlParser, "video", retList);
+        }
+        /// <summary>
+        /// Adds one entry for each element of the name: its path, orientation and mirror flag.
+        /// </summary>
+        private unsafe void GetContentInfo(XmlAnalyzer* pxmlParser, string elementName, Dictionary<string, VMPContentInfo> retList)
+        {
+            foreach (System.Xml.XmlElement element in NativeModule.GetDocument(pxmlParser).GetElementsByTagName(elementName))
+            {
+                VMPContentInfo cVmp = new VMPContentInfo();
+                cVmp.m_FilePath = element.GetAttribute("path");
+                cVmp.m_Orientation = element.HasAttribute("orientation") ? System.Xml.XmlConvert.ToInt32(element.GetAttribute("orientation")) : 0;
+                cVmp.m_Mirror = element.HasAttribute("mirror") && System.Xml.XmlConvert.ToBoolean(element.GetAttribute("mirror"));
+                if (!retList.ContainsKey(cVmp.m_FilePath))
+                {
+                    retList.Add(cVmp.m_FilePath, cVmp);
+                }
+            }
+        }
+        #endregion
+        #region public method
+        /// <summary>
+        /// Parses the project file and gives the path of the movie it was rendered to in
+        /// szTempFile. False if the file is not a project or names no movie.
+        /// </summary>
+        public unsafe bool parserVMSProjectFile(string strFilename, ref string szTempFile)
+        {
+            if (!OpenFile(strFilename))
+            {
+                return false;
+            }
+            System.Xml.XmlDocument document = NativeModule.GetDocument(m_pxmlParser);
+            System.Xml.XmlElement movie = document == null ? null : document.SelectSingleNode("/vmp/movie") as System.Xml.XmlElement;
+            if (movie == null || movie.GetAttribute("path").Length == 0)
+            {
+                return false;
+            }
+            szTempFile = movie.GetAttribute("path");
+            return true;
+        }
         #endregion
         #region 
         /// <summary>

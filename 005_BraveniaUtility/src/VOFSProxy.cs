@@ -8,6 +8,13 @@ namespace Bravenia.Utility
         private unsafe CVOFSHelper* m_pVOFS;
         #endregion
 
+        #region Constructor
+        public unsafe VOFSProxy()
+        {
+            m_pVOFS = NativeModule.New<CVOFSHelper>();
+        }
+        #endregion
+
         #region public method
         /// <summary>
         /// Dereferences m_pVOFS without a check, so it must already be set before Start is called.
@@ -20,6 +27,18 @@ namespace Bravenia.Utility
         #endregion
  
         #region Dispose
+        private unsafe void LocalDispose()
+        {
+            this.LocalFinalize();
+        }
+        private unsafe void LocalFinalize()
+        {
+            if (m_pVOFS != null)
+            {
+                NativeModule.delete(m_pVOFS);
+                m_pVOFS = null;
+            }
+        }
         /// <summary>
         /// The disposing path returns early, so LocalFinalize runs only when disposing is false.
         /// </summary>

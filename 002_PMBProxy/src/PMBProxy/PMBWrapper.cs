@@ -10,6 +10,23 @@ namespace PMBProxy
     {
         private unsafe PmbInstanceFactory* m_pFactory;
 
+        public unsafe PMBWrapper()
+        {
+            this.m_pFactory = PmbInstanceFactory.Create();
+        }
+
+        /// <summary>
+        /// Releases the photo-library instance; the content infos made from it can no longer read.
+        /// </summary>
+        private unsafe void ReleaseManaged()
+        {
+            if (null != this.m_pFactory)
+            {
+                PmbInstanceFactory.Delete(this.m_pFactory);
+                this.m_pFactory = null;
+            }
+        }
+
         private void ReleaseUnmanaged()
         {
         }

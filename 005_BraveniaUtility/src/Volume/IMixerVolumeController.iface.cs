@@ -5,7 +5,6 @@ using Bravenia.Utility.Volume;
 namespace Bravenia.Utility.Volume
 {
     #region interface
-    public delegate void VolumeEventHandler(object Sender, IVolumeEventArgs IVolumeEventArgs);
     public interface IVolumeEventArgs
     {
         int MinVolume

@@ -29,6 +29,37 @@ namespace Bravenia.Utility.Volume
         #endregion
     
         #region dispose
+        /// <summary>
+        /// Opens the mixer on first use and reads its range; false if it cannot be opened.
+        /// </summary>
+        private unsafe bool Initialization()
+        {
+            if (m_pProxy != null)
+            {
+                return true;
+            }
+            CMixerVolumeControlProxy* pProxy = NativeModule.New<CMixerVolumeControlProxy>();
+            if (!pProxy->Open(this))
+            {
+                NativeModule.delete(pProxy);
+                return false;
+            }
+            m_pProxy = pProxy;
+            m_MinVolume = m_pProxy->GetMinVolume();
+            m_MaxVolume = m_pProxy->GetMaxVolume();
+            m_Volume = m_pProxy->GetVolume();
+            m_IsMuting = m_pProxy->GetMute();
+            return true;
+        }
+        private unsafe void LocalFinalize()
+        {
+            if (m_pProxy != null)
+            {
+                m_pProxy->Close();
+                NativeModule.delete(m_pProxy);
+                m_pProxy = null;
+            }
+        }
         private void LocalDispose()
         {
             this.LocalFinalize();
@@ -59,6 +90,11 @@ namespace Bravenia.Utility.Volume
         /// </summary>
         public virtual int MinVolume
         {
+            get
+            {
+                this.Initialization();
+                return m_MinVolume;
+            }
             set
             {
                 if(!this.Initialization()) return;
@@ -68,11 +104,34 @@ namespace Bravenia.Utility.Volume
         }
         public virtual int MaxVolume
         {
+            get
+            {
+                this.Initialization();
+                return m_MaxVolume;
+            }
             set
             {
                 if (!this.Initialization()) return;
             
                 m_MaxVolume = value;
+            }
+        }
+        public virtual unsafe int Volume
+        {
+            get
+            {
+                if (!this.Initialization())
+                {
+                    return m_Volume;
+                }
+                m_Volume = m_pProxy->GetVolume();
+                return m_Volume;
+            }
+            set
+            {
+                if (!this.Initialization()) return;
+                m_Volume = value;
+                m_pProxy->SetVolume(value);
             }
         }
        
@@ -148,6 +207,22 @@ namespace Bravenia.Utility.Volume
             {
                 m_VolumeEventHandler = (VolumeEventHandler)System.Delegate.Remove(m_VolumeEventHandler, value);
             }
+        }
+        /// <summary>
+        /// Called by the mixer when its volume or mute changes: refreshes the cache and raises
+        /// OnVolumeChangedEvent.
+        /// </summary>
+        internal unsafe void OnMixerControlChange(ChangedType type)
+        {
+            VolumeEventArgs args = new VolumeEventArgs();
+            m_Volume = m_pProxy->GetVolume();
+            m_IsMuting = m_pProxy->GetMute();
+            args.MinVolume = m_MinVolume;
+            args.MaxVolume = m_MaxVolume;
+            args.Volume = m_Volume;
+            args.IsMuting = m_IsMuting;
+            args.Type = type;
+            this.raise_OnVolumeChangedEvent(this, args);
         }
         [SpecialName]
         protected void raise_m_EventHandler(object value0, IVolumeEventArgs value1)

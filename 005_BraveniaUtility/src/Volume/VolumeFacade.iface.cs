@@ -12,6 +12,13 @@ namespace Bravenia.Utility.Volume
         private readonly MixerVolumeControl m_VolumeControl;
         #endregion
 
+        #region Constructor
+        public VolumeFacade()
+        {
+            m_VolumeControl = new MixerVolumeControl();
+        }
+        #endregion
+
         #region Dispose
         private void LocalDispose()
         {
