@@ -19,6 +19,27 @@ namespace VistaFileOpenDialog
         }
 
         /// <summary>
+        /// The string as a native UTF-16 buffer, created on the first call and kept until Dispose.
+        /// </summary>
+        public UInt16* GetUnManagedString()
+        {
+            if (m_pTStr == (UInt16*)0 && m_str != null)
+            {
+                m_pTStr = (UInt16*)Marshal.StringToHGlobalUni(m_str);
+            }
+            return m_pTStr;
+        }
+
+        private void FreeUnManagedString()
+        {
+            if (m_pTStr != (UInt16*)0)
+            {
+                Marshal.FreeHGlobal((IntPtr)m_pTStr);
+                m_pTStr = (UInt16*)0;
+            }
+        }
+
+        /// <summary>
         /// Only the disposing path frees the native string; there is no finalizer path here.
         /// </summary>
         protected virtual void Dispose([MarshalAsAttribute(UnmanagedType.U1)] bool t)

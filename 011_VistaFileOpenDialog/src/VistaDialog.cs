@@ -33,6 +33,14 @@ namespace VistaFileOpenDialog
         public bool Init()
         {
             bool _bValue = true;
+            if (m_pfd == null)
+            {
+                Guid clsid = IFileOpenDialog.CLSID;
+                Guid iid = IFileOpenDialog.IID;
+                IFileOpenDialog* pfd = null;
+                _bValue = ShellMethods.CoCreateInstance(ref clsid, IntPtr.Zero, ShellMethods.CLSCTX_INPROC_SERVER, ref iid, (void**)&pfd) >= 0;
+                m_pfd = pfd;
+            }
             return _bValue;
         }
 
@@ -63,14 +71,140 @@ namespace VistaFileOpenDialog
                 g_fileFilters = null;
             }
             bool _bValue;
-            // StringToHGlobalAuto writes UTF-16 on Windows, matching the UInt16 pointer it is
-            // stored in.
-            IntPtr old = System.Runtime.InteropServices.Marshal.StringToHGlobalAuto(strOpenTypes);//写入内存
+            // Written as UTF-16, matching the UInt16 pointer it is stored in.
+            IntPtr old = System.Runtime.InteropServices.Marshal.StringToHGlobalUni(strOpenTypes);//写入内存
             g_fileFilters = (UInt16*)old.ToPointer();
 
             _bValue = true;
 
             return _bValue;
+        }
+
+        /// <summary>
+        /// The file types of the filter set by SetFileType: one for each name and pattern pair,
+        /// pointing into the filter buffer.
+        /// </summary>
+        internal COMDLG_FILTERSPEC[] GetFileTypes()
+        {
+            System.Collections.Generic.List<COMDLG_FILTERSPEC> fileTypes = new System.Collections.Generic.List<COMDLG_FILTERSPEC>();
+            UInt16* ptr = g_fileFilters;
+            while (ptr != null && *ptr != 0)
+            {
+                COMDLG_FILTERSPEC spec;
+                spec.pszName = ptr;
+                ptr += new string((char*)ptr).Length + 1;
+                spec.pszSpec = ptr;
+                if (*ptr == 0)
+                {
+                    break;
+                }
+                ptr += new string((char*)ptr).Length + 1;
+                fileTypes.Add(spec);
+            }
+            return fileTypes.ToArray();
+        }
+
+        /// <summary>
+        /// Shows the dialog over hWnd with the options and file types set, the title and the first
+        /// folder, and keeps the chosen paths for GetFileName. False if nothing was chosen.
+        /// </summary>
+        [return: MarshalAs(UnmanagedType.U1)]
+        public bool ShowDialog(IntPtr hWnd, string strTitle, string strInitDir)
+        {
+            arrFileName = null;
+            if (m_pfd == null)
+            {
+                return false;
+            }
+            UInt32 dwFlags = 0;
+            IFileOpenDialog.GetOptions(m_pfd, &dwFlags);
+            IFileOpenDialog.SetOptions(m_pfd, dwFlags | m_dwAllowMultSel);
+            COMDLG_FILTERSPEC[] fileTypes = GetFileTypes();
+            if (fileTypes.Length > 0)
+            {
+                fixed (COMDLG_FILTERSPEC* pFileTypes = fileTypes)
+                {
+                    IFileOpenDialog.SetFileTypes(m_pfd, (UInt32)fileTypes.Length, pFileTypes);
+                }
+            }
+            FreeStrings();
+            if (strTitle != null)
+            {
+                dlgtitle = (std.w*)Marshal.StringToHGlobalUni(strTitle);
+                IFileOpenDialog.SetTitle(m_pfd, dlgtitle);
+            }
+            if (strInitDir != null)
+            {
+                initDir = (std.w*)Marshal.StringToHGlobalUni(strInitDir);
+                Guid iidItem = IShellItem.IID;
+                IShellItem* pFolder = null;
+                if (ShellMethods.SHCreateItemFromParsingName(initDir, IntPtr.Zero, ref iidItem, (void**)&pFolder) >= 0)
+                {
+                    IFileOpenDialog.SetFolder(m_pfd, pFolder);
+                    IShellItem.Release(pFolder);
+                }
+            }
+            // A cancelled dialog answers with a failure code.
+            IShellItemArray* pResults = null;
+            if (IFileOpenDialog.Show(m_pfd, hWnd) < 0 || IFileOpenDialog.GetResults(m_pfd, &pResults) < 0)
+            {
+                return false;
+            }
+            UInt32 count = 0;
+            IShellItemArray.GetCount(pResults, &count);
+            arrFileName = new System.Collections.ArrayList();
+            for (UInt32 i = 0; i < count; i++)
+            {
+                IShellItem* pItem = null;
+                UInt16* pszPath = null;
+                if (IShellItemArray.GetItemAt(pResults, i, &pItem) < 0)
+                {
+                    continue;
+                }
+                if (IShellItem.GetDisplayName(pItem, IShellItem.SIGDN_FILESYSPATH, &pszPath) >= 0)
+                {
+                    arrFileName.Add(new string((char*)pszPath));
+                    Marshal.FreeCoTaskMem((IntPtr)pszPath);
+                }
+                IShellItem.Release(pItem);
+            }
+            IShellItemArray.Release(pResults);
+            return true;
+        }
+
+        private void FreeStrings()
+        {
+            if (dlgtitle != null)
+            {
+                Marshal.FreeHGlobal((IntPtr)dlgtitle);
+                dlgtitle = null;
+            }
+            if (initDir != null)
+            {
+                Marshal.FreeHGlobal((IntPtr)initDir);
+                initDir = null;
+            }
+        }
+
+        private void CleanUpManagedResource()
+        {
+            arrFileName = null;
+            CleanUpNativeResource();
+        }
+
+        private void CleanUpNativeResource()
+        {
+            FreeStrings();
+            if (g_fileFilters != null)
+            {
+                Marshal.FreeHGlobal((IntPtr)g_fileFilters);
+                g_fileFilters = null;
+            }
+            if (m_pfd != null)
+            {
+                IFileOpenDialog.Release(m_pfd);
+                m_pfd = null;
+            }
         }
 
         public System.Collections.ArrayList GetFileName()

@@ -64,6 +64,58 @@ namespace VistaFileOpenDialog
         {
             
         }
+
+        /// <summary>
+        /// bOpen shows the shell's open dialog and returns the chosen paths; otherwise the common
+        /// save dialog, whose result SaveFileResult reads. Null when the dialog is cancelled.
+        /// </summary>
+        private unsafe IList OpenFileDialog(FileDialogOption option, bool bOpen)
+        {
+            if (bOpen)
+            {
+                using (VistaDialog dialog = new VistaDialog())
+                {
+                    FILEOPENDIALOGOPTIONS options = FILEOPENDIALOGOPTIONS.FOS_FORCEFILESYSTEM | FILEOPENDIALOGOPTIONS.FOS_PATHMUSTEXIST | FILEOPENDIALOGOPTIONS.FOS_FILEMUSTEXIST;
+                    if (option.m_bMutiSelect)
+                    {
+                        options |= FILEOPENDIALOGOPTIONS.FOS_ALLOWMULTISELECT;
+                    }
+                    if (!dialog.Init() || !dialog.SetOptions(options))
+                    {
+                        return null;
+                    }
+                    if (option.m_strFilter != null)
+                    {
+                        dialog.SetFileType(option.m_strFilter);
+                    }
+                    return dialog.ShowDialog(option.m_hWnd, option.Title, option.m_strInitDir) ? dialog.GetFileName() : null;
+                }
+            }
+
+            const int MAX_PATH = 260;
+            char* file = stackalloc char[MAX_PATH];
+            file[0] = '\0';
+            string filter = option.m_strFilter;
+            if (filter != null && !filter.EndsWith("\0\0"))
+            {
+                filter += "\0\0";
+            }
+            tagOFNW ofn = new tagOFNW();
+            ofn.lStructSize = (UInt32)sizeof(tagOFNW);
+            ofn.hwndOwner = option.m_hWnd;
+            ofn.lpstrFilter = Marshal.StringToHGlobalUni(filter);
+            ofn.nFilterIndex = 1;
+            ofn.lpstrFile = (IntPtr)file;
+            ofn.nMaxFile = MAX_PATH;
+            ofn.lpstrInitialDir = Marshal.StringToHGlobalUni(option.m_strInitDir);
+            ofn.lpstrTitle = Marshal.StringToHGlobalUni(option.Title);
+            ofn.Flags = tagOFNW.OFN_OVERWRITEPROMPT | tagOFNW.OFN_PATHMUSTEXIST | tagOFNW.OFN_HIDEREADONLY;
+            IList result = ShellMethods.GetSaveFileNameW(&ofn) ? SaveFileResult(&ofn) : null;
+            Marshal.FreeHGlobal(ofn.lpstrFilter);
+            Marshal.FreeHGlobal(ofn.lpstrInitialDir);
+            Marshal.FreeHGlobal(ofn.lpstrTitle);
+            return result;
+        }
         /// <summary>
         /// Reads the native result block by 32-bit byte offsets, so this only works in a 32-bit
         /// process.
@@ -78,7 +130,6 @@ namespace VistaFileOpenDialog
             __IList = null;
             fileName = null;
             UInt32 TempFlixNum;
-            UInt16* ptr2;
             IList _IList;
 
             // A zero first character of the file buffer means nothing was chosen, and null is
@@ -115,26 +166,22 @@ namespace VistaFileOpenDialog
                 //"(*.*)"
 
                 //后缀名
-                ptr2 = (UInt16*)(NativeMethods.wcsrchr((int)(*(Int32*)(((int)(SaveResult) + 28))), (char)46));
-                if (ptr2 != null)
-                {//后半部份
-
-                    // Case-insensitive match: "a.TXT" against ".txt" keeps the name as typed.
-                    if (0 == NativeMethods._wcsicmp((UInt16*)(ptr2), (UInt16*)(ptr)))
-                    {
-                        fileName = new	 string((char*)(*(Int32*)(((int)(SaveResult) + 28))));
-                    }
-                    else
-                    {
-                        // Otherwise the filter text from the dot onward is appended, so "a.doc"
-                        // with the ".txt" filter becomes "a.doc.txt".
-                        fileName = new	 string((char*)(*(Int32*)(((int)(SaveResult) + 28)))) + new	 string((char*)(ptr));
-                    }
-                }
-                else
+                // The selected filter's patterns from the first dot, e.g. ".txt" or ".jpg;*.png".
+                // A name with one of their extensions, or any name under "*.*", is kept as typed:
+                // "a.TXT" with ".txt". Otherwise the first pattern's extension is appended, so
+                // "report" and "a.doc" with ".txt" become "report.txt" and "a.doc.txt".
+                fileName = new	 string((char*)(*(Int32*)(((int)(SaveResult) + 28))));
+                string[] patterns = new	 string((char*)(ptr)).Split(';');
+                string extension = System.IO.Path.GetExtension(fileName);
+                bool keep = false;
+                for (int i = 0; i < patterns.Length; i++)
                 {
-                    // No dot at all: "report" with the ".txt" filter becomes "report.txt".
-                    fileName = new	 string((char*)(*(Int32*)(((int)(SaveResult) + 28)))) + new	 string((char*)(ptr) );
+                    patterns[i] = patterns[i].Substring(patterns[i].IndexOf('.') + 1);
+                    keep |= patterns[i] == "*" || 0 == string.Compare(extension, "." + patterns[i], StringComparison.OrdinalIgnoreCase);
+                }
+                if (!keep)
+                {
+                    fileName += "." + patterns[0];
                 }
 
                 __IList = new	 System.Collections.ArrayList();

@@ -20,6 +20,15 @@ namespace VistaFileOpenDialog
             m_pfd = null;
         }
 
+        private void CleanUpManagedResource()
+        {
+            if (m_pfd != null)
+            {
+                IFileSaveDialog.Release(m_pfd);
+                m_pfd = null;
+            }
+        }
+
         /// <summary>
         /// Cleanup only runs from Dispose; the false path does nothing.
         /// </summary>
