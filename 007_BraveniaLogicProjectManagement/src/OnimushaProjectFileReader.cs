@@ -812,8 +812,8 @@ namespace Bravenia.Logic.ProjectManagement
                         codeVideoChpter.EndSec = outPoint;
 
                         // Get the frames
-                        codeVideoChpter.StartPosition = MediaFileManager.GetInstance().ConvertMsecToFrame(inPoint, videoFrameRate);
-                        codeVideoChpter.EndPosition = MediaFileManager.GetInstance().ConvertMsecToFrame(outPoint, videoFrameRate);
+                        codeVideoChpter.StartPosition = DivisionFormatConverter.ConvertMsecToFrame(inPoint, videoFrameRate);
+                        codeVideoChpter.EndPosition = DivisionFormatConverter.ConvertMsecToFrame(outPoint, videoFrameRate);
                     }
                     else
                     {

@@ -1,0 +1,12 @@
+namespace Bravenia.Model
+{
+    /// <summary>
+    /// One file of an online album.
+    /// </summary>
+    public class OnlineFileProperty
+    {
+        public OnlineFileProperty()
+        {
+        }
+    }
+}

@@ -1,0 +1,38 @@
+// Stand-in for the platform's media library, which reads the length and frame rate of a media
+// file. The library here is a plain text file, media.txt, in the host folder's subfolder
+// "MediaLibrary" (HostFolder): one line for each known file, its full path, its length in
+// milliseconds, and its frame rate as a numerator and a base, separated by tabs.
+using System;
+using System.Globalization;
+using System.IO;
+
+namespace Bravenia.Model
+{
+    internal static class MediaLibrary
+    {
+        /// <summary>
+        /// False when the library does not know the file.
+        /// </summary>
+        public static bool GetMediaInfo(string path, out long durationMsec, out float framerate, out float framerateBase)
+        {
+            durationMsec = 0;
+            framerate = 0;
+            framerateBase = 1;
+            string library = Path.Combine(HostFolder.Get("MediaLibrary"), "media.txt");
+            if (path == null || !File.Exists(library))
+                return false;
+            foreach (string line in File.ReadAllLines(library))
+            {
+                string[] fields = line.Split('\t');
+                if (fields.Length == 4 && String.Equals(fields[0], path, StringComparison.OrdinalIgnoreCase))
+                {
+                    durationMsec = Int64.Parse(fields[1], CultureInfo.InvariantCulture);
+                    framerate = Single.Parse(fields[2], CultureInfo.InvariantCulture);
+                    framerateBase = Single.Parse(fields[3], CultureInfo.InvariantCulture);
+                    return true;
+                }
+            }
+            return false;
+        }
+    }
+}
