@@ -46,6 +46,12 @@ namespace Bravenia.Logic
         private Dictionary<PlaylistData, ArrayList> m_PLMediaPropListMap = new Dictionary<PlaylistData, ArrayList>();
         // for creating the Playlist from PMB label info end
 
+        /// <summary>
+        /// The dispatcher of the thread that creates the editor, the user interface's, on which
+        /// the worker adds to the model that the interface binds to.
+        /// </summary>
+        private System.Windows.Threading.Dispatcher m_dispatcher = System.Windows.Threading.Dispatcher.CurrentDispatcher;
+
         private int m_BDJPlaylistMaxNum = 52;
         private int m_VideoPlaylistMaxNum = 15;
         private int m_PicPlaylistMaxNum = 5;
@@ -833,7 +839,7 @@ namespace Bravenia.Logic
                                 {
                                     if ((wcsstr(PLNamePtr, NoLabelPtr) != null))
                                     {
-                                        if (contentsArr.Contains(((MediaFileProperty)filePath[j]).FileFullPath))
+                                        if (contentsArr.Contains(filePath[j]))
                                         {
                                             
                                         }
@@ -1164,6 +1170,124 @@ namespace Bravenia.Logic
             m_dataModel.ClearChapterNum();
         }
 
+        #region Event clustering
+        /// <summary>
+        /// Splits the playlist into one playlist for each event, undoably. Refused with
+        /// PlaylistOverMaxNum when the new playlists would pass the kind's limit.
+        /// </summary>
+        public virtual EvcOpeError EventClustering(PlaylistData playlist, FileType type)
+        {
+            FileType kind = (FileType.ALL == type) ? playlist.Type : type;
+            int eventCount = ContentsModel.GroupByEvent(playlist.ContentsData).Count;
+            if (eventCount > 1 && m_dataModel.GetPlaylistCount(kind) - 1 + eventCount > GetPlaylistNumRule(kind))
+            {
+                return EvcOpeError.PlaylistOverMaxNum;
+            }
+            StateManager.GetStateManagerInstance().SetProjectChange(true);
+            // The playlists are saved before the model changes them, so that undo puts them back.
+            EventClusteringOperator evcOperator = new EventClusteringOperator();
+            evcOperator.Type = type;
+            evcOperator.Data = playlist;
+            evcOperator.SetContentsModel(m_dataModel, playlist);
+
+            DirectCmd directCmd = new DirectCmd();
+            directCmd.SetOperator(evcOperator);
+            directCmd.CmdType = UndoRedoType.Evc;
+            m_undoRedo.ClearRedoCmd();
+            m_undoRedo.AddIUndoRedoCmd(directCmd);
+            return m_dataModel.EventClustering(playlist, type);
+        }
+
+        /// <summary>
+        /// The playlist's files grouped by event, one ArrayList for each event, without changing
+        /// any playlist.
+        /// </summary>
+        public virtual ArrayList EventClusteringBDMV(PlaylistData playlist)
+        {
+            ArrayList events = new ArrayList();
+            foreach (List<MediaFileProperty> files in ContentsModel.GroupByEvent(playlist.ContentsData))
+            {
+                events.Add(new ArrayList(files));
+            }
+            return events;
+        }
+        #endregion
+
+        public virtual CutOpeError UpdateVideoCutInfo(MediaFileProperty prop)
+        {
+            StateManager.GetStateManagerInstance().SetProjectChange(true);
+            return m_dataModel.UpdateVideoCutInfo(prop);
+        }
+
+        /// <summary>
+        /// Sets how many playlists of a kind there may be: Media for BD-J, Video and Picture.
+        /// </summary>
+        public virtual void SetPlaylistNumRule(FileType type, int iMaxNum)
+        {
+            if (FileType.Media == type)
+            {
+                m_BDJPlaylistMaxNum = iMaxNum;
+            }
+            else if (FileType.Video == type)
+            {
+                m_VideoPlaylistMaxNum = iMaxNum;
+            }
+            else if (FileType.Picture == type)
+            {
+                m_PicPlaylistMaxNum = iMaxNum;
+            }
+        }
+
+        private int GetPlaylistNumRule(FileType type)
+        {
+            int maxNum = int.MaxValue;
+            if (FileType.Media == type)
+            {
+                maxNum = m_BDJPlaylistMaxNum;
+            }
+            else if (FileType.Video == type)
+            {
+                maxNum = m_VideoPlaylistMaxNum;
+            }
+            else if (FileType.Picture == type)
+            {
+                maxNum = m_PicPlaylistMaxNum;
+            }
+            return maxNum;
+        }
+
+        /// <summary>
+        /// The worker that AddMediaSourceFromPMB and AddMediaSource2MutiPlaylist start with an
+        /// ArrayList of AddMediaSourceThreadParma. It counts itself in m_threadCount, waits until
+        /// the starter sets m_ewh, then adds each list to its playlist on the user interface's
+        /// thread, counting the lists done in m_SubThreadCount.
+        /// </summary>
+        private void AddMediaSourceThread(object arg)
+        {
+            ArrayList parmaList = (ArrayList)arg;
+            Interlocked.Exchange(ref m_SubThreadCount, 0);
+            Interlocked.Increment(ref m_threadCount);
+            m_ewh.WaitOne();
+            m_ewh.Reset();
+            try
+            {
+                foreach (AddMediaSourceThreadParma parma in parmaList)
+                {
+                    m_dispatcher.Invoke(new Action(() =>
+                    {
+                        SourceAddError error = parma.ParmaError;
+                        m_dataModel.AddMediaSource(parma.ParmaList, parma.ParmaPlayList, parma.IsFromImport, parma.IsFromProject, ref error);
+                        parma.ParmaError = error;
+                    }));
+                    Interlocked.Increment(ref m_SubThreadCount);
+                }
+            }
+            finally
+            {
+                Interlocked.Decrement(ref m_threadCount);
+            }
+        }
+
         private ObservableCollection<PlaylistData> CreatePlaylistByFilePath(CreatePlaylistType playlistType, FileType type, ArrayList filePath, Boolean isAddModel, ref SourceAddError error)
         {
             error = SourceAddError.Success;
@@ -1303,5 +1427,17 @@ namespace Bravenia.Logic
             }
             return plist;
         }
+    }
+
+    /// <summary>
+    /// One list of files for AddMediaSourceThread to add to a playlist, and the result.
+    /// </summary>
+    public class AddMediaSourceThreadParma
+    {
+        public ArrayList ParmaList;
+        public PlaylistData ParmaPlayList;
+        public SourceAddError ParmaError;
+        public bool IsFromImport;
+        public bool IsFromProject;
     }
 }

@@ -7,6 +7,7 @@ using System.Xml.Serialization;
 using System.Runtime.CompilerServices;
 using Bravenia.Model;
 using Bravenia.Utility;
+using Chapter = Bravenia.Model.Chapter;
 
 namespace Bravenia.Logic
 {

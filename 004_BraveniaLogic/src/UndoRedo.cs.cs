@@ -44,7 +44,9 @@ namespace Bravenia.Logic
         public virtual int Undo()
         {
             int ret = 0;
-            if (m_curPosition < m_cmd.Count)
+            // The position is InitValue until the first command is recorded, and again after
+            // ClearUndoRedoCmd: then there is nothing to undo.
+            if (InitValue < m_curPosition && m_curPosition < m_cmd.Count)
             {
                 m_curCmd = m_cmd[m_curPosition];
                 m_cmdType = m_curCmd.GetCmdType();

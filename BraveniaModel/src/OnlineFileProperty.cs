@@ -3,7 +3,7 @@ namespace Bravenia.Model
     /// <summary>
     /// One file of an online album.
     /// </summary>
-    public class OnlineFileProperty
+    public class OnlineFileProperty : MediaFileProperty
     {
         public OnlineFileProperty()
         {
