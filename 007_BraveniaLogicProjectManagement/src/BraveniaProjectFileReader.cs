@@ -9,6 +9,7 @@ using System.Windows.Threading;
 
 using Bravenia.Utility;
 using Bravenia.Model;
+using Chapter = Bravenia.Model.Chapter;
 
 namespace Bravenia.Logic.ProjectManagement
 {

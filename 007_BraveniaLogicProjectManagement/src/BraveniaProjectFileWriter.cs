@@ -45,6 +45,194 @@ namespace Bravenia.Logic.ProjectManagement
         }
 
         /// <summary>
+        /// プロジェクトファイルの保存。
+        /// The parts are written in the order the reader needs: the files' metadata before the
+        /// content tray that uses it, then the playlists, the online albums and the disc. Returns
+        /// SUCCESS, CANT_ACCESS_AND_WRITE_FOLDER, NOT_ENOUGH_SPACE_FOR_PROJECT_FILE or
+        /// ERROR_UNKNOWN.
+        /// </summary>
+        public int SaveBraveniaProjectFile(BraveniaProjectData projectData, string filePath)
+        {
+            if (projectData == null)
+            {
+                return ERROR_UNKNOWN;
+            }
+            XmlElement rootElement = m_xmlDocument.DocumentElement;
+            ContentsModel contentsModel = projectData.GetContentsModel();
+
+            CreateContentsInfoPart(contentsModel, rootElement);
+            CreateContentTrayPart(contentsModel, rootElement);
+            CreatePlayListPart(contentsModel, rootElement);
+            CreateOnlinePlayListPart(contentsModel, rootElement);
+            CreateApplicationPart(projectData.GetDiscModel(), rootElement);
+
+            try
+            {
+                m_xmlDocument.Save(filePath);
+            }
+            catch (UnauthorizedAccessException)
+            {
+                return CANT_ACCESS_AND_WRITE_FOLDER;
+            }
+            catch (System.IO.DirectoryNotFoundException)
+            {
+                return CANT_ACCESS_AND_WRITE_FOLDER;
+            }
+            catch (System.IO.IOException e)
+            {
+                // ERROR_HANDLE_DISK_FULL and ERROR_DISK_FULL
+                if (e.HResult == unchecked((int)0x80070027) || e.HResult == unchecked((int)0x80070070))
+                {
+                    return NOT_ENOUGH_SPACE_FOR_PROJECT_FILE;
+                }
+                return ERROR_UNKNOWN;
+            }
+            return SUCCESS;
+        }
+
+        /// <summary>
+        /// The path a tray file is known by in the project: the one it was converted from, if any.
+        /// </summary>
+        private static string GetSourcePath(MediaFileProperty mediaFileProperty)
+        {
+            return string.IsNullOrEmpty(mediaFileProperty.PreConvertedPath) ? mediaFileProperty.FileFullPath : mediaFileProperty.PreConvertedPath;
+        }
+
+        /// <summary>
+        /// コンテンツ情報部分の作成
+        /// One content for each tray file: its taken time, import group, a picture's orientation
+        /// and the GPS position.
+        /// </summary>
+        private void CreateContentsInfoPart(ContentsModel contentsModel, XmlElement rootElement)
+        {
+            Collection<MediaFileProperty> trayData = new Collection<MediaFileProperty>();
+            contentsModel.GetResourceTrayData(trayData);
+
+            XmlElement contentsElement = m_xmlDocument.CreateElement("contents", USE_NAMESPACE);
+            rootElement.AppendChild(contentsElement);
+            foreach (MediaFileProperty mediaFileProperty in trayData)
+            {
+                XmlElement contentElement = m_xmlDocument.CreateElement("content", USE_NAMESPACE);
+                contentsElement.AppendChild(contentElement);
+                contentElement.SetAttribute("sourcePath", GetSourcePath(mediaFileProperty));
+
+                DateTime takenTime;
+                if (DateTime.TryParse(mediaFileProperty.TakenTime, out takenTime))
+                {
+                    XmlElement newElement = m_xmlDocument.CreateElement("originalDateTime", USE_NAMESPACE);
+                    newElement.SetAttribute("dateTime", mediaFileProperty.TakenTime);
+                    contentElement.AppendChild(newElement);
+                }
+                if (!string.IsNullOrEmpty(mediaFileProperty.GroupGuid))
+                {
+                    XmlElement newElement = m_xmlDocument.CreateElement("import", USE_NAMESPACE);
+                    newElement.SetAttribute("groupGuid", mediaFileProperty.GroupGuid);
+                    contentElement.AppendChild(newElement);
+                }
+                if (mediaFileProperty.Type != FileType.Video)
+                {
+                    XmlElement newElement = m_xmlDocument.CreateElement("image", USE_NAMESPACE);
+                    newElement.SetAttribute("orientation", mediaFileProperty.Direction.ToString());
+                    contentElement.AppendChild(newElement);
+                }
+                // Positions of 200 and above mark a file without GPS data.
+                if (mediaFileProperty.Latitude < 200 && mediaFileProperty.Longitude < 200)
+                {
+                    XmlElement newElement = m_xmlDocument.CreateElement("gps", USE_NAMESPACE);
+                    newElement.SetAttribute("mapDatum", mediaFileProperty.MapDatum);
+                    newElement.SetAttribute("latitude", mediaFileProperty.Latitude.ToString());
+                    newElement.SetAttribute("longitude", mediaFileProperty.Longitude.ToString());
+                    contentElement.AppendChild(newElement);
+                }
+            }
+        }
+
+        /// <summary>
+        /// コンテンツトレイ部分の作成
+        /// One item for each tray file, named by its ID, with a scene for each chapter in frames.
+        /// </summary>
+        private void CreateContentTrayPart(ContentsModel contentsModel, XmlElement rootElement)
+        {
+            Collection<MediaFileProperty> trayData = new Collection<MediaFileProperty>();
+            contentsModel.GetResourceTrayData(trayData);
+
+            XmlElement trayElement = m_xmlDocument.CreateElement("sceneList", USE_NAMESPACE);
+            rootElement.AppendChild(trayElement);
+            trayElement.SetAttribute("type", "contentTray");
+            trayElement.SetAttribute("unit", "frame");
+            foreach (MediaFileProperty mediaFileProperty in trayData)
+            {
+                XmlElement itemElement = m_xmlDocument.CreateElement("item", USE_NAMESPACE);
+                trayElement.AppendChild(itemElement);
+                itemElement.SetAttribute("guid", GUID_PREFIX + mediaFileProperty.ID.ToString());
+                itemElement.SetAttribute("sourcePath", GetSourcePath(mediaFileProperty));
+                foreach (Chapter chapter in mediaFileProperty.ChapterList)
+                {
+                    XmlElement sceneElement = m_xmlDocument.CreateElement("scene", USE_NAMESPACE);
+                    itemElement.AppendChild(sceneElement);
+                    sceneElement.SetAttribute("title", chapter.Name);
+                    sceneElement.SetAttribute("state", chapter.CutState ? "1" : "0");
+                    sceneElement.SetAttribute("inPoint", chapter.StartPosition.ToString());
+                    sceneElement.SetAttribute("outPoint", chapter.EndPosition.ToString());
+                    sceneElement.SetAttribute("ThumbnailFrame", chapter.ThumbnailFrameNum.ToString());
+                    sceneElement.SetAttribute("matchingId", chapter.ID.ToString());
+                }
+            }
+        }
+
+        /// <summary>
+        /// ディスク情報部分の作成
+        /// applicationDefinition/disc/discInformation (type and title) holds the menu information,
+        /// which holds a BD-J disc's opening movie and the slideshow.
+        /// </summary>
+        private void CreateApplicationPart(DiscModel discModel, XmlElement rootElement)
+        {
+            XmlElement applicationElement = m_xmlDocument.CreateElement("applicationDefinition", USE_NAMESPACE);
+            rootElement.AppendChild(applicationElement);
+            applicationElement.SetAttribute("type", "clicktoDiscEditorProjectFile");
+            XmlElement discElement = m_xmlDocument.CreateElement("disc", USE_NAMESPACE);
+            applicationElement.AppendChild(discElement);
+
+            DISC_FORMAT disc_type = discModel.GetDiscFormat().GetDiscFormat();
+            XmlElement discInformationElement = m_xmlDocument.CreateElement("discInformation", USE_NAMESPACE);
+            discElement.AppendChild(discInformationElement);
+            if (disc_type == DISC_FORMAT.DVD)
+            {
+                discInformationElement.SetAttribute("type", "DVDVideo");
+            }
+            else if (disc_type == DISC_FORMAT.HDMVDVD)
+            {
+                discInformationElement.SetAttribute("type", "HDMV");
+            }
+            else if (disc_type == DISC_FORMAT.BD)
+            {
+                discInformationElement.SetAttribute("type", "BD-J");
+            }
+            discInformationElement.SetAttribute("title", discModel.GetDiscTitle());
+
+            XmlElement menuInformationElement = m_xmlDocument.CreateElement("menuInformation", USE_NAMESPACE);
+            discInformationElement.AppendChild(menuInformationElement);
+            CreateDiscTemplatePart(disc_type, discModel.GetDiscTemplate(), discModel.GetTemplateDetailSetting(), menuInformationElement);
+
+            if (disc_type == DISC_FORMAT.BD)
+            {
+                OpenningMovieInfo openningMovieInfo = discModel.GetOpenningMovie();
+                XmlElement movieInformationElement = m_xmlDocument.CreateElement("backGroundMovieInformation", USE_NAMESPACE);
+                menuInformationElement.AppendChild(movieInformationElement);
+                movieInformationElement.SetAttribute("useAutoCreation", openningMovieInfo.GetAutoCreationFlag().ToString().ToLower());
+                XmlElement movieElement = m_xmlDocument.CreateElement("backGroundMovie", USE_NAMESPACE);
+                movieInformationElement.AppendChild(movieElement);
+                XmlElement movieContentsElement = m_xmlDocument.CreateElement("contents", USE_NAMESPACE);
+                movieElement.AppendChild(movieContentsElement);
+                CreateOpenningMoviePart(openningMovieInfo, movieContentsElement);
+            }
+
+            XmlElement slideShowElement = m_xmlDocument.CreateElement("slideShowInformation", USE_NAMESPACE);
+            menuInformationElement.AppendChild(slideShowElement);
+            CreateSlideShowPart(disc_type, discModel.GetSlideShow(), slideShowElement);
+        }
+
+        /// <summary>
         /// プレイリスト部分の作成
         /// </summary>
         /// <param name="contentsModel"></param>

@@ -138,6 +138,41 @@ namespace Bravenia.Logic.ProjectManagement
 
         }
 
+        /// <summary>
+        /// Reads the videos of the cut list, each Cut's Video source once, keeps them for
+        /// GetVECData and adds them to the playlist on the UI thread. A video that no longer
+        /// exists is reported in the file list instead.
+        /// </summary>
+        protected override int ParseContentsModelPart(ContentsModel contentsModel, PlaylistData playlist)
+        {
+            XmlNodeList cutNodes = m_xmlDocument.SelectNodes(
+                (m_projectType == ProjectType.ClickToDvdProject) ? XML_NODES_CUTLIST : XML_HDV_NODES_CUTLIST);
+            m_mediaList = new ArrayList();
+            foreach (XmlNode cutNode in cutNodes)
+            {
+                string source = GetAttributeValue(cutNode.SelectSingleNode("Video"), "source");
+                if (source == string.Empty || m_mediaList.Contains(source))
+                {
+                    continue;
+                }
+                if (!System.IO.File.Exists(source))
+                {
+                    tagFileInfo info = new tagFileInfo();
+                    info.filePath = source;
+                    info.fileType = enumFileType.CONTENT_NOT_EXIST;
+                    m_fileList.Add(info);
+                    continue;
+                }
+                m_mediaList.Add(source);
+            }
+            if (m_mediaList.Count > 0 && !m_IsCancel)
+            {
+                m_uiDispatcher.BeginInvoke(DispatcherPriority.SystemIdle, new UpdateAddMediaSourceToTray(this.AddMediaSourceToTray), contentsModel, m_mediaList, playlist);
+                addTrayContentEvent.WaitOne();
+            }
+            return SUCCESS;
+        }
+
         protected override int ParseContentsModelPart(ContentsModel contentsModel)
         {
             int error = SUCCESS;

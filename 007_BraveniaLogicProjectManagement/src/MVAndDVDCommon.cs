@@ -636,6 +636,161 @@ namespace Bravenia.Logic.ProjectManagement
             return xmlElement;
         }
 
+        /// <summary>
+        /// Make the DiscInformation: the disc title, the video system and how the medium is
+        /// written
+        /// </summary>
+        public XmlElement MakeDiscInformationNode(DiscModel discModel)
+        {
+            XmlElement xmlElement;
+
+            if (discModel == null) {
+                return null;
+            }
+
+            //make node
+            xmlElement = m_writerDocument.CreateElement("DiscInformation");
+            if (xmlElement == null) {
+                return null;
+            }
+
+            SetNodeAttribute(xmlElement, "Title", discModel.GetDiscTitle());
+            SetNodeAttribute(xmlElement, "VideoFormat",
+                (discModel.GetDetailSetting().GetVideoSystemModel() == VIDEO_SYSTEM_MODEL.PAL) ? "PAL" : "NTSC");
+            SetNodeAttribute(xmlElement, "MediaFormat", GetMediaFormat(discModel.GetDiscState()));
+
+            return xmlElement;
+        }
+
+
+        /// <summary>
+        /// Make the Metadata of a file: when and with what it was taken, and a picture's rotation
+        /// </summary>
+        public XmlElement MakeMetaDataNode(MediaFileProperty mediaFileProperty)
+        {
+            XmlElement xmlElement;
+
+            //make node
+            xmlElement = m_writerDocument.CreateElement("Metadata");
+            if (xmlElement == null) {
+                return null;
+            }
+
+            if (mediaFileProperty.TakenTime != null) {
+                SetNodeAttribute(xmlElement, "RecordingDateTime", mediaFileProperty.TakenTime);
+            }
+            if (mediaFileProperty.Model != null) {
+                SetNodeAttribute(xmlElement, "Model", mediaFileProperty.Model);
+            }
+            SetNodeAttribute(xmlElement, "Direction", Convert.ToString(mediaFileProperty.Direction));
+
+            return xmlElement;
+        }
+
+
+        /// <summary>
+        /// Make the VideoContent of a file of a playlist: the source, the part burned, the
+        /// chapters chosen and the metadata
+        /// </summary>
+        public XmlElement MakeVideoContentNode(MediaFileProperty mediaFileProperty)
+        {
+            XmlElement xmlChildElement;
+            XmlElement xmlElement;
+
+            if (mediaFileProperty == null) {
+                return null;
+            }
+
+            //make node
+            xmlElement = m_writerDocument.CreateElement("VideoContent");
+            if (xmlElement == null) {
+                return null;
+            }
+
+            if (mediaFileProperty.Title != null) {
+                SetNodeAttribute(xmlElement, "Title", mediaFileProperty.Title);
+            }
+            SetNodeAttribute(xmlElement, "matchingId", mediaFileProperty.ID.ToString());
+
+            xmlChildElement = MakeSourceNode(mediaFileProperty.FileFullPath);
+            if (xmlChildElement != null) {
+                xmlElement.AppendChild(xmlChildElement);
+            }
+
+            xmlChildElement = MakeBurnInformationNode(mediaFileProperty);
+            if (xmlChildElement != null) {
+                xmlElement.AppendChild(xmlChildElement);
+            }
+
+            if (mediaFileProperty.ChapterList.Count > 0) {
+                xmlChildElement = MakeChapterListNode(mediaFileProperty.ChapterList);
+                if (xmlChildElement != null) {
+                    xmlElement.AppendChild(xmlChildElement);
+                }
+            }
+
+            xmlChildElement = MakeMetaDataNode(mediaFileProperty);
+            if (xmlChildElement != null) {
+                xmlElement.AppendChild(xmlChildElement);
+            }
+
+            return xmlElement;
+        }
+
+
+        /// <summary>
+        /// Make the VideoContent of a video of the exporter's list: the source (the converted
+        /// file when there is one), the exporter's BurnInformation and the chapters chosen
+        /// </summary>
+        public XmlElement MakeVideoContentNode(ExporterVideoData videoData)
+        {
+            XmlElement xmlChildElement;
+            XmlElement xmlElement;
+
+            if (videoData == null) {
+                return null;
+            }
+
+            //make node
+            xmlElement = m_writerDocument.CreateElement("VideoContent");
+            if (xmlElement == null) {
+                return null;
+            }
+
+            if (videoData.title != null) {
+                SetNodeAttribute(xmlElement, "Title", videoData.title);
+            }
+            SetNodeAttribute(xmlElement, "matchingId", videoData.contentID.ToString());
+
+            xmlChildElement = MakeSourceNode(string.IsNullOrEmpty(videoData.convertedFilePath) ? videoData.sourceFilePath : videoData.convertedFilePath);
+            if (xmlChildElement != null) {
+                xmlElement.AppendChild(xmlChildElement);
+            }
+
+            xmlChildElement = MakeBurnInformationNode(videoData);
+            if (xmlChildElement != null) {
+                xmlElement.AppendChild(xmlChildElement);
+            }
+
+            if (videoData.chapterCollection.Count > 0) {
+                xmlChildElement = MakeChapterListNode(videoData.chapterCollection);
+                if (xmlChildElement != null) {
+                    xmlElement.AppendChild(xmlChildElement);
+                }
+            }
+
+            return xmlElement;
+        }
+
+
+        /// <summary>
+        /// The BurnInformation of a video of the exporter's list; the exporters write it
+        /// </summary>
+        public virtual XmlElement MakeBurnInformationNode(ExporterVideoData videoData)
+        {
+            return null;
+        }
+
         #endregion
 
 

@@ -7,16 +7,7 @@ using System.Security.Principal;
 using System.Windows;
 using System.Windows.Threading;
 using System.Xml;
-using Bravenia.ExceptionFramework;
-using Bravenia.ExceptionFramework.ComplexException;
-using Bravenia.ExceptionFramework.ComplexException.ProjectManagement;
-using Bravenia.EXPLib.Entities.Files;
-using Bravenia.EXPLib.Entities.Resources;
-using Bravenia.EXPLib.Exceptions;
-using Bravenia.EXPLib.MediaManagement;
 using Bravenia.Model;
-using Bravenia.SystemResourcesManager;
-using Bravenia.VFSManagement;
 using Microsoft.Win32;
 
 namespace Bravenia.Logic.ProjectManagement

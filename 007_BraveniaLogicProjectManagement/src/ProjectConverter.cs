@@ -101,6 +101,12 @@ namespace Bravenia.Logic.ProjectManagement
                             else
                             {
                                 j = i - 1;
+                                // A dropped last chapter with no kept chapter before it since h
+                                // ends no run.
+                                if (j < h)
+                                {
+                                    continue;
+                                }
                                 chapter2 = chapterCollection[j];
                             }
                             //new exampleProperty and set its member variables
@@ -455,9 +461,15 @@ namespace Bravenia.Logic.ProjectManagement
                                             {
                                                 chapter2 = chapterCollection[i];
                                             }
-                                            else
+                                            else if (i - 1 >= h)
                                             {
                                                 chapter2 = chapterCollection[i - 1];
+                                            }
+                                            else
+                                            {
+                                                // A dropped last chapter with no kept chapter
+                                                // before it since h: no estimate entry.
+                                                continue;
                                             }
                                             EstimateVideoData videoProperty = new EstimateVideoData();
                                             videoProperty.sourcePath = fileProperty.FileFullPath;

@@ -340,6 +340,53 @@ namespace Bravenia.Logic.ProjectManagement
             return string.Empty;
         }
 
+        /// <summary>
+        /// The disc format of a disc definition node's type: "DVDVideo", "HDMV" or "BD-J".
+        /// </summary>
+        protected DISC_FORMAT GetDiscType(XmlNode discNode)
+        {
+            string discType = GetAttributeValue(discNode, "type");
+            if (discType == "DVDVideo")
+            {
+                return DISC_FORMAT.DISC_STANDARD_DVD;
+            }
+            if (discType == "HDMV")
+            {
+                return DISC_FORMAT.DISC_STANDARD_HDDVD;
+            }
+            if (discType == "BD-J")
+            {
+                return DISC_FORMAT.DISC_STANDARD_BD;
+            }
+            return DISC_FORMAT.DISC_UNKNOWN;
+        }
+
+        /// <summary>
+        /// The contents model's disc type of a disc format. AVCHD discs are written as HDMV; an
+        /// unknown format is taken as DVD.
+        /// </summary>
+        protected DiscType GetDiscType(DISC_FORMAT discFormat)
+        {
+            switch (discFormat)
+            {
+                case DISC_FORMAT.HDMVDVD:
+                case DISC_FORMAT.AVCHD:
+                    return DiscType.HDMV;
+                case DISC_FORMAT.BD:
+                    return DiscType.BDJ;
+                default:
+                    return DiscType.DVD;
+            }
+        }
+
+        /// <summary>
+        /// The date and time as text in the United States' format, e.g. "5/1/2008 10:20:30 AM".
+        /// </summary>
+        protected string GetUSCultureDateTime(DateTime dateTime)
+        {
+            return dateTime.ToString(new System.Globalization.CultureInfo("en-US"));
+        }
+
         public abstract System.Collections.ArrayList GetVECData();
 
         protected abstract int ParseDiscModelPart(DiscModel discModel);

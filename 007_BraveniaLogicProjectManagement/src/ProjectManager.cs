@@ -5,7 +5,6 @@ using System.Windows.Threading;
 using System.Collections.ObjectModel;
 using System.Xml;
 using Bravenia.Model;
-using Bravenia.Utility.File;
 
 namespace Bravenia.Logic.ProjectManagement
 {

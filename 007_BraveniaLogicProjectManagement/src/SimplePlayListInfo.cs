@@ -33,7 +33,11 @@ namespace Bravenia.Logic.ProjectManagement
         /// </summary>
         public FileType PlayListType
         {
-            // PlayListType and ServiceId can only be set here and have no getter.
+            // ServiceId can only be set here and has no getter.
+            get
+            {
+                return m_playListType;
+            }
             set
             {
                 m_playListType = value;

@@ -11,6 +11,7 @@ namespace Bravenia.Logic.ProjectManagement
     using Bravenia.Logic;
     using Bravenia.Model;
     using Bravenia.Utility;
+    using Chapter = Bravenia.Model.Chapter;
 
     public partial class WriteBDJXml : Bravenia.Logic.ProjectManagement.XmlFileWriter
     {
@@ -1105,6 +1106,184 @@ public XmlElement MakeAudioContentDefNode(MediaFileProperty mediaFileProperty, u
             SetNodeAttribute(root, "filePath", filePath);
 
             return root;
+        }
+
+        #endregion
+
+        #region 创建光盘信息的node
+
+        /// <summary>
+        /// DiscInformation: the disc title, how the medium is written and whether the bit rate is
+        /// fitted to the disc.
+        /// </summary>
+        public XmlElement MakeDiscInformationNode(DiscModel discModel)
+        {
+            XmlElement root = null;
+
+            if (discModel == null)
+            {
+                return null;
+            }
+
+            root = m_writerDocument.CreateElement("DiscInformation");
+            if (root == null)
+            {
+                return null;
+            }
+
+            SetNodeAttribute(root, "title", discModel.GetDiscTitle());
+            SetNodeAttribute(root, "mediaFormat", GetMediaFormat(discModel.GetDiscState()));
+            SetNodeAttribute(root, "adjustBitrate", discModel.GetAdjustBitrate().ToString());
+
+            return root;
+        }
+
+        #endregion
+
+        #region 创建资源贴纸的node
+
+        /// <summary>
+        /// The ContentDef of a tray file: its kind and contentId (the file's ID, which the
+        /// playlists' Content refer to), the source, the GPS position, the chapters of a video
+        /// (whose IDs the playlists refer to) and, when estimating, the length.
+        /// </summary>
+        public XmlElement MakeContentDefNode(MediaFileProperty mediaFileProperty)
+        {
+            XmlElement root = null;
+            XmlElement node = null;
+
+            if (mediaFileProperty == (MediaFileProperty)null)
+            {
+                return null;
+            }
+
+            root = m_writerDocument.CreateElement("ContentDef");
+            if (root == null)
+            {
+                return null;
+            }
+
+            bool isMovie = (mediaFileProperty.Type == FileType.Video);
+            SetNodeAttribute(root, "type", isMovie ? "Movie" : "Still");
+            SetNodeAttribute(root, "contentId", Convert.ToString(mediaFileProperty.ID));
+            SetNodeAttribute(root, "inPointFrame", Convert.ToString(mediaFileProperty.InPointFrame));
+
+            node = MakeSourceNode(mediaFileProperty.FileFullPath);
+            if (node != null)
+            {
+                root.AppendChild(node);
+            }
+
+            // Positions of 200 and above mark a file without GPS data.
+            if (mediaFileProperty.Latitude < 200 && mediaFileProperty.Longitude < 200)
+            {
+                node = MakeGPSNode(mediaFileProperty);
+                if (node != null)
+                {
+                    root.AppendChild(node);
+                }
+            }
+
+            if (isMovie && mediaFileProperty.ChapterList.Count > 0)
+            {
+                node = MakeChapterListNode(mediaFileProperty.ChapterList, (int)mediaFileProperty.InPointFrame);
+                if (node != null)
+                {
+                    root.AppendChild(node);
+                }
+            }
+
+            if (m_isEstimate)
+            {
+                node = MakeEstimationInfoNode(mediaFileProperty);
+                if (node != null)
+                {
+                    root.AppendChild(node);
+                }
+            }
+
+            return root;
+        }
+
+        /// <summary>
+        /// The ContentDef of a video of the exporter's list: as for a tray file, with the cut's
+        /// in and out points, the converted file when there is one, and the exporter's GPS and
+        /// estimate nodes.
+        /// </summary>
+        public XmlElement MakeContentDefNode(ExporterVideoData videoData)
+        {
+            XmlElement root = null;
+            XmlElement node = null;
+
+            if (videoData == null)
+            {
+                return null;
+            }
+
+            root = m_writerDocument.CreateElement("ContentDef");
+            if (root == null)
+            {
+                return null;
+            }
+
+            SetNodeAttribute(root, "type", (videoData.type == FileType.Video) ? "Movie" : "Still");
+            SetNodeAttribute(root, "contentId", Convert.ToString(videoData.contentID));
+            SetNodeAttribute(root, "inPointFrame", Convert.ToString(videoData.inPoint));
+            if (videoData.isChanged)
+            {
+                SetNodeAttribute(root, "outPointFrame", Convert.ToString(videoData.outPoint));
+            }
+
+            node = MakeSourceNode(string.IsNullOrEmpty(videoData.convertedFilePath) ? videoData.sourceFilePath : videoData.convertedFilePath);
+            if (node != null)
+            {
+                root.AppendChild(node);
+            }
+
+            if (videoData.Longitude != ExporterVideoData.INVALIDNUM && videoData.Latitude != ExporterVideoData.INVALIDNUM)
+            {
+                node = MakeGPSNode(videoData);
+                if (node != null)
+                {
+                    root.AppendChild(node);
+                }
+            }
+
+            if (videoData.chapterCollection.Count > 0)
+            {
+                node = MakeChapterListNode(videoData.chapterCollection, (int)videoData.inPoint);
+                if (node != null)
+                {
+                    root.AppendChild(node);
+                }
+            }
+
+            if (m_isEstimate)
+            {
+                node = MakeEstimationInfoNode(videoData);
+                if (node != null)
+                {
+                    root.AppendChild(node);
+                }
+            }
+
+            return root;
+        }
+
+        /// <summary>
+        /// The GPS node of a video of the exporter's list; the exporter writes it.
+        /// </summary>
+        public virtual XmlElement MakeGPSNode(ExporterVideoData videoData)
+        {
+            return null;
+        }
+
+        /// <summary>
+        /// The EstimateInformation node of a video of the exporter's list; the exporter writes it.
+        /// </summary>
+        public virtual XmlElement MakeEstimationInfoNode(ExporterVideoData videoData)
+        {
+            return null;
         }
 
         #endregion

@@ -3,7 +3,6 @@ using System.IO;
 using System.Xml;
 using System.Windows;
 using System.Collections.ObjectModel;
-using Bravenia.Utilities;
 using Bravenia.Model;
 
 namespace Bravenia.Logic.ProjectManagement

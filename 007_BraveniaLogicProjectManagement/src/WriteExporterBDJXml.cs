@@ -2,9 +2,7 @@ using System;
 using System.Xml;
 using System.Windows;
 using System.Collections;
-using System.Windows.Forms;
 using System.Collections.ObjectModel;
-using Bravenia.Utilities;
 using Bravenia.Model;
 
 namespace Bravenia.Logic.ProjectManagement
@@ -129,7 +127,7 @@ namespace Bravenia.Logic.ProjectManagement
 		/// </summary>
 		/// <param name="videoData"></param>
 		/// <returns></returns>
-		public XmlElement MakeGPSNode(ExporterVideoData videoData)
+		public override XmlElement MakeGPSNode(ExporterVideoData videoData)
 		{
 			if (videoData == null)
 			{
@@ -163,7 +161,7 @@ namespace Bravenia.Logic.ProjectManagement
 		/// </summary>
 		/// <param name="videoData"></param>
 		/// <returns></returns>
-		public XmlElement MakeEstimationInfoNode(ExporterVideoData videoData)
+		public override XmlElement MakeEstimationInfoNode(ExporterVideoData videoData)
 		{
 			// Unlike the other builders there is no null check on videoData, so a null argument
 			// throws.

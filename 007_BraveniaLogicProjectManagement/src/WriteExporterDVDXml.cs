@@ -63,7 +63,7 @@ namespace Bravenia.Logic.ProjectManagement
 		/// </summary>
 		/// <param name="videoData"></param>
 		/// <returns></returns>
-		public XmlElement MakeBurnInformationNode(ExporterVideoData videoData)
+		public override XmlElement MakeBurnInformationNode(ExporterVideoData videoData)
 		{
 			// Returns null for missing video data so the caller can skip the node.
 			if (videoData == null)

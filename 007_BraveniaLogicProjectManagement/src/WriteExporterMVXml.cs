@@ -1,7 +1,6 @@
 using System;
 using System.Xml;
 
-using Bravenia.Utilities;
 using Bravenia.Model;
 
 namespace Bravenia.Logic.ProjectManagement
@@ -66,7 +65,7 @@ namespace Bravenia.Logic.ProjectManagement
 		/// </summary>
 		/// <param name="videoData"></param>
 		/// <returns></returns>
-		public XmlElement MakeBurnInformationNode(ExporterVideoData videoData)
+		public override XmlElement MakeBurnInformationNode(ExporterVideoData videoData)
 		{
 			// Returns null for missing video data so no BurnInformation node is added.
 			if (videoData == null)

@@ -2,9 +2,7 @@ using System;
 using System.IO;
 using System.Xml;
 using System.Collections;
-using System.Windows.Forms;
 using System.Collections.ObjectModel;
-using Bravenia.Utilities;
 using Bravenia.Model;
 
 namespace Bravenia.Logic.ProjectManagement

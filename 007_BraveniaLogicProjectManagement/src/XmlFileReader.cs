@@ -362,9 +362,8 @@ namespace Bravenia.Logic.ProjectManagement
                                 }
                                 else
                                 {
-                                    // Checks the folder stack but then indexes the parts stack.
                                     // Later Parts are nested under the innermost open part.
-                                    if (menuFolderListIsWorking.Count > 0)
+                                    if (partsListIsWorking.Count > 0)
                                     {
                                         parentParts = partsListIsWorking[partsListIsWorking.Count - 1];
 

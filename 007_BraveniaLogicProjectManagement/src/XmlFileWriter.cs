@@ -229,10 +229,12 @@ namespace Bravenia.Logic.ProjectManagement
 
         /// <summary>
         /// 判断文件是否存在
+        /// True when the record at path has an entry for the source file.
         /// </summary>
+        /// <param name="sourceFile"></param>
         /// <param name="path"></param>
         /// <returns></returns>
-        public bool IsExsitFilePath(string path)
+        public bool IsExsitFilePath(string sourceFile, string path)
         {
             if (path == null)
             {
@@ -259,10 +261,9 @@ namespace Bravenia.Logic.ProjectManagement
             for (int i = 0; i < root.ChildNodes.Count; i++)
             {
                 node = root.ChildNodes[i];
-                // Each child's Source is compared with the same path the document was loaded from.
                 // Children are read by direct Attributes lookup, so a child without Source is not
                 // tolerated here as it is elsewhere.
-                if (node.Attributes[SOURCE].Value == path)
+                if (node.Attributes[SOURCE].Value == sourceFile)
                 {
                     return true;
                 }
@@ -523,6 +524,22 @@ namespace Bravenia.Logic.ProjectManagement
         /// <param name="elem"></param>
         /// <param name="attributeName"></param>
         /// <param name="value"></param>
+        /// <summary>
+        /// How the medium is written, as a project file names it: "Format", "Add" or "BlankOnly".
+        /// </summary>
+        protected static string GetMediaFormat(Bravenia.Model.DISC_STATE discState)
+        {
+            if (discState == Bravenia.Model.DISC_STATE.DS_FORMAT)
+            {
+                return "Format";
+            }
+            if (discState == Bravenia.Model.DISC_STATE.DS_APPEND)
+            {
+                return "Add";
+            }
+            return "BlankOnly";
+        }
+
         public void SetNodeAttribute(XmlElement elem, string attributeName, string value)
         {
             XmlAttribute attribute = null;

@@ -2,7 +2,7 @@ namespace Bravenia.Model
 {
     /// <summary>
     /// One chapter of a video: its range in frames (or milliseconds in StartSec and EndSec), its
-    /// thumbnail frame and whether it is cut from the disc.
+    /// thumbnail frame and whether it is a cut that goes on the disc.
     /// </summary>
     public class Chapter
     {
@@ -58,7 +58,7 @@ namespace Bravenia.Model
             set { m_thumbnailFrameNum = value; }
         }
         /// <summary>
-        /// True for a chapter that is cut from the disc.
+        /// True for a chapter chosen for the disc ("1" in a scene list's state).
         /// </summary>
         public bool CutState
         {

@@ -256,6 +256,11 @@ namespace Bravenia.Model
             error = SourceAddError.Success;
             m_cancelAdding = false;
             ArrayList added = new ArrayList();
+            // A project without tray files gives no list.
+            if (fileList == null)
+            {
+                return added;
+            }
             for (int i = 0; i < fileList.Count && !m_cancelAdding; i++)
             {
                 MediaFileProperty prop = fileList[i] as MediaFileProperty;
@@ -815,8 +820,9 @@ namespace Bravenia.Model
         }
 
         /// <summary>
-        /// Derives a video's cuts from its chapters: CutCount is the number of chapters kept and
-        /// Duration their length; AllCut when every chapter is cut.
+        /// Derives a video's cuts from its chapters: the chapters whose CutState is set are the
+        /// cuts that go on the disc. CutCount is their number and Duration their length; NoCut
+        /// when no chapter is chosen.
         /// </summary>
         public virtual CutOpeError UpdateVideoCutInfo(MediaFileProperty prop)
         {
@@ -830,7 +836,7 @@ namespace Bravenia.Model
             long duration = 0;
             foreach (Chapter chapter in prop.ChapterList)
             {
-                if (chapter.CutState)
+                if (!chapter.CutState)
                 {
                     continue;
                 }
@@ -847,7 +853,7 @@ namespace Bravenia.Model
             prop.CutCount = kept;
             prop.Duration = duration;
             prop.State = (prop.ChapterList.Count > 1) ? FileState.VIDEO_CHAPTER : FileState.Normal;
-            return (kept == 0) ? CutOpeError.AllCut : CutOpeError.Success;
+            return (kept == 0) ? CutOpeError.NoCut : CutOpeError.Success;
         }
 
         /// <summary>

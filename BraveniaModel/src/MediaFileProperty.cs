@@ -10,6 +10,11 @@ namespace Bravenia.Model
     /// </summary>
     public class MediaFileProperty
     {
+        /// <summary>
+        /// Latitude and longitude of a file without GPS data; positions of 200 and above are none.
+        /// </summary>
+        private const double NO_POSITION = 32767.0;
+
         #region member
         private int m_id;
         private FileType m_type;
@@ -46,6 +51,8 @@ namespace Bravenia.Model
             m_state = FileState.Normal;
             m_cutCount = 1;
             m_framerateBase = 1;
+            m_latitude = NO_POSITION;
+            m_longitude = NO_POSITION;
             m_chapterList = new Collection<Chapter>();
             m_playListIcons = new ArrayList();
         }
@@ -197,8 +204,8 @@ namespace Bravenia.Model
             set { m_thumbnailFrame = value; }
         }
         /// <summary>
-        /// How many contents the file gives on a disc: one for each chapter of a video that is
-        /// not cut.
+        /// How many contents the file gives on a disc: one for each cut (chosen chapter) of a
+        /// video.
         /// </summary>
         public int CutCount
         {

@@ -232,7 +232,10 @@ namespace Bravenia.Model
     public enum CutOpeError
     {
         Success = 0,
-        AllCut = 1
+        /// <summary>
+        /// No chapter of the video is chosen for the disc.
+        /// </summary>
+        NoCut = 1
     }
 
     public enum EvcOpeError

@@ -1,11 +1,5 @@
 using System;
-using Microsoft.VisualBasic;
-using System.Drawing;
-using ctdeModel;
 using System.Collections.ObjectModel;
-using ctdeUtility.Constants;
-using System.Management;
-using ctdeUtility.Logging;
 
 namespace Bravenia.Utility
 {
