@@ -1,10 +1,7 @@
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using ASProxy;
-using Bravenia.LogicModel;
 using Bravenia.Model;
-using Bravenia.Logic.CommAssist;
-using Bravenia.Logic.ControlCategory;
 
 namespace Bravenia.Logic.DiscEditor
 {

@@ -79,6 +79,8 @@ namespace Bravenia.Logic.DiscEditor
 
 
 		private const string SYSTEM_SETTING_XML_PATH = @"\vmpRegionConf.xml";
+		// The flag bits of LoadSystemSettingForDetailSetting: video system, first day, date format
+		private const UInt16 SYSTEM_SETTING_ALL = 7;
 
 		private Int32 m_errSource;
 		private Int32 m_errType;
@@ -229,6 +231,31 @@ namespace Bravenia.Logic.DiscEditor
 			bool lRetVal = true;
 
 			return lRetVal;
+		}
+
+		/// <summary>
+		/// For the disc-type choice, before a project exists: the catalogue and which disc types
+		/// have templates.
+		/// </summary>
+		public virtual void LoadTemplateForDiscTypeSelect()
+		{
+			if (this.LoadTemplateProxyInterface())
+			{
+				this.LoadUsableTemplates();
+			}
+		}
+
+		/// <summary>
+		/// Starts the editor on its model: the regional defaults of the detail settings, the
+		/// default template of every format and the first transition of the slideshow.
+		/// </summary>
+		public virtual void Initialize()
+		{
+			this.LoadSlideShowProxyInterface();
+			this.LoadSystemSettingForDetailSetting(SYSTEM_SETTING_ALL);
+			this.LoadDefaultTemplateOfAllFormat();
+			this.LoadDefaultSlideShowInfomation();
+			this.LoadFirstTransition();
 		}
 
 		public Boolean LoadTemplateProxyInterface()
@@ -410,6 +437,79 @@ namespace Bravenia.Logic.DiscEditor
 
 			return lRetVal;
 
+		}
+
+		/// <summary>
+		/// Finds a format's category and template in the catalogue by their ID strings (as
+		/// ConvertGuidToString writes them, in any case): categoryGuid gets the category's ID and
+		/// templateIndex the template's place in it. An empty or unknown ID gives the first
+		/// category or template. False on a proxy failure or an empty catalogue.
+		/// </summary>
+		private Boolean JudgeTemplateIndexThroughGuid(UInt32 asDiscType, String categoryID, String templateID, LGuid categoryGuid, ref UInt32 templateIndex)
+		{
+			AuthoringServerResult retError;
+			UInt32 numberOfCategory = 0;
+			UInt32 numberOfTemplate = 0;
+			ASProxyCategoryInfo categoryInfo = null;
+
+			if (null == m_pTemplateProxy)
+			{
+				return false;
+			}
+			retError = m_pTemplateProxy.GetNumberOfCategories(ref numberOfCategory, asDiscType);
+			if (retError != AuthoringServerResult.OK)
+			{
+				SetErrorCode(1001, (int)retError);
+				return false;
+			}
+			if (0 == numberOfCategory)
+			{
+				return false;
+			}
+
+			for (UInt32 categoryIndex = 0; categoryIndex < numberOfCategory; ++categoryIndex)
+			{
+				ASProxyCategoryInfo info = new ASProxyCategoryInfo();
+				retError = m_pTemplateProxy.GetCategoryInfo(categoryIndex, info, asDiscType);
+				if (retError != AuthoringServerResult.OK)
+				{
+					SetErrorCode(1001, (int)retError);
+					return false;
+				}
+				if (0 == categoryIndex || String.Equals(categoryID, ConvertGuidToString(info.GetCategoryID()), StringComparison.OrdinalIgnoreCase))
+				{
+					categoryInfo = info;
+				}
+				if (String.Equals(categoryID, ConvertGuidToString(info.GetCategoryID()), StringComparison.OrdinalIgnoreCase))
+				{
+					break;
+				}
+			}
+			categoryGuid.Assign(categoryInfo.GetCategoryID());
+
+			templateIndex = 0;
+			retError = m_pTemplateProxy.GetNumberOfTemplate(categoryGuid, ref numberOfTemplate, asDiscType);
+			if (retError != AuthoringServerResult.OK)
+			{
+				SetErrorCode(1001, (int)retError);
+				return false;
+			}
+			for (UInt32 index = 0; index < numberOfTemplate; ++index)
+			{
+				ASProxyTemplateInfo templateInfo = new ASProxyTemplateInfo();
+				retError = m_pTemplateProxy.GetTemplateInfo(categoryGuid, index, templateInfo, asDiscType);
+				if (retError != AuthoringServerResult.OK)
+				{
+					SetErrorCode(1001, (int)retError);
+					return false;
+				}
+				if (String.Equals(templateID, ConvertGuidToString(templateInfo.GetTemplateID()), StringComparison.OrdinalIgnoreCase))
+				{
+					templateIndex = index;
+					break;
+				}
+			}
+			return true;
 		}
 
 		/// <summary>
@@ -829,6 +929,118 @@ namespace Bravenia.Logic.DiscEditor
 			}
 
 			return lRetVal;
+		}
+
+		/// <summary>
+		/// Fills the category lists from the catalogue of the current disc type (a DVD's 16:9
+		/// categories go to the wide list) and the template list with the templates of the
+		/// current category (the first one when none is current), hands them to the collections,
+		/// and prepares the thread that loads the template pictures.
+		/// </summary>
+		private Boolean LoadTemplateCollections()
+		{
+			AuthoringServerResult retError;
+			UInt32 numberOfCategory = 0;
+			UInt32 numberOfTemplate = 0;
+
+			if (null == m_pTemplateProxy || null == m_discModel)
+			{
+				return false;
+			}
+			retError = m_pTemplateProxy.GetNumberOfCategories(ref numberOfCategory, m_asDiscType);
+			if (retError != AuthoringServerResult.OK)
+			{
+				SetErrorCode(1001, (int)retError);
+				return false;
+			}
+
+			m_pCategoryList.Clear();
+			m_pDVDWideCategoryList.Clear();
+			m_pCategoryID.Clear();
+			m_dCategory.Clear();
+			for (UInt32 index = 0; index < numberOfCategory; ++index)
+			{
+				ASProxyCategoryInfo info = new ASProxyCategoryInfo();
+				retError = m_pTemplateProxy.GetCategoryInfo(index, info, m_asDiscType);
+				if (retError != AuthoringServerResult.OK)
+				{
+					SetErrorCode(1001, (int)retError);
+					return false;
+				}
+				CategoryInfo category = new CategoryInfo();
+				category.CategoryIndex = index;
+				category.CategoryName = info.GetName();
+				category.CategoryGuid = info.GetCategoryID();
+				category.CategoryDiscType = m_discModel.GetDiscFormat().GetDiscFormat();
+				if (0 == m_asDiscType)
+				{
+					category.DVDCategoryType = info.IsWide() ? DVDCATEGORYType.DVD_CATEGORY_16_9 : DVDCATEGORYType.DVD_CATEGORY_4_3;
+				}
+				if (0 == m_asDiscType && info.IsWide())
+				{
+					m_pDVDWideCategoryList.Add(category);
+				}
+				else
+				{
+					m_pCategoryList.Add(category);
+				}
+				m_pCategoryID.Add(info.GetCategoryID());
+				m_dCategory[ConvertGuidToString(info.GetCategoryID())] = category;
+			}
+
+			m_pTemplateList.Clear();
+			LGuid categoryGuid = m_currentCategoryLGuid;
+			if (null == categoryGuid && m_pCategoryID.Count > 0)
+			{
+				categoryGuid = m_pCategoryID[0];
+			}
+			if (null != categoryGuid)
+			{
+				retError = m_pTemplateProxy.GetNumberOfTemplate(categoryGuid, ref numberOfTemplate, m_asDiscType);
+				if (retError != AuthoringServerResult.OK)
+				{
+					SetErrorCode(1001, (int)retError);
+					return false;
+				}
+				for (UInt32 index = 0; index < numberOfTemplate; ++index)
+				{
+					ASProxyTemplateInfo info = new ASProxyTemplateInfo();
+					retError = m_pTemplateProxy.GetTemplateInfo(categoryGuid, index, info, m_asDiscType);
+					if (retError != AuthoringServerResult.OK)
+					{
+						SetErrorCode(1001, (int)retError);
+						return false;
+					}
+					TemplateInfo template = new TemplateInfo();
+					template.TemplateIndex = index;
+					template.TemplateName = info.GetName();
+					template.ThumbnailPath = info.GetThumbnailPath();
+					template.Audiofile = info.GetAudioFile();
+					template.CanChangeAble = info.GetCanChange();
+					template.IsWideMenu = info.GetWideMenu();
+					template.TemplateGuid = info.GetTemplateID();
+					template.TemplateDiscType = m_discModel.GetDiscFormat().GetDiscFormat();
+					m_pTemplateList.Add(template);
+				}
+				m_pCategoryCollection.SetCurrentCategoryLGuid(categoryGuid);
+			}
+
+			if (0 == m_asDiscType)
+			{
+				this.SetDVDCateGoryAspect(m_DVDCategoryAspect);
+			}
+			else
+			{
+				this.SetCategoryCollection(m_pCategoryList);
+			}
+			this.SetTemplateCollection(m_pTemplateList);
+			m_pTemplateCollection.SetCurrentTemplateIndex(m_currentTemplateIndex);
+
+			// The pictures are shrunk on a thread of their own, which BeginLoadPicture hands to
+			// the user interface; m_manualevent is set when it has ended.
+			m_manualevent.Reset();
+			m_pictureThreadObject = new System.Threading.Thread(new OpenPictrueThread(m_pTemplateList, m_ChangeUICallback, m_asDiscType, m_manualevent).Run);
+			return true;
 		}
 
 		public virtual CategoryCollection GetCategoryCollection()
@@ -1617,6 +1829,12 @@ namespace Bravenia.Logic.DiscEditor
 			m_discModel.GetDetailSetting().SetFirstDayForOneweek(firstDay);
 		}
 
+		public void SetDateFormat(RegionConfig regionConfig)
+		{
+			string dateFormat = regionConfig.GetDateFormat();
+			m_discModel.GetDetailSetting().SetDateFormat(dateFormat);
+		}
+
 		/// <summary>
 		/// Pads str on the left with "0" up to n characters. If str is already n or longer, the
 		/// count is zero or negative, the loop does not run, and str comes back unchanged. For
@@ -1718,7 +1936,7 @@ namespace Bravenia.Logic.DiscEditor
 				!Equals(m_pUIType, UIType.TYPE_UNKNOWN)
 			  )
 			{
-				m_pDiscEditorImpl.NotifyStopProgram(StopProgram.STOP_PROGRAM);
+				m_pDiscEditorImpl.NotifyStopProgram(Bravenia.Logic.DiscExportor.stopProgram.stopProgram);
 			}
 
 		}

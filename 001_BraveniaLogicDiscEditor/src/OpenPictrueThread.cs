@@ -5,7 +5,7 @@ namespace Bravenia.Logic.DiscEditor
 {
     /// <summary>
     /// Keeps the template list, UI callback and signal that the background picture-opening work
-    /// shares with the UI.
+    /// shares with the UI; Run is the work.
     /// </summary>
     public class OpenPictrueThread
     {
@@ -19,6 +19,19 @@ namespace Bravenia.Logic.DiscEditor
 
             m_manualevent = manualevent;
        }
+
+        /// <summary>
+        /// The thread's body: loads each template's picture shrunk to a thumbnail, then signals
+        /// that the shrinking has ended.
+        /// </summary>
+        public void Run()
+        {
+            foreach (TemplateInfo template in m_pTemplateList)
+            {
+                template.LoadThumbnail();
+            }
+            m_manualevent.Set();
+        }
 
 
         #region Filed

@@ -2,10 +2,7 @@ using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Windows.Media.Imaging;
 using ASProxy;
-using Bravenia.LogicModel;
 using Bravenia.Model;
-using Bravenia.Logic.CommAssist;
-using Bravenia.Logic.ControlCategory;
 
 namespace Bravenia.Logic.DiscEditor
 {
@@ -187,6 +184,32 @@ namespace Bravenia.Logic.DiscEditor
             }
 
         }
+        /// <summary>
+        /// Loads the picture at ThumbnailPath, shrunk to the thumbnail size, into
+        /// TemplateThumbnail; frozen, so any thread may load it. A picture that cannot be read
+        /// leaves no thumbnail.
+        /// </summary>
+        public void LoadThumbnail()
+        {
+            BitmapSource thumbnail = null;
+            try
+            {
+                BitmapImage image = new BitmapImage();
+                image.BeginInit();
+                image.UriSource = new System.Uri(m_pThumbnailPath);
+                image.DecodePixelWidth = thumWidth;
+                image.DecodePixelHeight = thumHeight;
+                image.CacheOption = BitmapCacheOption.OnLoad;
+                image.EndInit();
+                image.Freeze();
+                thumbnail = image;
+            }
+            catch (System.Exception)
+            {
+            }
+            TemplateThumbnail = thumbnail;
+        }
+
         #region INotifyPropertyChanged 成员
 
         public virtual event PropertyChangedEventHandler PropertyChanged;

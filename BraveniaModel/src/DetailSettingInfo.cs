@@ -4,7 +4,7 @@ namespace Bravenia.Model
 {
     /// <summary>
     /// The detail settings of the disc: the authoring server's work folder and the regional
-    /// settings (video system, first day of the week).
+    /// settings (video system, first day of the week, date format).
     /// </summary>
     public class DetailSettingInfo
     {
@@ -12,6 +12,7 @@ namespace Bravenia.Model
         private string m_asPathWorkFolder;
         private VIDEO_SYSTEM_MODEL m_videoSystemModel;
         private DayOfWeek m_firstDayForOneweek;
+        private string m_dateFormat;
         private bool m_haveRepairedVideo;
         private bool m_haveRepairedAudio;
         #endregion
@@ -21,6 +22,7 @@ namespace Bravenia.Model
             m_asPathWorkFolder = String.Empty;
             m_videoSystemModel = VIDEO_SYSTEM_MODEL.NTSC;
             m_firstDayForOneweek = DayOfWeek.Sunday;
+            m_dateFormat = System.Globalization.CultureInfo.CurrentCulture.DateTimeFormat.ShortDatePattern;
         }
 
         /// <summary>
@@ -31,6 +33,7 @@ namespace Bravenia.Model
             m_asPathWorkFolder = source.m_asPathWorkFolder;
             m_videoSystemModel = source.m_videoSystemModel;
             m_firstDayForOneweek = source.m_firstDayForOneweek;
+            m_dateFormat = source.m_dateFormat;
             m_haveRepairedVideo = source.m_haveRepairedVideo;
             m_haveRepairedAudio = source.m_haveRepairedAudio;
         }
@@ -45,6 +48,11 @@ namespace Bravenia.Model
         public void SetVideoSystemModel(VIDEO_SYSTEM_MODEL videoSystemModel) { m_videoSystemModel = videoSystemModel; }
         public DayOfWeek GetFirstDayForOneweek() { return m_firstDayForOneweek; }
         public void SetFirstDayForOneweek(DayOfWeek firstDay) { m_firstDayForOneweek = firstDay; }
+        /// <summary>
+        /// The format in which dates are shown, e.g. "yyyy/MM/dd".
+        /// </summary>
+        public string GetDateFormat() { return m_dateFormat; }
+        public void SetDateFormat(string dateFormat) { m_dateFormat = dateFormat; }
         /// <summary>
         /// True when the videos or their audio were repaired for the disc, so the authoring
         /// writers use the repaired files.

@@ -249,9 +249,14 @@ namespace Bravenia.Model
         TYPE_UNKNOWN = 0
     }
 
+    /// <summary>
+    /// The aspect of the DVD menu categories shown.
+    /// </summary>
     public enum DVDCATEGORYType
     {
-        DVD_CATEGORY_UNKNOWN = 0
+        DVD_CATEGORY_UNKNOWN = 0,
+        DVD_CATEGORY_4_3 = 1,
+        DVD_CATEGORY_16_9 = 2
     }
 
     public enum OnlineAlbumServiceID
