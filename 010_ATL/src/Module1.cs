@@ -213,7 +213,7 @@ internal partial class Module1
             {
                 for (uint index = 0u; index < count; index++)
                 {
-                    PushBackListItem((std.StringVector*)((nint)self + 12), GetListItemAt(pInputList, index));
+                    PushBackListItem((std.StringVector*)((nint)self + 12), GetListItem(pInputList, index));
                 }
 
                 result = (uint)hr;
@@ -232,7 +232,7 @@ internal partial class Module1
         *(int*)((nint)self + 16) = 0;
         *(int*)((nint)self + 20) = 0;
         *(int*)((nint)self + 24) = 0;
-        EmptyString((ATL.SimpleString*)((nint)self + 28));
+        EmptyString((ATL.PackedWord*)((nint)self + 28));
     }
 
     internal static unsafe void SetMovieFinishEvent(CMovieConvertor* self, void* hEvent)
@@ -407,8 +407,8 @@ internal partial class Module1
     internal static unsafe uint ResetMovieCache(CMovieConvertor* self)
     {
         int hr = 0;
-        EmptyString((ATL.SimpleString*)((nint)self + 1452));
-        SetString((ATL.SimpleString*)((nint)self + 1452), GetConvertSource(*GetConvertItemAt((std.ConvertItemVector*)((nint)self + 68), (uint)(*(int*)((nint)self + 1464)))));
+        EmptyString((ATL.PackedWord*)((nint)self + 1452));
+        SetString((ATL.PackedWord*)((nint)self + 1452), GetConvertSource(*GetConvertItemAt((std.ConvertItemVector*)((nint)self + 68), (uint)(*(int*)((nint)self + 1464)))));
         return (uint)hr;
     }
 
@@ -561,8 +561,8 @@ internal partial class Module1
         int hr = 0;
         try
         {
-            EmptyString((ATL.SimpleString*)((nint)self + 232));
-            SetString((ATL.SimpleString*)((nint)self + 232), GetConvertSource(*GetConvertItemAt((std.ConvertItemVector*)((nint)self + 68), (uint)(*(int*)((nint)self + 248)))));
+            EmptyString((ATL.PackedWord*)((nint)self + 232));
+            SetString((ATL.PackedWord*)((nint)self + 232), GetConvertSource(*GetConvertItemAt((std.ConvertItemVector*)((nint)self + 68), (uint)(*(int*)((nint)self + 248)))));
         }
         catch (Exception)
         {
@@ -675,7 +675,7 @@ internal partial class Module1
 
     internal static unsafe uint SetTranscodeInputFormat(TranscodeProperty* self, FILE_INPUT_FORMAT* inPut)
     {
-        CopyTranscodePath((TranscodeBuffer*)((nint)self + 240), GetString((ATL.SimpleString*)inPut));
+        CopyTranscodePath((TranscodeBuffer*)((nint)self + 240), GetString((ATL.PackedWord*)inPut));
         *(int*)((nint)self + 4) = (int)((nint)self + 240);
         uint result = 0u;
         return result;
@@ -683,7 +683,7 @@ internal partial class Module1
 
     internal static unsafe uint SetTranscodeOutputFormat(TranscodeProperty* self, FILE_OUTPUT_FORMAT* outPut)
     {
-        CopyTranscodePath((TranscodeBuffer*)((nint)self + 760), GetString((ATL.SimpleString*)outPut));
+        CopyTranscodePath((TranscodeBuffer*)((nint)self + 760), GetString((ATL.PackedWord*)outPut));
         *(int*)((nint)self + 68) = (int)((nint)self + 760);
         CONTENTS_TYPE contentsType = default(CONTENTS_TYPE);
         VIDEO_CODEC videoCodec = default(VIDEO_CODEC);
@@ -796,4 +796,626 @@ internal partial class Module1
         uint result = 0u;
         return result;
     }
+
+    #region Win32 and the C runtime
+
+    [DllImport("kernel32.dll")]
+    internal static unsafe extern int SetEvent(void* hEvent);
+
+    [DllImport("kernel32.dll")]
+    internal static unsafe extern int ResetEvent(void* hEvent);
+
+    [DllImport("kernel32.dll")]
+    internal static unsafe extern void GetSystemTimeAsFileTime(_FILETIME* lpSystemTimeAsFileTime);
+
+    [DllImport("kernel32.dll")]
+    internal static unsafe extern int SetFileAttributesW(ushort* lpFileName, uint dwFileAttributes);
+
+    [DllImport("kernel32.dll", EntryPoint = "DeleteFileW")]
+    internal static unsafe extern int DeleteFile(ushort* lpFileName);
+
+    [DllImport("kernel32.dll")]
+    internal static extern void Sleep(uint dwMilliseconds);
+
+    [DllImport("msvcrt.dll", CallingConvention = CallingConvention.Cdecl)]
+    internal static unsafe extern void* memset(void* dest, int c, uint count);
+
+    /// <summary>
+    /// The module's objects are allocated with Marshal.AllocHGlobal, and freed here.
+    /// </summary>
+    internal static unsafe void delete(void* p)
+    {
+        Marshal.FreeHGlobal((IntPtr)p);
+    }
+
+    internal static unsafe void* New(int size)
+    {
+        void* p = (void*)Marshal.AllocHGlobal(size);
+        memset(p, 0, (uint)size);
+        return p;
+    }
+
+    #endregion
+
+    #region strings
+
+    internal static unsafe void FreeComBstr(ATL.CComBSTR* self)
+    {
+        if (*(int*)self != 0)
+        {
+            Marshal.FreeBSTR((IntPtr)(*(int*)self));
+            *(int*)self = 0;
+        }
+    }
+
+    internal static unsafe void AssignComBstr(ATL.CComBSTR* self, ushort* src)
+    {
+        *(int*)self = (int)Marshal.StringToBSTR(new string((char*)src));
+    }
+
+    private static readonly IntPtr s_emptyString = Marshal.StringToHGlobalUni(string.Empty);
+
+    /// <summary>
+    /// The characters of the string; an empty string when it has none.
+    /// </summary>
+    internal static unsafe ushort* GetString(ATL.PackedWord* self)
+    {
+        return (ushort*)((*(int*)self != 0) ? (IntPtr)(*(int*)self) : s_emptyString);
+    }
+
+    internal static unsafe void EmptyString(ATL.PackedWord* self)
+    {
+        if (*(int*)self != 0)
+        {
+            Marshal.FreeHGlobal((IntPtr)(*(int*)self));
+            *(int*)self = 0;
+        }
+    }
+
+    internal static unsafe void SetString(ATL.PackedWord* self, ushort* src)
+    {
+        string value = new string((char*)src);
+        EmptyString(self);
+        *(int*)self = (int)Marshal.StringToHGlobalUni(value);
+    }
+
+    internal static unsafe void AssignString(ATL.PackedWord* self, ATL.PackedWord* src)
+    {
+        SetString(self, GetString(src));
+    }
+
+    internal static unsafe void CopyPackedWord(ATL.PackedWord* destination, ATL.PackedWord* source)
+    {
+        *(int*)destination = 0;
+        SetString(destination, GetString(source));
+    }
+
+    internal static unsafe void DestroyPackedWord(ATL.PackedWord* target)
+    {
+        EmptyString(target);
+    }
+
+    internal static unsafe void CopyNativeAssignable(std.NativeAssignable* destination, std.NativeAssignable* source)
+    {
+        *(int*)destination = *(int*)source;
+    }
+
+    internal static unsafe void MoveNativeRelocatable(std.NativeRelocatable* destination, std.NativeRelocatable* source)
+    {
+        *(int*)destination = *(int*)source;
+        *(int*)source = 0;
+    }
+
+    internal static unsafe void CopyTranscodePath(TranscodeBuffer* self, ushort* path)
+    {
+        int length = Math.Min(new string((char*)path).Length, 259);
+        Buffer.MemoryCopy(path, self, 520, length * 2);
+        *(ushort*)((nint)self + length * 2) = 0;
+    }
+
+    #endregion
+
+    #region the structs of MidFileManagerWrapper.cs
+
+    internal static unsafe void CopyOutputFormat(FILE_OUTPUT_FORMAT* destination, FILE_OUTPUT_FORMAT* source)
+    {
+        Buffer.MemoryCopy((void*)((nint)source + 4), (void*)((nint)destination + 4), 48, 48);
+        CopyPackedWord((ATL.PackedWord*)destination, (ATL.PackedWord*)source);
+    }
+
+    internal static unsafe void ResetOutputFormat(FILE_OUTPUT_FORMAT* target)
+    {
+        EmptyString((ATL.PackedWord*)target);
+        memset(target, 0, 52u);
+    }
+
+    internal static unsafe void CopyInputFormat(FILE_INPUT_FORMAT* destination, FILE_INPUT_FORMAT* source)
+    {
+        Buffer.MemoryCopy((void*)((nint)source + 4), (void*)((nint)destination + 4), 12, 12);
+        CopyPackedWord((ATL.PackedWord*)destination, (ATL.PackedWord*)source);
+    }
+
+    internal static unsafe void ResetInputFormat(FILE_INPUT_FORMAT* target)
+    {
+        EmptyString((ATL.PackedWord*)target);
+        memset(target, 0, 16u);
+    }
+
+    internal static unsafe void CopyNotifyArg(tagMSNotifyArg* destination, tagMSNotifyArg* source)
+    {
+        Buffer.MemoryCopy(source, destination, 28, 28);
+        CopyPackedWord((ATL.PackedWord*)((nint)destination + 28), (ATL.PackedWord*)((nint)source + 28));
+        *(byte*)((nint)destination + 32) = *(byte*)((nint)source + 32);
+    }
+
+    internal static unsafe void DestroyNotifyArg(tagMSNotifyArg* target)
+    {
+        EmptyString((ATL.PackedWord*)((nint)target + 28));
+    }
+
+    #endregion
+
+    #region lists
+
+    internal static unsafe void ClearListItems(std.StringVector* self)
+    {
+        for (uint index = 0u; index < GetListCount(self); index++)
+        {
+            Marshal.FreeHGlobal((IntPtr)GetListItem(self, index));
+        }
+        *(int*)((nint)self + 4) = 0;
+    }
+
+    internal static unsafe uint GetListCount(std.StringVector* self)
+    {
+        return (uint)(*(int*)((nint)self + 4));
+    }
+
+    internal static unsafe ushort* GetListItem(std.StringVector* self, uint index)
+    {
+        return (ushort*)((int*)(*(int*)self))[index];
+    }
+
+    /// <summary>
+    /// Appends a copy of the string; the array doubles when it is full.
+    /// </summary>
+    internal static unsafe void PushBackListItem(std.StringVector* self, ushort* item)
+    {
+        GrowVector((std.ConvertItemVector*)self);
+        ((int*)(*(int*)self))[*(int*)((nint)self + 4)] = (int)Marshal.StringToHGlobalUni(new string((char*)item));
+        *(int*)((nint)self + 4) = *(int*)((nint)self + 4) + 1;
+    }
+
+    internal static unsafe void PopBackList(std.StringVector* self)
+    {
+        if (GetListCount(self) > 0u)
+        {
+            *(int*)((nint)self + 4) = *(int*)((nint)self + 4) - 1;
+            Marshal.FreeHGlobal((IntPtr)GetListItem(self, GetListCount(self)));
+        }
+    }
+
+    internal static unsafe void DestroyVector(std.StringVector* self)
+    {
+        ClearListItems(self);
+        if (*(int*)self != 0)
+        {
+            Marshal.FreeHGlobal((IntPtr)(*(int*)self));
+        }
+        memset(self, 0, 12u);
+    }
+
+    private static unsafe void GrowVector(std.ConvertItemVector* self)
+    {
+        int count = *(int*)((nint)self + 4);
+        int capacity = *(int*)((nint)self + 8);
+        if (count == capacity)
+        {
+            capacity = Math.Max(4, capacity * 2);
+            *(int*)self = (int)((*(int*)self == 0) ? Marshal.AllocHGlobal(capacity * 4) : Marshal.ReAllocHGlobal((IntPtr)(*(int*)self), (IntPtr)(capacity * 4)));
+            *(int*)((nint)self + 8) = capacity;
+        }
+    }
+
+    internal static unsafe uint GetConvertItemCount(std.ConvertItemVector* self)
+    {
+        return (uint)(*(int*)((nint)self + 4));
+    }
+
+    internal static unsafe CConvertItem** GetConvertItemAt(std.ConvertItemVector* self, uint index)
+    {
+        return (CConvertItem**)((int*)(*(int*)self) + index);
+    }
+
+    /// <summary>
+    /// Appends an item for the source, converted into the given file.
+    /// </summary>
+    internal static unsafe void PushBackConvertItem(std.ConvertItemVector* self, ushort* source, ushort* path)
+    {
+        CConvertItem* item = (CConvertItem*)New(8);
+        TrySetConvertSource(item, source);
+        TrySetConvertPath(item, path);
+        GrowVector(self);
+        ((int*)(*(int*)self))[*(int*)((nint)self + 4)] = (int)item;
+        *(int*)((nint)self + 4) = *(int*)((nint)self + 4) + 1;
+    }
+
+    internal static unsafe void DestroyConvertItems(std.ConvertItemVector* self)
+    {
+        for (uint index = 0u; index < GetConvertItemCount(self); index++)
+        {
+            CConvertItem* item = *GetConvertItemAt(self, index);
+            FreeComBstr((ATL.CComBSTR*)item);
+            FreeComBstr((ATL.CComBSTR*)((nint)item + 4));
+            delete(item);
+        }
+        if (*(int*)self != 0)
+        {
+            Marshal.FreeHGlobal((IntPtr)(*(int*)self));
+        }
+        memset(self, 0, 12u);
+    }
+
+    #endregion
+
+    #region notification
+
+    /// <summary>
+    /// A new native IMSNotify for the wrapper, through which the conversion reaches it.
+    /// </summary>
+    internal static unsafe MidFileManageCallback* NewMidFileCallback(Bravenia.Logic.Convertor.MidFileManagerWrapper wrapper)
+    {
+        MidFileManageCallback* self = (MidFileManageCallback*)New(4);
+        *(int*)self = (int)(IntPtr)GCHandle.Alloc(wrapper);
+        return self;
+    }
+
+    internal static unsafe void DeleteMidFileCallback(MidFileManageCallback* self, uint flags)
+    {
+        ((GCHandle)(IntPtr)(*(int*)self)).Free();
+        *(int*)self = 0;
+        if ((flags & 1u) != 0u)
+        {
+            delete(self);
+        }
+    }
+
+    /// <summary>
+    /// Hands the notice to the wrapper that the IMSNotify stands for.
+    /// </summary>
+    internal static unsafe void NotifyStatus(IMSNotify* pNotify, tagMSNotifyArg* arg)
+    {
+        if (pNotify != null)
+        {
+            ((Bravenia.Logic.Convertor.MidFileManagerWrapper)((GCHandle)(IntPtr)(*(int*)pNotify)).Target).OnNotifyStatus(arg);
+        }
+    }
+
+    internal static unsafe void NotifyMovieStatus(CMovieConvertor* self)
+    {
+        NotifyStatus((IMSNotify*)(*(int*)((nint)self + 64)), (tagMSNotifyArg*)((nint)self + 1424));
+    }
+
+    internal static unsafe void NotifyPictureStatus(CPictureConvertor* self)
+    {
+        NotifyStatus((IMSNotify*)(*(int*)((nint)self + 64)), (tagMSNotifyArg*)((nint)self + 204));
+    }
+
+    #endregion
+
+    #region the divider
+
+    private static unsafe void** s_movieNotifierTable;
+
+    internal static unsafe CFileDivider* NewFileDivider()
+    {
+        return (CFileDivider*)New(168);
+    }
+
+    /// <summary>
+    /// Stops the run, frees the convertors, the lists and the paths, and with flag 1 the divider.
+    /// </summary>
+    internal static unsafe void DeleteFileDivider(CFileDivider* self, uint flags)
+    {
+        StopDivider(self);
+        if (*(int*)((nint)self + 136) != 0)
+        {
+            DestroyConvertItems((std.ConvertItemVector*)(*(int*)((nint)self + 136) + 68));
+        }
+        if (*(int*)((nint)self + 140) != 0)
+        {
+            DestroyConvertItems((std.ConvertItemVector*)(*(int*)((nint)self + 140) + 68));
+        }
+        ReleaseDividerFiles(self);
+        DestroyVector((std.StringVector*)((nint)self + 12));
+        DestroyVector((std.StringVector*)((nint)self + 84));
+        EmptyString((ATL.PackedWord*)((nint)self + 156));
+        EmptyString((ATL.PackedWord*)((nint)self + 160));
+        EmptyString((ATL.PackedWord*)((nint)self + 164));
+        if ((flags & 1u) != 0u)
+        {
+            delete(self);
+        }
+    }
+
+    internal static unsafe void StartDivider(CFileDivider* self)
+    {
+        nint divider = (nint)self;
+        new System.Threading.Thread(() => DividerThreadProc((void*)divider)).Start();
+    }
+
+    /// <summary>
+    /// Stops the transcode under way.
+    /// </summary>
+    internal static unsafe void StopDivider(CFileDivider* self)
+    {
+        if (*(int*)((nint)self + 136) != 0)
+        {
+            *(sbyte*)(*(int*)((nint)self + 136) + 104 + 12) = 1;
+        }
+    }
+
+    private static bool IsMovie(string path)
+    {
+        string extension = System.IO.Path.GetExtension(path).ToLowerInvariant();
+        return extension == ".dvr-ms";
+    }
+
+    private static bool IsStill(string path)
+    {
+        return System.IO.Path.GetExtension(path).ToLowerInvariant() == ".gif";
+    }
+
+    /// <summary>
+    /// The divider's run: the movies of the inputs (.dvr-ms) become MPEG-2 files and the
+    /// pictures (.gif) JPEG files in the folder of the converted files, the movies first; each
+    /// converted file is added to the converted list and to its record.
+    /// </summary>
+    internal static unsafe void ExecuteDivide(CFileDivider* self)
+    {
+        std.StringVector* inputs = (std.StringVector*)((nint)self + 12);
+        string folder = new string((char*)GetString((ATL.PackedWord*)((nint)self + 156)));
+        if (*(int*)((nint)self + 136) == 0)
+        {
+            *(int*)((nint)self + 136) = (int)New(1536);
+        }
+        if (*(int*)((nint)self + 140) == 0)
+        {
+            *(int*)((nint)self + 140) = (int)New(272);
+        }
+        CMovieConvertor* movie = (CMovieConvertor*)(*(int*)((nint)self + 136));
+        CPictureConvertor* picture = (CPictureConvertor*)(*(int*)((nint)self + 140));
+        DestroyConvertItems((std.ConvertItemVector*)((nint)movie + 68));
+        DestroyConvertItems((std.ConvertItemVector*)((nint)picture + 68));
+        *(int*)((nint)movie + 64) = *(int*)((nint)self + 132);
+        *(int*)((nint)picture + 64) = *(int*)((nint)self + 132);
+        *(int*)((nint)movie + 48) = (int)inputs;
+
+        for (uint index = 0u; index < GetListCount(inputs); index++)
+        {
+            string source = new string((char*)GetListItem(inputs, index));
+            string name = System.IO.Path.Combine(folder, System.IO.Path.GetFileNameWithoutExtension(source));
+            fixed (char* pSource = source, pMovie = name + ".mpg", pStill = name + ".jpg")
+            {
+                if (IsMovie(source))
+                {
+                    PushBackConvertItem((std.ConvertItemVector*)((nint)movie + 68), (ushort*)pSource, (ushort*)pMovie);
+                }
+                else if (IsStill(source))
+                {
+                    PushBackConvertItem((std.ConvertItemVector*)((nint)picture + 68), (ushort*)pSource, (ushort*)pStill);
+                }
+            }
+        }
+
+        InitMovieConvertor(movie);
+        InitNotifyArg((tagMSNotifyArg*)((nint)movie + 1424));
+        MovieConvertThreadProc(movie);
+        RecordConverted(self, (std.ConvertItemVector*)((nint)movie + 68), (ATL.PackedWord*)((nint)self + 160));
+
+        InitPictureConvertor(picture);
+        SetPictureMovieNumber(picture, (int)GetConvertItemCount((std.ConvertItemVector*)((nint)movie + 68)));
+        BeginPictureTimer(picture, GetElapsedTicks(movie));
+        *(int*)((nint)picture + 220) = (int)GetConvertItemCount((std.ConvertItemVector*)((nint)picture + 68));
+        PictureConvertThreadProc(picture);
+        RecordConverted(self, (std.ConvertItemVector*)((nint)picture + 68), (ATL.PackedWord*)((nint)self + 164));
+    }
+
+    /// <summary>
+    /// Each item whose converted file exists goes to the converted list and to the record.
+    /// </summary>
+    private static unsafe void RecordConverted(CFileDivider* self, std.ConvertItemVector* items, ATL.PackedWord* record)
+    {
+        string recordPath = new string((char*)GetString(record));
+        for (uint index = 0u; index < GetConvertItemCount(items); index++)
+        {
+            CConvertItem* item = *GetConvertItemAt(items, index);
+            string converted = new string((char*)GetConvertPath(item));
+            if (!System.IO.File.Exists(converted))
+            {
+                continue;
+            }
+            PushBackListItem((std.StringVector*)((nint)self + 84), GetConvertPath(item));
+            if (recordPath.Length > 0)
+            {
+                Bravenia.Logic.ProjectManagement.MidFileInfo info = new Bravenia.Logic.ProjectManagement.MidFileInfo();
+                info.sourceFile = new string((char*)GetConvertSource(item));
+                info.midFile = converted;
+                info.SourceDate = System.IO.File.GetLastWriteTime(info.sourceFile).ToString();
+                using (Bravenia.Logic.ProjectManagement.XmlFileWriter writer = new Bravenia.Logic.ProjectManagement.XmlFileWriter())
+                {
+                    writer.SetMidFileFormXml(info, recordPath);
+                }
+            }
+        }
+    }
+
+    #endregion
+
+    #region movies
+
+    /// <summary>
+    /// The movie convertor's notifier: its table holds OnMovieEvent, OnMovieError and
+    /// OnMoviePosition.
+    /// </summary>
+    private static unsafe IDrpTransNotifier2* GetMovieNotifier(CMovieConvertor* self)
+    {
+        if (s_movieNotifierTable == null)
+        {
+            s_movieNotifierTable = (void**)New(12);
+            s_movieNotifierTable[0] = (delegate*<CMovieConvertor*, uint, void*, void>)&OnMovieEvent;
+            s_movieNotifierTable[1] = (delegate*<CMovieConvertor*, uint, void*, void>)&OnMovieError;
+            s_movieNotifierTable[2] = (delegate*<CMovieConvertor*, uint, void*, void>)&OnMoviePosition;
+        }
+        *(int*)((nint)self + 4) = (int)s_movieNotifierTable;
+        return (IDrpTransNotifier2*)((nint)self + 4);
+    }
+
+    internal static unsafe void ResetMovieProgress(CMovieConvertor* self)
+    {
+        *(int*)((nint)self + 1432) = 0;
+        *(int*)((nint)self + 1436) = 0;
+        *(int*)((nint)self + 1444) = 0;
+        *(int*)((nint)self + 1448) = 0;
+        *(int*)((nint)self + 1464) = 0;
+        *(int*)((nint)self + 1524) = 0;
+        *(int*)((nint)self + 1532) = -1;
+        *(long*)((nint)self + 1472) = 0L;
+        *(long*)((nint)self + 1496) = 0L;
+    }
+
+    /// <summary>
+    /// The item starts: its time is counted from now.
+    /// </summary>
+    internal static unsafe void BeginMovieItem(CMovieConvertor* self)
+    {
+        *(long*)((nint)self + 1480) = Environment.TickCount;
+        *(long*)((nint)self + 1496) = 0L;
+    }
+
+    internal static unsafe void UpdateMoviePosition(CMovieConvertor* self)
+    {
+        *(long*)((nint)self + 1496) = Environment.TickCount - *(long*)((nint)self + 1480);
+    }
+
+    /// <summary>
+    /// The whole percent from the items done and the position in the current one, and the
+    /// remaining time from the time taken so far.
+    /// </summary>
+    internal static unsafe void UpdateMovieProgress(CMovieConvertor* self)
+    {
+        uint count = GetConvertItemCount((std.ConvertItemVector*)((nint)self + 68));
+        if (count == 0u)
+        {
+            return;
+        }
+        long done = (long)(*(int*)((nint)self + 1464)) * 100 + *(int*)((nint)self + 1432);
+        *(int*)((nint)self + 1436) = (int)(done / count);
+        long elapsed = GetRunningTime(self);
+        *(int*)((nint)self + 1448) = (done == 0) ? 0 : (int)(elapsed * ((long)count * 100 - done) / done / 1000);
+    }
+
+    /// <summary>
+    /// Transcodes the item at the index into its converted file; the transcoder's notices reach
+    /// OnMovieEvent, OnMoviePosition and OnMovieError.
+    /// </summary>
+    internal static unsafe void ConvertMovieItem(CMovieConvertor* self, int index)
+    {
+        if (index < 0 || (uint)index >= GetConvertItemCount((std.ConvertItemVector*)((nint)self + 68)))
+        {
+            return;
+        }
+        CConvertItem* item = *GetConvertItemAt((std.ConvertItemVector*)((nint)self + 68), (uint)index);
+        *(int*)((nint)self + 1464) = index;
+        ResetMovieCache(self);
+
+        TranscodeProperty* property = InitTranscodeProperty((TranscodeProperty*)New(1280));
+        FILE_INPUT_FORMAT* input = (FILE_INPUT_FORMAT*)New(16);
+        FILE_OUTPUT_FORMAT* output = (FILE_OUTPUT_FORMAT*)New(52);
+        SetString((ATL.PackedWord*)input, GetConvertSource(item));
+        SetString((ATL.PackedWord*)output, GetConvertPath(item));
+        // DVD video: MPEG-2 at 8 Mbps, 720 x 480, 30000/1001 frames a second.
+        *(int*)((nint)output + 4) = 2;
+        *(byte*)((nint)output + 8) = 1;
+        *(int*)((nint)output + 12) = 8000000;
+        *(int*)((nint)output + 20) = 720;
+        *(int*)((nint)output + 24) = 480;
+        *(int*)((nint)output + 28) = 30000;
+        *(int*)((nint)output + 32) = 1001;
+        SetTranscodeInputFormat(property, input);
+        SetTranscodeOutputFormat(property, output);
+
+        TranscodeConverter* converter = (TranscodeConverter*)((nint)self + 104);
+        *(int*)((nint)converter + 4) = (int)property;
+        *(int*)((nint)converter + 8) = (int)GetMovieNotifier(self);
+        RunTranscodeConverter(converter);
+
+        ResetInputFormat(input);
+        ResetOutputFormat(output);
+        delete(input);
+        delete(output);
+        delete(property);
+    }
+
+    internal static unsafe void RunTranscodeConverter(TranscodeConverter* self)
+    {
+        TranscodeProperty* property = (TranscodeProperty*)(*(int*)((nint)self + 4));
+        DrpTranscoder.Transcode(GetTranscodePropAsRaw(property), GetTranscodeVideoPropPointer(property),
+            (IDrpTransNotifier2*)(*(int*)((nint)self + 8)), (byte*)((nint)self + 12));
+    }
+
+    internal static unsafe void StopTranscodeConverter(TranscodeConverter* self)
+    {
+        *(sbyte*)((nint)self + 12) = 1;
+    }
+
+    #endregion
+
+    #region pictures
+
+    /// <summary>
+    /// Transcodes the picture at the index into its converted file and counts it done.
+    /// </summary>
+    internal static unsafe void ConvertPictureItem(CPictureConvertor* self, int index)
+    {
+        if (index < 0 || (uint)index >= GetConvertItemCount((std.ConvertItemVector*)((nint)self + 68)))
+        {
+            return;
+        }
+        CConvertItem* item = *GetConvertItemAt((std.ConvertItemVector*)((nint)self + 68), (uint)index);
+        *(int*)((nint)self + 248) = index;
+        ResetPictureCache(self);
+
+        TranscodeProperty* property = InitTranscodeProperty((TranscodeProperty*)New(1280));
+        FILE_INPUT_FORMAT* input = (FILE_INPUT_FORMAT*)New(16);
+        FILE_OUTPUT_FORMAT* output = (FILE_OUTPUT_FORMAT*)New(52);
+        SetString((ATL.PackedWord*)input, GetConvertSource(item));
+        SetString((ATL.PackedWord*)output, GetConvertPath(item));
+        SetTranscodeInputFormat(property, input);
+        SetTranscodeOutputFormat(property, output);
+        byte stop = 0;
+        uint error = DrpTranscoder.Transcode(GetTranscodePropAsRaw(property), GetTranscodeVideoPropPointer(property), null, &stop);
+        ResetInputFormat(input);
+        ResetOutputFormat(output);
+        delete(input);
+        delete(output);
+        delete(property);
+
+        if (error != 0u)
+        {
+            *(int*)((nint)self + 204) = 2;
+            *(int*)((nint)self + 208) = (int)error;
+            *(int*)((nint)self + 264) = *(int*)((nint)self + 264) + 1;
+        }
+        else
+        {
+            *(int*)((nint)self + 204) = 1;
+            *(int*)((nint)self + 212) = 100;
+            *(int*)((nint)self + 224) = *(int*)((nint)self + 224) + 1;
+        }
+        GetPictureProgressPercent(self);
+        NotifyPictureStatus(self);
+    }
+
+    #endregion
 }

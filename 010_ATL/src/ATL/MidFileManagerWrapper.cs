@@ -97,6 +97,92 @@ namespace Bravenia.Logic.Convertor
         private PowerManager m_powerManager;
 
         /// <summary>
+        /// 创建中间文件管理器：the native divider, and the native callback through which its
+        /// notices reach this wrapper.
+        /// </summary>
+        public unsafe MidFileManagerWrapper()
+        {
+            m_powerManager = PowerManager.GetPowermanager();
+            m_pFileDivider = Module1.NewFileDivider();
+            m_pCallback = Module1.NewMidFileCallback(this);
+            Module1.SetDividerNotify(m_pFileDivider, (IMSNotify*)m_pCallback);
+        }
+
+        /// <summary>
+        /// 设置回调：the receiver of the conversion's notices.
+        /// </summary>
+        public void SetMidFileManageCallback(IMidFileManageCallbackWrapper callback)
+        {
+            m_pNotify = callback;
+        }
+
+        /// <summary>
+        /// 设置输入文件：the files to convert; movies (.dvr-ms) and pictures (.gif) are converted.
+        /// </summary>
+        public unsafe uint SetInputFileList(System.Collections.ArrayList fileList)
+        {
+            std.StringVector* pList = (std.StringVector*)Marshal.AllocHGlobal(12);
+            Module1.memset(pList, 0, 12u);
+            foreach (string file in fileList)
+            {
+                ushort* pFile = GetUnmanagedString(file);
+                Module1.PushBackListItem(pList, pFile);
+                Marshal.FreeHGlobal((IntPtr)pFile);
+            }
+            uint result = Module1.SetDividerInputList(m_pFileDivider, pList);
+            Module1.DestroyVector(pList);
+            Marshal.FreeHGlobal((IntPtr)pList);
+            return result;
+        }
+
+        /// <summary>
+        /// 设置路径：the folder of the converted files and the records of converted movies and
+        /// stills.
+        /// </summary>
+        public unsafe void SetMidFilePath(string midFilePath, string movieXmlFilePath, string stillXmlFilePath)
+        {
+            ATL.PackedWord* pPath = (ATL.PackedWord*)Marshal.AllocHGlobal(4);
+            *(int*)pPath = 0;
+            SetPackedWord(pPath, midFilePath);
+            Module1.SetMidFilePath(m_pFileDivider, pPath);
+            SetPackedWord(pPath, movieXmlFilePath);
+            Module1.SetMovieXmlFilePath(m_pFileDivider, pPath);
+            SetPackedWord(pPath, stillXmlFilePath);
+            Module1.SetStillXmlFilePath(m_pFileDivider, pPath);
+            Module1.DestroyPackedWord(pPath);
+            Marshal.FreeHGlobal((IntPtr)pPath);
+        }
+
+        private unsafe void SetPackedWord(ATL.PackedWord* pWord, string s)
+        {
+            ushort* pString = GetUnmanagedString(s);
+            Module1.SetString(pWord, pString);
+            Marshal.FreeHGlobal((IntPtr)pString);
+        }
+
+        /// <summary>
+        /// A notice of the conversion, handed to the callback as msNotifyArg.
+        /// </summary>
+        internal unsafe void OnNotifyStatus(tagMSNotifyArg* pArg)
+        {
+            if (m_pNotify == null)
+            {
+                return;
+            }
+            msNotifyArg arg = new msNotifyArg();
+            arg.ulStatus = *(uint*)pArg;
+            arg.ulErrorCode = *(uint*)((nint)pArg + 4);
+            arg.ulSinglePercent = *(uint*)((nint)pArg + 8);
+            arg.ulWholePercent = *(uint*)((nint)pArg + 12);
+            arg.ulFilesNum = *(uint*)((nint)pArg + 16);
+            arg.ulFinishedFilesNum = *(uint*)((nint)pArg + 20);
+            arg.ulRemainTime = *(uint*)((nint)pArg + 24);
+            arg.fileConverting = new string((char*)Module1.GetString((ATL.PackedWord*)((nint)pArg + 28)));
+            arg.bGifRight = *(byte*)((nint)pArg + 32) != 0;
+            m_pNotify.OnNotifyStatus(arg);
+        }
+
+        /// <summary>
         /// 销毁中间文件管理器
         /// </summary>
         /// <returns></returns>
@@ -209,6 +295,8 @@ namespace std
 
 namespace Bravenia.Logic.Convertor
 {
+    using System;
+
     #region 中间文件管理器回调包装器
 
     /// <summary>
