@@ -1,7 +1,8 @@
 namespace Bravenia.Utility
 {
    /// <summary>
-   /// Values are fixed and out of declaration order; General is 0 and Common is 23, the highest.
+   /// Values are fixed and out of declaration order; General is 0 and DiscEditor is 24, the
+   /// highest.
    /// </summary>
    public enum BraveniaModule
    {
@@ -28,6 +29,7 @@ namespace Bravenia.Utility
       CommonDialog = 2,
       General = 0,
       Message = 1,
-      Common = 23
+      Common = 23,
+      DiscEditor = 24
    }
 }

@@ -50,6 +50,14 @@ namespace Bravenia.Utility
 
         #region private method
         /// <summary>
+        /// The company under which the products keep their settings.
+        /// </summary>
+        internal static string GetCompanyName()
+        {
+            return COMPANYNNAME;
+        }
+
+        /// <summary>
         /// Builds the key path that both hives share:
         /// Software\company\project[\version][\module]. The disc editor's settings sit under its
         /// version key, its install path at the product key itself; General adds no module key.

@@ -39,17 +39,15 @@ namespace Bravenia.Logic.BraveniaApp
             str = GetDrpCommonPath("DrpEditPath");
             // When neither the registry value nor the application path yields a path, registration
             // is skipped and construction carries on without it.
-            if (str != null)
+            if (!string.IsNullOrEmpty(str))
             {
-                // StringToHGlobalAuto allocates unmanaged memory that the GC does not track, so
+                // StringToHGlobalUni allocates unmanaged memory that the GC does not track, so
                 // the block must be freed with FreeHGlobal after addLibPath returns, or it leaks
                 // for the life of the process.
-                IntPtr ptr = System.Runtime.InteropServices.Marshal.StringToHGlobalAuto(str);
+                IntPtr ptr = System.Runtime.InteropServices.Marshal.StringToHGlobalUni(str);
                 unsafe
                 {
-                    // The buffer is read as 16-bit characters, which matches StringToHGlobalAuto
-                    // only where the platform's default string format is Unicode, as it is on
-                    // Windows under .NET Framework.
+                    // The buffer is written and read as 16-bit characters.
                     ushort* pOutPath = (ushort*)ptr.ToPointer();
                     addLibPath(pOutPath);
                     // Freeing here means addLibPath must not keep the pointer past the call;
@@ -376,7 +374,7 @@ namespace Bravenia.Logic.BraveniaApp
             strRetPass = null;
             strValue = null;
             registry = new RegistryEditor();
-            strValue = registry.ReadValue(PelvovanProject.ctde,
+            strValue = registry.ReadValue(PelvovanProject.Click_to_Disc_Editor,
                                                BraveniaModule.DiscEditor,
                                                name);
 
@@ -397,6 +395,54 @@ namespace Bravenia.Logic.BraveniaApp
             }
 
             return strValue;
+        }
+
+        /// <summary>
+        /// PATHにパスを登録する: the folder goes first in this process's PATH, so the libraries
+        /// in it are found.
+        /// </summary>
+        private static unsafe void addLibPath(ushort* pPath)
+        {
+            string path = new string((char*)pPath);
+            string current = Environment.GetEnvironmentVariable("PATH");
+            Environment.SetEnvironmentVariable("PATH", string.IsNullOrEmpty(current) ? path : path + System.IO.Path.PathSeparator + current);
+        }
+
+        /// <summary>
+        /// The folder the disc editor is installed in, as its setup registered it; empty when it
+        /// is not installed.
+        /// </summary>
+        private string GetAppPath()
+        {
+            RegistryEditor registry = new RegistryEditor();
+            return registry.ReadValue(PelvovanProject.Click_to_Disc_Editor_InstallPath, BraveniaModule.General, "ApplicationDir");
+        }
+
+        /// <summary>
+        /// True when the computer's manufacturer, as the system reports it, is the company of the
+        /// products; the comparison ignores case when bIgnoreCase is set. A system that cannot
+        /// tell gives false.
+        /// </summary>
+        private static bool CheckIfSonyComp(bool bIgnoreCase)
+        {
+            try
+            {
+                using (System.Management.ManagementObjectSearcher searcher = new System.Management.ManagementObjectSearcher("SELECT Manufacturer FROM Win32_ComputerSystem"))
+                {
+                    foreach (System.Management.ManagementObject system in searcher.Get())
+                    {
+                        string manufacturer = Convert.ToString(system["Manufacturer"]).Trim();
+                        if (string.Equals(manufacturer, RegistryEditor.GetCompanyName(), bIgnoreCase ? StringComparison.OrdinalIgnoreCase : StringComparison.Ordinal))
+                        {
+                            return true;
+                        }
+                    }
+                }
+            }
+            catch (Exception)
+            {
+            }
+            return false;
         }
 
         #region IDisposable メンバ
