@@ -1329,12 +1329,25 @@ internal partial class Module1
         *(int*)((nint)self + 1464) = index;
         ResetMovieCache(self);
 
+        TranscodeProperty* property = NewTranscodeProperty(item);
+        TranscodeConverter* converter = (TranscodeConverter*)((nint)self + 104);
+        *(int*)((nint)converter + 4) = (int)property;
+        *(int*)((nint)converter + 8) = (int)GetMovieNotifier(self);
+        RunTranscodeConverter(converter);
+        delete(property);
+    }
+
+    /// <summary>
+    /// The transcode of an item: from its source to its converted file, as DVD video (MPEG-2 at
+    /// 8 Mbps, 720 x 480, 30000/1001 frames a second). The property keeps copies of the paths.
+    /// </summary>
+    private static unsafe TranscodeProperty* NewTranscodeProperty(CConvertItem* item)
+    {
         TranscodeProperty* property = InitTranscodeProperty((TranscodeProperty*)New(1280));
         FILE_INPUT_FORMAT* input = (FILE_INPUT_FORMAT*)New(16);
         FILE_OUTPUT_FORMAT* output = (FILE_OUTPUT_FORMAT*)New(52);
         SetString((ATL.PackedWord*)input, GetConvertSource(item));
         SetString((ATL.PackedWord*)output, GetConvertPath(item));
-        // DVD video: MPEG-2 at 8 Mbps, 720 x 480, 30000/1001 frames a second.
         *(int*)((nint)output + 4) = 2;
         *(byte*)((nint)output + 8) = 1;
         *(int*)((nint)output + 12) = 8000000;
@@ -1344,17 +1357,11 @@ internal partial class Module1
         *(int*)((nint)output + 32) = 1001;
         SetTranscodeInputFormat(property, input);
         SetTranscodeOutputFormat(property, output);
-
-        TranscodeConverter* converter = (TranscodeConverter*)((nint)self + 104);
-        *(int*)((nint)converter + 4) = (int)property;
-        *(int*)((nint)converter + 8) = (int)GetMovieNotifier(self);
-        RunTranscodeConverter(converter);
-
         ResetInputFormat(input);
         ResetOutputFormat(output);
         delete(input);
         delete(output);
-        delete(property);
+        return property;
     }
 
     internal static unsafe void RunTranscodeConverter(TranscodeConverter* self)
@@ -1386,19 +1393,9 @@ internal partial class Module1
         *(int*)((nint)self + 248) = index;
         ResetPictureCache(self);
 
-        TranscodeProperty* property = InitTranscodeProperty((TranscodeProperty*)New(1280));
-        FILE_INPUT_FORMAT* input = (FILE_INPUT_FORMAT*)New(16);
-        FILE_OUTPUT_FORMAT* output = (FILE_OUTPUT_FORMAT*)New(52);
-        SetString((ATL.PackedWord*)input, GetConvertSource(item));
-        SetString((ATL.PackedWord*)output, GetConvertPath(item));
-        SetTranscodeInputFormat(property, input);
-        SetTranscodeOutputFormat(property, output);
+        TranscodeProperty* property = NewTranscodeProperty(item);
         byte stop = 0;
         uint error = DrpTranscoder.Transcode(GetTranscodePropAsRaw(property), GetTranscodeVideoPropPointer(property), null, &stop);
-        ResetInputFormat(input);
-        ResetOutputFormat(output);
-        delete(input);
-        delete(output);
         delete(property);
 
         if (error != 0u)
