@@ -1338,8 +1338,9 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// The transcode of an item: from its source to its converted file, as DVD video (MPEG-2 at
-    /// 8 Mbps, 720 x 480, 30000/1001 frames a second). The property keeps copies of the paths.
+    /// The transcode of an item from its source to its converted file, with the output settings
+    /// of DVD video (MPEG-2 at 8 Mbps, 720 x 480, 30000/1001 frames a second) for a movie and for
+    /// a still's frame. The property keeps copies of the paths.
     /// </summary>
     private static unsafe TranscodeProperty* NewTranscodeProperty(CConvertItem* item)
     {
