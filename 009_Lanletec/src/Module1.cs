@@ -45,11 +45,55 @@ internal unsafe partial class Module1
   [FixedAddressValueType]
   internal static int appDomainLockCount;
 
+  /// <summary>
+  /// How native startup went: the DllMain and vcclrit reasons stay uint.MaxValue until their
+  /// entry points run.
+  /// </summary>
+  internal static uint __native_dllmain_reason = uint.MaxValue;
+
+  internal static uint __native_vcclrit_reason = uint.MaxValue;
+
+  internal static __enative_startup_state __native_startup_state;
+
+  internal static bool vtablesInitialized;
+
+  internal static bool nativeInitialized;
+
+  internal static bool nativeInitializedFromModule;
+
+  internal static bool nativeModuleLoaded;
+
+  /// <summary>
+  /// The number of application domains that have this module loaded.
+  /// </summary>
+  internal static int domainCount;
+
+  /// <summary>
+  /// The process exit list: begin and end are stored encoded, with room for exitListSize routines.
+  /// </summary>
+  internal static uint exitListSize;
+
+  internal static unsafe delegate*<void>* onExitBegin;
+
+  internal static unsafe delegate*<void>* onExitEnd;
+
+  /// <summary>
+  /// The facets registered for release at module exit, newest first.
+  /// </summary>
+  internal static unsafe std._Fac_node* facetListHead;
+
+  internal enum __enative_startup_state
+  {
+    __uninitialized,
+    __initializing,
+    __initialized,
+  }
+
   [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
   [SuppressUnmanagedCodeSecurity]
   public static extern unsafe void* _getFiberPtrId();
 
-  [DllImport("", ExactSpelling = false, CallingConvention = CallingConvention.Cdecl, EntryPoint = "", PreserveSig = true, SetLastError = true)]
+  [DllImport("msvcrt.dll", ExactSpelling = false, CallingConvention = CallingConvention.Cdecl, PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
   public static extern void _amsg_exit(int p0);
@@ -58,602 +102,623 @@ internal unsafe partial class Module1
   [SuppressUnmanagedCodeSecurity]
   public static extern void __security_init_cookie();
 
-  [DllImport("", ExactSpelling = false, CallingConvention = CallingConvention.StdCall, EntryPoint = "", PreserveSig = true, SetLastError = true)]
+  [DllImport("kernel32.dll", ExactSpelling = false, CallingConvention = CallingConvention.StdCall, PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
   public static extern void Sleep(uint p0);
 
-  [DllImport("", ExactSpelling = false, CallingConvention = CallingConvention.Cdecl, EntryPoint = "", PreserveSig = true, SetLastError = true)]
-  [MethodImpl(MethodImplOptions.Unmanaged)]
-  [SuppressUnmanagedCodeSecurity]
-  public static extern void ThrowModuleLoadException(string p0, Exception p1);
+  internal static void ThrowModuleLoadException(string p0, Exception p1)
+  {
+    throw new TypeLoadException(p0, p1);
+  }
 
-  [DllImport("", ExactSpelling = false, CallingConvention = CallingConvention.Cdecl, EntryPoint = "", PreserveSig = true, SetLastError = true)]
-  [MethodImpl(MethodImplOptions.Unmanaged)]
-  [SuppressUnmanagedCodeSecurity]
-  public static extern void ThrowModuleLoadException(string p0);
+  internal static void ThrowModuleLoadException(string p0)
+  {
+    throw new TypeLoadException(p0);
+  }
 
-  [DllImport("", ExactSpelling = false, CallingConvention = CallingConvention.Cdecl, EntryPoint = "", PreserveSig = true, SetLastError = true)]
-  [MethodImpl(MethodImplOptions.Unmanaged)]
-  [SuppressUnmanagedCodeSecurity]
-  public static extern void ThrowModuleLoadFailure();
+  internal static void ThrowModuleLoadFailure()
+  {
+    throw new TypeLoadException("The C++ module failed to load.");
+  }
 
-  [DllImport("", ExactSpelling = false, CallingConvention = CallingConvention.Cdecl, EntryPoint = "", PreserveSig = true, SetLastError = true)]
-  [MethodImpl(MethodImplOptions.Unmanaged)]
-  [SuppressUnmanagedCodeSecurity]
-  public static extern void ThrowNestedModuleLoadException(Exception p0, Exception p1);
+  internal static void ThrowNestedModuleLoadException(Exception p0, Exception p1)
+  {
+    // Both the load error and the error of the cleanup after it are kept; either may be missing.
+    var errors = new System.Collections.Generic.List<Exception>();
+    if (p0 != null)
+    {
+      errors.Add(p0);
+    }
+    if (p1 != null)
+    {
+      errors.Add(p1);
+    }
+    throw new TypeLoadException("The C++ module failed to load.", new AggregateException(errors));
+  }
 
-  [DllImport("", ExactSpelling = false, CallingConvention = CallingConvention.Cdecl, EntryPoint = "", PreserveSig = true, SetLastError = true)]
-  [MethodImpl(MethodImplOptions.Unmanaged)]
-  [SuppressUnmanagedCodeSecurity]
-  public static extern void RegisterModuleUninitializer(EventHandler p0);
+  internal static void RegisterModuleUninitializer(EventHandler p0)
+  {
+    AppDomain.CurrentDomain.DomainUnload += p0;
+    AppDomain.CurrentDomain.ProcessExit += p0;
+  }
 
-  [DllImport("", ExactSpelling = false, CallingConvention = CallingConvention.Cdecl, EntryPoint = "", PreserveSig = true, SetLastError = true)]
+  [DllImport("msvcrt.dll", ExactSpelling = false, CallingConvention = CallingConvention.Cdecl, PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
   public static extern void _cexit();
 
-  [DllImport("", ExactSpelling = false, CallingConvention = CallingConvention.Cdecl, EntryPoint = "", PreserveSig = true, SetLastError = true)]
+  [DllImport("msvcr90.dll", ExactSpelling = false, CallingConvention = CallingConvention.Cdecl, EntryPoint = "?terminate@@YAXXZ", PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
   public static extern void terminate();
 
-  [DllImport("", ExactSpelling = false, CallingConvention = CallingConvention.ThisCall, EntryPoint = "", PreserveSig = true, SetLastError = true)]
-  [MethodImpl(MethodImplOptions.Unmanaged)]
-  [SuppressUnmanagedCodeSecurity]
-  public unsafe static extern std.locale.facet* InitFacet(std.locale.facet* p0);
+  internal unsafe static std.locale.facet* InitFacet(std.locale.facet* p0)
+  {
+    // A new facet has no references yet; the derived facet sets its vtable.
+    *(int*)((byte*)p0 + 4) = 0;
+    return p0;
+  }
 
-  [DllImport("", ExactSpelling = false, CallingConvention = CallingConvention.ThisCall, EntryPoint = "", PreserveSig = true, SetLastError = true)]
+  [DllImport("msvcp90.dll", ExactSpelling = false, CallingConvention = CallingConvention.ThisCall, EntryPoint = "??0?$basic_string@DU?$char_traits@D@std@@V?$allocator@D@2@@std@@QAE@ABV01@@Z", PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
   public unsafe static extern std.StdStringBase* ConstructNarrowString(std.StdStringBase* p0, std.StdStringBase* p1);
 
-  [DllImport("", ExactSpelling = false, CallingConvention = CallingConvention.ThisCall, EntryPoint = "", PreserveSig = true, SetLastError = true)]
+  [DllImport("msvcp90.dll", ExactSpelling = false, CallingConvention = CallingConvention.ThisCall, EntryPoint = "??1?$basic_string@DU?$char_traits@D@std@@V?$allocator@D@2@@std@@QAE@XZ", PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
   public unsafe static extern void DestroyNarrowString(std.StdStringBase* p0);
 
-  [DllImport("", ExactSpelling = false, CallingConvention = CallingConvention.ThisCall, EntryPoint = "", PreserveSig = true, SetLastError = true)]
+  [DllImport("msvcp90.dll", ExactSpelling = false, CallingConvention = CallingConvention.ThisCall, EntryPoint = "?c_str@?$basic_string@DU?$char_traits@D@std@@V?$allocator@D@2@@std@@QBEPBDXZ", PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
   public unsafe static extern sbyte* NarrowStringCStr(std.StdStringBase* p0);
 
-  [DllImport("", ExactSpelling = false, CallingConvention = CallingConvention.Cdecl, EntryPoint = "", PreserveSig = true, SetLastError = true)]
-  [MethodImpl(MethodImplOptions.Unmanaged)]
-  [SuppressUnmanagedCodeSecurity]
-  public unsafe static extern void* @new(uint p0);
+  internal unsafe static void* @new(uint p0)
+  {
+    // Native objects of this module live in the process heap, freed by delete.
+    return Marshal.AllocHGlobal((int)p0).ToPointer();
+  }
 
-  [DllImport("", ExactSpelling = false, CallingConvention = CallingConvention.Cdecl, EntryPoint = "", PreserveSig = true, SetLastError = true)]
-  [MethodImpl(MethodImplOptions.Unmanaged)]
-  [SuppressUnmanagedCodeSecurity]
-  public unsafe static extern void delete(void* p0);
+  internal unsafe static void delete(void* p0)
+  {
+    if (p0 != null)
+    {
+      Marshal.FreeHGlobal(new IntPtr(p0));
+    }
+  }
 
-  [DllImport("", ExactSpelling = false, CallingConvention = CallingConvention.Cdecl, EntryPoint = "", PreserveSig = true, SetLastError = true)]
-  [MethodImpl(MethodImplOptions.Unmanaged)]
-  [SuppressUnmanagedCodeSecurity]
-  public unsafe static extern void DeleteArray(void* p0);
+  internal unsafe static void DeleteArray(void* p0)
+  {
+    delete(p0);
+  }
 
-  [DllImport("", ExactSpelling = false, CallingConvention = CallingConvention.Cdecl, EntryPoint = "", PreserveSig = true, SetLastError = true)]
+  [DllImport("msvcp90.dll", ExactSpelling = false, CallingConvention = CallingConvention.Cdecl, EntryPoint = "?_Lockit_ctor@_Lockit@std@@SAXH@Z", PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
   public static extern void LockitEnter(int p0);
 
-  [DllImport("", ExactSpelling = false, CallingConvention = CallingConvention.Cdecl, EntryPoint = "", PreserveSig = true, SetLastError = true)]
+  [DllImport("msvcp90.dll", ExactSpelling = false, CallingConvention = CallingConvention.Cdecl, EntryPoint = "?_Lockit_dtor@_Lockit@std@@SAXH@Z", PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
   public static extern void LockitLeave(int p0);
 
-  [DllImport("", ExactSpelling = false, CallingConvention = CallingConvention.ThisCall, EntryPoint = "", PreserveSig = true, SetLastError = true)]
+  [DllImport("msvcr90.dll", ExactSpelling = false, CallingConvention = CallingConvention.ThisCall, EntryPoint = "??0exception@std@@QAE@ABV01@@Z", PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
   public unsafe static extern std.exception* ConstructException(std.exception* p0, std.exception* p1);
 
-  [DllImport("", ExactSpelling = false, CallingConvention = CallingConvention.ThisCall, EntryPoint = "", PreserveSig = true, SetLastError = true)]
+  [DllImport("msvcr90.dll", ExactSpelling = false, CallingConvention = CallingConvention.ThisCall, EntryPoint = "??1exception@std@@UAE@XZ", PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
   public unsafe static extern void DestroyException(std.exception* p0);
 
-  [DllImport("", ExactSpelling = false, CallingConvention = CallingConvention.Cdecl, EntryPoint = "", PreserveSig = true, SetLastError = true)]
+  [DllImport("msvcrt.dll", ExactSpelling = false, CallingConvention = CallingConvention.Cdecl, PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
   public static extern void abort();
 
-  [DllImport("", ExactSpelling = false, CallingConvention = CallingConvention.Cdecl, EntryPoint = "", PreserveSig = true, SetLastError = true)]
+  [DllImport("msvcr90.dll", ExactSpelling = false, CallingConvention = CallingConvention.Cdecl, PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
   public unsafe static extern void* _encode_pointer(void* p0);
 
-  [DllImport("", ExactSpelling = false, CallingConvention = CallingConvention.Cdecl, EntryPoint = "", PreserveSig = true, SetLastError = true)]
+  [DllImport("msvcr90.dll", ExactSpelling = false, CallingConvention = CallingConvention.Cdecl, PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
   public unsafe static extern void* _decode_pointer(void* p0);
 
-  [DllImport("", ExactSpelling = false, CallingConvention = CallingConvention.Cdecl, EntryPoint = "", PreserveSig = true, SetLastError = true)]
+  [DllImport("msvcr90.dll", ExactSpelling = false, CallingConvention = CallingConvention.Cdecl, PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
   public unsafe static extern void* _encoded_null();
 
-  [DllImport("", ExactSpelling = false, CallingConvention = CallingConvention.Cdecl, EntryPoint = "", PreserveSig = true, SetLastError = true)]
+  [DllImport("msvcr90.dll", ExactSpelling = false, CallingConvention = CallingConvention.Cdecl, PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
   public unsafe static extern int __FrameUnwindFilter(_EXCEPTION_POINTERS* p0);
 
-  [DllImport("", ExactSpelling = false, CallingConvention = CallingConvention.ThisCall, EntryPoint = "", PreserveSig = true, SetLastError = true)]
+  [DllImport("msvcp90.dll", ExactSpelling = false, CallingConvention = CallingConvention.ThisCall, EntryPoint = "??0?$basic_string@DU?$char_traits@D@std@@V?$allocator@D@2@@std@@QAE@PBD@Z", PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
   public unsafe static extern std.StdStringBase* ConstructNarrowString(std.StdStringBase* p0, sbyte* p1);
 
-  [DllImport("", ExactSpelling = false, CallingConvention = CallingConvention.ThisCall, EntryPoint = "", PreserveSig = true, SetLastError = true)]
+  [DllImport("msvcp90.dll", ExactSpelling = false, CallingConvention = CallingConvention.ThisCall, EntryPoint = "??0?$basic_string@_WU?$char_traits@_W@std@@V?$allocator@_W@2@@std@@QAE@XZ", PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
   public unsafe static extern std.StdString* ConstructWideString(std.StdString* p0);
 
-  [DllImport("", ExactSpelling = false, CallingConvention = CallingConvention.ThisCall, EntryPoint = "", PreserveSig = true, SetLastError = true)]
+  [DllImport("msvcp90.dll", ExactSpelling = false, CallingConvention = CallingConvention.ThisCall, EntryPoint = "??0?$basic_string@_WU?$char_traits@_W@std@@V?$allocator@_W@2@@std@@QAE@PB_W@Z", PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
   public unsafe static extern std.StdString* ConstructWideString(std.StdString* p0, char* p1);
 
-  [DllImport("", ExactSpelling = false, CallingConvention = CallingConvention.ThisCall, EntryPoint = "", PreserveSig = true, SetLastError = true)]
+  [DllImport("msvcp90.dll", ExactSpelling = false, CallingConvention = CallingConvention.ThisCall, EntryPoint = "??1?$basic_string@_WU?$char_traits@_W@std@@V?$allocator@_W@2@@std@@QAE@XZ", PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
   public unsafe static extern void DestroyWideString(std.StdString* p0);
 
-  [DllImport("", ExactSpelling = false, CallingConvention = CallingConvention.ThisCall, EntryPoint = "", PreserveSig = true, SetLastError = true)]
+  [DllImport("msvcp90.dll", ExactSpelling = false, CallingConvention = CallingConvention.ThisCall, EntryPoint = "?c_str@?$basic_string@_WU?$char_traits@_W@std@@V?$allocator@_W@2@@std@@QBEPB_WXZ", PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
   public unsafe static extern char* WideStringCStr(std.StdString* p0);
 
-  [DllImport("", ExactSpelling = false, CallingConvention = CallingConvention.ThisCall, EntryPoint = "", PreserveSig = true, SetLastError = true)]
-  [MethodImpl(MethodImplOptions.Unmanaged)]
-  [SuppressUnmanagedCodeSecurity]
-  public unsafe static extern std.NativeMoveHelper* AssignMoveHelper(std.NativeMoveHelper* p0, std.NativeMoveHelper* p1);
+  internal unsafe static std.NativeMoveHelper* AssignMoveHelper(std.NativeMoveHelper* p0, std.NativeMoveHelper* p1)
+  {
+    return p0;
+  }
 
-  [DllImport("", ExactSpelling = false, CallingConvention = CallingConvention.ThisCall, EntryPoint = "", PreserveSig = true, SetLastError = true)]
+  [DllImport("msvcr90.dll", ExactSpelling = false, CallingConvention = CallingConvention.ThisCall, EntryPoint = "?what@exception@std@@UBEPBDXZ", PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
   public unsafe static extern sbyte* ExceptionWhat(std.exception* p0);
 
-  [DllImport("", ExactSpelling = false, CallingConvention = CallingConvention.StdCall, EntryPoint = "", PreserveSig = true, SetLastError = true)]
+  [DllImport("oleaut32.dll", ExactSpelling = false, CallingConvention = CallingConvention.StdCall, PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
   public unsafe static extern int VariantCopy(tagVARIANT* p0, tagVARIANT* p1);
 
-  [DllImport("", ExactSpelling = false, CallingConvention = CallingConvention.StdCall, EntryPoint = "", PreserveSig = true, SetLastError = true)]
+  [DllImport("oleaut32.dll", ExactSpelling = false, CallingConvention = CallingConvention.StdCall, PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
   public unsafe static extern char* SysAllocStringByteLen(sbyte* p0, uint p1);
 
-  [DllImport("", ExactSpelling = false, CallingConvention = CallingConvention.StdCall, EntryPoint = "", PreserveSig = true, SetLastError = true)]
+  [DllImport("oleaut32.dll", ExactSpelling = false, CallingConvention = CallingConvention.StdCall, PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
   public unsafe static extern uint SysStringByteLen(char* p0);
 
-  [DllImport("", ExactSpelling = false, CallingConvention = CallingConvention.Cdecl, EntryPoint = "", PreserveSig = true, SetLastError = true)]
+  [DllImport("msvcr90.dll", ExactSpelling = false, CallingConvention = CallingConvention.Cdecl, PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
   public static extern void _invalid_parameter_noinfo();
 
-  [DllImport("", ExactSpelling = false, CallingConvention = CallingConvention.Cdecl, EntryPoint = "", PreserveSig = true, SetLastError = true)]
+  [DllImport("msvcr90.dll", ExactSpelling = false, CallingConvention = CallingConvention.Cdecl, PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
   public unsafe static extern void __CxxUnregisterExceptionObject(void* p0, int p1);
 
-  [DllImport("", ExactSpelling = false, CallingConvention = CallingConvention.Cdecl, EntryPoint = "", PreserveSig = true, SetLastError = true)]
+  [DllImport("msvcr90.dll", ExactSpelling = false, CallingConvention = CallingConvention.Cdecl, PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
   public static extern int __CxxQueryExceptionSize();
 
-  [DllImport("", ExactSpelling = false, CallingConvention = CallingConvention.Cdecl, EntryPoint = "", PreserveSig = true, SetLastError = true)]
+  [DllImport("msvcr90.dll", ExactSpelling = false, CallingConvention = CallingConvention.Cdecl, PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
   public unsafe static extern int __CxxDetectRethrow(void* p0);
 
-  [DllImport("", ExactSpelling = false, CallingConvention = CallingConvention.Cdecl, EntryPoint = "", PreserveSig = true, SetLastError = true)]
+  [DllImport("msvcr90.dll", ExactSpelling = false, CallingConvention = CallingConvention.Cdecl, PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
   public unsafe static extern int __CxxRegisterExceptionObject(void* p0, void* p1);
 
-  [DllImport("", ExactSpelling = false, CallingConvention = CallingConvention.Cdecl, EntryPoint = "", PreserveSig = true, SetLastError = true)]
+  [DllImport("msvcr90.dll", ExactSpelling = false, CallingConvention = CallingConvention.Cdecl, PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
   public unsafe static extern int __CxxExceptionFilter(void* p0, void* p1, int p2, void* p3);
 
-  [DllImport("", ExactSpelling = false, CallingConvention = CallingConvention.StdCall, EntryPoint = "", PreserveSig = true, SetLastError = true)]
+  [DllImport("msvcr90.dll", ExactSpelling = false, CallingConvention = CallingConvention.StdCall, PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
   public unsafe static extern void _CxxThrowException(void* p0, _s__ThrowInfo* p1);
 
-  [DllImport("", ExactSpelling = false, CallingConvention = CallingConvention.ThisCall, EntryPoint = "", PreserveSig = true, SetLastError = true)]
+  [DllImport("msvcr90.dll", ExactSpelling = false, CallingConvention = CallingConvention.ThisCall, EntryPoint = "??0exception@std@@QAE@XZ", PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
   public unsafe static extern std.exception* ConstructException(std.exception* p0);
 
-  [DllImport("", ExactSpelling = false, CallingConvention = CallingConvention.ThisCall, EntryPoint = "", PreserveSig = true, SetLastError = true)]
+  [DllImport("msvcr90.dll", ExactSpelling = false, CallingConvention = CallingConvention.ThisCall, EntryPoint = "??0exception@std@@QAE@ABQBD@Z", PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
   public unsafe static extern std.exception* ConstructException(std.exception* p0, sbyte** p1);
 
-  [DllImport("", ExactSpelling = false, CallingConvention = CallingConvention.Cdecl, EntryPoint = "", PreserveSig = true, SetLastError = true)]
-  [MethodImpl(MethodImplOptions.Unmanaged)]
-  [SuppressUnmanagedCodeSecurity]
-  public unsafe static extern uint GetWideStringValue(char* p0);
+  internal unsafe static uint GetWideStringValue(char* p0)
+  {
+    return wcslen(p0);
+  }
 
-  [DllImport("", ExactSpelling = false, CallingConvention = CallingConvention.Cdecl, EntryPoint = "", PreserveSig = true, SetLastError = true)]
-  [MethodImpl(MethodImplOptions.Unmanaged)]
-  [SuppressUnmanagedCodeSecurity]
   [return: MarshalAs(UnmanagedType.U1)]
-  public unsafe static extern bool EqualWideChars(ushort* p0, ushort* p1);
+  internal unsafe static bool EqualWideChars(ushort* p0, ushort* p1)
+  {
+    return *p0 == *p1;
+  }
 
-  [DllImport("", ExactSpelling = false, CallingConvention = CallingConvention.Cdecl, EntryPoint = "", PreserveSig = true, SetLastError = true)]
-  [MethodImpl(MethodImplOptions.Unmanaged)]
-  [SuppressUnmanagedCodeSecurity]
-  public static extern ushort GetDefaultWideChar();
+  internal static ushort GetDefaultWideChar()
+  {
+    // char_traits<wchar_t>::eof(): the value a stream gives when no character is available.
+    return 0xFFFF;
+  }
 
-  [DllImport("", ExactSpelling = false, CallingConvention = CallingConvention.ThisCall, EntryPoint = "", PreserveSig = true, SetLastError = true)]
+  [DllImport("msvcp90.dll", ExactSpelling = false, CallingConvention = CallingConvention.ThisCall, EntryPoint = "?good@ios_base@std@@QBE_NXZ", PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
   [return: MarshalAs(UnmanagedType.U1)]
   public unsafe static extern bool IosGood(std.ios_base* p0);
 
-  [DllImport("", ExactSpelling = false, CallingConvention = CallingConvention.ThisCall, EntryPoint = "", PreserveSig = true, SetLastError = true)]
+  [DllImport("msvcp90.dll", ExactSpelling = false, CallingConvention = CallingConvention.ThisCall, EntryPoint = "?rdstate@ios_base@std@@QBEHXZ", PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
   public unsafe static extern int IosRdState(std.ios_base* p0);
 
-  [DllImport("", ExactSpelling = false, CallingConvention = CallingConvention.ThisCall, EntryPoint = "", PreserveSig = true, SetLastError = true)]
+  [DllImport("msvcp90.dll", ExactSpelling = false, CallingConvention = CallingConvention.ThisCall, EntryPoint = "?flags@ios_base@std@@QBEHXZ", PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
   public unsafe static extern int IosFlags(std.ios_base* p0);
 
-  [DllImport("", ExactSpelling = false, CallingConvention = CallingConvention.ThisCall, EntryPoint = "", PreserveSig = true, SetLastError = true)]
+  [DllImport("msvcp90.dll", ExactSpelling = false, CallingConvention = CallingConvention.ThisCall, EntryPoint = "?flags@ios_base@std@@QAEHH@Z", PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
   public unsafe static extern int IosFlags(std.ios_base* p0, int p1);
 
-  [DllImport("", ExactSpelling = false, CallingConvention = CallingConvention.ThisCall, EntryPoint = "", PreserveSig = true, SetLastError = true)]
+  [DllImport("msvcp90.dll", ExactSpelling = false, CallingConvention = CallingConvention.ThisCall, EntryPoint = "??_D?$basic_stringstream@_WU?$char_traits@_W@std@@V?$allocator@_W@2@@std@@QAEXXZ", PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
   public unsafe static extern void DestroyStringStream(std.WideStringStream* p0);
 
-  [DllImport("", ExactSpelling = false, CallingConvention = CallingConvention.ThisCall, EntryPoint = "", PreserveSig = true, SetLastError = true)]
+  [DllImport("msvcp90.dll", ExactSpelling = false, CallingConvention = CallingConvention.ThisCall, EntryPoint = "?clear@?$basic_ios@_WU?$char_traits@_W@std@@@std@@QAEXH_N@Z", PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
   public unsafe static extern void IosClear(std.WideIos* p0, int p1, [MarshalAs(UnmanagedType.U1)] bool p2);
 
-  [DllImport("", ExactSpelling = false, CallingConvention = CallingConvention.ThisCall, EntryPoint = "", PreserveSig = true, SetLastError = true)]
+  [DllImport("msvcp90.dll", ExactSpelling = false, CallingConvention = CallingConvention.ThisCall, EntryPoint = "?rdbuf@?$basic_ios@_WU?$char_traits@_W@std@@@std@@QBEPAV?$basic_streambuf@_WU?$char_traits@_W@std@@@2@XZ", PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
   public unsafe static extern std.WideStreamBuf* IosRdBuf(std.WideIos* p0);
 
-  [DllImport("", ExactSpelling = false, CallingConvention = CallingConvention.ThisCall, EntryPoint = "", PreserveSig = true, SetLastError = true)]
+  [DllImport("msvcp90.dll", ExactSpelling = false, CallingConvention = CallingConvention.ThisCall, EntryPoint = "??6?$basic_ostream@_WU?$char_traits@_W@std@@@std@@QAEAAV01@H@Z", PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
   public unsafe static extern std.WideOStream* WriteInt(std.WideOStream* p0, int p1);
 
-  [DllImport("", ExactSpelling = false, CallingConvention = CallingConvention.ThisCall, EntryPoint = "", PreserveSig = true, SetLastError = true)]
+  [DllImport("msvcp90.dll", ExactSpelling = false, CallingConvention = CallingConvention.ThisCall, EntryPoint = "?flush@?$basic_ostream@_WU?$char_traits@_W@std@@@std@@QAEAAV12@XZ", PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
   public unsafe static extern std.WideOStream* FlushStream(std.WideOStream* p0);
 
-  [DllImport("", ExactSpelling = false, CallingConvention = CallingConvention.ThisCall, EntryPoint = "", PreserveSig = true, SetLastError = true)]
+  [DllImport("msvcp90.dll", ExactSpelling = false, CallingConvention = CallingConvention.ThisCall, EntryPoint = "??0?$basic_stringstream@_WU?$char_traits@_W@std@@V?$allocator@_W@2@@std@@QAE@H@Z", PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
   public unsafe static extern std.WideStringStream* ConstructStringStream(std.WideStringStream* p0, int p1, int p2);
 
-  [DllImport("", ExactSpelling = false, CallingConvention = CallingConvention.ThisCall, EntryPoint = "", PreserveSig = true, SetLastError = true)]
+  [DllImport("msvcp90.dll", ExactSpelling = false, CallingConvention = CallingConvention.ThisCall, EntryPoint = "?str@?$basic_stringstream@_WU?$char_traits@_W@std@@V?$allocator@_W@2@@std@@QBE?AV?$basic_string@_WU?$char_traits@_W@std@@V?$allocator@_W@2@@2@XZ", PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
   public unsafe static extern std.StdString* StringStreamStr(std.WideStringStream* p0, std.StdString* p1);
 
-  [DllImport("", ExactSpelling = false, CallingConvention = CallingConvention.ThisCall, EntryPoint = "", PreserveSig = true, SetLastError = true)]
+  [DllImport("msvcp90.dll", ExactSpelling = false, CallingConvention = CallingConvention.ThisCall, EntryPoint = "?sputc@?$basic_streambuf@_WU?$char_traits@_W@std@@@std@@QAEG_W@Z", PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
   public unsafe static extern ushort StreamBufPutChar(std.WideStreamBuf* p0, [MarshalAs(UnmanagedType.U2)] char p1);
 
-  [DllImport("", ExactSpelling = false, CallingConvention = CallingConvention.ThisCall, EntryPoint = "", PreserveSig = true, SetLastError = true)]
+  [DllImport("msvcp90.dll", ExactSpelling = false, CallingConvention = CallingConvention.ThisCall, EntryPoint = "?_Lock@?$basic_streambuf@_WU?$char_traits@_W@std@@@std@@UAEXXZ", PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
   public unsafe static extern void StreamBufLock(std.WideStreamBuf* p0);
 
-  [DllImport("", ExactSpelling = false, CallingConvention = CallingConvention.ThisCall, EntryPoint = "", PreserveSig = true, SetLastError = true)]
+  [DllImport("msvcp90.dll", ExactSpelling = false, CallingConvention = CallingConvention.ThisCall, EntryPoint = "?fill@?$basic_ios@_WU?$char_traits@_W@std@@@std@@QBE_WXZ", PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
   [return: MarshalAs(UnmanagedType.U2)]
   public unsafe static extern char IosFill(std.WideIos* p0);
 
-  [DllImport("", ExactSpelling = false, CallingConvention = CallingConvention.ThisCall, EntryPoint = "", PreserveSig = true, SetLastError = true)]
+  [DllImport("msvcp90.dll", ExactSpelling = false, CallingConvention = CallingConvention.ThisCall, EntryPoint = "?_Unlock@?$basic_streambuf@_WU?$char_traits@_W@std@@@std@@UAEXXZ", PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
   public unsafe static extern void StreamBufUnlock(std.WideStreamBuf* p0);
 
-  [DllImport("", ExactSpelling = false, CallingConvention = CallingConvention.ThisCall, EntryPoint = "", PreserveSig = true, SetLastError = true)]
+  [DllImport("msvcp90.dll", ExactSpelling = false, CallingConvention = CallingConvention.ThisCall, EntryPoint = "?tie@?$basic_ios@_WU?$char_traits@_W@std@@@std@@QBEPAV?$basic_ostream@_WU?$char_traits@_W@std@@@2@XZ", PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
   public unsafe static extern std.WideOStream* IosTie(std.WideIos* p0);
 
-  [DllImport("", ExactSpelling = false, CallingConvention = CallingConvention.ThisCall, EntryPoint = "", PreserveSig = true, SetLastError = true)]
+  [DllImport("msvcp90.dll", ExactSpelling = false, CallingConvention = CallingConvention.ThisCall, EntryPoint = "?_Osfx@?$basic_ostream@_WU?$char_traits@_W@std@@@std@@QAEXXZ", PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
   public unsafe static extern void StreamSuffix(std.WideOStream* p0);
 
-  [DllImport("", ExactSpelling = false, CallingConvention = CallingConvention.ThisCall, EntryPoint = "", PreserveSig = true, SetLastError = true)]
+  [DllImport("msvcp90.dll", ExactSpelling = false, CallingConvention = CallingConvention.ThisCall, EntryPoint = "?sputn@?$basic_streambuf@_WU?$char_traits@_W@std@@@std@@QAEHPB_WH@Z", PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
   public unsafe static extern int StreamBufPutN(std.WideStreamBuf* p0, char* p1, int p2);
 
-  [DllImport("", ExactSpelling = false, CallingConvention = CallingConvention.Cdecl, EntryPoint = "", PreserveSig = true, SetLastError = true)]
+  [DllImport("msvcp90.dll", ExactSpelling = false, CallingConvention = CallingConvention.Cdecl, EntryPoint = "?uncaught_exception@std@@YA_NXZ", PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
   [return: MarshalAs(UnmanagedType.U1)]
   public static extern bool IsUncaughtException();
 
-  [DllImport("", ExactSpelling = false, CallingConvention = CallingConvention.StdCall, EntryPoint = "", PreserveSig = true, SetLastError = true)]
+  [DllImport("user32.dll", ExactSpelling = false, CallingConvention = CallingConvention.StdCall, PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
   public unsafe static extern ushort RegisterClassW(tagWNDCLASSW* p0);
 
-  [DllImport("", ExactSpelling = false, CallingConvention = CallingConvention.StdCall, EntryPoint = "", PreserveSig = true, SetLastError = true)]
+  [DllImport("gdi32.dll", ExactSpelling = false, CallingConvention = CallingConvention.StdCall, PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
   public unsafe static extern void* GetStockObject(int p0);
 
-  [DllImport("", ExactSpelling = false, CallingConvention = CallingConvention.StdCall, EntryPoint = "", PreserveSig = true, SetLastError = true)]
+  [DllImport("user32.dll", ExactSpelling = false, CallingConvention = CallingConvention.StdCall, PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
   public unsafe static extern HICON__* LoadCursorW(HINSTANCE__* p0, char* p1);
 
-  [DllImport("", ExactSpelling = false, CallingConvention = CallingConvention.StdCall, EntryPoint = "", PreserveSig = true, SetLastError = true)]
+  [DllImport("user32.dll", ExactSpelling = false, CallingConvention = CallingConvention.StdCall, PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
   public unsafe static extern int GetClientRect(HWND__* p0, tagRECT* p1);
 
-  [DllImport("", ExactSpelling = false, CallingConvention = CallingConvention.StdCall, EntryPoint = "", PreserveSig = true, SetLastError = true)]
+  [DllImport("kernel32.dll", ExactSpelling = false, CallingConvention = CallingConvention.StdCall, PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
   public unsafe static extern HINSTANCE__* GetModuleHandleW(char* p0);
 
-  [DllImport("", ExactSpelling = false, CallingConvention = CallingConvention.StdCall, EntryPoint = "", PreserveSig = true, SetLastError = true)]
+  [DllImport("user32.dll", ExactSpelling = false, CallingConvention = CallingConvention.StdCall, PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
   public unsafe static extern HWND__* CreateWindowExW(uint p0, char* p1, char* p2, uint p3, int p4, int p5, int p6, int p7, HWND__* p8, HMENU__* p9, HINSTANCE__* p10, void* p11);
 
-  [DllImport("", ExactSpelling = false, CallingConvention = CallingConvention.StdCall, EntryPoint = "", PreserveSig = true, SetLastError = true)]
+  [DllImport("kernel32.dll", ExactSpelling = false, CallingConvention = CallingConvention.StdCall, PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
   public static extern uint GetTickCount();
 
-  [DllImport("", ExactSpelling = false, CallingConvention = CallingConvention.StdCall, EntryPoint = "", PreserveSig = true, SetLastError = true)]
+  [DllImport("user32.dll", ExactSpelling = false, CallingConvention = CallingConvention.StdCall, PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
   public unsafe static extern int DefWindowProcW(HWND__* p0, uint p1, uint p2, int p3);
 
-  [DllImport("", ExactSpelling = false, CallingConvention = CallingConvention.StdCall, EntryPoint = "", PreserveSig = true, SetLastError = true)]
+  [DllImport("user32.dll", ExactSpelling = false, CallingConvention = CallingConvention.StdCall, PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
   public unsafe static extern int DestroyWindow(HWND__* p0);
 
-  [DllImport("", ExactSpelling = false, CallingConvention = CallingConvention.StdCall, EntryPoint = "", PreserveSig = true, SetLastError = true)]
+  [DllImport("shlwapi.dll", ExactSpelling = false, CallingConvention = CallingConvention.StdCall, PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
   public unsafe static extern int StrCmpIW(char* p0, char* p1);
 
-  [DllImport("", ExactSpelling = false, CallingConvention = CallingConvention.StdCall, EntryPoint = "", PreserveSig = true, SetLastError = true)]
+  [DllImport("shell32.dll", ExactSpelling = false, CallingConvention = CallingConvention.StdCall, PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
   public unsafe static extern int SHCreateItemFromParsingName(char* p0, IBindCtx* p1, _GUID* p2, void** p3);
 
-  [DllImport("", ExactSpelling = false, CallingConvention = CallingConvention.StdCall, EntryPoint = "", PreserveSig = true, SetLastError = true)]
+  [DllImport("user32.dll", ExactSpelling = false, CallingConvention = CallingConvention.StdCall, PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
   public unsafe static extern int SetWindowPos(HWND__* p0, HWND__* p1, int p2, int p3, int p4, int p5, uint p6);
 
-  [DllImport("", ExactSpelling = false, CallingConvention = CallingConvention.StdCall, EntryPoint = "", PreserveSig = true, SetLastError = true)]
+  [DllImport("kernel32.dll", ExactSpelling = false, CallingConvention = CallingConvention.StdCall, PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
   public unsafe static extern int InterlockedDecrement(int* p0);
 
-  [DllImport("", ExactSpelling = false, CallingConvention = CallingConvention.StdCall, EntryPoint = "", PreserveSig = true, SetLastError = true)]
+  [DllImport("kernel32.dll", ExactSpelling = false, CallingConvention = CallingConvention.StdCall, PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
   public unsafe static extern int InterlockedIncrement(int* p0);
 
-  [DllImport("", ExactSpelling = false, CallingConvention = CallingConvention.StdCall, EntryPoint = "", PreserveSig = true, SetLastError = true)]
+  [DllImport("shlwapi.dll", ExactSpelling = false, CallingConvention = CallingConvention.StdCall, PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
   public unsafe static extern int QISearch(void* p0, QITAB* p1, _GUID* p2, void** p3);
 
-  [DllImport("", ExactSpelling = false, CallingConvention = CallingConvention.StdCall, EntryPoint = "", PreserveSig = true, SetLastError = true)]
+  [DllImport("user32.dll", ExactSpelling = false, CallingConvention = CallingConvention.StdCall, PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
   public static extern short GetKeyState(int p0);
 
-  [DllImport("", ExactSpelling = false, CallingConvention = CallingConvention.Cdecl, EntryPoint = "", PreserveSig = true, SetLastError = true)]
+  [DllImport("msvcrt.dll", ExactSpelling = false, CallingConvention = CallingConvention.Cdecl, PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
   public unsafe static extern int _wcsnicmp(char* p0, char* p1, uint p2);
 
-  [DllImport("", ExactSpelling = false, CallingConvention = CallingConvention.StdCall, EntryPoint = "", PreserveSig = true, SetLastError = true)]
+  [DllImport("ole32.dll", ExactSpelling = false, CallingConvention = CallingConvention.StdCall, PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
   public unsafe static extern void CoTaskMemFree(void* p0);
 
-  [DllImport("", ExactSpelling = false, CallingConvention = CallingConvention.StdCall, EntryPoint = "", PreserveSig = true, SetLastError = true)]
+  [DllImport("shell32.dll", ExactSpelling = false, CallingConvention = CallingConvention.StdCall, PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
   public unsafe static extern int SHCreateShellItem(_ITEMIDLIST* p0, IShellFolder* p1, _ITEMIDLIST* p2, IShellItem** p3);
 
-  [DllImport("", ExactSpelling = false, CallingConvention = CallingConvention.StdCall, EntryPoint = "", PreserveSig = true, SetLastError = true)]
+  [DllImport("comctl32.dll", ExactSpelling = false, CallingConvention = CallingConvention.StdCall, PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
   public unsafe static extern int ImageList_Destroy(_IMAGELIST* p0);
 
-  [DllImport("", ExactSpelling = false, CallingConvention = CallingConvention.StdCall, EntryPoint = "", PreserveSig = true, SetLastError = true)]
+  [DllImport("comctl32.dll", ExactSpelling = false, CallingConvention = CallingConvention.StdCall, PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
   public unsafe static extern HICON__* ImageList_GetIcon(_IMAGELIST* p0, int p1, uint p2);
 
-  [DllImport("", ExactSpelling = false, CallingConvention = CallingConvention.StdCall, EntryPoint = "", PreserveSig = true, SetLastError = true)]
+  [DllImport("comctl32.dll", ExactSpelling = false, CallingConvention = CallingConvention.StdCall, PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
   public unsafe static extern int ImageList_Add(_IMAGELIST* p0, HBITMAP__* p1, HBITMAP__* p2);
 
-  [DllImport("", ExactSpelling = false, CallingConvention = CallingConvention.StdCall, EntryPoint = "", PreserveSig = true, SetLastError = true)]
+  [DllImport("comctl32.dll", ExactSpelling = false, CallingConvention = CallingConvention.StdCall, PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
   public unsafe static extern _IMAGELIST* ImageList_Create(int p0, int p1, uint p2, int p3, int p4);
 
-  [DllImport("", ExactSpelling = false, CallingConvention = CallingConvention.StdCall, EntryPoint = "", PreserveSig = true, SetLastError = true)]
+  [DllImport("shell32.dll", ExactSpelling = false, CallingConvention = CallingConvention.StdCall, PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
   public unsafe static extern uint SHGetFileInfoW(char* p0, uint p1, _SHFILEINFOW* p2, uint p3, uint p4);
 
-  [DllImport("", ExactSpelling = false, CallingConvention = CallingConvention.StdCall, EntryPoint = "", PreserveSig = true, SetLastError = true)]
+  [DllImport("shlwapi.dll", ExactSpelling = false, CallingConvention = CallingConvention.StdCall, PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
   public unsafe static extern int StrRetToBufW(_STRRET* p0, _ITEMIDLIST* p1, char* p2, uint p3);
 
-  [DllImport("", ExactSpelling = false, CallingConvention = CallingConvention.StdCall, EntryPoint = "", PreserveSig = true, SetLastError = true)]
+  [DllImport("user32.dll", ExactSpelling = false, CallingConvention = CallingConvention.StdCall, PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
   public unsafe static extern HWND__* SetFocus(HWND__* p0);
 
-  [DllImport("", ExactSpelling = false, CallingConvention = CallingConvention.StdCall, EntryPoint = "", PreserveSig = true, SetLastError = true)]
+  [DllImport("kernel32.dll", ExactSpelling = false, CallingConvention = CallingConvention.StdCall, PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
   public unsafe static extern void OutputDebugStringW(char* p0);
 
-  [DllImport("", ExactSpelling = false, CallingConvention = CallingConvention.StdCall, EntryPoint = "", PreserveSig = true, SetLastError = true)]
+  [DllImport("shell32.dll", ExactSpelling = false, CallingConvention = CallingConvention.StdCall, PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
   public unsafe static extern int SHGetDesktopFolder(IShellFolder** p0);
 
-  [DllImport("", ExactSpelling = false, CallingConvention = CallingConvention.StdCall, EntryPoint = "", PreserveSig = true, SetLastError = true)]
+  [DllImport("shell32.dll", ExactSpelling = false, CallingConvention = CallingConvention.StdCall, PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
   public unsafe static extern int SHGetMalloc(IMalloc** p0);
 
-  [DllImport("", ExactSpelling = false, CallingConvention = CallingConvention.StdCall, EntryPoint = "", PreserveSig = true, SetLastError = true)]
+  [DllImport("shell32.dll", ExactSpelling = false, CallingConvention = CallingConvention.StdCall, PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
   public unsafe static extern int SHCreateItemFromIDList(_ITEMIDLIST* p0, _GUID* p1, void** p2);
 
-  [DllImport("", ExactSpelling = false, CallingConvention = CallingConvention.StdCall, EntryPoint = "", PreserveSig = true, SetLastError = true)]
+  [DllImport("shell32.dll", ExactSpelling = false, CallingConvention = CallingConvention.StdCall, PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
   public unsafe static extern void ILFree(_ITEMIDLIST* p0);
 
-  [DllImport("", ExactSpelling = false, CallingConvention = CallingConvention.StdCall, EntryPoint = "", PreserveSig = true, SetLastError = true)]
+  [DllImport("user32.dll", ExactSpelling = false, CallingConvention = CallingConvention.StdCall, PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
   public unsafe static extern int SendMessageW(HWND__* p0, uint p1, uint p2, int p3);
 
-  [DllImport("", ExactSpelling = false, CallingConvention = CallingConvention.StdCall, EntryPoint = "", PreserveSig = true, SetLastError = true)]
+  [DllImport("user32.dll", ExactSpelling = false, CallingConvention = CallingConvention.StdCall, PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
   public unsafe static extern HWND__* GetWindow(HWND__* p0, uint p1);
 
-  [DllImport("", ExactSpelling = false, CallingConvention = CallingConvention.StdCall, EntryPoint = "", PreserveSig = true, SetLastError = true)]
+  [DllImport("user32.dll", ExactSpelling = false, CallingConvention = CallingConvention.StdCall, PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
   public unsafe static extern int ShowWindow(HWND__* p0, int p1);
 
-  [DllImport("", ExactSpelling = false, CallingConvention = CallingConvention.StdCall, EntryPoint = "", PreserveSig = true, SetLastError = true)]
+  [DllImport("user32.dll", ExactSpelling = false, CallingConvention = CallingConvention.StdCall, PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
   public unsafe static extern HWND__* FindWindowExW(HWND__* p0, HWND__* p1, char* p2, char* p3);
 
-  [DllImport("", ExactSpelling = false, CallingConvention = CallingConvention.StdCall, EntryPoint = "", PreserveSig = true, SetLastError = true)]
+  [DllImport("shell32.dll", ExactSpelling = false, CallingConvention = CallingConvention.StdCall, PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
   public unsafe static extern int SHCreateItemInKnownFolder(_GUID* p0, uint p1, char* p2, _GUID* p3, void** p4);
 
-  [DllImport("", ExactSpelling = false, CallingConvention = CallingConvention.StdCall, EntryPoint = "", PreserveSig = true, SetLastError = true)]
+  [DllImport("user32.dll", ExactSpelling = false, CallingConvention = CallingConvention.StdCall, PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
   public unsafe static extern int GetWindowRect(HWND__* p0, tagRECT* p1);
 
-  [DllImport("", ExactSpelling = false, CallingConvention = CallingConvention.StdCall, EntryPoint = "", PreserveSig = true, SetLastError = true)]
+  [DllImport("ole32.dll", ExactSpelling = false, CallingConvention = CallingConvention.StdCall, PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
   public unsafe static extern int CoCreateInstance(_GUID* p0, IUnknown* p1, uint p2, _GUID* p3, void** p4);
 
-  [DllImport("", ExactSpelling = false, CallingConvention = CallingConvention.StdCall, EntryPoint = "", PreserveSig = true, SetLastError = true)]
+  [DllImport("shlwapi.dll", ExactSpelling = false, CallingConvention = CallingConvention.StdCall, PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
   public unsafe static extern int IUnknown_SetSite(IUnknown* p0, IUnknown* p1);
 
-  [DllImport("", ExactSpelling = false, CallingConvention = CallingConvention.Cdecl, EntryPoint = "", PreserveSig = true, SetLastError = true)]
+  [DllImport("msvcrt.dll", ExactSpelling = false, CallingConvention = CallingConvention.Cdecl, PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
   public unsafe static extern int memcmp(void* p0, void* p1, uint p2);
 
-  [DllImport("", ExactSpelling = false, CallingConvention = CallingConvention.Cdecl, EntryPoint = "", PreserveSig = true, SetLastError = true)]
+  [DllImport("msvcrt.dll", ExactSpelling = false, CallingConvention = CallingConvention.Cdecl, PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
   public unsafe static extern uint wcslen(char* p0);
 
-  [DllImport("", ExactSpelling = false, CallingConvention = CallingConvention.Cdecl, EntryPoint = "", PreserveSig = true, SetLastError = true)]
+  [DllImport("msvcrt.dll", ExactSpelling = false, CallingConvention = CallingConvention.Cdecl, PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
   public unsafe static extern void* memset(void* p0, int p1, uint p2);
 
-  [DllImport("", ExactSpelling = false, CallingConvention = CallingConvention.Cdecl, EntryPoint = "", PreserveSig = true, SetLastError = true)]
+  [DllImport("msvcrt.dll", ExactSpelling = false, CallingConvention = CallingConvention.Cdecl, PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
   public unsafe static extern uint wcsnlen(char* p0, uint p1);
 
-  [DllImport("", ExactSpelling = false, CallingConvention = CallingConvention.Cdecl, EntryPoint = "", PreserveSig = true, SetLastError = true)]
+  [DllImport("msvcrt.dll", ExactSpelling = false, CallingConvention = CallingConvention.Cdecl, PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
   public unsafe static extern int memcpy_s(void* p0, uint p1, void* p2, uint p3);
 
-  [DllImport("", ExactSpelling = false, CallingConvention = CallingConvention.ThisCall, EntryPoint = "", PreserveSig = true, SetLastError = true)]
+  [DllImport("msvcp90.dll", ExactSpelling = false, CallingConvention = CallingConvention.ThisCall, EntryPoint = "??0?$basic_string@_WU?$char_traits@_W@std@@V?$allocator@_W@2@@std@@QAE@ABV01@@Z", PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
   public unsafe static extern std.StdString* ConstructWideString(std.StdString* p0, std.StdString* p1);
 
-  [DllImport("", ExactSpelling = false, CallingConvention = CallingConvention.Cdecl, EntryPoint = "", PreserveSig = true, SetLastError = true)]
-  [MethodImpl(MethodImplOptions.Unmanaged)]
-  [SuppressUnmanagedCodeSecurity]
   [return: MarshalAs(UnmanagedType.U1)]
-  public unsafe static extern bool WideStringLess(std.StdString* p0, std.StdString* p1);
+  internal unsafe static bool WideStringLess(std.StdString* p0, std.StdString* p1)
+  {
+    return string.CompareOrdinal(new string(WideStringCStr(p0)), new string(WideStringCStr(p1))) < 0;
+  }
 
-  [DllImport("", ExactSpelling = false, CallingConvention = CallingConvention.Cdecl, EntryPoint = "", PreserveSig = true, SetLastError = true)]
+  [DllImport("msvcrt.dll", ExactSpelling = false, CallingConvention = CallingConvention.Cdecl, PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
   public unsafe static extern int _wcslwr_s(char* p0, uint p1);
 
-  [DllImport("", ExactSpelling = false, CallingConvention = CallingConvention.Cdecl, EntryPoint = "", PreserveSig = true, SetLastError = true)]
+  [DllImport("msvcrt.dll", ExactSpelling = false, CallingConvention = CallingConvention.Cdecl, PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
   public unsafe static extern int wcscpy_s(char* p0, uint p1, char* p2);
 
-  [DllImport("", ExactSpelling = false, CallingConvention = CallingConvention.Cdecl, EntryPoint = "", PreserveSig = true, SetLastError = true)]
+  [DllImport("msvcrt.dll", ExactSpelling = false, CallingConvention = CallingConvention.Cdecl, PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
   public unsafe static extern int _wsplitpath_s(char* p0, char* p1, uint p2, char* p3, uint p4, char* p5, uint p6, char* p7, uint p8);
 
-  [DllImport("", ExactSpelling = false, CallingConvention = CallingConvention.Cdecl, EntryPoint = "", PreserveSig = true, SetLastError = true)]
-  [MethodImpl(MethodImplOptions.Unmanaged)]
-  [SuppressUnmanagedCodeSecurity]
-  public unsafe static extern std.StdString* ConcatWideString(std.StdString* p0, char* p1, std.StdString* p2);
+  internal unsafe static std.StdString* ConcatWideString(std.StdString* p0, char* p1, std.StdString* p2)
+  {
+    fixed (char* text = new string(p1) + new string(WideStringCStr(p2)))
+    {
+      return ConstructWideString(p0, text);
+    }
+  }
 
-  [DllImport("", ExactSpelling = false, CallingConvention = CallingConvention.StdCall, EntryPoint = "", PreserveSig = true, SetLastError = true)]
+  [DllImport("kernel32.dll", ExactSpelling = false, CallingConvention = CallingConvention.StdCall, PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
   public unsafe static extern int lstrlenW(char* p0);
 
-  [DllImport("", ExactSpelling = false, CallingConvention = CallingConvention.Cdecl, EntryPoint = "", PreserveSig = true, SetLastError = true)]
+  [DllImport("msvcrt.dll", ExactSpelling = false, CallingConvention = CallingConvention.Cdecl, EntryPoint = "wcschr", PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
   public unsafe static extern char* FindWideCharNative(char* p0, [MarshalAs(UnmanagedType.U2)] char p1);
 
-  [DllImport("", ExactSpelling = false, CallingConvention = CallingConvention.StdCall, EntryPoint = "", PreserveSig = true, SetLastError = true)]
+  [DllImport("shell32.dll", ExactSpelling = false, CallingConvention = CallingConvention.StdCall, PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
   public unsafe static extern _ITEMIDLIST* ILFindLastID(_ITEMIDLIST* p0);
 
-  [DllImport("", ExactSpelling = false, CallingConvention = CallingConvention.StdCall, EntryPoint = "", PreserveSig = true, SetLastError = true)]
+  [DllImport("shell32.dll", ExactSpelling = false, CallingConvention = CallingConvention.StdCall, PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
   public unsafe static extern int SHILCreateFromPath(char* p0, _ITEMIDLIST** p1, uint* p2);
@@ -1954,8 +2019,8 @@ internal unsafe partial class Module1
   {
     StoreShellView((CFileSelectOpetion*)((byte*)e - 8), psv);
     int result;
-    // Returns S_OK when the view settings were applied. It returns S_FALSE when ApplyViewSettings
-    // reports nonzero; the callers take nonzero to mean failure.
+    // Returns S_OK when the view settings were applied (ApplyViewSettings reports nonzero), and
+    // S_FALSE when they were not.
     if (ApplyViewSettings((CFileSelectOpetion*)((byte*)e - 8)) != 0)
     {
       result = 0;
@@ -3453,5 +3518,1271 @@ internal unsafe partial class Module1
   internal static unsafe bool IsSameShellFolder2(ATL.ShellFolder2PtrBase* e, IShellFolder2* pT)
   {
     return *(IShellFolder2**)e == pT;
+  }
+
+  /// <summary>
+  /// This module carries no native image: there are no native vtables to fix up and no native CRT
+  /// to start, so startup never waits for either.
+  /// </summary>
+  [return: MarshalAs(UnmanagedType.U1)]
+  internal static bool IsVtableSetupRequired()
+  {
+    return false;
+  }
+
+  [return: MarshalAs(UnmanagedType.U1)]
+  internal static bool IsNativeSetupRequired()
+  {
+    return false;
+  }
+
+  /// <summary>
+  /// The default domain keeps the process exit list.
+  /// </summary>
+  internal static void InitializeDefaultAppDomain()
+  {
+    _initatexit_m();
+  }
+
+  /// <summary>
+  /// Sets up this domain's exit list and asks to be told when the domain unloads.
+  /// </summary>
+  internal static unsafe void RunModuleInitializers(CrtImplementationDetails.LanguageSupport* e)
+  {
+    _initatexit_app_domain();
+    RegisterModuleUninitializer(new EventHandler(OnAppDomainUnload));
+    exitRegistered = 1;
+    nativeModuleLoaded = true;
+  }
+
+  /// <summary>
+  /// Adds a routine to this domain's exit list. Returns 0, or -1 when the list is missing or full.
+  /// </summary>
+  internal static unsafe int _atexit_m_appdomain(delegate*<void> pf)
+  {
+    if (__onexitbegin_app_domain == null)
+    {
+      return -1;
+    }
+    delegate*<void>* begin = (delegate*<void>*)_decode_pointer(__onexitbegin_app_domain);
+    delegate*<void>* end = (delegate*<void>*)_decode_pointer(__onexitend_app_domain);
+    if (end - begin >= __exit_list_size_app_domain)
+    {
+      return -1;
+    }
+    *end = pf;
+    __onexitend_app_domain = (delegate*<void>*)_encode_pointer(end + 1);
+    return 0;
+  }
+
+  internal static unsafe void _app_exit_callback()
+  {
+    RunExitList(ref __onexitbegin_app_domain, ref __onexitend_app_domain);
+  }
+
+  internal static unsafe void _exit_callback()
+  {
+    RunExitList(ref onExitBegin, ref onExitEnd);
+  }
+
+  /// <summary>
+  /// Runs the routines of an exit list, the last added first, then frees the list, so a second
+  /// call finds nothing to run.
+  /// </summary>
+  internal static unsafe void RunExitList(ref delegate*<void>* encodedBegin, ref delegate*<void>* encodedEnd)
+  {
+    if (encodedBegin == null)
+    {
+      return;
+    }
+    delegate*<void>* begin = (delegate*<void>*)_decode_pointer(encodedBegin);
+    delegate*<void>* end = (delegate*<void>*)_decode_pointer(encodedEnd);
+    encodedBegin = null;
+    encodedEnd = null;
+    while (end > begin)
+    {
+      end--;
+      if (*end != null)
+      {
+        (*end)();
+      }
+    }
+    Marshal.FreeHGlobal(new IntPtr(begin));
+  }
+
+  /// <summary>
+  /// The last domain is gone: the process exit routines run and the domain value is freed.
+  /// </summary>
+  internal static void CleanupModule()
+  {
+    _exit_callback();
+    FreeAppDomainValue();
+  }
+
+  internal static unsafe object GetAppDomainLockObject()
+  {
+    if (appDomainHandle == null)
+    {
+      return null;
+    }
+    return GCHandle.FromIntPtr(new IntPtr(appDomainHandle)).Target;
+  }
+
+  internal static unsafe void StoreAppDomainValue(object value)
+  {
+    appDomainHandle = GCHandle.ToIntPtr(GCHandle.Alloc(value)).ToPointer();
+  }
+
+  internal static unsafe void FreeAppDomainValue()
+  {
+    if (appDomainHandle != null)
+    {
+      GCHandle.FromIntPtr(new IntPtr(appDomainHandle)).Free();
+      appDomainHandle = null;
+    }
+  }
+
+  /// <summary>
+  /// A node owns its facet: the facet's scalar deleting destructor (vtable slot 0) frees it.
+  /// </summary>
+  internal static unsafe void DestroyFacetNode(std._Fac_node* e)
+  {
+    std.locale.facet* facet = *(std.locale.facet**)((byte*)e + 4);
+    if (facet != null)
+    {
+      ((delegate* unmanaged[Thiscall]<std.locale.facet*, uint, void*>)(*(void***)facet)[0])(facet, 1u);
+    }
+  }
+
+  /// <summary>
+  /// The container owns the _Aux_cont its iterators bind to; it is allocated with the container.
+  /// </summary>
+  internal static unsafe void InitOwnedAux(std._Container_base_aux* e)
+  {
+    std._Aux_cont* aux = AllocateAuxContainers((std.AuxContAllocator*)((byte*)e + 4), 1u);
+    SetAuxContainer(aux, e);
+    *(std._Aux_cont**)e = aux;
+  }
+
+  internal static unsafe void FreeOwnedAux(std._Container_base_aux* e)
+  {
+    FreeAuxContainer((std.AuxContAllocator*)((byte*)e + 4), *(std._Aux_cont**)e, 1u);
+    *(void**)e = null;
+  }
+
+  internal static unsafe std._Container_base_aux* GetIteratorContainer(std._Iterator_base_aux* e)
+  {
+    return GetAuxContainer(*(std._Aux_cont**)e);
+  }
+
+  internal static unsafe std._Aux_cont* AllocateAuxConts(uint _Count, std._Aux_cont* unused)
+  {
+    return (std._Aux_cont*)@new(_Count * (uint)sizeof(void*));
+  }
+
+  internal static unsafe IntPtrRoot* AllocateIntPtrRoots(uint _Count, IntPtrRoot* unused)
+  {
+    return (IntPtrRoot*)@new(_Count * 4u);
+  }
+
+  internal static unsafe TreeNode* AllocateTreeNodes(uint _Count, TreeNode* unused)
+  {
+    return (TreeNode*)@new(_Count * (uint)sizeof(TreeNode));
+  }
+
+  /// <summary>
+  /// An empty vector: its _Aux_cont and no storage.
+  /// </summary>
+  internal static unsafe std.NativeVector* InitVector(std.NativeVector* e)
+  {
+    InitOwnedAux((std._Container_base_aux*)e);
+    ReserveVectorCapacity(e, 0u);
+    return e;
+  }
+
+  internal static unsafe void DestroyVector(std.NativeVector* e)
+  {
+    ClearVector(e);
+    DisposeVectorStorage((std.VectorStorage*)e);
+  }
+
+  internal static unsafe void DisposeVectorStorageBase(std.VectorStorageBase* e)
+  {
+    FreeOwnedAux((std._Container_base_aux*)e);
+  }
+
+  internal static void ThrowVectorTooLong()
+  {
+    throw new InvalidOperationException("vector<T> too long");
+  }
+
+  internal static unsafe void DestroyRange(IntPtrRoot* _First, IntPtrRoot* _Last, std.NativeSwapHelper* _Al)
+  {
+    DestroyRange(_First, _Last, _Al, GetPointerCategory(&_First, &_Last));
+  }
+
+  /// <summary>
+  /// Copies the range into storage that holds no elements yet; returns the end of the copy.
+  /// </summary>
+  internal static unsafe IntPtrRoot* UninitializedCopy(IntPtrRoot* _First, IntPtrRoot* _Last, IntPtrRoot* _Dest, std.NativeSwapHelper* _Al)
+  {
+    for (; _First != _Last; _Dest = (IntPtrRoot*)((byte*)_Dest + 4), _First = (IntPtrRoot*)((byte*)_First + 4))
+    {
+      ConstructElement(_Al, _Dest, _First);
+    }
+    return _Dest;
+  }
+
+  internal static unsafe IntPtrRoot* UninitializedCopyRange(IntPtrRoot* _First, IntPtrRoot* _Last, IntPtrRoot* _Dest, std.NativeSwapHelper* _Al)
+  {
+    return UninitializedCopy(_First, _Last, _Dest, _Al);
+  }
+
+  internal static unsafe void UninitializedFill(IntPtrRoot* _First, uint _Count, IntPtrRoot* _Val, std.NativeSwapHelper* _Al)
+  {
+    for (; _Count != 0u; _Count--, _First = (IntPtrRoot*)((byte*)_First + 4))
+    {
+      ConstructElement(_Al, _First, _Val);
+    }
+  }
+
+  /// <summary>
+  /// Placement copy: the new root holds its own handle to the source's value.
+  /// </summary>
+  internal static unsafe void ConstructIntPtrRoot(IntPtrRoot* _Ptr, IntPtrRoot* _Val)
+  {
+    if (_Ptr != null)
+    {
+      CopyIntPtrRoot(_Ptr, _Val);
+    }
+  }
+
+  internal static unsafe void InitStringSet(std.StringSet* e)
+  {
+    InitOwnedAux((std._Container_base_aux*)e);
+    InitMap((std.StringTree*)e);
+  }
+
+  internal static unsafe void DisposeStringTree(std.StringTree* e)
+  {
+    ClearMap(e);
+    FreeTreeNode((std.TreeNodeAllocator*)((byte*)e + 12), *(TreeNode**)((byte*)e + 24), 1u);
+    DisposeTreeBase((std.TreeValue*)e);
+  }
+
+  internal static unsafe void DisposeTreeContainerBase(std.TreeContainerBase* e)
+  {
+    FreeOwnedAux((std._Container_base_aux*)e);
+  }
+
+  /// <summary>
+  /// The head node: links cleared, coloured black (the colour byte is the one GetNodeValueAddress
+  /// gives), not yet marked nil; InitMap does the rest.
+  /// </summary>
+  internal static unsafe TreeNode* BuyHeadNode(std.StringTree* e)
+  {
+    TreeNode* node = AllocateNodes((std.TreeNodeAllocator*)((byte*)e + 12), 1u);
+    *GetNodeLeft(node) = null;
+    *GetNodeParent(node) = null;
+    *GetNodeRight(node) = null;
+    *GetNodeValueAddress(node) = 1;
+    *GetNodeIsNil(node) = 0;
+    return node;
+  }
+
+  /// <summary>
+  /// Inserts a copy of the key unless the set holds it, then restores the red-black balance.
+  /// RotateRight turns left and RotateLeft turns right, as their comments say.
+  /// </summary>
+  internal static unsafe void InsertSetKey(std.StringSet* set, std.StdString* key)
+  {
+    std.StringTree* e = (std.StringTree*)set;
+    std.StringLess* less = (std.StringLess*)((byte*)e + 8);
+    TreeNode* head = *(TreeNode**)((byte*)e + 24);
+    TreeNode* parent = head;
+    TreeNode* node = *GetRootLink(e);
+    bool addLeft = true;
+    while (*GetNodeIsNil(node) == 0)
+    {
+      parent = node;
+      if (CompareKeys(less, key, GetNodeKey(node)))
+      {
+        addLeft = true;
+        node = *GetNodeLeft(node);
+      }
+      else if (CompareKeys(less, GetNodeKey(node), key))
+      {
+        addLeft = false;
+        node = *GetNodeRight(node);
+      }
+      else
+      {
+        return;
+      }
+    }
+
+    node = AllocateNodes((std.TreeNodeAllocator*)((byte*)e + 12), 1u);
+    *GetNodeLeft(node) = head;
+    *GetNodeRight(node) = head;
+    *GetNodeParent(node) = parent;
+    ConstructWideString(GetNodeValue(node), key);
+    *GetNodeValueAddress(node) = 0;
+    *GetNodeIsNil(node) = 0;
+    *(int*)((byte*)e + 28) += 1;
+    if (parent == head)
+    {
+      *GetRootLink(e) = node;
+      *GetHeadLink(e) = node;
+      *GetTailLink(e) = node;
+    }
+    else if (addLeft)
+    {
+      *GetNodeLeft(parent) = node;
+      if (parent == *GetHeadLink(e))
+      {
+        *GetHeadLink(e) = node;
+      }
+    }
+    else
+    {
+      *GetNodeRight(parent) = node;
+      if (parent == *GetTailLink(e))
+      {
+        *GetTailLink(e) = node;
+      }
+    }
+
+    // A red node under a red parent is repaired upwards; the black head ends the walk.
+    while (*GetNodeValueAddress(*GetNodeParent(node)) == 0)
+    {
+      parent = *GetNodeParent(node);
+      TreeNode* grandparent = *GetNodeParent(parent);
+      if (parent == *GetNodeLeft(grandparent))
+      {
+        TreeNode* uncle = *GetNodeRight(grandparent);
+        if (*GetNodeValueAddress(uncle) == 0)
+        {
+          *GetNodeValueAddress(parent) = 1;
+          *GetNodeValueAddress(uncle) = 1;
+          *GetNodeValueAddress(grandparent) = 0;
+          node = grandparent;
+          continue;
+        }
+        if (node == *GetNodeRight(parent))
+        {
+          node = parent;
+          RotateRight(e, node);
+        }
+        *GetNodeValueAddress(*GetNodeParent(node)) = 1;
+        *GetNodeValueAddress(*GetNodeParent(*GetNodeParent(node))) = 0;
+        RotateLeft(e, *GetNodeParent(*GetNodeParent(node)));
+      }
+      else
+      {
+        TreeNode* uncle = *GetNodeLeft(grandparent);
+        if (*GetNodeValueAddress(uncle) == 0)
+        {
+          *GetNodeValueAddress(parent) = 1;
+          *GetNodeValueAddress(uncle) = 1;
+          *GetNodeValueAddress(grandparent) = 0;
+          node = grandparent;
+          continue;
+        }
+        if (node == *GetNodeLeft(parent))
+        {
+          node = parent;
+          RotateLeft(e, node);
+        }
+        *GetNodeValueAddress(*GetNodeParent(node)) = 1;
+        *GetNodeValueAddress(*GetNodeParent(*GetNodeParent(node))) = 0;
+        RotateRight(e, *GetNodeParent(*GetNodeParent(node)));
+      }
+    }
+    *GetNodeValueAddress(*GetRootLink(e)) = 1;
+  }
+
+  /// <summary>
+  /// Whether the set holds the key: the first node not less than it must not be greater either.
+  /// </summary>
+  [return: MarshalAs(UnmanagedType.U1)]
+  internal static unsafe bool ContainsSetKey(std.StringSet* set, string key)
+  {
+    std.StringTree* e = (std.StringTree*)set;
+    fixed (char* text = key)
+    {
+      std.StdString value;
+      ConstructWideString(&value, text);
+      TreeNode* node = FindLowerBoundNode(e, &value);
+      bool found = *GetNodeIsNil(node) == 0 && !CompareKeys((std.StringLess*)((byte*)e + 8), &value, GetNodeKey(node));
+      DestroyWideString(&value);
+      return found;
+    }
+  }
+
+  /// <summary>
+  /// CComPtr assignment: the new pointer is referenced before the old one is released, so
+  /// assigning a pointer to itself keeps it alive.
+  /// </summary>
+  internal static unsafe IUnknown* AssignComPointer(IUnknown** pp, IUnknown* lp)
+  {
+    if (lp != null)
+    {
+      IUnknown.AddRef(lp);
+    }
+    if (*pp != null)
+    {
+      IUnknown.Release(*pp);
+    }
+    *pp = lp;
+    return lp;
+  }
+
+  /// <summary>
+  /// Releases the held pointer and leaves the smart pointer empty.
+  /// </summary>
+  internal static unsafe void ReleaseComPointer(IUnknown** pp)
+  {
+    IUnknown* p = *pp;
+    if (p != null)
+    {
+      *pp = null;
+      IUnknown.Release(p);
+    }
+  }
+
+  internal static unsafe ATL.ComPtrBase* InitComPtrBase(ATL.ComPtrBase* e, IUnknown* lp)
+  {
+    *(IUnknown**)e = lp;
+    if (lp != null)
+    {
+      IUnknown.AddRef(lp);
+    }
+    return e;
+  }
+
+  internal static unsafe ATL.UnknownPtrBase* InitUnknownPtrBase(ATL.UnknownPtrBase* e, IUnknown* lp)
+  {
+    InitComPtrBase((ATL.ComPtrBase*)e, lp);
+    return e;
+  }
+
+  internal static unsafe void ReleaseUnknownPtrBase(ATL.UnknownPtrBase* e) { ReleaseComPointer((IUnknown**)e); }
+
+  internal static unsafe void ReleaseExplorerBrowserPtr(ATL.ExplorerBrowserPtrBase* e) { ReleaseComPointer((IUnknown**)e); }
+
+  internal static unsafe void ReleaseNameSpaceTreePtr(ATL.NameSpaceTreePtrBase* e) { ReleaseComPointer((IUnknown**)e); }
+
+  internal static unsafe void ReleaseShellItemPtr(ATL.ShellItemPtrBase* e) { ReleaseComPointer((IUnknown**)e); }
+
+  internal static unsafe void ReleaseShellItemArrayPtr(ATL.ShellItemArrayPtrBase* e) { ReleaseComPointer((IUnknown**)e); }
+
+  internal static unsafe void ReleaseFolderViewPtr(ATL.FolderViewPtrBase* e) { ReleaseComPointer((IUnknown**)e); }
+
+  internal static unsafe void ReleaseShellFolderPtr(ATL.ShellFolderPtrBase* e) { ReleaseComPointer((IUnknown**)e); }
+
+  internal static unsafe void ReleaseShellFolder2Ptr(ATL.ShellFolder2PtrBase* e) { ReleaseComPointer((IUnknown**)e); }
+
+  internal static unsafe void ReleaseShellViewPtr(ATL.ShellViewPtrBase* e) { ReleaseComPointer((IUnknown**)e); }
+
+  internal static unsafe void ReleaseImageFactoryPtr(ATL.ImageFactoryPtrBase* e) { ReleaseComPointer((IUnknown**)e); }
+
+  internal static unsafe void ReleaseKnownFolderPtr(ATL.KnownFolderPtrBase* e) { ReleaseComPointer((IUnknown**)e); }
+
+  internal static unsafe void ReleaseMallocPtr(ATL.MallocPtrBase* e) { ReleaseComPointer((IUnknown**)e); }
+
+  internal static unsafe void ReleasePersistFilePtr(ATL.PersistFilePtrBase* e) { ReleaseComPointer((IUnknown**)e); }
+
+  internal static unsafe void ReleaseAuxComPtr(ATL.AuxComPtrBase* e) { ReleaseComPointer((IUnknown**)e); }
+
+  internal static unsafe void ReleaseSecondaryComPtr(ATL.SecondaryComPtrBase* e) { ReleaseComPointer((IUnknown**)e); }
+
+  internal static void ThrowAtlHResult(int hr)
+  {
+    Marshal.ThrowExceptionForHR(hr);
+  }
+
+  [DllImport("user32.dll", ExactSpelling = false, CallingConvention = CallingConvention.StdCall, PreserveSig = true, SetLastError = true)]
+  [MethodImpl(MethodImplOptions.Unmanaged)]
+  [SuppressUnmanagedCodeSecurity]
+  public unsafe static extern int DestroyIcon(HICON__* p0);
+
+  internal unsafe delegate int WindowProc(HWND__* hWnd, uint message, uint wParam, int lParam);
+
+  /// <summary>
+  /// The window procedure of the host windows, kept alive while the classes are registered.
+  /// </summary>
+  private static WindowProc s_windowProc;
+
+  /// <summary>
+  /// Creates the host window filling the WPF parent; the tree and the list get window classes of
+  /// their own. Returns 0, or 1 when no window could be made.
+  /// </summary>
+  internal static unsafe int CreateChildWindow(CCreateWindow* e, HWND__* hParent)
+  {
+    if (s_windowProc == null)
+    {
+      s_windowProc = new WindowProc(HandleWindowMessage);
+    }
+    HINSTANCE__* instance = GetModuleHandleW(null);
+    fixed (char* className = *(bool*)((byte*)e + 8) ? "LanletecFileTree" : "LanletecFileList")
+    {
+      tagWNDCLASSW windowClass = default(tagWNDCLASSW);
+      windowClass.lpfnWndProc = Marshal.GetFunctionPointerForDelegate(s_windowProc).ToPointer();
+      windowClass.hInstance = instance;
+      windowClass.hCursor = LoadCursorW(null, (char*)32512);
+      windowClass.hbrBackground = GetStockObject(0);
+      windowClass.lpszClassName = className;
+      // A class an earlier control registered stays registered; the window is made either way.
+      RegisterClassW(&windowClass);
+
+      tagRECT rc;
+      GetClientRect(hParent, &rc);
+      // WS_CHILD | WS_VISIBLE | WS_CLIPSIBLINGS | WS_CLIPCHILDREN
+      HWND__* hWnd = CreateWindowExW(0u, className, null, 0x56000000u, 0, 0, rc.right - rc.left, rc.bottom - rc.top, hParent, null, instance, null);
+      *(HWND__**)e = hWnd;
+      *(HWND__**)((byte*)e + 4) = hParent;
+      return hWnd != null ? 0 : 1;
+    }
+  }
+
+  internal static unsafe char* GetStringBuffer(std.StdString* e)
+  {
+    return WideStringCStr(e);
+  }
+
+  #region CFileSelectOpetion: the COM object behind the file list and the folder tree
+
+  internal unsafe delegate int ComQueryInterface(void* self, _GUID* riid, void** ppv);
+  internal unsafe delegate uint ComRefCount(void* self);
+  internal unsafe delegate int ComQueryService(void* self, _GUID* guidService, _GUID* riid, void** ppv);
+  internal unsafe delegate int ComItemEvent(void* self, void* item);
+  internal unsafe delegate int ComItemFlagEvent(void* self, void* item, uint flag);
+  internal unsafe delegate int ComItemPairEvent(void* self, void* item, void* other);
+  internal unsafe delegate int ComItemStateEvent(void* self, void* item, uint mask, uint state);
+  internal unsafe delegate int ComKeyboardEvent(void* self, uint uMsg, uint wParam, int lParam);
+  internal unsafe delegate int ComToolTipEvent(void* self, void* item, char* pszTip, int cchTip);
+  internal unsafe delegate int ComItemRootEvent(void* self, void* item, int fIsRoot);
+  internal unsafe delegate int ComContextMenuEvent(void* self, void* item, _GUID* riid, void** ppv);
+  internal unsafe delegate int ComAfterContextMenuEvent(void* self, void* item, void* menu, _GUID* riid, void** ppv);
+  internal unsafe delegate int ComIconIndexEvent(void* self, void* item, int* piDefaultIcon, int* piOpenIcon);
+
+  /// <summary>
+  /// The entry points of the four interfaces, kept alive for as long as their vtables exist.
+  /// </summary>
+  private static Delegate[] s_fileSelectThunks;
+
+  /// <summary>
+  /// The four vtables in one block: IServiceProvider from 0, INameSpaceTreeControlEvents from 4,
+  /// ICommDlgBrowser from 25, IExplorerBrowserEvents from 31.
+  /// </summary>
+  private static unsafe void** s_fileSelectVtables;
+
+  private static unsafe QITAB* s_fileSelectInterfaces;
+
+  private static unsafe ComQueryInterface QueryInterfaceAt(int offset)
+  {
+    return (self, riid, ppv) => QueryInterfaceFileSelect((CFileSelectOpetion*)((byte*)self - offset), riid, ppv);
+  }
+
+  private static unsafe ComRefCount AddRefAt(int offset)
+  {
+    return self => AddRefFileSelect((CFileSelectOpetion*)((byte*)self - offset));
+  }
+
+  private static unsafe ComRefCount ReleaseAt(int offset)
+  {
+    return self => ReleaseFileSelect((CFileSelectOpetion*)((byte*)self - offset));
+  }
+
+  /// <summary>
+  /// Builds the vtables and the QISearch table once. Each event goes to the Module1 callback of
+  /// the same name, which is given the interface pointer it was called on; OnViewWindowCreated
+  /// takes the object 8 bytes before its argument, so IExplorerBrowserEvents (at +12) hands it
+  /// the address at +8.
+  /// </summary>
+  internal static unsafe void InitFileSelectVtables()
+  {
+    if (s_fileSelectVtables != null)
+    {
+      return;
+    }
+    Delegate[] thunks = new Delegate[]
+    {
+      // IServiceProvider at +0: the browser asks its site for the ICommDlgBrowser.
+      QueryInterfaceAt(0),
+      AddRefAt(0),
+      ReleaseAt(0),
+      new ComQueryService((self, guidService, riid, ppv) => QueryInterfaceFileSelect((CFileSelectOpetion*)self, riid, ppv)),
+      // INameSpaceTreeControlEvents at +4.
+      QueryInterfaceAt(4),
+      AddRefAt(4),
+      ReleaseAt(4),
+      new ComItemStateEvent((self, psi, hitTest, clickType) => OnSelectionChanged((CFileSelectOpetion*)self, (IShellItem*)psi, hitTest, clickType)),
+      new ComItemEvent((self, psi) => OnPropertyItemCommit((CFileSelectOpetion*)self, (IShellItem*)psi)),
+      new ComItemStateEvent((self, psi, mask, state) => OnItemStateChanging((CFileSelectOpetion*)self, (IShellItem*)psi, mask, state)),
+      new ComItemStateEvent((self, psi, mask, state) => OnItemStateChanged((CFileSelectOpetion*)self, (IShellItem*)psi, mask, state)),
+      // OnSelectionChanged(IShellItemArray*): the click above already reports the selection.
+      new ComItemEvent((self, psia) => -2147467263),
+      new ComKeyboardEvent((self, uMsg, wParam, lParam) => HandleKeyboardMessage((CFileSelectOpetion*)self, uMsg, wParam, lParam)),
+      new ComItemEvent((self, psi) => OnBeforeExpand((CFileSelectOpetion*)self, (IShellItem*)psi)),
+      new ComItemEvent((self, psi) => OnAfterExpand((CFileSelectOpetion*)self, (IShellItem*)psi)),
+      new ComItemEvent((self, psi) => OnBeginLabelEdit((CFileSelectOpetion*)self, (IShellItem*)psi)),
+      new ComItemEvent((self, psi) => OnEndLabelEdit((CFileSelectOpetion*)self, (IShellItem*)psi)),
+      new ComToolTipEvent((self, psi, pszTip, cchTip) => OnGetToolTip((CFileSelectOpetion*)self, (IShellItem*)psi, pszTip, cchTip)),
+      new ComItemEvent((self, psi) => OnBeforeItemDelete((CFileSelectOpetion*)self, (IShellItem*)psi)),
+      new ComItemRootEvent((self, psi, fIsRoot) => OnItemAdded((CFileSelectOpetion*)self, (IShellItem*)psi, fIsRoot)),
+      new ComItemRootEvent((self, psi, fIsRoot) => OnItemDeleted((CFileSelectOpetion*)self, (IShellItem*)psi, fIsRoot)),
+      new ComContextMenuEvent((self, psi, riid, ppv) => OnBeforeContextMenu((CFileSelectOpetion*)self, (IShellItem*)psi, riid, ppv)),
+      new ComAfterContextMenuEvent((self, psi, pcmIn, riid, ppv) => OnAfterContextMenu((CFileSelectOpetion*)self, (IShellItem*)psi, (IContextMenu*)pcmIn, riid, ppv)),
+      new ComItemEvent((self, psi) => OnBeforeStateImageChange((CFileSelectOpetion*)self, (IShellItem*)psi)),
+      new ComIconIndexEvent((self, psi, piDefaultIcon, piOpenIcon) => OnGetDefaultIconIndex((CFileSelectOpetion*)self, (IShellItem*)psi, piDefaultIcon, piOpenIcon)),
+      // ICommDlgBrowser at +8.
+      QueryInterfaceAt(8),
+      AddRefAt(8),
+      ReleaseAt(8),
+      new ComItemEvent((self, psv) => OnViewDefaultCommand((CFileSelectOpetion*)self, (IShellView*)psv)),
+      new ComItemFlagEvent((self, psv, uChange) => OnViewStateChanged((CFileSelectOpetion*)self, (IShellView*)psv, uChange)),
+      new ComItemPairEvent((self, psv, pidl) => IncludeViewObject((CFileSelectOpetion*)self, (IShellView*)psv, (_ITEMIDLIST*)pidl)),
+      // IExplorerBrowserEvents at +12: navigation always goes ahead.
+      QueryInterfaceAt(12),
+      AddRefAt(12),
+      ReleaseAt(12),
+      new ComItemEvent((self, pidlFolder) => 0),
+      new ComItemEvent((self, psv) => OnViewWindowCreated((CFileSelectOpetion*)((byte*)self - 4), (IShellView*)psv)),
+      new ComItemEvent((self, pidlFolder) => 0),
+      new ComItemEvent((self, pidlFolder) => 0),
+    };
+    void** vtables = (void**)Marshal.AllocHGlobal(thunks.Length * sizeof(void*)).ToPointer();
+    for (int i = 0; i < thunks.Length; i++)
+    {
+      vtables[i] = Marshal.GetFunctionPointerForDelegate(thunks[i]).ToPointer();
+    }
+
+    Guid[] iids = { IServiceProvider.IID, INameSpaceTreeControlEvents.IID, ICommDlgBrowser.IID, IExplorerBrowserEvents.IID };
+    _GUID* guids = (_GUID*)Marshal.AllocHGlobal(iids.Length * sizeof(Guid)).ToPointer();
+    QITAB* table = (QITAB*)Marshal.AllocHGlobal((iids.Length + 1) * sizeof(QITAB)).ToPointer();
+    for (int i = 0; i < iids.Length; i++)
+    {
+      *(Guid*)((byte*)guids + i * sizeof(Guid)) = iids[i];
+      table[i].piid = (_GUID*)((byte*)guids + i * sizeof(Guid));
+      table[i].dwOffset = i * 4;
+    }
+    table[iids.Length].piid = null;
+    table[iids.Length].dwOffset = 0;
+
+    s_fileSelectThunks = thunks;
+    s_fileSelectInterfaces = table;
+    s_fileSelectVtables = vtables;
+  }
+
+  /// <summary>
+  /// A new object with one reference, the caller's, and nothing loaded yet.
+  /// </summary>
+  internal static unsafe CFileSelectOpetion* CreateFileSelectOpetion()
+  {
+    InitFileSelectVtables();
+    CFileSelectOpetion* e = (CFileSelectOpetion*)@new((uint)sizeof(CFileSelectOpetion));
+    *(void***)e = s_fileSelectVtables;
+    *(void***)((byte*)e + 4) = s_fileSelectVtables + 4;
+    *(void***)((byte*)e + 8) = s_fileSelectVtables + 25;
+    *(void***)((byte*)e + 12) = s_fileSelectVtables + 31;
+    *(int*)((byte*)e + 16) = 1;
+    InitExplorerBrowserPtr((ATL.ExplorerBrowserPtr*)((byte*)e + 20), 0);
+    InitNameSpaceTreePtr((ATL.NameSpaceTreePtr*)((byte*)e + 24), 0);
+    InitShellViewPtr((ATL.ShellViewPtr*)((byte*)e + 28), 0);
+    SetExplorerWindows(e, null, null);
+    AllocUpdateHandlerRoot((UpdateHandlerRoot*)((byte*)e + 40), null);
+    InitFileFilter((CFileFilter*)((byte*)e + 44));
+    InitFolderViewPtr((ATL.FolderViewPtr*)((byte*)e + 80), 0);
+    *(uint*)((byte*)e + 84) = 0u;
+    *(uint*)((byte*)e + 88) = 0u;
+    *(HICON__**)((byte*)e + 92) = null;
+    return e;
+  }
+
+  internal static unsafe int QueryInterfaceFileSelect(CFileSelectOpetion* e, _GUID* riid, void** ppv)
+  {
+    return QISearch(e, s_fileSelectInterfaces, riid, ppv);
+  }
+
+  /// <summary>
+  /// Drops one reference; the last one frees the object.
+  /// </summary>
+  internal static unsafe uint ReleaseFileSelect(CFileSelectOpetion* e)
+  {
+    uint count = (uint)InterlockedDecrement((int*)((byte*)e + 16));
+    if (count == 0u)
+    {
+      UnloadFileSelect(e);
+      DisposeFileFilter((CFileFilter*)((byte*)e + 44));
+      FreeUpdateHandlerRoot((UpdateHandlerRoot*)((byte*)e + 40));
+      SetTreeIcon(e, null);
+      delete(e);
+    }
+    return count;
+  }
+
+  /// <summary>
+  /// Starts the ExplorerBrowser in the list host and the NameSpaceTreeControl, rooted at the
+  /// desktop, in the tree host, then shows the initial folder. Returns an HRESULT.
+  /// </summary>
+  internal static unsafe int LoadFileSelect(CFileSelectOpetion* e, HWND__* hWndList, HWND__* hWndTree, char* initDirectory, char* fileFilter)
+  {
+    SetExplorerWindows(e, hWndList, hWndTree);
+    SetFileFilter(e, fileFilter);
+
+    Guid clsid = IExplorerBrowser.CLSID;
+    Guid iid = IExplorerBrowser.IID;
+    int hr = CoCreateInstance((_GUID*)&clsid, null, 1u, (_GUID*)&iid, (void**)GetExplorerBrowserAddress((ATL.ExplorerBrowserPtrBase*)((byte*)e + 20)));
+    if (hr < 0)
+    {
+      return hr;
+    }
+    IExplorerBrowser* browser = GetExplorerBrowser((ATL.ExplorerBrowserPtrBase*)((byte*)e + 20));
+    IUnknown_SetSite((IUnknown*)browser, (IUnknown*)e);
+    tagRECT rc;
+    GetClientRect(hWndList, &rc);
+    FOLDERSETTINGS settings;
+    settings.ViewMode = 4u;
+    settings.fFlags = 0u;
+    hr = IExplorerBrowser.Initialize(browser, hWndList, &rc, &settings);
+    if (hr >= 0)
+    {
+      hr = IExplorerBrowser.Advise(browser, (byte*)e + 12, (uint*)((byte*)e + 84));
+    }
+    if (hr < 0)
+    {
+      return hr;
+    }
+
+    clsid = INameSpaceTreeControl.CLSID;
+    iid = INameSpaceTreeControl.IID;
+    hr = CoCreateInstance((_GUID*)&clsid, null, 1u, (_GUID*)&iid, (void**)GetNameSpaceTreeAddress((ATL.NameSpaceTreePtrBase*)((byte*)e + 24)));
+    if (hr < 0)
+    {
+      return hr;
+    }
+    INameSpaceTreeControl* tree = GetNameSpaceTree((ATL.NameSpaceTreePtrBase*)((byte*)e + 24));
+    GetClientRect(hWndTree, &rc);
+    // NSTCS_HASEXPANDOS | NSTCS_HASLINES | NSTCS_SHOWSELECTIONALWAYS
+    hr = INameSpaceTreeControl.Initialize(tree, hWndTree, &rc, 0x83u);
+    if (hr >= 0)
+    {
+      hr = INameSpaceTreeControl.TreeAdvise(tree, (IUnknown*)((byte*)e + 4), (uint*)((byte*)e + 88));
+    }
+    if (hr < 0)
+    {
+      return hr;
+    }
+
+    // The desktop's ID list is the empty one.
+    ushort desktop = 0;
+    IShellItem* root;
+    iid = IShellItem.IID;
+    hr = SHCreateItemFromIDList((_ITEMIDLIST*)&desktop, (_GUID*)&iid, (void**)&root);
+    if (hr < 0)
+    {
+      return hr;
+    }
+    // SHCONTF_FOLDERS, NSTCRS_EXPANDED
+    hr = INameSpaceTreeControl.AppendRoot(tree, root, 0x20u, 0x2u, null);
+    IUnknown.Release((IUnknown*)root);
+    if (hr < 0)
+    {
+      return hr;
+    }
+    return ChangeFileSelectDirectory(e, initDirectory);
+  }
+
+  /// <summary>
+  /// Takes the shell controls down, which gives back the references they hold on this object.
+  /// </summary>
+  internal static unsafe void UnloadFileSelect(CFileSelectOpetion* e)
+  {
+    IExplorerBrowser* browser = GetExplorerBrowser((ATL.ExplorerBrowserPtrBase*)((byte*)e + 20));
+    if (browser != null)
+    {
+      IExplorerBrowser.Unadvise(browser, *(uint*)((byte*)e + 84));
+      IUnknown_SetSite((IUnknown*)browser, null);
+      IExplorerBrowser.Destroy(browser);
+    }
+    INameSpaceTreeControl* tree = GetNameSpaceTree((ATL.NameSpaceTreePtrBase*)((byte*)e + 24));
+    if (tree != null)
+    {
+      INameSpaceTreeControl.TreeUnadvise(tree, *(uint*)((byte*)e + 88));
+      INameSpaceTreeControl.RemoveAllRoots(tree);
+    }
+    DisposeFolderViewPtr((ATL.FolderViewPtr*)((byte*)e + 80));
+    DisposeShellViewPtr((ATL.ShellViewPtr*)((byte*)e + 28));
+    DisposeNameSpaceTreePtr((ATL.NameSpaceTreePtr*)((byte*)e + 24));
+    DisposeExplorerBrowserPtr((ATL.ExplorerBrowserPtr*)((byte*)e + 20));
+    SetExplorerWindows(e, null, null);
+  }
+
+  internal static unsafe int ChangeFileSelectDirectory(CFileSelectOpetion* e, char* path)
+  {
+    IShellItem* item = null;
+    Guid iid = IShellItem.IID;
+    return BrowseToNewItem(e, SHCreateItemFromParsingName(path, null, (_GUID*)&iid, (void**)&item), item);
+  }
+
+  internal static unsafe int ChangeFileSelectDirectory(CFileSelectOpetion* e, _ITEMIDLIST* pidl)
+  {
+    IShellItem* item = null;
+    Guid iid = IShellItem.IID;
+    return BrowseToNewItem(e, SHCreateItemFromIDList(pidl, (_GUID*)&iid, (void**)&item), item);
+  }
+
+  /// <summary>
+  /// Browses to an item just created with the given result, then releases it.
+  /// </summary>
+  internal static unsafe int BrowseToNewItem(CFileSelectOpetion* e, int hr, IShellItem* item)
+  {
+    if (hr >= 0)
+    {
+      hr = BrowseToShellItem(e, item);
+      IUnknown.Release((IUnknown*)item);
+    }
+    return hr;
+  }
+
+  /// <summary>
+  /// Shows the folder in the list and selects it in the tree. E_UNEXPECTED before the load.
+  /// </summary>
+  internal static unsafe int BrowseToShellItem(CFileSelectOpetion* e, IShellItem* item)
+  {
+    IExplorerBrowser* browser = GetExplorerBrowser((ATL.ExplorerBrowserPtrBase*)((byte*)e + 20));
+    if (browser == null)
+    {
+      return -2147418113;
+    }
+    int hr = IExplorerBrowser.BrowseToObject(browser, (IUnknown*)item, 0u);
+    INameSpaceTreeControl* tree = GetNameSpaceTree((ATL.NameSpaceTreePtrBase*)((byte*)e + 24));
+    if (hr >= 0 && tree != null)
+    {
+      INameSpaceTreeControl.EnsureItemVisible(tree, item);
+      INameSpaceTreeControl.SetItemState(tree, item, 1u, 1u);
+    }
+    return hr;
+  }
+
+  /// <summary>
+  /// The file-system path of an item, or its desktop parsing name when it has none; the caller
+  /// frees it with CoTaskMemFree.
+  /// </summary>
+  internal static unsafe int GetShellItemPath(IShellItem* item, char** path)
+  {
+    int hr = IShellItem.GetDisplayName(item, 0x80058000u, path);
+    if (hr < 0)
+    {
+      hr = IShellItem.GetDisplayName(item, 0x80028000u, path);
+    }
+    return hr;
+  }
+
+  /// <summary>
+  /// Keeps the icon given with the latest tree selection, destroying the one before it.
+  /// </summary>
+  internal static unsafe void SetTreeIcon(CFileSelectOpetion* e, HICON__* hIcon)
+  {
+    HICON__* previous = *(HICON__**)((byte*)e + 92);
+    if (previous != null)
+    {
+      DestroyIcon(previous);
+    }
+    *(HICON__**)((byte*)e + 92) = hIcon;
+  }
+
+  /// <summary>
+  /// A click on a tree folder: the list shows it and the managed side gets its path and small icon.
+  /// Returns S_FALSE, so the tree goes on to select the folder itself.
+  /// </summary>
+  internal static unsafe int SelectShellItem(CFileSelectOpetion* e, IShellItem* psi)
+  {
+    IExplorerBrowser* browser = GetExplorerBrowser((ATL.ExplorerBrowserPtrBase*)((byte*)e + 20));
+    if (browser != null)
+    {
+      IExplorerBrowser.BrowseToObject(browser, (IUnknown*)psi, 0u);
+    }
+    char* path;
+    if (GetShellItemPath(psi, &path) >= 0)
+    {
+      _SHFILEINFOW info = default(_SHFILEINFOW);
+      // SHGFI_ICON | SHGFI_SMALLICON
+      SHGetFileInfoW(path, 0u, &info, (uint)sizeof(_SHFILEINFOW), 0x101u);
+      SetTreeIcon(e, info.hIcon);
+      std.StdString text;
+      ConstructWideString(&text, path);
+      CoTaskMemFree(path);
+      try
+      {
+        GetUpdateHandler((UpdateHandlerRoot*)((byte*)e + 40)).OnChangeSelectedItemTree(&text, info.hIcon);
+      }
+      finally
+      {
+        DestroyWideString(&text);
+      }
+    }
+    return 1;
+  }
+
+  /// <summary>
+  /// Passes one entry of a selection batch to the managed side.
+  /// </summary>
+  internal static unsafe void NotifyListItem(IFileOpenManagerUpdate handler, char* item)
+  {
+    std.StdString text;
+    ConstructWideString(&text, item);
+    try
+    {
+      handler.OnChangeSelectedItemList(&text);
+    }
+    finally
+    {
+      DestroyWideString(&text);
+    }
+  }
+
+  /// <summary>
+  /// Reports the list's selection as one batch: "_Begin", each selected path, "_End".
+  /// </summary>
+  internal static unsafe void NotifySelectionChanged(CFileSelectOpetion* e)
+  {
+    IFileOpenManagerUpdate handler = GetUpdateHandler((UpdateHandlerRoot*)((byte*)e + 40));
+    IFolderView2* view = GetFolderView((ATL.FolderViewPtrBase*)((byte*)e + 80));
+    if (handler == null || view == null)
+    {
+      return;
+    }
+    fixed (char* begin = "_Begin")
+    {
+      NotifyListItem(handler, begin);
+    }
+    IShellItemArray* selection;
+    if (IFolderView2.GetSelection(view, 0, &selection) >= 0)
+    {
+      uint count = 0u;
+      IShellItemArray.GetCount(selection, &count);
+      for (uint i = 0u; i < count; i++)
+      {
+        IShellItem* item;
+        char* path;
+        if (IShellItemArray.GetItemAt(selection, i, &item) >= 0)
+        {
+          if (GetShellItemPath(item, &path) >= 0)
+          {
+            NotifyListItem(handler, path);
+            CoTaskMemFree(path);
+          }
+          IUnknown.Release((IUnknown*)item);
+        }
+      }
+      IUnknown.Release((IUnknown*)selection);
+    }
+    fixed (char* end = "_End")
+    {
+      NotifyListItem(handler, end);
+    }
+  }
+
+  /// <summary>
+  /// A double click in the list (ICommDlgBrowser at +8). A file is reported and not opened
+  /// (S_OK); a folder or stack is reported as a stack item and the browser opens it (S_FALSE).
+  /// </summary>
+  internal static unsafe int OnViewDefaultCommand(CFileSelectOpetion* e, IShellView* psv)
+  {
+    CFileSelectOpetion* self = (CFileSelectOpetion*)((byte*)e - 8);
+    IFileOpenManagerUpdate handler = GetUpdateHandler((UpdateHandlerRoot*)((byte*)self + 40));
+    IFolderView2* view = GetFolderView((ATL.FolderViewPtrBase*)((byte*)self + 80));
+    IShellItemArray* selection;
+    if (handler == null || view == null || IFolderView2.GetSelection(view, 0, &selection) < 0)
+    {
+      return 1;
+    }
+    int result = 1;
+    IShellItem* item;
+    if (IShellItemArray.GetItemAt(selection, 0u, &item) >= 0)
+    {
+      uint attributes = 0u;
+      char* path;
+      // SFGAO_FOLDER
+      IShellItem.GetAttributes(item, 0x20000000u, &attributes);
+      if (GetShellItemPath(item, &path) >= 0)
+      {
+        std.StdString text;
+        ConstructWideString(&text, path);
+        CoTaskMemFree(path);
+        try
+        {
+          if ((attributes & 0x20000000u) != 0u)
+          {
+            handler.OnDoubleClickStackItem(&text);
+          }
+          else
+          {
+            handler.OnDoubleClickItemList(&text);
+            result = 0;
+          }
+        }
+        finally
+        {
+          DestroyWideString(&text);
+        }
+      }
+      IUnknown.Release((IUnknown*)item);
+    }
+    IUnknown.Release((IUnknown*)selection);
+    return result;
+  }
+
+  /// <summary>
+  /// Whether the list shows an item (ICommDlgBrowser at +8): folders and items without a file
+  /// path always, files when the filter accepts them. S_OK shows it, S_FALSE hides it.
+  /// </summary>
+  internal static unsafe int IncludeViewObject(CFileSelectOpetion* e, IShellView* psv, _ITEMIDLIST* pidl)
+  {
+    CFileSelectOpetion* self = (CFileSelectOpetion*)((byte*)e - 8);
+    IFolderView2* view;
+    Guid iid = IFolderView2.IID;
+    if (IUnknown.QueryInterface((IUnknown*)psv, &iid, (void**)&view) < 0)
+    {
+      return 0;
+    }
+    int result = 0;
+    IShellFolder* folder;
+    iid = IShellFolder.IID;
+    if (IFolderView2.GetFolder(view, &iid, (void**)&folder) >= 0)
+    {
+      IShellItem* item;
+      char* path;
+      if (SHCreateShellItem(null, folder, pidl, &item) >= 0)
+      {
+        if (IShellItem.GetDisplayName(item, 0x80058000u, &path) >= 0)
+        {
+          std.StdString text;
+          ConstructWideString(&text, path);
+          CoTaskMemFree(path);
+          result = ValidatePath((CFileFilter*)((byte*)self + 44), &text) != 0 ? 0 : 1;
+          DestroyWideString(&text);
+        }
+        IUnknown.Release((IUnknown*)item);
+      }
+      IUnknown.Release((IUnknown*)folder);
+    }
+    IUnknown.Release((IUnknown*)view);
+    return result;
+  }
+
+  /// <summary>
+  /// Keeps the view the browser created and its IFolderView2.
+  /// </summary>
+  internal static unsafe void StoreShellView(CFileSelectOpetion* e, IShellView* psv)
+  {
+    AssignComPointer((IUnknown**)GetShellViewAddress((ATL.ShellViewPtrBase*)((byte*)e + 28)), (IUnknown*)psv);
+    IFolderView2* view;
+    Guid iid = IFolderView2.IID;
+    if (psv != null && IUnknown.QueryInterface((IUnknown*)psv, &iid, (void**)&view) >= 0)
+    {
+      AssignFolderViewPtr((ATL.FolderViewPtr*)((byte*)e + 80), view);
+      IUnknown.Release((IUnknown*)view);
+    }
+  }
+
+  /// <summary>
+  /// Shows the list in the details view. Nonzero when the view took it.
+  /// </summary>
+  internal static unsafe int ApplyViewSettings(CFileSelectOpetion* e)
+  {
+    IFolderView2* view = GetFolderView((ATL.FolderViewPtrBase*)((byte*)e + 80));
+    // FVM_DETAILS
+    return view != null && IFolderView2.SetCurrentViewMode(view, 4u) >= 0 ? 1 : 0;
+  }
+
+  /// <summary>
+  /// Enumerates the list again, so a new filter takes effect. Nothing to do before a view exists.
+  /// </summary>
+  internal static unsafe void RefreshView(CFileSelectOpetion* e)
+  {
+    IShellView* view = *GetShellViewAddress((ATL.ShellViewPtrBase*)((byte*)e + 28));
+    if (view != null)
+    {
+      IShellView.Refresh(view);
+    }
+  }
+
+  internal static unsafe void SelectAllItems(CFileSelectOpetion* e)
+  {
+    IFolderView2* view = GetFolderView((ATL.FolderViewPtrBase*)((byte*)e + 80));
+    int count = 0;
+    // SVGIO_ALLVIEW; each item gets SVSI_SELECT.
+    if (view != null && IFolderView2.ItemCount(view, 2u, &count) >= 0)
+    {
+      for (int i = 0; i < count; i++)
+      {
+        IFolderView2.SelectItem(view, i, 1u);
+      }
+    }
+  }
+
+  /// <summary>
+  /// Selects in the tree the folder the list shows and reports it as the tree's selection.
+  /// E_UNEXPECTED before a view exists.
+  /// </summary>
+  internal static unsafe int SelectCurrentFolder(CFileSelectOpetion* e)
+  {
+    IFolderView2* view = GetFolderView((ATL.FolderViewPtrBase*)((byte*)e + 80));
+    if (view == null)
+    {
+      return -2147418113;
+    }
+    IShellItem* folder;
+    Guid iid = IShellItem.IID;
+    int hr = IFolderView2.GetFolder(view, &iid, (void**)&folder);
+    if (hr >= 0)
+    {
+      INameSpaceTreeControl* tree = GetNameSpaceTree((ATL.NameSpaceTreePtrBase*)((byte*)e + 24));
+      if (tree != null)
+      {
+        INameSpaceTreeControl.EnsureItemVisible(tree, folder);
+        INameSpaceTreeControl.SetItemState(tree, folder, 1u, 1u);
+      }
+      SelectShellItem(e, folder);
+      IUnknown.Release((IUnknown*)folder);
+    }
+    return hr;
+  }
+
+  /// <summary>
+  /// Paints the background of the tree view inside the NameSpaceTreeControl (TVM_SETBKCOLOR).
+  /// </summary>
+  internal static unsafe void SetTreeBackColor(CFileSelectOpetion* e, uint color)
+  {
+    HWND__* host = *(HWND__**)((byte*)e + 36);
+    HWND__* control = host != null ? GetWindow(host, 5u) : null;
+    if (control == null)
+    {
+      return;
+    }
+    fixed (char* className = "SysTreeView32")
+    {
+      HWND__* treeView = FindWindowExW(control, null, className, null);
+      if (treeView != null)
+      {
+        SendMessage(treeView, 0x111Du, 0u, (int)color);
+      }
+    }
+  }
+
+  #endregion
+
+  /// <summary>
+  /// The filter lists patterns such as "*.mp3;*.wav"; each keeps its extension from the last dot,
+  /// in lower case, and "*.*" keeps ".*", which accepts every file. No pattern accepts every file.
+  /// </summary>
+  internal static unsafe void ParseFilter(CFileFilter* e, char* fileFilter)
+  {
+    ClearMap((std.StringTree*)((byte*)e + 4));
+    *(int*)e = 0;
+    if (fileFilter == null)
+    {
+      return;
+    }
+    foreach (string pattern in new string(fileFilter).Split(';'))
+    {
+      int dot = pattern.LastIndexOf('.');
+      if (dot < 0)
+      {
+        continue;
+      }
+      fixed (char* extension = pattern.Substring(dot).Trim().ToLowerInvariant())
+      {
+        std.StdString key;
+        ConstructWideString(&key, extension);
+        InsertSetKey((std.StringSet*)((byte*)e + 4), &key);
+        DestroyWideString(&key);
+      }
+      *(int*)e += 1;
+    }
+  }
+
+  internal static unsafe int IsFileAccepted(CFileFilter* e, std.StdString* strFilePath)
+  {
+    if (GetFilterCount(e) == 0)
+    {
+      return 1;
+    }
+    std.StringSet* extensions = (std.StringSet*)((byte*)e + 4);
+    string extension = System.IO.Path.GetExtension(new string(WideStringCStr(strFilePath))).ToLowerInvariant();
+    return ContainsSetKey(extensions, extension) || ContainsSetKey(extensions, ".*") ? 1 : 0;
+  }
+
+  /// <summary>
+  /// Binds to the folder of the file and finds the file in it. Returns an HRESULT; on failure the
+  /// proxy stays empty and gives no properties.
+  /// </summary>
+  internal static unsafe int InitShellProxy(Lanletec.FileSelect.CShellProxy* e, string FullFileName)
+  {
+    *(void**)e = null;
+    *(_ITEMIDLIST**)((byte*)e + 4) = null;
+    *(_ITEMIDLIST**)((byte*)e + 8) = null;
+    IShellFolder* desktop;
+    int hr = SHGetDesktopFolder(&desktop);
+    if (hr < 0)
+    {
+      return hr;
+    }
+    fixed (char* directory = GetDirectoryName(e, FullFileName), file = FullFileName)
+    {
+      _ITEMIDLIST* folder;
+      hr = SHILCreateFromPath(directory, &folder, null);
+      if (hr >= 0)
+      {
+        Guid iid = IShellFolder2.IID;
+        hr = IShellFolder.BindToObject(desktop, folder, null, &iid, (void**)GetShellFolder2Address((ATL.ShellFolder2PtrBase*)e));
+        ILFree(folder);
+      }
+      if (hr >= 0)
+      {
+        _ITEMIDLIST* item;
+        hr = SHILCreateFromPath(file, &item, null);
+        if (hr >= 0)
+        {
+          *(_ITEMIDLIST**)((byte*)e + 8) = item;
+          *(_ITEMIDLIST**)((byte*)e + 4) = ILFindLastID(item);
+        }
+      }
+    }
+    IUnknown.Release((IUnknown*)desktop);
+    return hr;
+  }
+
+  /// <summary>
+  /// The text of the folder's detail column for the file, or an empty string.
+  /// </summary>
+  internal static unsafe object GetShellProperty(Lanletec.FileSelect.CShellProxy* e, MusicInfoPropertyID propertyID)
+  {
+    IShellFolder2* folder = GetShellFolder2((ATL.ShellFolder2PtrBase*)e);
+    _ITEMIDLIST* item = *(_ITEMIDLIST**)((byte*)e + 4);
+    SHELLDETAILS details;
+    char* text = stackalloc char[260];
+    if (folder == null || item == null
+      || IShellFolder2.GetDetailsOf(folder, item, (uint)propertyID, &details) < 0
+      || StrRetToBufW(&details.str, item, text, 260u) < 0)
+    {
+      return string.Empty;
+    }
+    return new string(text);
+  }
+
+  internal static unsafe void DisposeShellProxy(Lanletec.FileSelect.CShellProxy* e)
+  {
+    ReleaseShellFolder2Ptr((ATL.ShellFolder2PtrBase*)e);
+    _ITEMIDLIST* item = *(_ITEMIDLIST**)((byte*)e + 8);
+    if (item != null)
+    {
+      ILFree(item);
+    }
+    *(_ITEMIDLIST**)((byte*)e + 4) = null;
+    *(_ITEMIDLIST**)((byte*)e + 8) = null;
   }
 }

@@ -1,7 +1,7 @@
 #define TRACE
 using System;
-using Microsoft.VisualC;
 using System.Diagnostics;
+using System.Runtime.InteropServices;
 
 namespace StringUtilities
 {
@@ -22,6 +22,39 @@ namespace StringUtilities
         private void Destroy()
         {
             InternalCleanUp();
+        }
+
+        /// <summary>
+        /// Creates the two native vectors that keep the HGLOBAL and BSTR copies of the string.
+        /// </summary>
+        private unsafe void InternalInit()
+        {
+            m_vec_hglobal = Module1.InitVector((std.NativeVector*)Module1.@new((uint)sizeof(std.NativeVector)));
+            m_vec_bstr = Module1.InitVector((std.NativeVector*)Module1.@new((uint)sizeof(std.NativeVector)));
+        }
+
+        /// <summary>
+        /// Frees every copy the vectors hold, then the vectors; a second call finds nothing left.
+        /// </summary>
+        private unsafe void InternalCleanUp()
+        {
+            FreeCopies(ref m_vec_hglobal, Marshal.FreeHGlobal);
+            FreeCopies(ref m_vec_bstr, Marshal.FreeBSTR);
+        }
+
+        private static unsafe void FreeCopies(ref std.NativeVector* vector, Action<IntPtr> free)
+        {
+            if (vector == null)
+            {
+                return;
+            }
+            IntPtrRoot* first = *(IntPtrRoot**)((byte*)vector + 12);
+            for (uint i = 0; i < Module1.GetVectorSize(vector); i++)
+            {
+                free(Module1.GetIntPtrRootValue((IntPtrRoot*)((byte*)first + i * 4)));
+            }
+            Module1.DeleteVector(vector, 1u);
+            vector = null;
         }
         /// <summary>
         /// Runs only from the finalizer path, meaning Dispose was never called. It still frees the

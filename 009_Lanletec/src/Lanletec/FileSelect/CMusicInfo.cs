@@ -11,6 +11,16 @@ namespace Lanletec.FileSelect
         unsafe  CShellProxy* m_pShellProxy;
         string m_StrFilename;
 
+        /// <summary>
+        /// Reads the properties of the given file. A file the shell cannot find gives empty text.
+        /// </summary>
+        public unsafe CMusicInfo(string filename)
+        {
+            m_StrFilename = filename;
+            m_pShellProxy = (CShellProxy*)Module1.@new((uint)sizeof(CShellProxy));
+            Module1.InitShellProxy(m_pShellProxy, m_StrFilename);
+        }
+
         private void Destroy()
         {
             Cleanup();

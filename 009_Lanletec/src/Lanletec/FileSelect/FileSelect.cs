@@ -1,5 +1,4 @@
 using System;
-using Microsoft.VisualC;
 using System.Runtime.InteropServices;
 using System.Collections.Generic;
 using System.Windows;
@@ -122,6 +121,16 @@ namespace Lanletec.FileSelect
         /// reused, handlers must copy anything they want to keep beyond the call.
         /// </summary>
         private SelectionChangedEventArgs m_Args;
+
+        /// <summary>
+        /// The shared argument object starts with an empty batch; the native helper makes the
+        /// child window when WPF builds the host.
+        /// </summary>
+        public unsafe CFileList()
+        {
+            m_Args = new SelectionChangedEventArgs(null);
+            m_ListWindowCreate = Module1.InitCreateWindow((CCreateWindow*)Module1.@new((uint)sizeof(CCreateWindow)));
+        }
 
         private void Destroy()
         {
@@ -415,9 +424,134 @@ namespace Lanletec.FileSelect
         unsafe HWND__* m_TreeHwnd;
         unsafe HWND__* m_ListHwnd;
 
+        /// <summary>
+        /// Creates the two hosts and the native object behind them, and hands this manager to the
+        /// native side as the receiver of its selection callbacks.
+        /// </summary>
+        public unsafe CFileOpenManager()
+        {
+            m_FileTree = new CFileTree();
+            m_FileList = new CFileList();
+            m_FileTree.AttachWindowHandler(this);
+            m_FileList.AttachWindowHandler(this);
+
+            m_pFileSelectOpetion = Module1.CreateFileSelectOpetion();
+            Module1.SetFileOpenUpdateHandler(m_pFileSelectOpetion, this);
+        }
+
         private void Destroy()
         {
             Cleanup();
+        }
+
+        /// <summary>
+        /// Releases the shell controls first, then the hosts whose windows they live in.
+        /// </summary>
+        private unsafe void Cleanup()
+        {
+            if (m_pFileSelectOpetion != null)
+            {
+                Module1.UnloadFileSelect(m_pFileSelectOpetion);
+                Module1.ReleaseFileSelect(m_pFileSelectOpetion);
+                m_pFileSelectOpetion = null;
+            }
+            if (m_FileList != null)
+            {
+                m_FileList.Dispose();
+                m_FileList = null;
+            }
+            if (m_FileTree != null)
+            {
+                m_FileTree.Dispose();
+                m_FileTree = null;
+            }
+        }
+
+        /// <summary>
+        /// Reports a failure of the native side through the shared error handler, which throws a
+        /// FacadeException for it. The codes follow ErrorId: 0x80044100 search, +1 file filter,
+        /// +2 change directory, +3 load.
+        /// </summary>
+        private void RaiseError(uint errorId)
+        {
+            GlobalObjects.g_MusicParam.ErrorId = errorId;
+            GlobalObjects.g_MusicHandler.raise_OnErrorHandler(this, GlobalObjects.g_MusicParam);
+        }
+
+        /// <summary>
+        /// Starts the shell's file list and folder tree in the windows of the two hosts, which must
+        /// already be shown, on the given folder and file filter.
+        /// </summary>
+        public unsafe void LoadFileOpenManager(string initDirectory, string initFilterString)
+        {
+            m_ListHwnd = m_FileList.GetFileListHwnd();
+            m_TreeHwnd = m_FileTree.GetFileTreeHwnd();
+
+            int hr;
+            fixed (char* directory = initDirectory, filter = initFilterString)
+            {
+                hr = Module1.LoadFileSelect(m_pFileSelectOpetion, m_ListHwnd, m_TreeHwnd, directory, filter);
+            }
+            if (hr < 0)
+            {
+                RaiseError(0x80044103u);
+            }
+        }
+
+        public unsafe void ChangeDirectory(IntPtr pidl)
+        {
+            if (Module1.ChangeFileSelectDirectory(m_pFileSelectOpetion, (_ITEMIDLIST*)pidl.ToPointer()) < 0)
+            {
+                RaiseError(0x80044102u);
+            }
+        }
+
+        public unsafe void ChangeDirectory(string path)
+        {
+            int hr;
+            fixed (char* directory = path)
+            {
+                hr = Module1.ChangeFileSelectDirectory(m_pFileSelectOpetion, directory);
+            }
+            if (hr < 0)
+            {
+                RaiseError(0x80044102u);
+            }
+        }
+
+        /// <summary>
+        /// Shows only the files whose extensions the patterns name, such as "*.mp3;*.wav".
+        /// </summary>
+        public unsafe void ChangeFileFilter(string flterString)
+        {
+            if (flterString == null)
+            {
+                RaiseError(0x80044101u);
+            }
+            fixed (char* filter = flterString)
+            {
+                Module1.SetFileFilter(m_pFileSelectOpetion, filter);
+            }
+        }
+
+        /// <summary>
+        /// Selects in the tree the folder the list shows, and reports it as the tree's selection.
+        /// </summary>
+        public unsafe void SelectFolder()
+        {
+            if (Module1.SelectCurrentFolder(m_pFileSelectOpetion) < 0)
+            {
+                RaiseError(0x80044102u);
+            }
+        }
+
+        /// <summary>
+        /// Paints the tree's background in the given System.Windows.Media.Color.
+        /// </summary>
+        public unsafe void SetTreeBackground(ValueType color)
+        {
+            System.Windows.Media.Color background = (System.Windows.Media.Color)color;
+            Module1.SetTreeBackColor(m_pFileSelectOpetion, (uint)(background.R | background.G << 8 | background.B << 16));
         }
 
         public unsafe CFileTree FileTree

@@ -1,5 +1,4 @@
 using System;
-using Microsoft.VisualC;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using System.Windows;
@@ -123,6 +122,11 @@ namespace Lanletec.FileSelect
                 IWindowTreeUpdate m_pWindowUpdate;
         TreeItem m_SelectedItem;
         TreeSelectionChangedEventHandler m_handler;
+
+        public unsafe CFileTree()
+        {
+            m_TreeWindowCreate = Module1.InitCreateWindow((CCreateWindow*)Module1.@new((uint)sizeof(CCreateWindow)));
+        }
 
         private void Destroy()
         {

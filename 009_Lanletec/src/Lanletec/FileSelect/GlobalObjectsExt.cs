@@ -1,5 +1,4 @@
 using System;
-using Microsoft.VisualC;
 using System.Collections.Generic;
 
 namespace Lanletec.FileSelect
@@ -205,19 +204,19 @@ namespace Lanletec.FileSelect
             {
             case 0:
                 m_Except.ErrorID = ErrorId.PB_MSG_SEARCH_FILE_ERROR;
-                ((ErrorEventArgs)Param).What = "Failed to Open VepDB.";
+                ((ErrorEventArgs)Param).What = "Failed to search for files.";
                 break;
             case 1:
                 m_Except.ErrorID = ErrorId.PB_MSG_FILE_FILTER_ERROR;
-                ((ErrorEventArgs)Param).What = "Failed to Get Vep channel Data.";
+                ((ErrorEventArgs)Param).What = "Failed to set the file filter.";
                 break;
             case 2:
                 m_Except.ErrorID = ErrorId.PB_MSG_CHANGE_DIRECTORY_ERROR;
-                ((ErrorEventArgs)Param).What = "Failed to Connect Samurai.";
+                ((ErrorEventArgs)Param).What = "Failed to change the directory.";
                 break;
             case 3:
                 m_Except.ErrorID = ErrorId.PB_MSG_LOAD_FILE_MANAGER_ERROR;
-                ((ErrorEventArgs)Param).What = "Failed to Get data from Samurai.";
+                ((ErrorEventArgs)Param).What = "Failed to load the file manager.";
                 break;
             default:
                 m_Except.ErrorID = ErrorId.PB_MSG_UNEXPECTED_ERROR;
@@ -278,10 +277,10 @@ namespace Lanletec.FileSelect
     internal class GlobalObjects
     {
         /// <summary>
-        /// Shared static instances, not created here. Any thread that touches them sees the same
-        /// objects.
+        /// Shared static instances, created with the class. Any thread that touches them sees the
+        /// same objects.
         /// </summary>
-        public static ErrorNotifyHandler g_MusicHandler;
-        public static ErrorEventArgs g_MusicParam;
+        public static ErrorNotifyHandler g_MusicHandler = new ErrorNotifyHandler();
+        public static ErrorEventArgs g_MusicParam = new ErrorEventArgs();
     }
 }
