@@ -4411,35 +4411,30 @@ internal unsafe partial class Module1
       // SHGFI_ICON | SHGFI_SMALLICON
       SHGetFileInfoW(path, 0u, &info, (uint)sizeof(_SHFILEINFOW), 0x101u);
       SetTreeIcon(e, info.hIcon);
-      std.StdString text;
-      ConstructWideString(&text, path);
+      IFileOpenManagerUpdate handler = GetUpdateHandler((UpdateHandlerRoot*)((byte*)e + 40));
+      HICON__* icon = info.hIcon;
+      PassAsStdString(path, text => handler.OnChangeSelectedItemTree(text, icon));
       CoTaskMemFree(path);
-      try
-      {
-        GetUpdateHandler((UpdateHandlerRoot*)((byte*)e + 40)).OnChangeSelectedItemTree(&text, info.hIcon);
-      }
-      finally
-      {
-        DestroyWideString(&text);
-      }
     }
     return 1;
   }
 
+  internal unsafe delegate void StdStringCall(std.StdString* text);
+
   /// <summary>
-  /// Passes one entry of a selection batch to the managed side.
+  /// Hands the text to a managed callback as a std::wstring that lives for the call only.
   /// </summary>
-  internal static unsafe void NotifyListItem(IFileOpenManagerUpdate handler, char* item)
+  internal static unsafe void PassAsStdString(char* text, StdStringCall call)
   {
-    std.StdString text;
-    ConstructWideString(&text, item);
+    std.StdString value;
+    ConstructWideString(&value, text);
     try
     {
-      handler.OnChangeSelectedItemList(&text);
+      call(&value);
     }
     finally
     {
-      DestroyWideString(&text);
+      DestroyWideString(&value);
     }
   }
 
@@ -4456,7 +4451,7 @@ internal unsafe partial class Module1
     }
     fixed (char* begin = "_Begin")
     {
-      NotifyListItem(handler, begin);
+      PassAsStdString(begin, handler.OnChangeSelectedItemList);
     }
     IShellItemArray* selection;
     if (IFolderView2.GetSelection(view, 0, &selection) >= 0)
@@ -4471,7 +4466,7 @@ internal unsafe partial class Module1
         {
           if (GetShellItemPath(item, &path) >= 0)
           {
-            NotifyListItem(handler, path);
+            PassAsStdString(path, handler.OnChangeSelectedItemList);
             CoTaskMemFree(path);
           }
           IUnknown.Release((IUnknown*)item);
@@ -4481,7 +4476,7 @@ internal unsafe partial class Module1
     }
     fixed (char* end = "_End")
     {
-      NotifyListItem(handler, end);
+      PassAsStdString(end, handler.OnChangeSelectedItemList);
     }
   }
 
@@ -4509,25 +4504,10 @@ internal unsafe partial class Module1
       IShellItem.GetAttributes(item, 0x20000000u, &attributes);
       if (GetShellItemPath(item, &path) >= 0)
       {
-        std.StdString text;
-        ConstructWideString(&text, path);
+        bool folder = (attributes & 0x20000000u) != 0u;
+        PassAsStdString(path, folder ? (StdStringCall)handler.OnDoubleClickStackItem : handler.OnDoubleClickItemList);
         CoTaskMemFree(path);
-        try
-        {
-          if ((attributes & 0x20000000u) != 0u)
-          {
-            handler.OnDoubleClickStackItem(&text);
-          }
-          else
-          {
-            handler.OnDoubleClickItemList(&text);
-            result = 0;
-          }
-        }
-        finally
-        {
-          DestroyWideString(&text);
-        }
+        result = folder ? 1 : 0;
       }
       IUnknown.Release((IUnknown*)item);
     }
