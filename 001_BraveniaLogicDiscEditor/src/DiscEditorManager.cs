@@ -934,7 +934,8 @@ namespace Bravenia.Logic.DiscEditor
 		/// <summary>
 		/// Fills the category lists from the catalogue of the current disc type (a DVD's 16:9
 		/// categories go to the wide list) and the template list with the templates of the
-		/// current category (the first one when none is current), hands them to the collections,
+		/// format's default category and template (the first category shown when none is set),
+		/// hands them to the collections,
 		/// and prepares the thread that loads the template pictures.
 		/// </summary>
 		private Boolean LoadTemplateCollections()
@@ -989,10 +990,22 @@ namespace Bravenia.Logic.DiscEditor
 			}
 
 			m_pTemplateList.Clear();
+			this.LoadDefaultTemplateInformation();
 			LGuid categoryGuid = m_currentCategoryLGuid;
-			if (null == categoryGuid && m_pCategoryID.Count > 0)
+			if (null == categoryGuid)
 			{
-				categoryGuid = m_pCategoryID[0];
+				// The first category of the list that is shown: a DVD shows the wide list for a
+				// 16:9 or unknown aspect (see SetDVDCateGoryAspect).
+				ObservableCollection<CategoryInfo> shownList = m_pCategoryList;
+				if (0 == m_asDiscType && (DVDCATEGORYType.DVD_CATEGORY_16_9 == m_DVDCategoryAspect
+					|| DVDCATEGORYType.DVD_CATEGORY_UNKNOWN == m_DVDCategoryAspect))
+				{
+					shownList = m_pDVDWideCategoryList;
+				}
+				if (shownList.Count > 0)
+				{
+					categoryGuid = shownList[0].CategoryGuid;
+				}
 			}
 			if (null != categoryGuid)
 			{

@@ -52,8 +52,8 @@ namespace Bravenia.Logic.DiscEditor
 	}
 
 	/// <summary>
-	/// The user interface's side of the editor (it implements this): told when the template
-	/// pictures start to load, on the thread that loads them.
+	/// The user interface's side of the editor (it implements this): handed the thread that
+	/// loads the template pictures, to start it.
 	/// </summary>
 	public interface IChangeUICallback
 	{

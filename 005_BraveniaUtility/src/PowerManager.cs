@@ -14,6 +14,9 @@ namespace Bravenia.Utility
         /// </summary>
         private static unsafe IPowerSubject* m_pPower;
         private unsafe PowerProxyNode* m_pProxyList;
+        // The two keep-awake holds; the execution state sent is both together.
+        private uint m_esScreen;
+        private uint m_esSystem;
         #endregion
 
         #region Constructor
@@ -80,22 +83,26 @@ namespace Bravenia.Utility
             m_pPower->m_pProxyList = m_pProxyList;
         }
         /// <summary>
-        /// Keeps the display and the system on until AllowScreen.
+        /// Keeps the display on until AllowScreen.
         /// </summary>
         public void PreventScreen()
         {
-            SystemPower.SetThreadExecutionState(SystemPower.ES_CONTINUOUS | SystemPower.ES_DISPLAY_REQUIRED | SystemPower.ES_SYSTEM_REQUIRED);
+            m_esScreen = SystemPower.ES_DISPLAY_REQUIRED;
+            SystemPower.SetThreadExecutionState(SystemPower.ES_CONTINUOUS | m_esScreen | m_esSystem);
         }
         public void AllowScreen()
         {
-            SystemPower.SetThreadExecutionState(SystemPower.ES_CONTINUOUS);
+            m_esScreen = 0;
+            SystemPower.SetThreadExecutionState(SystemPower.ES_CONTINUOUS | m_esScreen | m_esSystem);
         }
         /// <summary>
-        /// False keeps the system from sleeping on its idle timer; true allows it again.
+        /// False keeps the system from sleeping on its idle timer; true allows it again. The
+        /// display hold of PreventScreen stays as it is.
         /// </summary>
         public void AllowTimerPower(bool allow)
         {
-            SystemPower.SetThreadExecutionState(allow ? SystemPower.ES_CONTINUOUS : SystemPower.ES_CONTINUOUS | SystemPower.ES_SYSTEM_REQUIRED);
+            m_esSystem = allow ? 0 : SystemPower.ES_SYSTEM_REQUIRED;
+            SystemPower.SetThreadExecutionState(SystemPower.ES_CONTINUOUS | m_esScreen | m_esSystem);
         }
         #endregion
         #region base Dispose

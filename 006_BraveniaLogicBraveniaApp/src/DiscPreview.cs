@@ -11,8 +11,7 @@ namespace Bravenia.Logic.DiscPreview
     }
 
     /// <summary>
-    /// ディスクプレビュー: the preview of the disc, made by the authoring server from the project
-    /// that the converter holds.
+    /// ディスクプレビュー: keeps the authoring server's proxy and the project converter.
     /// </summary>
     public class DiscPreview : IDiscPreview
     {

@@ -38,6 +38,7 @@ namespace ASProxy
         private volatile bool m_cancelled;
         private volatile uint m_progress;
         private IBurningCallbackRef m_burningCallback;
+        private Thread m_authoringThread;
 
         public AuthoringServerProxy(LangType language)
         {
@@ -616,9 +617,9 @@ namespace ASProxy
             m_progress = 0;
             XmlDocument authoring = new XmlDocument();
             authoring.Load(xmlPath);
-            Thread thread = new Thread(() => Author(xmlPath, authoring, capacity));
-            thread.IsBackground = true;
-            thread.Start();
+            m_authoringThread = new Thread(() => Author(xmlPath, authoring, capacity));
+            m_authoringThread.IsBackground = true;
+            m_authoringThread.Start();
             return AuthoringServerResult.OK;
         }
 
@@ -743,9 +744,14 @@ namespace ASProxy
             return m_created ? AuthoringServerResult.OK : AuthoringServerResult.ERROR_INIT_AUTHORING_SERVER;
         }
 
+        /// <summary>
+        /// Cancels a record and waits for its thread to end before the callback is let go.
+        /// </summary>
         public AuthoringServerResult Destroy()
         {
             m_cancelled = true;
+            if (m_authoringThread != null && m_authoringThread != Thread.CurrentThread)
+                m_authoringThread.Join();
             m_burningCallback = null;
             return AuthoringServerResult.OK;
         }

@@ -92,6 +92,10 @@ namespace Bravenia.Tests
         public void DetailSettingsStartFromTheRegionalConfiguration()
         {
             DetailSettingInfo detail = m_model.GetDetailSetting();
+            detail.SetVideoSystemModel(VIDEO_SYSTEM_MODEL.PAL);
+            detail.SetFirstDayForOneweek(DayOfWeek.Monday);
+            detail.SetDateFormat("dd.MM.yyyy");
+            m_editor.Initialize();
             Assert.Equal(VIDEO_SYSTEM_MODEL.NTSC, detail.GetVideoSystemModel());
             Assert.Equal(DayOfWeek.Sunday, detail.GetFirstDayForOneweek());
             Assert.Equal("yyyy/MM/dd", detail.GetDateFormat());

@@ -6,6 +6,7 @@ using ASProxy;
 using Bravenia.Logic.DiscExportor;
 using Bravenia.Logic.ProjectManagement;
 using Bravenia.Model;
+using Bravenia.Utility;
 using Xunit;
 
 namespace Bravenia.Tests
@@ -149,8 +150,10 @@ namespace Bravenia.Tests
                 m_export.SelectDrive((sbyte)'F');
                 Assert.Equal(AuthoringServerResult.OK, m_export.Initialize(DiscType.BDJ, ref logFile, 0, null));
                 Assert.Equal(AuthoringServerResult.OK, m_export.StartRecord(events, events, 0));
+                Assert.Equal(SystemPower.ES_CONTINUOUS | SystemPower.ES_DISPLAY_REQUIRED | SystemPower.ES_SYSTEM_REQUIRED, SystemPower.ExecutionState);
                 Assert.True(events.Finished.WaitOne(10000));
                 m_export.DeleteTempFile();
+                Assert.Equal(SystemPower.ES_CONTINUOUS, SystemPower.ExecutionState);
             }
             finally
             {

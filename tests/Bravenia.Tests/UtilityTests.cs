@@ -27,7 +27,7 @@ namespace Bravenia.Tests
     public class UtilityTests
     {
         private const string CommonKey = @"Software\Sony Corporation\PELVOVAN VP Common";
-        private const string EditorKey = @"Software\Sony Corporation\Click to Disc Editor";
+        internal const string EditorKey = @"Software\Sony Corporation\Click to Disc Editor";
 
         [Fact]
         public void ReadValueReadsTheUserHiveUnderTheProjectAndModuleKey()
@@ -111,9 +111,9 @@ namespace Bravenia.Tests
             Assert.Equal(new[] { "Notify 4", "SleepOn", "Notify 18", "SleepRecover", "ShutDownOn" }, second.Calls);
 
             power.PreventScreen();
-            Assert.Equal(SystemPower.ES_CONTINUOUS | SystemPower.ES_DISPLAY_REQUIRED | SystemPower.ES_SYSTEM_REQUIRED, SystemPower.ExecutionState);
-            power.AllowScreen();
+            Assert.Equal(SystemPower.ES_CONTINUOUS | SystemPower.ES_DISPLAY_REQUIRED, SystemPower.ExecutionState);
             power.AllowTimerPower(false);
+            power.AllowScreen();
             Assert.Equal(SystemPower.ES_CONTINUOUS | SystemPower.ES_SYSTEM_REQUIRED, SystemPower.ExecutionState);
             power.AllowTimerPower(true);
             Assert.Equal(SystemPower.ES_CONTINUOUS, SystemPower.ExecutionState);
