@@ -40,6 +40,7 @@ namespace Bravenia.Logic
         private Dictionary<string, PlaylistData> m_playlistNamePlaylistDataMap = new Dictionary<string, PlaylistData>();
         private PlaylistData m_noLabelPlaylist = null;
         private int m_subThreadNum = 0;
+        private volatile Boolean m_bCancelAdding = false;
 
         private Dictionary<MediaFileProperty, string> m_MediaPropPLMap = new Dictionary<MediaFileProperty, string>();
         private Dictionary<string, MediaFileProperty> m_FilepathMediaPropMap = new Dictionary<string, MediaFileProperty>();
@@ -471,6 +472,8 @@ namespace Bravenia.Logic
         
         public virtual Boolean CancelAddingFileOperation(CancleOperation operation)
         {
+            // The add worker adds no further list once this is set.
+            m_bCancelAdding = true;
             Boolean rst = m_dataModel.CancelAddingFileOperation(operation);
             return rst;
         }
@@ -999,6 +1002,7 @@ namespace Bravenia.Logic
                 }
                 else
                 {
+                    m_bCancelAdding = false;
                     Thread thread = new Thread(AddMediaSourceThread);
                     thread.Start(playListArr);
                     m_subThreadNum = threadCount;
@@ -1152,6 +1156,7 @@ namespace Bravenia.Logic
             }
 
             m_subThreadNum = threadCount;
+            m_bCancelAdding = false;
             Thread thread = new Thread(AddMediaSourceThread);
             thread.Start(playListArr);
             // Same handshake as in AddMediaSourceFromPMB: wait until the worker has raised
@@ -1182,6 +1187,11 @@ namespace Bravenia.Logic
             if (eventCount > 1 && m_dataModel.GetPlaylistCount(kind) - 1 + eventCount > GetPlaylistNumRule(kind))
             {
                 return EvcOpeError.PlaylistOverMaxNum;
+            }
+            // One event or none changes no playlist, and so is no undo step.
+            if (eventCount < 2)
+            {
+                return m_dataModel.EventClustering(playlist, type);
             }
             StateManager.GetStateManagerInstance().SetProjectChange(true);
             // The playlists are saved before the model changes them, so that undo puts them back.
@@ -1260,11 +1270,13 @@ namespace Bravenia.Logic
         /// The worker that AddMediaSourceFromPMB and AddMediaSource2MutiPlaylist start with an
         /// ArrayList of AddMediaSourceThreadParma. It counts itself in m_threadCount, waits until
         /// the starter sets m_ewh, then adds each list to its playlist on the user interface's
-        /// thread, counting the lists done in m_SubThreadCount.
+        /// thread, counting the lists done in m_SubThreadCount, until CancelAddingFileOperation
+        /// cancels the add. The files added are kept for GetConvertFileList.
         /// </summary>
         private void AddMediaSourceThread(object arg)
         {
             ArrayList parmaList = (ArrayList)arg;
+            ArrayList converted = new ArrayList();
             Interlocked.Exchange(ref m_SubThreadCount, 0);
             Interlocked.Increment(ref m_threadCount);
             m_ewh.WaitOne();
@@ -1273,19 +1285,28 @@ namespace Bravenia.Logic
             {
                 foreach (AddMediaSourceThreadParma parma in parmaList)
                 {
-                    m_dispatcher.Invoke(new Action(() =>
+                    if (m_bCancelAdding)
                     {
-                        SourceAddError error = parma.ParmaError;
-                        m_dataModel.AddMediaSource(parma.ParmaList, parma.ParmaPlayList, parma.IsFromImport, parma.IsFromProject, ref error);
-                        parma.ParmaError = error;
-                    }));
+                        break;
+                    }
+                    m_dispatcher.Invoke(new AddMediaSourceOnUIThread(AddMediaSourceOnUI), parma, converted);
                     Interlocked.Increment(ref m_SubThreadCount);
                 }
             }
             finally
             {
+                m_arryConverFileList = converted;
                 Interlocked.Decrement(ref m_threadCount);
             }
+        }
+
+        private delegate void AddMediaSourceOnUIThread(AddMediaSourceThreadParma parma, ArrayList converted);
+
+        private void AddMediaSourceOnUI(AddMediaSourceThreadParma parma, ArrayList converted)
+        {
+            SourceAddError error = parma.ParmaError;
+            converted.AddRange(m_dataModel.AddMediaSource(parma.ParmaList, parma.ParmaPlayList, parma.IsFromImport, parma.IsFromProject, ref error));
+            parma.ParmaError = error;
         }
 
         private ObservableCollection<PlaylistData> CreatePlaylistByFilePath(CreatePlaylistType playlistType, FileType type, ArrayList filePath, Boolean isAddModel, ref SourceAddError error)
@@ -1318,9 +1339,9 @@ namespace Bravenia.Logic
                         {
                             continue;
                         }
-                        // Keyed by the name the model assigned, which is not necessarily
-                        // labelName.
-                        m_playlistNamePlaylistDataMap.Add(playlist.Name, playlist);
+                        // Keyed by labelName, not by the name the model assigned, which it makes
+                        // unique ("Trip 2").
+                        m_playlistNamePlaylistDataMap.Add(labelName, playlist);
                         plist.Add(playlist);
                         ArrayList propList = new ArrayList();
                         ArrayList labelFiles = labelPathMap[labelName];
@@ -1417,7 +1438,8 @@ namespace Bravenia.Logic
                         {
                             continue;
                         }
-                        m_playlistNamePlaylistDataMap.Add(playlist.Name, playlist);
+                        // Keyed by folderName, the name it is looked up by above.
+                        m_playlistNamePlaylistDataMap.Add(folderName, playlist);
                         ArrayList propList = new ArrayList();
                         propList.Add(m_FilepathMediaPropMap[path]);
                         m_PLMediaPropListMap.Add(playlist, propList);
@@ -1437,7 +1459,7 @@ namespace Bravenia.Logic
         public ArrayList ParmaList;
         public PlaylistData ParmaPlayList;
         public SourceAddError ParmaError;
-        public bool IsFromImport;
-        public bool IsFromProject;
+        public Boolean IsFromImport;
+        public Boolean IsFromProject;
     }
 }

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.IO;
-using System.Linq;
 using System.Windows.Media.Imaging;
 using Bravenia.Utility;
 
@@ -18,6 +17,7 @@ namespace Bravenia.Model
     {
         #region const
         private const int THUMBNAIL_WIDTH = 160;
+        private const int THUMBNAIL_HEIGHT = 90;
         private const string DEFAULT_PLAYLIST_NAME = "Playlist";
 
         /// <summary>
@@ -91,9 +91,14 @@ namespace Bravenia.Model
             return collection;
         }
 
-        private IEnumerable<PlaylistData> AllPlaylists()
+        private List<PlaylistData> AllPlaylists()
         {
-            return m_playlists.Values.SelectMany(collection => collection);
+            List<PlaylistData> playlists = new List<PlaylistData>();
+            foreach (ObservableCollection<PlaylistData> collection in m_playlists.Values)
+            {
+                playlists.AddRange(collection);
+            }
+            return playlists;
         }
 
         private int NextID()
@@ -112,14 +117,43 @@ namespace Bravenia.Model
             }
             if (item is int)
             {
-                return m_trayData.FirstOrDefault(prop => prop.ID == (int)item);
+                foreach (MediaFileProperty prop in m_trayData)
+                {
+                    if (prop.ID == (int)item)
+                    {
+                        return prop;
+                    }
+                }
+                return null;
             }
             return GetFileProp(item as string);
         }
 
         private PlaylistData FindPlaylist(int playlistId)
         {
-            return AllPlaylists().FirstOrDefault(playlist => playlist.PlaylistID == playlistId);
+            foreach (PlaylistData playlist in AllPlaylists())
+            {
+                if (playlist.PlaylistID == playlistId)
+                {
+                    return playlist;
+                }
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// The playlist of the collection with the name, other than except; null if there is none.
+        /// </summary>
+        private static PlaylistData FindPlaylistByName(ObservableCollection<PlaylistData> collection, string name, PlaylistData except)
+        {
+            foreach (PlaylistData playlist in collection)
+            {
+                if (playlist != except && playlist.Name == name)
+                {
+                    return playlist;
+                }
+            }
+            return null;
         }
 
         /// <summary>
@@ -181,7 +215,7 @@ namespace Bravenia.Model
                 }
                 name = baseName + " 1";
             }
-            for (int number = 2; collection.Any(playlist => playlist.Name == name); number++)
+            for (int number = 2; FindPlaylistByName(collection, name, null) != null; number++)
             {
                 name = baseName + " " + number;
             }
@@ -192,6 +226,56 @@ namespace Bravenia.Model
         {
             DateTime takenTime;
             return DateTime.TryParse(prop.TakenTime, out takenTime) ? takenTime : DateTime.MinValue;
+        }
+
+        /// <summary>
+        /// Compares places in a list of files by taken time or by name (ignoring case), and then
+        /// by place, so that a sort keeps the order of files that are alike.
+        /// </summary>
+        private class FileOrderComparer : IComparer<int>
+        {
+            private IList<MediaFileProperty> m_files;
+            private DateTime[] m_takenTimes;
+
+            public FileOrderComparer(IList<MediaFileProperty> files, bool byTakenTime)
+            {
+                m_files = files;
+                if (byTakenTime)
+                {
+                    m_takenTimes = new DateTime[files.Count];
+                    for (int i = 0; i < files.Count; i++)
+                    {
+                        m_takenTimes[i] = GetTakenTime(files[i]);
+                    }
+                }
+            }
+
+            public int Compare(int x, int y)
+            {
+                int result = (m_takenTimes != null)
+                    ? m_takenTimes[x].CompareTo(m_takenTimes[y])
+                    : StringComparer.OrdinalIgnoreCase.Compare(m_files[x].FileName, m_files[y].FileName);
+                return (result != 0) ? result : x.CompareTo(y);
+            }
+        }
+
+        /// <summary>
+        /// The files in the order of their taken time, or of their names.
+        /// </summary>
+        private static List<MediaFileProperty> SortFiles(IList<MediaFileProperty> files, bool byTakenTime)
+        {
+            int[] places = new int[files.Count];
+            for (int i = 0; i < places.Length; i++)
+            {
+                places[i] = i;
+            }
+            Array.Sort(places, new FileOrderComparer(files, byTakenTime));
+            List<MediaFileProperty> sorted = new List<MediaFileProperty>(places.Length);
+            foreach (int place in places)
+            {
+                sorted.Add(files[place]);
+            }
+            return sorted;
         }
 
         /// <summary>
@@ -207,6 +291,24 @@ namespace Bravenia.Model
                     collection.Move(index, i);
                 }
             }
+        }
+
+        /// <summary>
+        /// The picture of a video at a frame, as the media library gives it, width by height (0
+        /// for the default); the video icon when the library gives none.
+        /// </summary>
+        private BitmapSource LoadVideoFrame(string fileName, long frame, int width, int height)
+        {
+            width = width > 0 ? width : THUMBNAIL_WIDTH;
+            height = height > 0 ? height : THUMBNAIL_HEIGHT;
+            byte[] pixels = MediaLibrary.GetVideoFrame(fileName, frame, width, height);
+            if (pixels == null)
+            {
+                return m_videoIcon;
+            }
+            BitmapSource picture = BitmapSource.Create(width, height, 96, 96, System.Windows.Media.PixelFormats.Bgr32, null, pixels, width * 4);
+            picture.Freeze();
+            return picture;
         }
 
         private BitmapSource LoadThumbnail(string fileName, int degree, int width)
@@ -237,10 +339,18 @@ namespace Bravenia.Model
         /// </summary>
         public static List<List<MediaFileProperty>> GroupByEvent(IEnumerable<MediaFileProperty> files)
         {
-            return files.OrderBy(GetTakenTime)
-                        .GroupBy(prop => GetTakenTime(prop).Date)
-                        .Select(group => group.ToList())
-                        .ToList();
+            List<List<MediaFileProperty>> events = new List<List<MediaFileProperty>>();
+            List<MediaFileProperty> group = null;
+            foreach (MediaFileProperty prop in SortFiles(new List<MediaFileProperty>(files), true))
+            {
+                if (group == null || GetTakenTime(group[0]).Date != GetTakenTime(prop).Date)
+                {
+                    group = new List<MediaFileProperty>();
+                    events.Add(group);
+                }
+                group.Add(prop);
+            }
+            return events;
         }
         #endregion
 
@@ -421,7 +531,14 @@ namespace Bravenia.Model
         /// </summary>
         public virtual int DeleteSamepathFiles(ArrayList files)
         {
-            ArrayList samePath = new ArrayList(m_trayData.Where(prop => files.Contains(prop.FileFullPath)).ToList());
+            ArrayList samePath = new ArrayList();
+            foreach (MediaFileProperty prop in m_trayData)
+            {
+                if (files.Contains(prop.FileFullPath))
+                {
+                    samePath.Add(prop);
+                }
+            }
             return DeleteMediaSource(samePath);
         }
 
@@ -447,7 +564,14 @@ namespace Bravenia.Model
             {
                 return null;
             }
-            return m_trayData.FirstOrDefault(prop => prop.FileFullPath == path || prop.PreConvertedPath == path);
+            foreach (MediaFileProperty prop in m_trayData)
+            {
+                if (prop.FileFullPath == path || prop.PreConvertedPath == path)
+                {
+                    return prop;
+                }
+            }
+            return null;
         }
 
         /// <summary>
@@ -460,10 +584,7 @@ namespace Bravenia.Model
 
         public virtual bool ResourceTraySort(TraySortType type, SortDirection dir)
         {
-            IEnumerable<MediaFileProperty> order = (type == TraySortType.TakenTime)
-                ? m_trayData.OrderBy(GetTakenTime)
-                : m_trayData.OrderBy(prop => prop.FileName, StringComparer.OrdinalIgnoreCase);
-            List<MediaFileProperty> sorted = order.ToList();
+            List<MediaFileProperty> sorted = SortFiles(m_trayData, type == TraySortType.TakenTime);
             if (dir == SortDirection.Descending)
             {
                 sorted.Reverse();
@@ -492,12 +613,16 @@ namespace Bravenia.Model
         /// </summary>
         public virtual int CancelAddModel()
         {
-            List<PlaylistData> addModel = AllPlaylists().Where(playlist => playlist.IsAddModel).ToList();
-            foreach (PlaylistData playlist in addModel)
+            int count = 0;
+            foreach (PlaylistData playlist in AllPlaylists())
             {
-                DeletePlaylist(playlist);
+                if (playlist.IsAddModel)
+                {
+                    DeletePlaylist(playlist);
+                    count++;
+                }
             }
-            return addModel.Count;
+            return count;
         }
 
         /// <summary>
@@ -572,7 +697,7 @@ namespace Bravenia.Model
             {
                 return RENAME_EMPTY_NAME;
             }
-            if (collection.Any(playlist => playlist != orgPlaylist && playlist.Name == curPlaylistName))
+            if (FindPlaylistByName(collection, curPlaylistName, orgPlaylist) != null)
             {
                 return RENAME_SAME_NAME;
             }
@@ -602,6 +727,7 @@ namespace Bravenia.Model
                 return false;
             }
             collection.Move(from, to);
+            RefreshAllIcons();
             return true;
         }
 
@@ -630,9 +756,15 @@ namespace Bravenia.Model
         /// </summary>
         public virtual void SetPlaylistData(Collection<PlaylistData> playlistData)
         {
-            foreach (ObservableCollection<PlaylistData> collection in playlistData.Select(playlist => GetCollection(playlist.Type)).Distinct().ToList())
+            List<ObservableCollection<PlaylistData>> collections = new List<ObservableCollection<PlaylistData>>();
+            foreach (PlaylistData playlist in playlistData)
             {
-                collection.Clear();
+                ObservableCollection<PlaylistData> collection = GetCollection(playlist.Type);
+                if (!collections.Contains(collection))
+                {
+                    collections.Add(collection);
+                    collection.Clear();
+                }
             }
             foreach (PlaylistData playlist in playlistData)
             {
@@ -772,11 +904,11 @@ namespace Bravenia.Model
         {
             if (type == SortType.SORT_TYPE_TAKEN_TIME)
             {
-                Reorder(playlist.ContentsData, playlist.ContentsData.OrderBy(GetTakenTime).ToList());
+                Reorder(playlist.ContentsData, SortFiles(playlist.ContentsData, true));
             }
             else if (type == SortType.SORT_TYPE_FILE_NAME)
             {
-                Reorder(playlist.ContentsData, playlist.ContentsData.OrderBy(prop => prop.FileName, StringComparer.OrdinalIgnoreCase).ToList());
+                Reorder(playlist.ContentsData, SortFiles(playlist.ContentsData, false));
             }
             playlist.PreSortType = playlist.SType;
             playlist.SType = type;
@@ -797,8 +929,9 @@ namespace Bravenia.Model
         }
 
         /// <summary>
-        /// Splits a playlist into one playlist of the kind for each event (GroupByEvent), which
-        /// take its place; the playlist itself is left as it was, so putting it back undoes this.
+        /// Splits a playlist into one playlist of the kind for each event (GroupByEvent), added at
+        /// the end of the kind's list, and removes it; the playlist itself is left as it was, so
+        /// putting it back undoes this.
         /// </summary>
         public virtual EvcOpeError EventClustering(PlaylistData playlist, FileType type)
         {
@@ -864,9 +997,28 @@ namespace Bravenia.Model
         {
             m_stillCount = stillCount;
             m_movieCount = movieCount;
-            return new ArrayList(AllPlaylists().Where(playlist =>
-                (m_stillCount > 0 && playlist.ContentsData.Count(prop => prop.Type == FileType.Picture) > m_stillCount) ||
-                (m_movieCount > 0 && playlist.ContentsData.Count(prop => prop.Type == FileType.Video) > m_movieCount)).ToList());
+            ArrayList over = new ArrayList();
+            foreach (PlaylistData playlist in AllPlaylists())
+            {
+                int stills = 0;
+                int movies = 0;
+                foreach (MediaFileProperty prop in playlist.ContentsData)
+                {
+                    if (prop.Type == FileType.Picture)
+                    {
+                        stills++;
+                    }
+                    else if (prop.Type == FileType.Video)
+                    {
+                        movies++;
+                    }
+                }
+                if ((m_stillCount > 0 && stills > m_stillCount) || (m_movieCount > 0 && movies > m_movieCount))
+                {
+                    over.Add(playlist);
+                }
+            }
+            return over;
         }
 
         /// <summary>
@@ -900,7 +1052,7 @@ namespace Bravenia.Model
         #region thumbnails and icons
         /// <summary>
         /// The thumbnails of the playlist's files from startIndex to endIndex: a picture's, turned
-        /// as it is, or the video icon.
+        /// as it is, or a video's picture at its thumbnail frame.
         /// </summary>
         public virtual ArrayList GetImageThumbnail(PlaylistData playlist, int startIndex, int endIndex)
         {
@@ -908,30 +1060,31 @@ namespace Bravenia.Model
             for (int i = Math.Max(0, startIndex); i <= endIndex && i < playlist.ContentsData.Count; i++)
             {
                 MediaFileProperty prop = playlist.ContentsData[i];
-                thumbnails.Add(prop.Type == FileType.Video ? m_videoIcon : LoadThumbnail(prop.FileFullPath, prop.Direction, THUMBNAIL_WIDTH));
+                thumbnails.Add(prop.Type == FileType.Video ? LoadVideoFrame(prop.FileFullPath, prop.ThumbnailFrame, 0, 0) : LoadThumbnail(prop.FileFullPath, prop.Direction, THUMBNAIL_WIDTH));
             }
             return thumbnails;
         }
 
         /// <summary>
-        /// One thumbnail, width pixels wide (0 for the default); a video gives the video icon.
+        /// One thumbnail, width pixels wide (0 for the default); a video gives its picture at the
+        /// frame, width by height.
         /// </summary>
         public virtual BitmapSource GetImageThumbnailNoThread(string fileName, int degree, int width, int height, int frame, bool isVideo)
         {
             if (isVideo || MediaFileManager.GetInstance().IsVideo(fileName))
             {
-                return m_videoIcon;
+                return LoadVideoFrame(fileName, frame, width, height);
             }
             return LoadThumbnail(fileName, degree, width);
         }
 
         /// <summary>
-        /// A chapter is shown by the video icon.
+        /// A chapter is shown by its video's picture at the chapter's thumbnail frame.
         /// </summary>
         public virtual ArrayList GetChapterThumbnail(MediaFileProperty prop, Chapter chapter)
         {
             ArrayList thumbnails = new ArrayList();
-            thumbnails.Add(m_videoIcon);
+            thumbnails.Add(LoadVideoFrame(prop.FileFullPath, chapter.ThumbnailFrameNum, 0, 0));
             return thumbnails;
         }
 
@@ -1054,7 +1207,7 @@ namespace Bravenia.Model
         /// </summary>
         public bool IfContainsData()
         {
-            return m_trayData.Count > 0 || AllPlaylists().Any();
+            return m_trayData.Count > 0 || AllPlaylists().Count > 0;
         }
         #endregion
     }

@@ -1,7 +1,8 @@
 // Stand-in for the platform's media library, which reads the length and frame rate of a media
 // file. The library here is a plain text file, media.txt, in the host folder's subfolder
 // "MediaLibrary" (HostFolder): one line for each known file, its full path, its length in
-// milliseconds, and its frame rate as a numerator and a base, separated by tabs.
+// milliseconds, and its frame rate as a numerator and a base, separated by tabs. It has no video
+// decoder: the picture of a frame is a plain one, of a colour made from the file and the frame.
 using System;
 using System.Globalization;
 using System.IO;
@@ -33,6 +34,30 @@ namespace Bravenia.Model
                 }
             }
             return false;
+        }
+
+        /// <summary>
+        /// The picture of a known video at a frame, width by height, as 32-bit BGR pixels; null
+        /// when the library does not know the file or the frame is not in the video.
+        /// </summary>
+        public static byte[] GetVideoFrame(string path, long frame, int width, int height)
+        {
+            long durationMsec;
+            float framerate;
+            float framerateBase;
+            if (width <= 0 || height <= 0 || frame < 0 || !GetMediaInfo(path, out durationMsec, out framerate, out framerateBase))
+                return null;
+            if (framerateBase > 0 && frame >= durationMsec * (double)framerate / framerateBase / 1000)
+                return null;
+            int colour = path.ToUpperInvariant().GetHashCode() ^ (int)(frame * 2654435761L);
+            byte[] pixels = new byte[width * height * 4];
+            for (int i = 0; i < pixels.Length; i += 4)
+            {
+                pixels[i] = (byte)colour;
+                pixels[i + 1] = (byte)(colour >> 8);
+                pixels[i + 2] = (byte)(colour >> 16);
+            }
+            return pixels;
         }
     }
 }

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using Bravenia.Logic;
+using Bravenia.Model;
 using Xunit;
 
 namespace Bravenia.Tests
@@ -69,6 +70,28 @@ namespace Bravenia.Tests
             Assert.Equal(0, undoRedo.Undo());
             Assert.Equal(0, undoRedo.Do());
             Assert.Equal(new[] { "undo b", "undo c", "undo a" }, log);
+        }
+
+        [Fact]
+        public void UndoingAnAutoSortGivesBackTheOrderBeforeTheSort()
+        {
+            PlaylistData playlist = new PlaylistData();
+            MediaFileProperty b = new MediaFileProperty { FileName = "b.jpg" };
+            MediaFileProperty a = new MediaFileProperty { FileName = "a.jpg" };
+            playlist.ContentsData.Add(b);
+            playlist.ContentsData.Add(a);
+            SortOperator sort = new SortOperator();
+            sort.Playlist = playlist;
+            DirectCmd cmd = new DirectCmd();
+            cmd.SetOperator(sort);
+            cmd.CmdType = UndoRedoType.AutoSort;
+            UndoRedo undoRedo = new UndoRedo();
+            undoRedo.ClearRedoCmd();
+            undoRedo.AddIUndoRedoCmd(cmd);
+            playlist.ContentsData.Move(1, 0);
+
+            Assert.Equal(0, undoRedo.Undo());
+            Assert.Equal(new[] { b, a }, playlist.ContentsData);
         }
     }
 }
