@@ -120,7 +120,8 @@ namespace Bravenia.Logic.ProjectManagement
                 if (DateTime.TryParse(mediaFileProperty.TakenTime, out takenTime))
                 {
                     XmlElement newElement = m_xmlDocument.CreateElement("originalDateTime", USE_NAMESPACE);
-                    newElement.SetAttribute("dateTime", mediaFileProperty.TakenTime);
+                    // ISO 8601, which the reader reads back in any culture.
+                    newElement.SetAttribute("dateTime", takenTime.ToString("s"));
                     contentElement.AppendChild(newElement);
                 }
                 if (!string.IsNullOrEmpty(mediaFileProperty.GroupGuid))
@@ -149,17 +150,37 @@ namespace Bravenia.Logic.ProjectManagement
 
         /// <summary>
         /// コンテンツトレイ部分の作成
-        /// One item for each tray file, named by its ID, with a scene for each chapter in frames.
+        /// One item for each tray file, named by its ID, with a scene for each chapter in frames,
+        /// or in milliseconds when the chapters are held so, as a project read with its scenes in
+        /// milliseconds leaves them.
         /// </summary>
         private void CreateContentTrayPart(ContentsModel contentsModel, XmlElement rootElement)
         {
             Collection<MediaFileProperty> trayData = new Collection<MediaFileProperty>();
             contentsModel.GetResourceTrayData(trayData);
 
+            bool hasFrames = false;
+            bool hasMsec = false;
+            foreach (MediaFileProperty mediaFileProperty in trayData)
+            {
+                foreach (Chapter chapter in mediaFileProperty.ChapterList)
+                {
+                    if (chapter.StartPosition != 0 || chapter.EndPosition != 0)
+                    {
+                        hasFrames = true;
+                    }
+                    else if (chapter.EndSec != 0)
+                    {
+                        hasMsec = true;
+                    }
+                }
+            }
+            bool inMsec = hasMsec && !hasFrames;
+
             XmlElement trayElement = m_xmlDocument.CreateElement("sceneList", USE_NAMESPACE);
             rootElement.AppendChild(trayElement);
             trayElement.SetAttribute("type", "contentTray");
-            trayElement.SetAttribute("unit", "frame");
+            trayElement.SetAttribute("unit", inMsec ? "msec" : "frame");
             foreach (MediaFileProperty mediaFileProperty in trayData)
             {
                 XmlElement itemElement = m_xmlDocument.CreateElement("item", USE_NAMESPACE);
@@ -172,8 +193,8 @@ namespace Bravenia.Logic.ProjectManagement
                     itemElement.AppendChild(sceneElement);
                     sceneElement.SetAttribute("title", chapter.Name);
                     sceneElement.SetAttribute("state", chapter.CutState ? "1" : "0");
-                    sceneElement.SetAttribute("inPoint", chapter.StartPosition.ToString());
-                    sceneElement.SetAttribute("outPoint", chapter.EndPosition.ToString());
+                    sceneElement.SetAttribute("inPoint", (inMsec ? chapter.StartSec : chapter.StartPosition).ToString());
+                    sceneElement.SetAttribute("outPoint", (inMsec ? chapter.EndSec : chapter.EndPosition).ToString());
                     sceneElement.SetAttribute("ThumbnailFrame", chapter.ThumbnailFrameNum.ToString());
                     sceneElement.SetAttribute("matchingId", chapter.ID.ToString());
                 }

@@ -9,8 +9,8 @@ using Bravenia.Logic.ProjectManagement;
 namespace Bravenia.Logic.ProjectManagement
 {
     /// <summary>
-    /// Reader for the disc-to-DVD project format. It fills only the disc title and video system;
-    /// both contents parsers add nothing.
+    /// Reader for the disc-to-DVD project format: the disc title and video system, and the videos
+    /// of the cut list as a DVD project's tray and one playlist named with the title.
     /// </summary>
     public class CTDvdProjectFileReader : ProjectFileReader
     {
@@ -163,9 +163,34 @@ namespace Bravenia.Logic.ProjectManagement
         }
 
 
+        /// <summary>
+        /// Reads the videos of the cut list, keeps them for GetVECData and, on the UI thread,
+        /// makes the disc a DVD, adds the videos to the tray and to one video playlist named with
+        /// the project's title.
+        /// </summary>
         protected override int ParseContentsModelPart(ContentsModel contentsModel)
         {
             int error = SUCCESS;
+
+            m_mediaList = ReadCutListVideos(
+                (m_projectType == ProjectType.ClickToDvdProject) ? XML_NODES_CUTLIST : XML_HDV_NODES_CUTLIST);
+
+            SetDiscType(contentsModel, DiscType.DVD);
+            addTrayContentEvent.WaitOne();
+            if (m_mediaList.Count == 0 || m_IsCancel)
+            {
+                return error;
+            }
+            AddMediaSourceToTray(contentsModel, m_mediaList);
+            addTrayContentEvent.WaitOne();
+            if (m_IsCancel)
+            {
+                return error;
+            }
+            CreatPlayList(contentsModel, FileType.Video, m_discTitle);
+            addTrayContentEvent.WaitOne();
+            AddMediaSourceToPlayList(contentsModel, m_mediaList);
+            addTrayContentEvent.WaitOne();
 
             return error;
         }

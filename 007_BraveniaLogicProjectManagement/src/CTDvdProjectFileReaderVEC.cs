@@ -145,26 +145,8 @@ namespace Bravenia.Logic.ProjectManagement
         /// </summary>
         protected override int ParseContentsModelPart(ContentsModel contentsModel, PlaylistData playlist)
         {
-            XmlNodeList cutNodes = m_xmlDocument.SelectNodes(
+            m_mediaList = ReadCutListVideos(
                 (m_projectType == ProjectType.ClickToDvdProject) ? XML_NODES_CUTLIST : XML_HDV_NODES_CUTLIST);
-            m_mediaList = new ArrayList();
-            foreach (XmlNode cutNode in cutNodes)
-            {
-                string source = GetAttributeValue(cutNode.SelectSingleNode("Video"), "source");
-                if (source == string.Empty || m_mediaList.Contains(source))
-                {
-                    continue;
-                }
-                if (!System.IO.File.Exists(source))
-                {
-                    tagFileInfo info = new tagFileInfo();
-                    info.filePath = source;
-                    info.fileType = enumFileType.CONTENT_NOT_EXIST;
-                    m_fileList.Add(info);
-                    continue;
-                }
-                m_mediaList.Add(source);
-            }
             if (m_mediaList.Count > 0 && !m_IsCancel)
             {
                 m_uiDispatcher.BeginInvoke(DispatcherPriority.SystemIdle, new UpdateAddMediaSourceToTray(this.AddMediaSourceToTray), contentsModel, m_mediaList, playlist);

@@ -320,6 +320,33 @@ namespace Bravenia.Logic.ProjectManagement
         {
         }
         /// <summary>
+        /// The videos of a cut list, each Cut's Video source once. A video that no longer exists
+        /// goes to the file list as CONTENT_NOT_EXIST instead.
+        /// </summary>
+        protected ArrayList ReadCutListVideos(string cutListPath)
+        {
+            ArrayList mediaList = new ArrayList();
+            foreach (XmlNode cutNode in m_xmlDocument.SelectNodes(cutListPath))
+            {
+                string source = GetAttributeValue(cutNode.SelectSingleNode("Video"), "source");
+                if (source == string.Empty || mediaList.Contains(source))
+                {
+                    continue;
+                }
+                if (!System.IO.File.Exists(source))
+                {
+                    tagFileInfo info = new tagFileInfo();
+                    info.filePath = source;
+                    info.fileType = enumFileType.CONTENT_NOT_EXIST;
+                    m_fileList.Add(info);
+                    continue;
+                }
+                mediaList.Add(source);
+            }
+            return mediaList;
+        }
+
+        /// <summary>
         /// Get the value of specified property
         /// </summary>
         protected string GetAttributeValue(XmlNode xmlNode, string attrName)

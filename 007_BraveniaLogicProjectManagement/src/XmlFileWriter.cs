@@ -519,12 +519,6 @@ namespace Bravenia.Logic.ProjectManagement
         }
 
         /// <summary>
-        /// 设置XML节点
-        /// </summary>
-        /// <param name="elem"></param>
-        /// <param name="attributeName"></param>
-        /// <param name="value"></param>
-        /// <summary>
         /// How the medium is written, as a project file names it: "Format", "Add" or "BlankOnly".
         /// </summary>
         protected static string GetMediaFormat(Bravenia.Model.DISC_STATE discState)
@@ -540,6 +534,12 @@ namespace Bravenia.Logic.ProjectManagement
             return "BlankOnly";
         }
 
+        /// <summary>
+        /// 设置XML节点
+        /// </summary>
+        /// <param name="elem"></param>
+        /// <param name="attributeName"></param>
+        /// <param name="value"></param>
         public void SetNodeAttribute(XmlElement elem, string attributeName, string value)
         {
             XmlAttribute attribute = null;

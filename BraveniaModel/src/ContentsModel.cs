@@ -126,7 +126,54 @@ namespace Bravenia.Model
                 }
                 return null;
             }
-            return GetFileProp(item as string);
+            return FindTrayFile(item as string);
+        }
+
+        /// <summary>
+        /// The tray file at the path, or converted from the path; null if there is none.
+        /// </summary>
+        private MediaFileProperty FindTrayFile(string path)
+        {
+            if (String.IsNullOrEmpty(path))
+            {
+                return null;
+            }
+            foreach (MediaFileProperty prop in m_trayData)
+            {
+                if (prop.FileFullPath == path || prop.PreConvertedPath == path)
+                {
+                    return prop;
+                }
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// A project's file gets the kind, frame rate and length that the media-file manager
+        /// reads; its ID, chapters, metadata and a kind or length the project gave stay.
+        /// </summary>
+        private static void ReadProjectFileInfo(MediaFileProperty prop)
+        {
+            if (String.IsNullOrEmpty(prop.FileFullPath))
+            {
+                return;
+            }
+            MediaFileProperty read = new MediaFileProperty();
+            MediaFileManager.GetInstance().GetMediaFileProperty(prop.FileFullPath, read, false);
+            if (prop.Type == FileType.None)
+            {
+                prop.Type = read.Type;
+            }
+            prop.Framerate = read.Framerate;
+            prop.FramerateBase = read.FramerateBase;
+            if (prop.OriDuration == 0)
+            {
+                prop.OriDuration = read.OriDuration;
+            }
+            if (prop.Duration == 0)
+            {
+                prop.Duration = read.Duration;
+            }
         }
 
         private PlaylistData FindPlaylist(int playlistId)
@@ -381,7 +428,7 @@ namespace Bravenia.Model
                     {
                         continue;
                     }
-                    prop = GetFileProp(path);
+                    prop = FindTrayFile(path);
                     if (prop == null)
                     {
                         prop = new MediaFileProperty();
@@ -396,6 +443,7 @@ namespace Bravenia.Model
                     if (isFromProject)
                     {
                         m_curID = Math.Max(m_curID, prop.ID);
+                        ReadProjectFileInfo(prop);
                     }
                     else
                     {
@@ -514,7 +562,7 @@ namespace Bravenia.Model
             int count = 0;
             foreach (string path in files)
             {
-                if (GetFileProp(path) != null)
+                if (FindTrayFile(path) != null)
                 {
                     MediaFileProperty prop = new MediaFileProperty();
                     MediaFileManager.GetInstance().GetMediaFileProperty(path, prop, true);
@@ -556,22 +604,19 @@ namespace Bravenia.Model
         }
 
         /// <summary>
-        /// The tray file at the path, or converted from the path; null if there is none.
+        /// The tray file at the path, or converted from the path; for a file the tray does not
+        /// hold, its properties as the media-file manager reads them. Null for a path that is
+        /// neither in the tray nor an existing file.
         /// </summary>
         public MediaFileProperty GetFileProp(string path)
         {
-            if (String.IsNullOrEmpty(path))
+            MediaFileProperty prop = FindTrayFile(path);
+            if (prop == null && File.Exists(path))
             {
-                return null;
+                prop = new MediaFileProperty();
+                MediaFileManager.GetInstance().GetMediaFileProperty(path, prop, true);
             }
-            foreach (MediaFileProperty prop in m_trayData)
-            {
-                if (prop.FileFullPath == path || prop.PreConvertedPath == path)
-                {
-                    return prop;
-                }
-            }
-            return null;
+            return prop;
         }
 
         /// <summary>
@@ -954,8 +999,8 @@ namespace Bravenia.Model
 
         /// <summary>
         /// Derives a video's cuts from its chapters: the chapters whose CutState is set are the
-        /// cuts that go on the disc. CutCount is their number and Duration their length; NoCut
-        /// when no chapter is chosen.
+        /// cuts that go on the disc. CutCount is their number and Duration their length, and the
+        /// video is shown as its chapters; NoCut when no chapter is chosen.
         /// </summary>
         public virtual CutOpeError UpdateVideoCutInfo(MediaFileProperty prop)
         {
@@ -985,7 +1030,7 @@ namespace Bravenia.Model
             }
             prop.CutCount = kept;
             prop.Duration = duration;
-            prop.State = (prop.ChapterList.Count > 1) ? FileState.VIDEO_CHAPTER : FileState.Normal;
+            prop.State = FileState.VIDEO_CHAPTER;
             return (kept == 0) ? CutOpeError.NoCut : CutOpeError.Success;
         }
 

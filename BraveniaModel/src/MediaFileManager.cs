@@ -72,6 +72,11 @@ namespace Bravenia.Model
                 property.Duration = durationMsec;
                 property.Framerate = framerate;
                 property.FramerateBase = framerateBase;
+                // The frame after the last one: the out point of the whole video.
+                if (framerateBase > 0)
+                {
+                    property.OutPointFrame = (long)(durationMsec * (double)framerate / framerateBase / 1000);
+                }
             }
         }
     }

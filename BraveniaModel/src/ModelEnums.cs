@@ -150,12 +150,15 @@ namespace Bravenia.Model
 
     public enum FileState
     {
-        Normal = 0,
-        MOVIE_CLOSE = Normal,
         /// <summary>
-        /// A video shown as its chapters.
+        /// A video shown as its chapters: the exporters write each run of its cut chapters.
         /// </summary>
-        VIDEO_CHAPTER = 1
+        Normal = 0,
+        VIDEO_CHAPTER = Normal,
+        /// <summary>
+        /// A video closed to one whole content, as a project's tray item is read.
+        /// </summary>
+        MOVIE_CLOSE = 1
     }
 
     /// <summary>

@@ -21,6 +21,7 @@ namespace Bravenia.Tests
                 Assert.Equal(FileType.Video, video.Type);
                 Assert.Equal(65000, video.OriDuration);
                 Assert.Equal(30000f / 1001f, video.Framerate / video.FramerateBase);
+                Assert.Equal(1948, video.OutPointFrame);
                 Assert.Equal("C:\\Videos\\a.MTS", video.PreConvertedPath);
 
                 MediaFileProperty converted = new MediaFileProperty();
