@@ -288,6 +288,12 @@ internal partial class Module1
         uint item = 0u;
         for (uint index = 0u; index < count; index++, item++)
         {
+            // A stop ends the run: no further item starts.
+            if (0 != *(byte*)((nint)self + 1460))
+            {
+                break;
+            }
+
             // A set flag is cleared and the index stepped back one, so the same slot is converted
             // again; the loop still runs exactly count times, so one retry consumes one pass and
             // the last item may then go unconverted.
@@ -424,6 +430,9 @@ internal partial class Module1
         *(int*)(owner + 1424) = 2;
         *(int*)(owner + 1428) = (int)errorCode;
         NotifyMovieStatus((CMovieConvertor*)owner);
+        // A failed or stopped item leaves no partial output, so it is not recorded as converted.
+        SetFileAttributesW(GetConvertPath(*GetConvertItemAt((std.ConvertItemVector*)(owner + 68), (uint)(*(int*)(owner + 1464)))), 128u);
+        DeleteFile(GetConvertPath(*GetConvertItemAt((std.ConvertItemVector*)(owner + 68), (uint)(*(int*)(owner + 1464)))));
         // The last entry of the shared input list is removed because this item failed; that list
         // is the one stored at offset 48.
         PopBackList((std.StringVector*)*(int*)(owner + 48));
@@ -535,6 +544,12 @@ internal partial class Module1
             uint item = 0u;
             for (uint index = 0u; index < count; index++, item++)
             {
+                // A stop ends the run: no further picture starts.
+                if (0 != *(byte*)((nint)self + 246))
+                {
+                    break;
+                }
+
                 if (1 == *(byte*)((nint)self + 268))
                 {
                     *(sbyte*)((nint)self + 268) = 0;
@@ -797,8 +812,6 @@ internal partial class Module1
         return result;
     }
 
-    #region Win32 and the C runtime
-
     [DllImport("kernel32.dll")]
     internal static unsafe extern int SetEvent(void* hEvent);
 
@@ -820,9 +833,7 @@ internal partial class Module1
     [DllImport("msvcrt.dll", CallingConvention = CallingConvention.Cdecl)]
     internal static unsafe extern void* memset(void* dest, int c, uint count);
 
-    /// <summary>
-    /// The module's objects are allocated with Marshal.AllocHGlobal, and freed here.
-    /// </summary>
+    // The module's objects are allocated with Marshal.AllocHGlobal, and freed here.
     internal static unsafe void delete(void* p)
     {
         Marshal.FreeHGlobal((IntPtr)p);
@@ -834,10 +845,6 @@ internal partial class Module1
         memset(p, 0, (uint)size);
         return p;
     }
-
-    #endregion
-
-    #region strings
 
     internal static unsafe void FreeComBstr(ATL.CComBSTR* self)
     {
@@ -855,9 +862,7 @@ internal partial class Module1
 
     private static readonly IntPtr s_emptyString = Marshal.StringToHGlobalUni(string.Empty);
 
-    /// <summary>
-    /// The characters of the string; an empty string when it has none.
-    /// </summary>
+    // The characters of the string; an empty string when it has none.
     internal static unsafe ushort* GetString(ATL.PackedWord* self)
     {
         return (ushort*)((*(int*)self != 0) ? (IntPtr)(*(int*)self) : s_emptyString);
@@ -913,10 +918,6 @@ internal partial class Module1
         *(ushort*)((nint)self + length * 2) = 0;
     }
 
-    #endregion
-
-    #region the structs of MidFileManagerWrapper.cs
-
     internal static unsafe void CopyOutputFormat(FILE_OUTPUT_FORMAT* destination, FILE_OUTPUT_FORMAT* source)
     {
         Buffer.MemoryCopy((void*)((nint)source + 4), (void*)((nint)destination + 4), 48, 48);
@@ -953,10 +954,6 @@ internal partial class Module1
         EmptyString((ATL.PackedWord*)((nint)target + 28));
     }
 
-    #endregion
-
-    #region lists
-
     internal static unsafe void ClearListItems(std.StringVector* self)
     {
         for (uint index = 0u; index < GetListCount(self); index++)
@@ -976,9 +973,7 @@ internal partial class Module1
         return (ushort*)((int*)(*(int*)self))[index];
     }
 
-    /// <summary>
-    /// Appends a copy of the string; the array doubles when it is full.
-    /// </summary>
+    // Appends a copy of the string; the array doubles when it is full.
     internal static unsafe void PushBackListItem(std.StringVector* self, ushort* item)
     {
         GrowVector((std.ConvertItemVector*)self);
@@ -1027,9 +1022,7 @@ internal partial class Module1
         return (CConvertItem**)((int*)(*(int*)self) + index);
     }
 
-    /// <summary>
-    /// Appends an item for the source, converted into the given file.
-    /// </summary>
+    // Appends an item for the source, converted into the given file.
     internal static unsafe void PushBackConvertItem(std.ConvertItemVector* self, ushort* source, ushort* path)
     {
         CConvertItem* item = (CConvertItem*)New(8);
@@ -1056,13 +1049,7 @@ internal partial class Module1
         memset(self, 0, 12u);
     }
 
-    #endregion
-
-    #region notification
-
-    /// <summary>
-    /// A new native IMSNotify for the wrapper, through which the conversion reaches it.
-    /// </summary>
+    // A new native IMSNotify for the wrapper, through which the conversion reaches it.
     internal static unsafe MidFileManageCallback* NewMidFileCallback(Bravenia.Logic.Convertor.MidFileManagerWrapper wrapper)
     {
         MidFileManageCallback* self = (MidFileManageCallback*)New(4);
@@ -1080,9 +1067,7 @@ internal partial class Module1
         }
     }
 
-    /// <summary>
-    /// Hands the notice to the wrapper that the IMSNotify stands for.
-    /// </summary>
+    // Hands the notice to the wrapper that the IMSNotify stands for.
     internal static unsafe void NotifyStatus(IMSNotify* pNotify, tagMSNotifyArg* arg)
     {
         if (pNotify != null)
@@ -1101,10 +1086,6 @@ internal partial class Module1
         NotifyStatus((IMSNotify*)(*(int*)((nint)self + 64)), (tagMSNotifyArg*)((nint)self + 204));
     }
 
-    #endregion
-
-    #region the divider
-
     private static unsafe void** s_movieNotifierTable;
 
     internal static unsafe CFileDivider* NewFileDivider()
@@ -1112,12 +1093,11 @@ internal partial class Module1
         return (CFileDivider*)New(168);
     }
 
-    /// <summary>
-    /// Stops the run, frees the convertors, the lists and the paths, and with flag 1 the divider.
-    /// </summary>
+    // Stops the run, frees the convertors, the lists and the paths, and with flag 1 the divider.
     internal static unsafe void DeleteFileDivider(CFileDivider* self, uint flags)
     {
         StopDivider(self);
+        WaitDivider(self);
         if (*(int*)((nint)self + 136) != 0)
         {
             DestroyConvertItems((std.ConvertItemVector*)(*(int*)((nint)self + 136) + 68));
@@ -1140,18 +1120,62 @@ internal partial class Module1
 
     internal static unsafe void StartDivider(CFileDivider* self)
     {
-        nint divider = (nint)self;
-        new System.Threading.Thread(() => DividerThreadProc((void*)divider)).Start();
+        // The convertors are made, and their stop flags cleared, before the thread starts, so a
+        // Stop right after the Start finds them and an earlier Stop does not end this run.
+        if (*(int*)((nint)self + 136) == 0)
+        {
+            *(int*)((nint)self + 136) = (int)New(1536);
+        }
+        if (*(int*)((nint)self + 140) == 0)
+        {
+            *(int*)((nint)self + 140) = (int)New(272);
+        }
+        *(sbyte*)(*(int*)((nint)self + 136) + 1460) = 0;
+        *(sbyte*)(*(int*)((nint)self + 136) + 104 + 12) = 0;
+        *(sbyte*)(*(int*)((nint)self + 140) + 246) = 0;
+
+        // The thread is kept at 144, as a GCHandle, for WaitDivider.
+        if (*(int*)((nint)self + 144) != 0)
+        {
+            ((GCHandle)(IntPtr)(*(int*)((nint)self + 144))).Free();
+        }
+        System.Threading.Thread thread = new System.Threading.Thread(new System.Threading.ParameterizedThreadStart(RunDividerThread));
+        *(int*)((nint)self + 144) = (int)(IntPtr)GCHandle.Alloc(thread);
+        thread.Start((IntPtr)self);
     }
 
-    /// <summary>
-    /// Stops the transcode under way.
-    /// </summary>
+    internal static unsafe void RunDividerThread(object pParam)
+    {
+        DividerThreadProc(((IntPtr)pParam).ToPointer());
+    }
+
+    // Waits until the divider's thread has ended, unless this is that thread, and lets it go.
+    internal static unsafe void WaitDivider(CFileDivider* self)
+    {
+        if (*(int*)((nint)self + 144) != 0)
+        {
+            GCHandle handle = (GCHandle)(IntPtr)(*(int*)((nint)self + 144));
+            System.Threading.Thread thread = (System.Threading.Thread)handle.Target;
+            if (thread != System.Threading.Thread.CurrentThread)
+            {
+                thread.Join();
+            }
+            handle.Free();
+            *(int*)((nint)self + 144) = 0;
+        }
+    }
+
+    // Stops the run: the transcode under way, the movies after it and the pictures.
     internal static unsafe void StopDivider(CFileDivider* self)
     {
         if (*(int*)((nint)self + 136) != 0)
         {
+            *(sbyte*)(*(int*)((nint)self + 136) + 1460) = 1;
             *(sbyte*)(*(int*)((nint)self + 136) + 104 + 12) = 1;
+        }
+        if (*(int*)((nint)self + 140) != 0)
+        {
+            *(sbyte*)(*(int*)((nint)self + 140) + 246) = 1;
         }
     }
 
@@ -1166,23 +1190,13 @@ internal partial class Module1
         return System.IO.Path.GetExtension(path).ToLowerInvariant() == ".gif";
     }
 
-    /// <summary>
-    /// The divider's run: the movies of the inputs (.dvr-ms) become MPEG-2 files and the
-    /// pictures (.gif) JPEG files in the folder of the converted files, the movies first; each
-    /// converted file is added to the converted list and to its record.
-    /// </summary>
+    // The divider's run: the movies of the inputs (.dvr-ms) become MPEG-2 files and the
+    // pictures (.gif) JPEG files in the folder of the converted files, the movies first; each
+    // converted file is added to the converted list and to its record.
     internal static unsafe void ExecuteDivide(CFileDivider* self)
     {
         std.StringVector* inputs = (std.StringVector*)((nint)self + 12);
         string folder = new string((char*)GetString((ATL.PackedWord*)((nint)self + 156)));
-        if (*(int*)((nint)self + 136) == 0)
-        {
-            *(int*)((nint)self + 136) = (int)New(1536);
-        }
-        if (*(int*)((nint)self + 140) == 0)
-        {
-            *(int*)((nint)self + 140) = (int)New(272);
-        }
         CMovieConvertor* movie = (CMovieConvertor*)(*(int*)((nint)self + 136));
         CPictureConvertor* picture = (CPictureConvertor*)(*(int*)((nint)self + 140));
         DestroyConvertItems((std.ConvertItemVector*)((nint)movie + 68));
@@ -1208,22 +1222,32 @@ internal partial class Module1
             }
         }
 
+        uint movies = GetConvertItemCount((std.ConvertItemVector*)((nint)movie + 68));
+        uint pictures = GetConvertItemCount((std.ConvertItemVector*)((nint)picture + 68));
+
+        // Each side counts the files of both in its completion rule, so "finished" is sent once:
+        // by the movies when there are no pictures, else by the pictures, whose count goes on
+        // from the movies'.
         InitMovieConvertor(movie);
         InitNotifyArg((tagMSNotifyArg*)((nint)movie + 1424));
+        SetPictureDuration(movie, (int)pictures);
         MovieConvertThreadProc(movie);
         RecordConverted(self, (std.ConvertItemVector*)((nint)movie + 68), (ATL.PackedWord*)((nint)self + 160));
 
+        if (pictures == 0u)
+        {
+            return;
+        }
         InitPictureConvertor(picture);
-        SetPictureMovieNumber(picture, (int)GetConvertItemCount((std.ConvertItemVector*)((nint)movie + 68)));
+        SetPictureMovieNumber(picture, (int)movies);
         BeginPictureTimer(picture, GetElapsedTicks(movie));
-        *(int*)((nint)picture + 220) = (int)GetConvertItemCount((std.ConvertItemVector*)((nint)picture + 68));
+        *(int*)((nint)picture + 220) = (int)(movies + pictures);
+        *(int*)((nint)picture + 224) = *(int*)((nint)movie + 1444);
         PictureConvertThreadProc(picture);
         RecordConverted(self, (std.ConvertItemVector*)((nint)picture + 68), (ATL.PackedWord*)((nint)self + 164));
     }
 
-    /// <summary>
-    /// Each item whose converted file exists goes to the converted list and to the record.
-    /// </summary>
+    // Each item whose converted file exists goes to the converted list and to the record.
     private static unsafe void RecordConverted(CFileDivider* self, std.ConvertItemVector* items, ATL.PackedWord* record)
     {
         string recordPath = new string((char*)GetString(record));
@@ -1250,14 +1274,8 @@ internal partial class Module1
         }
     }
 
-    #endregion
-
-    #region movies
-
-    /// <summary>
-    /// The movie convertor's notifier: its table holds OnMovieEvent, OnMovieError and
-    /// OnMoviePosition.
-    /// </summary>
+    // The movie convertor's notifier: its table holds OnMovieEvent, OnMovieError and
+    // OnMoviePosition.
     private static unsafe IDrpTransNotifier2* GetMovieNotifier(CMovieConvertor* self)
     {
         if (s_movieNotifierTable == null)
@@ -1284,9 +1302,7 @@ internal partial class Module1
         *(long*)((nint)self + 1496) = 0L;
     }
 
-    /// <summary>
-    /// The item starts: its time is counted from now.
-    /// </summary>
+    // The item starts: its time is counted from now.
     internal static unsafe void BeginMovieItem(CMovieConvertor* self)
     {
         *(long*)((nint)self + 1480) = Environment.TickCount;
@@ -1298,10 +1314,8 @@ internal partial class Module1
         *(long*)((nint)self + 1496) = Environment.TickCount - *(long*)((nint)self + 1480);
     }
 
-    /// <summary>
-    /// The whole percent from the items done and the position in the current one, and the
-    /// remaining time from the time taken so far.
-    /// </summary>
+    // The whole percent from the items done and the position in the current one, and the
+    // remaining time from the time taken so far.
     internal static unsafe void UpdateMovieProgress(CMovieConvertor* self)
     {
         uint count = GetConvertItemCount((std.ConvertItemVector*)((nint)self + 68));
@@ -1315,10 +1329,8 @@ internal partial class Module1
         *(int*)((nint)self + 1448) = (done == 0) ? 0 : (int)(elapsed * ((long)count * 100 - done) / done / 1000);
     }
 
-    /// <summary>
-    /// Transcodes the item at the index into its converted file; the transcoder's notices reach
-    /// OnMovieEvent, OnMoviePosition and OnMovieError.
-    /// </summary>
+    // Transcodes the item at the index into its converted file; the transcoder's notices reach
+    // OnMovieEvent, OnMoviePosition and OnMovieError.
     internal static unsafe void ConvertMovieItem(CMovieConvertor* self, int index)
     {
         if (index < 0 || (uint)index >= GetConvertItemCount((std.ConvertItemVector*)((nint)self + 68)))
@@ -1337,11 +1349,9 @@ internal partial class Module1
         delete(property);
     }
 
-    /// <summary>
-    /// The transcode of an item from its source to its converted file, with the output settings
-    /// of DVD video (MPEG-2 at 8 Mbps, 720 x 480, 30000/1001 frames a second) for a movie and for
-    /// a still's frame. The property keeps copies of the paths.
-    /// </summary>
+    // The transcode of an item from its source to its converted file, with the output settings
+    // of DVD video (MPEG-2 at 8 Mbps, 720 x 480, 30000/1001 frames a second) for a movie and for
+    // a still's frame. The property keeps copies of the paths.
     private static unsafe TranscodeProperty* NewTranscodeProperty(CConvertItem* item)
     {
         TranscodeProperty* property = InitTranscodeProperty((TranscodeProperty*)New(1280));
@@ -1377,13 +1387,7 @@ internal partial class Module1
         *(sbyte*)((nint)self + 12) = 1;
     }
 
-    #endregion
-
-    #region pictures
-
-    /// <summary>
-    /// Transcodes the picture at the index into its converted file and counts it done.
-    /// </summary>
+    // Transcodes the picture at the index into its converted file and counts it done.
     internal static unsafe void ConvertPictureItem(CPictureConvertor* self, int index)
     {
         if (index < 0 || (uint)index >= GetConvertItemCount((std.ConvertItemVector*)((nint)self + 68)))
@@ -1395,12 +1399,14 @@ internal partial class Module1
         ResetPictureCache(self);
 
         TranscodeProperty* property = NewTranscodeProperty(item);
-        byte stop = 0;
-        uint error = DrpTranscoder.Transcode(GetTranscodePropAsRaw(property), GetTranscodeVideoPropPointer(property), null, &stop);
+        // The picture's stop flag at 246 is the one StopDivider sets.
+        uint error = DrpTranscoder.Transcode(GetTranscodePropAsRaw(property), GetTranscodeVideoPropPointer(property), null, (byte*)((nint)self + 246));
         delete(property);
 
         if (error != 0u)
         {
+            // A failed or stopped picture leaves no partial output.
+            DeleteFile(GetConvertPath(item));
             *(int*)((nint)self + 204) = 2;
             *(int*)((nint)self + 208) = (int)error;
             *(int*)((nint)self + 264) = *(int*)((nint)self + 264) + 1;
@@ -1415,5 +1421,4 @@ internal partial class Module1
         NotifyPictureStatus(self);
     }
 
-    #endregion
 }

@@ -97,8 +97,7 @@ namespace Bravenia.Logic.Convertor
         private PowerManager m_powerManager;
 
         /// <summary>
-        /// 创建中间文件管理器：the native divider, and the native callback through which its
-        /// notices reach this wrapper.
+        /// 创建中间文件管理器
         /// </summary>
         public unsafe MidFileManagerWrapper()
         {
@@ -109,7 +108,7 @@ namespace Bravenia.Logic.Convertor
         }
 
         /// <summary>
-        /// 设置回调：the receiver of the conversion's notices.
+        /// 设置回调
         /// </summary>
         public void SetMidFileManageCallback(IMidFileManageCallbackWrapper callback)
         {
@@ -117,7 +116,7 @@ namespace Bravenia.Logic.Convertor
         }
 
         /// <summary>
-        /// 设置输入文件：the files to convert; movies (.dvr-ms) and pictures (.gif) are converted.
+        /// 设置输入文件
         /// </summary>
         public unsafe uint SetInputFileList(System.Collections.ArrayList fileList)
         {
@@ -136,8 +135,7 @@ namespace Bravenia.Logic.Convertor
         }
 
         /// <summary>
-        /// 设置路径：the folder of the converted files and the records of converted movies and
-        /// stills.
+        /// 设置路径
         /// </summary>
         public unsafe void SetMidFilePath(string midFilePath, string movieXmlFilePath, string stillXmlFilePath)
         {
@@ -161,7 +159,7 @@ namespace Bravenia.Logic.Convertor
         }
 
         /// <summary>
-        /// A notice of the conversion, handed to the callback as msNotifyArg.
+        /// 通知状态
         /// </summary>
         internal unsafe void OnNotifyStatus(tagMSNotifyArg* pArg)
         {
