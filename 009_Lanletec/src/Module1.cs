@@ -125,7 +125,7 @@ internal unsafe partial class Module1
   internal static void ThrowNestedModuleLoadException(Exception p0, Exception p1)
   {
     // Both the load error and the error of the cleanup after it are kept; either may be missing.
-    var errors = new System.Collections.Generic.List<Exception>();
+    System.Collections.Generic.List<Exception> errors = new System.Collections.Generic.List<Exception>();
     if (p0 != null)
     {
       errors.Add(p0);
@@ -3966,36 +3966,111 @@ internal unsafe partial class Module1
     return e;
   }
 
-  internal static unsafe void ReleaseUnknownPtrBase(ATL.UnknownPtrBase* e) { ReleaseComPointer((IUnknown**)e); }
+  internal static unsafe void ReleaseUnknownPtrBase(ATL.UnknownPtrBase* e)
 
-  internal static unsafe void ReleaseExplorerBrowserPtr(ATL.ExplorerBrowserPtrBase* e) { ReleaseComPointer((IUnknown**)e); }
+  {
 
-  internal static unsafe void ReleaseNameSpaceTreePtr(ATL.NameSpaceTreePtrBase* e) { ReleaseComPointer((IUnknown**)e); }
+    ReleaseComPointer((IUnknown**)e);
 
-  internal static unsafe void ReleaseShellItemPtr(ATL.ShellItemPtrBase* e) { ReleaseComPointer((IUnknown**)e); }
+  }
+  internal static unsafe void ReleaseExplorerBrowserPtr(ATL.ExplorerBrowserPtrBase* e)
 
-  internal static unsafe void ReleaseShellItemArrayPtr(ATL.ShellItemArrayPtrBase* e) { ReleaseComPointer((IUnknown**)e); }
+  {
 
-  internal static unsafe void ReleaseFolderViewPtr(ATL.FolderViewPtrBase* e) { ReleaseComPointer((IUnknown**)e); }
+    ReleaseComPointer((IUnknown**)e);
 
-  internal static unsafe void ReleaseShellFolderPtr(ATL.ShellFolderPtrBase* e) { ReleaseComPointer((IUnknown**)e); }
+  }
+  internal static unsafe void ReleaseNameSpaceTreePtr(ATL.NameSpaceTreePtrBase* e)
 
-  internal static unsafe void ReleaseShellFolder2Ptr(ATL.ShellFolder2PtrBase* e) { ReleaseComPointer((IUnknown**)e); }
+  {
 
-  internal static unsafe void ReleaseShellViewPtr(ATL.ShellViewPtrBase* e) { ReleaseComPointer((IUnknown**)e); }
+    ReleaseComPointer((IUnknown**)e);
 
-  internal static unsafe void ReleaseImageFactoryPtr(ATL.ImageFactoryPtrBase* e) { ReleaseComPointer((IUnknown**)e); }
+  }
+  internal static unsafe void ReleaseShellItemPtr(ATL.ShellItemPtrBase* e)
 
-  internal static unsafe void ReleaseKnownFolderPtr(ATL.KnownFolderPtrBase* e) { ReleaseComPointer((IUnknown**)e); }
+  {
 
-  internal static unsafe void ReleaseMallocPtr(ATL.MallocPtrBase* e) { ReleaseComPointer((IUnknown**)e); }
+    ReleaseComPointer((IUnknown**)e);
 
-  internal static unsafe void ReleasePersistFilePtr(ATL.PersistFilePtrBase* e) { ReleaseComPointer((IUnknown**)e); }
+  }
+  internal static unsafe void ReleaseShellItemArrayPtr(ATL.ShellItemArrayPtrBase* e)
 
-  internal static unsafe void ReleaseAuxComPtr(ATL.AuxComPtrBase* e) { ReleaseComPointer((IUnknown**)e); }
+  {
 
-  internal static unsafe void ReleaseSecondaryComPtr(ATL.SecondaryComPtrBase* e) { ReleaseComPointer((IUnknown**)e); }
+    ReleaseComPointer((IUnknown**)e);
 
+  }
+  internal static unsafe void ReleaseFolderViewPtr(ATL.FolderViewPtrBase* e)
+
+  {
+
+    ReleaseComPointer((IUnknown**)e);
+
+  }
+  internal static unsafe void ReleaseShellFolderPtr(ATL.ShellFolderPtrBase* e)
+
+  {
+
+    ReleaseComPointer((IUnknown**)e);
+
+  }
+  internal static unsafe void ReleaseShellFolder2Ptr(ATL.ShellFolder2PtrBase* e)
+
+  {
+
+    ReleaseComPointer((IUnknown**)e);
+
+  }
+  internal static unsafe void ReleaseShellViewPtr(ATL.ShellViewPtrBase* e)
+
+  {
+
+    ReleaseComPointer((IUnknown**)e);
+
+  }
+  internal static unsafe void ReleaseImageFactoryPtr(ATL.ImageFactoryPtrBase* e)
+
+  {
+
+    ReleaseComPointer((IUnknown**)e);
+
+  }
+  internal static unsafe void ReleaseKnownFolderPtr(ATL.KnownFolderPtrBase* e)
+
+  {
+
+    ReleaseComPointer((IUnknown**)e);
+
+  }
+  internal static unsafe void ReleaseMallocPtr(ATL.MallocPtrBase* e)
+
+  {
+
+    ReleaseComPointer((IUnknown**)e);
+
+  }
+  internal static unsafe void ReleasePersistFilePtr(ATL.PersistFilePtrBase* e)
+
+  {
+
+    ReleaseComPointer((IUnknown**)e);
+
+  }
+  internal static unsafe void ReleaseAuxComPtr(ATL.AuxComPtrBase* e)
+
+  {
+
+    ReleaseComPointer((IUnknown**)e);
+
+  }
+  internal static unsafe void ReleaseSecondaryComPtr(ATL.SecondaryComPtrBase* e)
+
+  {
+
+    ReleaseComPointer((IUnknown**)e);
+
+  }
   internal static void ThrowAtlHResult(int hr)
   {
     Marshal.ThrowExceptionForHR(hr);
@@ -4050,21 +4125,24 @@ internal unsafe partial class Module1
     return WideStringCStr(e);
   }
 
-  #region CFileSelectOpetion: the COM object behind the file list and the folder tree
+  // CFileSelectOpetion: the COM object behind the file list and the folder tree. Each interface
+  // pointer of it is handed to the callback of its entry as the object itself.
 
   internal unsafe delegate int ComQueryInterface(void* self, _GUID* riid, void** ppv);
   internal unsafe delegate uint ComRefCount(void* self);
-  internal unsafe delegate int ComQueryService(void* self, _GUID* guidService, _GUID* riid, void** ppv);
-  internal unsafe delegate int ComItemEvent(void* self, void* item);
-  internal unsafe delegate int ComItemFlagEvent(void* self, void* item, uint flag);
-  internal unsafe delegate int ComItemPairEvent(void* self, void* item, void* other);
-  internal unsafe delegate int ComItemStateEvent(void* self, void* item, uint mask, uint state);
-  internal unsafe delegate int ComKeyboardEvent(void* self, uint uMsg, uint wParam, int lParam);
-  internal unsafe delegate int ComToolTipEvent(void* self, void* item, char* pszTip, int cchTip);
-  internal unsafe delegate int ComItemRootEvent(void* self, void* item, int fIsRoot);
-  internal unsafe delegate int ComContextMenuEvent(void* self, void* item, _GUID* riid, void** ppv);
-  internal unsafe delegate int ComAfterContextMenuEvent(void* self, void* item, void* menu, _GUID* riid, void** ppv);
-  internal unsafe delegate int ComIconIndexEvent(void* self, void* item, int* piDefaultIcon, int* piOpenIcon);
+  internal unsafe delegate int ComQueryService(CFileSelectOpetion* self, _GUID* guidService, _GUID* riid, void** ppv);
+  internal unsafe delegate int ComItemEvent(CFileSelectOpetion* self, IShellItem* item);
+  internal unsafe delegate int ComViewEvent(CFileSelectOpetion* self, IShellView* view);
+  internal unsafe delegate int ComFolderEvent(CFileSelectOpetion* self, _ITEMIDLIST* pidlFolder);
+  internal unsafe delegate int ComItemFlagEvent(CFileSelectOpetion* self, IShellView* view, uint flag);
+  internal unsafe delegate int ComItemPairEvent(CFileSelectOpetion* self, IShellView* view, _ITEMIDLIST* pidl);
+  internal unsafe delegate int ComItemStateEvent(CFileSelectOpetion* self, IShellItem* item, uint mask, uint state);
+  internal unsafe delegate int ComKeyboardEvent(CFileSelectOpetion* self, uint uMsg, uint wParam, int lParam);
+  internal unsafe delegate int ComToolTipEvent(CFileSelectOpetion* self, IShellItem* item, char* pszTip, int cchTip);
+  internal unsafe delegate int ComItemRootEvent(CFileSelectOpetion* self, IShellItem* item, int fIsRoot);
+  internal unsafe delegate int ComContextMenuEvent(CFileSelectOpetion* self, IShellItem* item, _GUID* riid, void** ppv);
+  internal unsafe delegate int ComAfterContextMenuEvent(CFileSelectOpetion* self, IShellItem* item, IContextMenu* menu, _GUID* riid, void** ppv);
+  internal unsafe delegate int ComIconIndexEvent(CFileSelectOpetion* self, IShellItem* item, int* piDefaultIcon, int* piOpenIcon);
 
   /// <summary>
   /// The entry points of the four interfaces, kept alive for as long as their vtables exist.
@@ -4079,19 +4157,54 @@ internal unsafe partial class Module1
 
   private static unsafe QITAB* s_fileSelectInterfaces;
 
-  private static unsafe ComQueryInterface QueryInterfaceAt(int offset)
+  /// <summary>
+  /// The IUnknown entries of the interface at an offset in the object.
+  /// </summary>
+  private sealed class FileSelectInterface
   {
-    return (self, riid, ppv) => QueryInterfaceFileSelect((CFileSelectOpetion*)((byte*)self - offset), riid, ppv);
+    private int m_offset;
+
+    public FileSelectInterface(int offset)
+    {
+      m_offset = offset;
+    }
+
+    public unsafe int QueryInterface(void* self, _GUID* riid, void** ppv)
+    {
+      return QueryInterfaceFileSelect((CFileSelectOpetion*)((byte*)self - m_offset), riid, ppv);
+    }
+
+    public unsafe uint AddRef(void* self)
+    {
+      return AddRefFileSelect((CFileSelectOpetion*)((byte*)self - m_offset));
+    }
+
+    public unsafe uint Release(void* self)
+    {
+      return ReleaseFileSelect((CFileSelectOpetion*)((byte*)self - m_offset));
+    }
   }
 
-  private static unsafe ComRefCount AddRefAt(int offset)
+  private static unsafe int QueryServiceFileSelect(CFileSelectOpetion* e, _GUID* guidService, _GUID* riid, void** ppv)
   {
-    return self => AddRefFileSelect((CFileSelectOpetion*)((byte*)self - offset));
+    return QueryInterfaceFileSelect(e, riid, ppv);
   }
 
-  private static unsafe ComRefCount ReleaseAt(int offset)
+  // OnSelectionChanged(IShellItemArray*): the click already reports the selection (E_NOTIMPL).
+  private static unsafe int OnSelectionArrayChanged(CFileSelectOpetion* e, IShellItem* psia)
   {
-    return self => ReleaseFileSelect((CFileSelectOpetion*)((byte*)self - offset));
+    return -2147467263;
+  }
+
+  // IExplorerBrowserEvents' navigation always goes ahead.
+  private static unsafe int OnNavigation(CFileSelectOpetion* e, _ITEMIDLIST* pidlFolder)
+  {
+    return 0;
+  }
+
+  private static unsafe int OnBrowserViewCreated(CFileSelectOpetion* e, IShellView* psv)
+  {
+    return OnViewWindowCreated((CFileSelectOpetion*)((byte*)e - 4), psv);
   }
 
   /// <summary>
@@ -4106,51 +4219,54 @@ internal unsafe partial class Module1
     {
       return;
     }
+    FileSelectInterface serviceProvider = new FileSelectInterface(0);
+    FileSelectInterface treeEvents = new FileSelectInterface(4);
+    FileSelectInterface dialogBrowser = new FileSelectInterface(8);
+    FileSelectInterface browserEvents = new FileSelectInterface(12);
     Delegate[] thunks = new Delegate[]
     {
       // IServiceProvider at +0: the browser asks its site for the ICommDlgBrowser.
-      QueryInterfaceAt(0),
-      AddRefAt(0),
-      ReleaseAt(0),
-      new ComQueryService((self, guidService, riid, ppv) => QueryInterfaceFileSelect((CFileSelectOpetion*)self, riid, ppv)),
+      new ComQueryInterface(serviceProvider.QueryInterface),
+      new ComRefCount(serviceProvider.AddRef),
+      new ComRefCount(serviceProvider.Release),
+      new ComQueryService(QueryServiceFileSelect),
       // INameSpaceTreeControlEvents at +4.
-      QueryInterfaceAt(4),
-      AddRefAt(4),
-      ReleaseAt(4),
-      new ComItemStateEvent((self, psi, hitTest, clickType) => OnSelectionChanged((CFileSelectOpetion*)self, (IShellItem*)psi, hitTest, clickType)),
-      new ComItemEvent((self, psi) => OnPropertyItemCommit((CFileSelectOpetion*)self, (IShellItem*)psi)),
-      new ComItemStateEvent((self, psi, mask, state) => OnItemStateChanging((CFileSelectOpetion*)self, (IShellItem*)psi, mask, state)),
-      new ComItemStateEvent((self, psi, mask, state) => OnItemStateChanged((CFileSelectOpetion*)self, (IShellItem*)psi, mask, state)),
-      // OnSelectionChanged(IShellItemArray*): the click above already reports the selection.
-      new ComItemEvent((self, psia) => -2147467263),
-      new ComKeyboardEvent((self, uMsg, wParam, lParam) => HandleKeyboardMessage((CFileSelectOpetion*)self, uMsg, wParam, lParam)),
-      new ComItemEvent((self, psi) => OnBeforeExpand((CFileSelectOpetion*)self, (IShellItem*)psi)),
-      new ComItemEvent((self, psi) => OnAfterExpand((CFileSelectOpetion*)self, (IShellItem*)psi)),
-      new ComItemEvent((self, psi) => OnBeginLabelEdit((CFileSelectOpetion*)self, (IShellItem*)psi)),
-      new ComItemEvent((self, psi) => OnEndLabelEdit((CFileSelectOpetion*)self, (IShellItem*)psi)),
-      new ComToolTipEvent((self, psi, pszTip, cchTip) => OnGetToolTip((CFileSelectOpetion*)self, (IShellItem*)psi, pszTip, cchTip)),
-      new ComItemEvent((self, psi) => OnBeforeItemDelete((CFileSelectOpetion*)self, (IShellItem*)psi)),
-      new ComItemRootEvent((self, psi, fIsRoot) => OnItemAdded((CFileSelectOpetion*)self, (IShellItem*)psi, fIsRoot)),
-      new ComItemRootEvent((self, psi, fIsRoot) => OnItemDeleted((CFileSelectOpetion*)self, (IShellItem*)psi, fIsRoot)),
-      new ComContextMenuEvent((self, psi, riid, ppv) => OnBeforeContextMenu((CFileSelectOpetion*)self, (IShellItem*)psi, riid, ppv)),
-      new ComAfterContextMenuEvent((self, psi, pcmIn, riid, ppv) => OnAfterContextMenu((CFileSelectOpetion*)self, (IShellItem*)psi, (IContextMenu*)pcmIn, riid, ppv)),
-      new ComItemEvent((self, psi) => OnBeforeStateImageChange((CFileSelectOpetion*)self, (IShellItem*)psi)),
-      new ComIconIndexEvent((self, psi, piDefaultIcon, piOpenIcon) => OnGetDefaultIconIndex((CFileSelectOpetion*)self, (IShellItem*)psi, piDefaultIcon, piOpenIcon)),
+      new ComQueryInterface(treeEvents.QueryInterface),
+      new ComRefCount(treeEvents.AddRef),
+      new ComRefCount(treeEvents.Release),
+      new ComItemStateEvent(OnSelectionChanged),
+      new ComItemEvent(OnPropertyItemCommit),
+      new ComItemStateEvent(OnItemStateChanging),
+      new ComItemStateEvent(OnItemStateChanged),
+      new ComItemEvent(OnSelectionArrayChanged),
+      new ComKeyboardEvent(HandleKeyboardMessage),
+      new ComItemEvent(OnBeforeExpand),
+      new ComItemEvent(OnAfterExpand),
+      new ComItemEvent(OnBeginLabelEdit),
+      new ComItemEvent(OnEndLabelEdit),
+      new ComToolTipEvent(OnGetToolTip),
+      new ComItemEvent(OnBeforeItemDelete),
+      new ComItemRootEvent(OnItemAdded),
+      new ComItemRootEvent(OnItemDeleted),
+      new ComContextMenuEvent(OnBeforeContextMenu),
+      new ComAfterContextMenuEvent(OnAfterContextMenu),
+      new ComItemEvent(OnBeforeStateImageChange),
+      new ComIconIndexEvent(OnGetDefaultIconIndex),
       // ICommDlgBrowser at +8.
-      QueryInterfaceAt(8),
-      AddRefAt(8),
-      ReleaseAt(8),
-      new ComItemEvent((self, psv) => OnViewDefaultCommand((CFileSelectOpetion*)self, (IShellView*)psv)),
-      new ComItemFlagEvent((self, psv, uChange) => OnViewStateChanged((CFileSelectOpetion*)self, (IShellView*)psv, uChange)),
-      new ComItemPairEvent((self, psv, pidl) => IncludeViewObject((CFileSelectOpetion*)self, (IShellView*)psv, (_ITEMIDLIST*)pidl)),
-      // IExplorerBrowserEvents at +12: navigation always goes ahead.
-      QueryInterfaceAt(12),
-      AddRefAt(12),
-      ReleaseAt(12),
-      new ComItemEvent((self, pidlFolder) => 0),
-      new ComItemEvent((self, psv) => OnViewWindowCreated((CFileSelectOpetion*)((byte*)self - 4), (IShellView*)psv)),
-      new ComItemEvent((self, pidlFolder) => 0),
-      new ComItemEvent((self, pidlFolder) => 0),
+      new ComQueryInterface(dialogBrowser.QueryInterface),
+      new ComRefCount(dialogBrowser.AddRef),
+      new ComRefCount(dialogBrowser.Release),
+      new ComViewEvent(OnViewDefaultCommand),
+      new ComItemFlagEvent(OnViewStateChanged),
+      new ComItemPairEvent(IncludeViewObject),
+      // IExplorerBrowserEvents at +12.
+      new ComQueryInterface(browserEvents.QueryInterface),
+      new ComRefCount(browserEvents.AddRef),
+      new ComRefCount(browserEvents.Release),
+      new ComFolderEvent(OnNavigation),
+      new ComViewEvent(OnBrowserViewCreated),
+      new ComFolderEvent(OnNavigation),
+      new ComFolderEvent(OnNavigation),
     };
     void** vtables = (void**)Marshal.AllocHGlobal(thunks.Length * sizeof(void*)).ToPointer();
     for (int i = 0; i < thunks.Length; i++)
@@ -4413,7 +4529,16 @@ internal unsafe partial class Module1
       SetTreeIcon(e, info.hIcon);
       IFileOpenManagerUpdate handler = GetUpdateHandler((UpdateHandlerRoot*)((byte*)e + 40));
       HICON__* icon = info.hIcon;
-      PassAsStdString(path, text => handler.OnChangeSelectedItemTree(text, icon));
+      std.StdString text;
+      ConstructWideString(&text, path);
+      try
+      {
+        handler.OnChangeSelectedItemTree(&text, icon);
+      }
+      finally
+      {
+        DestroyWideString(&text);
+      }
       CoTaskMemFree(path);
     }
     return 1;
@@ -4652,8 +4777,6 @@ internal unsafe partial class Module1
       }
     }
   }
-
-  #endregion
 
   /// <summary>
   /// The filter lists patterns such as "*.mp3;*.wav"; each keeps its extension from the last dot,
