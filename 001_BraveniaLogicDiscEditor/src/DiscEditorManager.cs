@@ -994,14 +994,8 @@ namespace Bravenia.Logic.DiscEditor
 			LGuid categoryGuid = m_currentCategoryLGuid;
 			if (null == categoryGuid)
 			{
-				// The first category of the list that is shown: a DVD shows the wide list for a
-				// 16:9 or unknown aspect (see SetDVDCateGoryAspect).
-				ObservableCollection<CategoryInfo> shownList = m_pCategoryList;
-				if (0 == m_asDiscType && (DVDCATEGORYType.DVD_CATEGORY_16_9 == m_DVDCategoryAspect
-					|| DVDCATEGORYType.DVD_CATEGORY_UNKNOWN == m_DVDCategoryAspect))
-				{
-					shownList = m_pDVDWideCategoryList;
-				}
+				// The first category of the list that is shown.
+				ObservableCollection<CategoryInfo> shownList = (0 == m_asDiscType) ? this.GetDVDCategoryList() : m_pCategoryList;
 				if (shownList.Count > 0)
 				{
 					categoryGuid = shownList[0].CategoryGuid;
@@ -1197,23 +1191,24 @@ namespace Bravenia.Logic.DiscEditor
 		{
 			m_DVDCategoryAspect = DVDCategoryType;
 
-			// A 16:9 aspect and an unknown aspect both use the wide DVD category list. Every other
-			// aspect uses the standard list.
-			if (DVDCATEGORYType.DVD_CATEGORY_16_9 == m_DVDCategoryAspect
-				|| DVDCATEGORYType.DVD_CATEGORY_UNKNOWN == m_DVDCategoryAspect)
-			{
-				this.SetCategoryCollection(m_pDVDWideCategoryList);
-
-			}
-			else
-			{
-				this.SetCategoryCollection(m_pCategoryList);
-			}
+			this.SetCategoryCollection(this.GetDVDCategoryList());
 
 			Boolean lRetVal = true;
 
 			return lRetVal;
 
+		}
+
+		private ObservableCollection<CategoryInfo> GetDVDCategoryList()
+		{
+			// A 16:9 aspect and an unknown aspect both use the wide DVD category list. Every other
+			// aspect uses the standard list.
+			if (DVDCATEGORYType.DVD_CATEGORY_16_9 == m_DVDCategoryAspect
+				|| DVDCATEGORYType.DVD_CATEGORY_UNKNOWN == m_DVDCategoryAspect)
+			{
+				return m_pDVDWideCategoryList;
+			}
+			return m_pCategoryList;
 		}
 
 		public virtual Boolean SaveDetailSettingInfo(DetailSettingInfo detailSetting)

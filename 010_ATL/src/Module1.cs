@@ -384,10 +384,7 @@ internal partial class Module1
                 *(int*)(owner + 1428) = 9;
                 *(int*)(owner + 1432) = 100;
                 NotifyMovieStatus((CMovieConvertor*)owner);
-                // Clearing read-only first lets DeleteFile succeed on an output that carries that
-                // attribute.
-                SetFileAttributesW(GetConvertPath(*GetConvertItemAt((std.ConvertItemVector*)(owner + 68), (uint)(*(int*)(owner + 1464)))), 128u);
-                DeleteFile(GetConvertPath(*GetConvertItemAt((std.ConvertItemVector*)(owner + 68), (uint)(*(int*)(owner + 1464)))));
+                DeleteMovieOutput((CMovieConvertor*)owner);
                 *(int*)(owner + 1424) = 4;
                 NotifyMovieStatus((CMovieConvertor*)owner);
             }
@@ -431,8 +428,7 @@ internal partial class Module1
         *(int*)(owner + 1428) = (int)errorCode;
         NotifyMovieStatus((CMovieConvertor*)owner);
         // A failed or stopped item leaves no partial output, so it is not recorded as converted.
-        SetFileAttributesW(GetConvertPath(*GetConvertItemAt((std.ConvertItemVector*)(owner + 68), (uint)(*(int*)(owner + 1464)))), 128u);
-        DeleteFile(GetConvertPath(*GetConvertItemAt((std.ConvertItemVector*)(owner + 68), (uint)(*(int*)(owner + 1464)))));
+        DeleteMovieOutput((CMovieConvertor*)owner);
         // The last entry of the shared input list is removed because this item failed; that list
         // is the one stored at offset 48.
         PopBackList((std.StringVector*)*(int*)(owner + 48));
@@ -446,6 +442,16 @@ internal partial class Module1
         }
 
         *(sbyte*)(owner + 56) = 1;
+    }
+
+    // Deletes the output of the current item.
+    internal static unsafe void DeleteMovieOutput(CMovieConvertor* self)
+    {
+        ushort* path = GetConvertPath(*GetConvertItemAt((std.ConvertItemVector*)((nint)self + 68), (uint)(*(int*)((nint)self + 1464))));
+        // Clearing read-only first lets DeleteFile succeed on an output that carries that
+        // attribute.
+        SetFileAttributesW(path, 128u);
+        DeleteFile(path);
     }
 
     internal static unsafe void OnMoviePosition(CMovieConvertor* self, uint pos, void* pInstance)
