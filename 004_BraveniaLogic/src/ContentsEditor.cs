@@ -1304,6 +1304,11 @@ namespace Bravenia.Logic
 
         private void AddMediaSourceOnUI(AddMediaSourceThreadParma parma, ArrayList converted)
         {
+            // A cancel that ran while this list waited for the UI thread stops it too.
+            if (m_bCancelAdding)
+            {
+                return;
+            }
             SourceAddError error = parma.ParmaError;
             converted.AddRange(m_dataModel.AddMediaSource(parma.ParmaList, parma.ParmaPlayList, parma.IsFromImport, parma.IsFromProject, ref error));
             parma.ParmaError = error;

@@ -62,7 +62,7 @@ namespace Bravenia.Utility
         /// Software\company\project[\version][\module]. The disc editor's settings sit under its
         /// version key, its install path at the product key itself; General adds no module key.
         /// </summary>
-        private void CreateRegistryPath(PelvovanProject pelvovanProject, Enum braveniaModule, ref string sSubhKey)
+        internal void CreateRegistryPath(PelvovanProject pelvovanProject, Enum braveniaModule, ref string sSubhKey)
         {
             sSubhKey = SOFTWARE + PATH + COMPANYNNAME + PATH;
             switch (pelvovanProject)

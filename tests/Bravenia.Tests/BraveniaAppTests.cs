@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using ASProxy;
 using Bravenia.Logic.BraveniaApp;
+using Bravenia.Utility;
 using Microsoft.Win32;
 using Xunit;
 
@@ -15,7 +16,7 @@ namespace Bravenia.Tests
             string path = Environment.GetEnvironmentVariable("PATH");
             try
             {
-                using (RegistryKey key = Registry.CurrentUser.CreateSubKey(UtilityTests.EditorKey + @"\1.0\DiscEditor"))
+                using (RegistryKey key = Registry.CurrentUser.CreateSubKey(UtilityTests.KeyOf(PelvovanProject.Click_to_Disc_Editor, BraveniaModule.DiscEditor)))
                     key.SetValue("DrpEditPath", @"C:\Drp");
                 using (BraveniaApp app = new BraveniaApp(LangType.English))
                     Assert.StartsWith(@"C:\Drp" + Path.PathSeparator, Environment.GetEnvironmentVariable("PATH"));

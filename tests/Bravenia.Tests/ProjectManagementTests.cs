@@ -98,7 +98,7 @@ namespace Bravenia.Tests
         [Fact]
         public void ARecordedConvertedFileIsFoundThroughTheRegisteredList()
         {
-            const string CommonKey = @"Software\Sony Corporation\PELVOVAN VP Common";
+            string CommonKey = UtilityTests.KeyOf(PelvovanProject.PELVOVAN_VP_Common, BraveniaModule.General);
             string record = WriteFile("converted.xml", "<ConvertedFileList Version=\"1.0\"></ConvertedFileList>");
             string converted = WriteFile("a.mpg", "movie");
             MidFileInfo info = new MidFileInfo();

@@ -26,8 +26,26 @@ namespace Bravenia.Tests
 
     public class UtilityTests
     {
-        private const string CommonKey = @"Software\Sony Corporation\PELVOVAN VP Common";
-        internal const string EditorKey = @"Software\Sony Corporation\Click to Disc Editor";
+        private static readonly string CommonKey = KeyOf(PelvovanProject.PELVOVAN_VP_Common, BraveniaModule.General);
+        internal static readonly string EditorKey = KeyOf(PelvovanProject.Click_to_Disc_Editor_InstallPath, BraveniaModule.General);
+
+        /// <summary>The key path the code builds for a project and module.</summary>
+        internal static string KeyOf(PelvovanProject project, Enum module)
+        {
+            string key = null;
+            new RegistryEditor().CreateRegistryPath(project, module, ref key);
+            return key;
+        }
+
+        private static void CopyKey(RegistryKey from, RegistryKey to)
+        {
+            foreach (string name in from.GetValueNames())
+                to.SetValue(name, from.GetValue(name, null, RegistryValueOptions.DoNotExpandEnvironmentNames), from.GetValueKind(name));
+            foreach (string name in from.GetSubKeyNames())
+                using (RegistryKey source = from.OpenSubKey(name))
+                using (RegistryKey target = to.CreateSubKey(name))
+                    CopyKey(source, target);
+        }
 
         [Fact]
         public void ReadValueReadsTheUserHiveUnderTheProjectAndModuleKey()
@@ -36,7 +54,7 @@ namespace Bravenia.Tests
             {
                 using (RegistryKey key = Registry.CurrentUser.CreateSubKey(CommonKey))
                     key.SetValue("ConvertedFileManagementFilePath", @"C:\Data\converted.xml");
-                using (RegistryKey key = Registry.CurrentUser.CreateSubKey(EditorKey + @"\1.0\UI\MainWindow"))
+                using (RegistryKey key = Registry.CurrentUser.CreateSubKey(KeyOf(PelvovanProject.Click_to_Disc_Editor, BraveniaModule.UI_MainWindow)))
                     key.SetValue("Recent", new[] { "a", "b" });
 
                 RegistryEditor editor = new RegistryEditor();
@@ -55,16 +73,20 @@ namespace Bravenia.Tests
         public void ShortDateAndTimeFormatAreEmptyWithoutTheInternationalKey()
         {
             const string International = @"Control Panel\International";
-            using (RegistryKey existing = Registry.CurrentUser.OpenSubKey(International))
+            const string Saved = @"Software\Bravenia.Tests\International";
+            RegistryKey existing = Registry.CurrentUser.OpenSubKey(International);
+            if (existing != null)
             {
-                if (existing != null)
-                    return;
+                using (existing)
+                using (RegistryKey saved = Registry.CurrentUser.CreateSubKey(Saved))
+                    CopyKey(existing, saved);
+                Registry.CurrentUser.DeleteSubKeyTree(International);
             }
-            RegistryEditor editor = new RegistryEditor();
-            Assert.Equal("", editor.GetRegEditCurrentSystemShortDate());
-            Assert.Equal("", editor.GetRegEditCurrentSystemTimeFormat());
             try
             {
+                RegistryEditor editor = new RegistryEditor();
+                Assert.Equal("", editor.GetRegEditCurrentSystemShortDate());
+                Assert.Equal("", editor.GetRegEditCurrentSystemTimeFormat());
                 using (RegistryKey key = Registry.CurrentUser.CreateSubKey(International))
                     key.SetValue("sShortDate", "yyyy/MM/dd");
                 Assert.Equal("yyyy/MM/dd", editor.GetRegEditCurrentSystemShortDate());
@@ -72,6 +94,13 @@ namespace Bravenia.Tests
             finally
             {
                 Registry.CurrentUser.DeleteSubKeyTree(International, false);
+                if (existing != null)
+                {
+                    using (RegistryKey saved = Registry.CurrentUser.OpenSubKey(Saved))
+                    using (RegistryKey restored = Registry.CurrentUser.CreateSubKey(International))
+                        CopyKey(saved, restored);
+                    Registry.CurrentUser.DeleteSubKeyTree(@"Software\Bravenia.Tests");
+                }
             }
         }
 
