@@ -3967,110 +3967,80 @@ internal unsafe partial class Module1
   }
 
   internal static unsafe void ReleaseUnknownPtrBase(ATL.UnknownPtrBase* e)
-
   {
-
     ReleaseComPointer((IUnknown**)e);
-
   }
+
   internal static unsafe void ReleaseExplorerBrowserPtr(ATL.ExplorerBrowserPtrBase* e)
-
   {
-
     ReleaseComPointer((IUnknown**)e);
-
   }
+
   internal static unsafe void ReleaseNameSpaceTreePtr(ATL.NameSpaceTreePtrBase* e)
-
   {
-
     ReleaseComPointer((IUnknown**)e);
-
   }
+
   internal static unsafe void ReleaseShellItemPtr(ATL.ShellItemPtrBase* e)
-
   {
-
     ReleaseComPointer((IUnknown**)e);
-
   }
+
   internal static unsafe void ReleaseShellItemArrayPtr(ATL.ShellItemArrayPtrBase* e)
-
   {
-
     ReleaseComPointer((IUnknown**)e);
-
   }
+
   internal static unsafe void ReleaseFolderViewPtr(ATL.FolderViewPtrBase* e)
-
   {
-
     ReleaseComPointer((IUnknown**)e);
-
   }
+
   internal static unsafe void ReleaseShellFolderPtr(ATL.ShellFolderPtrBase* e)
-
   {
-
     ReleaseComPointer((IUnknown**)e);
-
   }
+
   internal static unsafe void ReleaseShellFolder2Ptr(ATL.ShellFolder2PtrBase* e)
-
   {
-
     ReleaseComPointer((IUnknown**)e);
-
   }
+
   internal static unsafe void ReleaseShellViewPtr(ATL.ShellViewPtrBase* e)
-
   {
-
     ReleaseComPointer((IUnknown**)e);
-
   }
+
   internal static unsafe void ReleaseImageFactoryPtr(ATL.ImageFactoryPtrBase* e)
-
   {
-
     ReleaseComPointer((IUnknown**)e);
-
   }
+
   internal static unsafe void ReleaseKnownFolderPtr(ATL.KnownFolderPtrBase* e)
-
   {
-
     ReleaseComPointer((IUnknown**)e);
-
   }
+
   internal static unsafe void ReleaseMallocPtr(ATL.MallocPtrBase* e)
-
   {
-
     ReleaseComPointer((IUnknown**)e);
-
   }
+
   internal static unsafe void ReleasePersistFilePtr(ATL.PersistFilePtrBase* e)
-
   {
-
     ReleaseComPointer((IUnknown**)e);
-
   }
+
   internal static unsafe void ReleaseAuxComPtr(ATL.AuxComPtrBase* e)
-
   {
-
     ReleaseComPointer((IUnknown**)e);
-
   }
+
   internal static unsafe void ReleaseSecondaryComPtr(ATL.SecondaryComPtrBase* e)
-
   {
-
     ReleaseComPointer((IUnknown**)e);
-
   }
+
   internal static void ThrowAtlHResult(int hr)
   {
     Marshal.ThrowExceptionForHR(hr);
@@ -4190,13 +4160,17 @@ internal unsafe partial class Module1
     return QueryInterfaceFileSelect(e, riid, ppv);
   }
 
-  // OnSelectionChanged(IShellItemArray*): the click already reports the selection (E_NOTIMPL).
+  /// <summary>
+  /// OnSelectionChanged(IShellItemArray*): the click already reports the selection (E_NOTIMPL).
+  /// </summary>
   private static unsafe int OnSelectionArrayChanged(CFileSelectOpetion* e, IShellItem* psia)
   {
     return -2147467263;
   }
 
-  // IExplorerBrowserEvents' navigation always goes ahead.
+  /// <summary>
+  /// IExplorerBrowserEvents' navigation always goes ahead.
+  /// </summary>
   private static unsafe int OnNavigation(CFileSelectOpetion* e, _ITEMIDLIST* pidlFolder)
   {
     return 0;
@@ -4527,13 +4501,11 @@ internal unsafe partial class Module1
       // SHGFI_ICON | SHGFI_SMALLICON
       SHGetFileInfoW(path, 0u, &info, (uint)sizeof(_SHFILEINFOW), 0x101u);
       SetTreeIcon(e, info.hIcon);
-      IFileOpenManagerUpdate handler = GetUpdateHandler((UpdateHandlerRoot*)((byte*)e + 40));
-      HICON__* icon = info.hIcon;
       std.StdString text;
       ConstructWideString(&text, path);
       try
       {
-        handler.OnChangeSelectedItemTree(&text, icon);
+        GetUpdateHandler((UpdateHandlerRoot*)((byte*)e + 40)).OnChangeSelectedItemTree(&text, info.hIcon);
       }
       finally
       {
@@ -4629,10 +4601,16 @@ internal unsafe partial class Module1
       IShellItem.GetAttributes(item, 0x20000000u, &attributes);
       if (GetShellItemPath(item, &path) >= 0)
       {
-        bool folder = (attributes & 0x20000000u) != 0u;
-        PassAsStdString(path, folder ? (StdStringCall)handler.OnDoubleClickStackItem : handler.OnDoubleClickItemList);
+        if ((attributes & 0x20000000u) != 0u)
+        {
+          PassAsStdString(path, handler.OnDoubleClickStackItem);
+        }
+        else
+        {
+          PassAsStdString(path, handler.OnDoubleClickItemList);
+          result = 0;
+        }
         CoTaskMemFree(path);
-        result = folder ? 1 : 0;
       }
       IUnknown.Release((IUnknown*)item);
     }

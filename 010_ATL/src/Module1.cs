@@ -444,7 +444,6 @@ internal partial class Module1
         *(sbyte*)(owner + 56) = 1;
     }
 
-    // Deletes the output of the current item.
     internal static unsafe void DeleteMovieOutput(CMovieConvertor* self)
     {
         ushort* path = GetConvertPath(*GetConvertItemAt((std.ConvertItemVector*)((nint)self + 68), (uint)(*(int*)((nint)self + 1464))));
@@ -839,7 +838,6 @@ internal partial class Module1
     [DllImport("msvcrt.dll", CallingConvention = CallingConvention.Cdecl)]
     internal static unsafe extern void* memset(void* dest, int c, uint count);
 
-    // The module's objects are allocated with Marshal.AllocHGlobal, and freed here.
     internal static unsafe void delete(void* p)
     {
         Marshal.FreeHGlobal((IntPtr)p);
@@ -868,7 +866,6 @@ internal partial class Module1
 
     private static readonly IntPtr s_emptyString = Marshal.StringToHGlobalUni(string.Empty);
 
-    // The characters of the string; an empty string when it has none.
     internal static unsafe ushort* GetString(ATL.PackedWord* self)
     {
         return (ushort*)((*(int*)self != 0) ? (IntPtr)(*(int*)self) : s_emptyString);
@@ -966,6 +963,7 @@ internal partial class Module1
         {
             Marshal.FreeHGlobal((IntPtr)GetListItem(self, index));
         }
+
         *(int*)((nint)self + 4) = 0;
     }
 
@@ -979,7 +977,6 @@ internal partial class Module1
         return (ushort*)((int*)(*(int*)self))[index];
     }
 
-    // Appends a copy of the string; the array doubles when it is full.
     internal static unsafe void PushBackListItem(std.StringVector* self, ushort* item)
     {
         GrowVector((std.ConvertItemVector*)self);
@@ -1003,6 +1000,7 @@ internal partial class Module1
         {
             Marshal.FreeHGlobal((IntPtr)(*(int*)self));
         }
+
         memset(self, 0, 12u);
     }
 
@@ -1028,7 +1026,6 @@ internal partial class Module1
         return (CConvertItem**)((int*)(*(int*)self) + index);
     }
 
-    // Appends an item for the source, converted into the given file.
     internal static unsafe void PushBackConvertItem(std.ConvertItemVector* self, ushort* source, ushort* path)
     {
         CConvertItem* item = (CConvertItem*)New(8);
@@ -1048,14 +1045,15 @@ internal partial class Module1
             FreeComBstr((ATL.CComBSTR*)((nint)item + 4));
             delete(item);
         }
+
         if (*(int*)self != 0)
         {
             Marshal.FreeHGlobal((IntPtr)(*(int*)self));
         }
+
         memset(self, 0, 12u);
     }
 
-    // A new native IMSNotify for the wrapper, through which the conversion reaches it.
     internal static unsafe MidFileManageCallback* NewMidFileCallback(Bravenia.Logic.Convertor.MidFileManagerWrapper wrapper)
     {
         MidFileManageCallback* self = (MidFileManageCallback*)New(4);
@@ -1073,7 +1071,6 @@ internal partial class Module1
         }
     }
 
-    // Hands the notice to the wrapper that the IMSNotify stands for.
     internal static unsafe void NotifyStatus(IMSNotify* pNotify, tagMSNotifyArg* arg)
     {
         if (pNotify != null)
@@ -1099,7 +1096,6 @@ internal partial class Module1
         return (CFileDivider*)New(168);
     }
 
-    // Stops the run, frees the convertors, the lists and the paths, and with flag 1 the divider.
     internal static unsafe void DeleteFileDivider(CFileDivider* self, uint flags)
     {
         StopDivider(self);
@@ -1108,10 +1104,12 @@ internal partial class Module1
         {
             DestroyConvertItems((std.ConvertItemVector*)(*(int*)((nint)self + 136) + 68));
         }
+
         if (*(int*)((nint)self + 140) != 0)
         {
             DestroyConvertItems((std.ConvertItemVector*)(*(int*)((nint)self + 140) + 68));
         }
+
         ReleaseDividerFiles(self);
         DestroyVector((std.StringVector*)((nint)self + 12));
         DestroyVector((std.StringVector*)((nint)self + 84));
@@ -1126,25 +1124,26 @@ internal partial class Module1
 
     internal static unsafe void StartDivider(CFileDivider* self)
     {
+        // The previous run's thread ends first, so that it sees its stop and no longer uses the
+        // items that this run destroys.
+        WaitDivider(self);
         // The convertors are made, and their stop flags cleared, before the thread starts, so a
         // Stop right after the Start finds them and an earlier Stop does not end this run.
         if (*(int*)((nint)self + 136) == 0)
         {
             *(int*)((nint)self + 136) = (int)New(1536);
         }
+
         if (*(int*)((nint)self + 140) == 0)
         {
             *(int*)((nint)self + 140) = (int)New(272);
         }
+
         *(sbyte*)(*(int*)((nint)self + 136) + 1460) = 0;
         *(sbyte*)(*(int*)((nint)self + 136) + 104 + 12) = 0;
         *(sbyte*)(*(int*)((nint)self + 140) + 246) = 0;
 
         // The thread is kept at 144, as a GCHandle, for WaitDivider.
-        if (*(int*)((nint)self + 144) != 0)
-        {
-            ((GCHandle)(IntPtr)(*(int*)((nint)self + 144))).Free();
-        }
         System.Threading.Thread thread = new System.Threading.Thread(new System.Threading.ParameterizedThreadStart(RunDividerThread));
         *(int*)((nint)self + 144) = (int)(IntPtr)GCHandle.Alloc(thread);
         thread.Start((IntPtr)self);
@@ -1155,7 +1154,6 @@ internal partial class Module1
         DividerThreadProc(((IntPtr)pParam).ToPointer());
     }
 
-    // Waits until the divider's thread has ended, unless this is that thread, and lets it go.
     internal static unsafe void WaitDivider(CFileDivider* self)
     {
         if (*(int*)((nint)self + 144) != 0)
@@ -1166,19 +1164,22 @@ internal partial class Module1
             {
                 thread.Join();
             }
+
             handle.Free();
             *(int*)((nint)self + 144) = 0;
         }
     }
 
-    // Stops the run: the transcode under way, the movies after it and the pictures.
     internal static unsafe void StopDivider(CFileDivider* self)
     {
         if (*(int*)((nint)self + 136) != 0)
         {
+            // 1460 ends the movies after the transcode under way, which the converter at 104
+            // ends.
             *(sbyte*)(*(int*)((nint)self + 136) + 1460) = 1;
-            *(sbyte*)(*(int*)((nint)self + 136) + 104 + 12) = 1;
+            StopTranscodeConverter((TranscodeConverter*)(*(int*)((nint)self + 136) + 104));
         }
+
         if (*(int*)((nint)self + 140) != 0)
         {
             *(sbyte*)(*(int*)((nint)self + 140) + 246) = 1;
@@ -1196,9 +1197,6 @@ internal partial class Module1
         return System.IO.Path.GetExtension(path).ToLowerInvariant() == ".gif";
     }
 
-    // The divider's run: the movies of the inputs (.dvr-ms) become MPEG-2 files and the
-    // pictures (.gif) JPEG files in the folder of the converted files, the movies first; each
-    // converted file is added to the converted list and to its record.
     internal static unsafe void ExecuteDivide(CFileDivider* self)
     {
         std.StringVector* inputs = (std.StringVector*)((nint)self + 12);
@@ -1244,6 +1242,7 @@ internal partial class Module1
         {
             return;
         }
+
         InitPictureConvertor(picture);
         SetPictureMovieNumber(picture, (int)movies);
         BeginPictureTimer(picture, GetElapsedTicks(movie));
@@ -1253,7 +1252,6 @@ internal partial class Module1
         RecordConverted(self, (std.ConvertItemVector*)((nint)picture + 68), (ATL.PackedWord*)((nint)self + 164));
     }
 
-    // Each item whose converted file exists goes to the converted list and to the record.
     private static unsafe void RecordConverted(CFileDivider* self, std.ConvertItemVector* items, ATL.PackedWord* record)
     {
         string recordPath = new string((char*)GetString(record));
@@ -1261,10 +1259,12 @@ internal partial class Module1
         {
             CConvertItem* item = *GetConvertItemAt(items, index);
             string converted = new string((char*)GetConvertPath(item));
+            // A failed or stopped item has left no file.
             if (!System.IO.File.Exists(converted))
             {
                 continue;
             }
+
             PushBackListItem((std.StringVector*)((nint)self + 84), GetConvertPath(item));
             if (recordPath.Length > 0)
             {
@@ -1280,8 +1280,6 @@ internal partial class Module1
         }
     }
 
-    // The movie convertor's notifier: its table holds OnMovieEvent, OnMovieError and
-    // OnMoviePosition.
     private static unsafe IDrpTransNotifier2* GetMovieNotifier(CMovieConvertor* self)
     {
         if (s_movieNotifierTable == null)
@@ -1291,6 +1289,8 @@ internal partial class Module1
             s_movieNotifierTable[1] = (delegate*<CMovieConvertor*, uint, void*, void>)&OnMovieError;
             s_movieNotifierTable[2] = (delegate*<CMovieConvertor*, uint, void*, void>)&OnMoviePosition;
         }
+
+        // The callbacks are given the notifier four bytes into the convertor, as they expect.
         *(int*)((nint)self + 4) = (int)s_movieNotifierTable;
         return (IDrpTransNotifier2*)((nint)self + 4);
     }
@@ -1308,7 +1308,6 @@ internal partial class Module1
         *(long*)((nint)self + 1496) = 0L;
     }
 
-    // The item starts: its time is counted from now.
     internal static unsafe void BeginMovieItem(CMovieConvertor* self)
     {
         *(long*)((nint)self + 1480) = Environment.TickCount;
@@ -1320,8 +1319,6 @@ internal partial class Module1
         *(long*)((nint)self + 1496) = Environment.TickCount - *(long*)((nint)self + 1480);
     }
 
-    // The whole percent from the items done and the position in the current one, and the
-    // remaining time from the time taken so far.
     internal static unsafe void UpdateMovieProgress(CMovieConvertor* self)
     {
         uint count = GetConvertItemCount((std.ConvertItemVector*)((nint)self + 68));
@@ -1329,24 +1326,25 @@ internal partial class Module1
         {
             return;
         }
+
         long done = (long)(*(int*)((nint)self + 1464)) * 100 + *(int*)((nint)self + 1432);
         *(int*)((nint)self + 1436) = (int)(done / count);
         long elapsed = GetRunningTime(self);
         *(int*)((nint)self + 1448) = (done == 0) ? 0 : (int)(elapsed * ((long)count * 100 - done) / done / 1000);
     }
 
-    // Transcodes the item at the index into its converted file; the transcoder's notices reach
-    // OnMovieEvent, OnMoviePosition and OnMovieError.
     internal static unsafe void ConvertMovieItem(CMovieConvertor* self, int index)
     {
         if (index < 0 || (uint)index >= GetConvertItemCount((std.ConvertItemVector*)((nint)self + 68)))
         {
             return;
         }
+
         CConvertItem* item = *GetConvertItemAt((std.ConvertItemVector*)((nint)self + 68), (uint)index);
         *(int*)((nint)self + 1464) = index;
         ResetMovieCache(self);
 
+        // The transcoder's notices reach OnMovieEvent, OnMoviePosition and OnMovieError.
         TranscodeProperty* property = NewTranscodeProperty(item);
         TranscodeConverter* converter = (TranscodeConverter*)((nint)self + 104);
         *(int*)((nint)converter + 4) = (int)property;
@@ -1355,9 +1353,6 @@ internal partial class Module1
         delete(property);
     }
 
-    // The transcode of an item from its source to its converted file, with the output settings
-    // of DVD video (MPEG-2 at 8 Mbps, 720 x 480, 30000/1001 frames a second) for a movie and for
-    // a still's frame. The property keeps copies of the paths.
     private static unsafe TranscodeProperty* NewTranscodeProperty(CConvertItem* item)
     {
         TranscodeProperty* property = InitTranscodeProperty((TranscodeProperty*)New(1280));
@@ -1365,6 +1360,8 @@ internal partial class Module1
         FILE_OUTPUT_FORMAT* output = (FILE_OUTPUT_FORMAT*)New(52);
         SetString((ATL.PackedWord*)input, GetConvertSource(item));
         SetString((ATL.PackedWord*)output, GetConvertPath(item));
+        // The output settings of DVD video, for a movie and for a still's frame alike: MPEG-2 at
+        // 8 Mbps, 720 x 480, 30000/1001 frames a second.
         *(int*)((nint)output + 4) = 2;
         *(byte*)((nint)output + 8) = 1;
         *(int*)((nint)output + 12) = 8000000;
@@ -1374,6 +1371,7 @@ internal partial class Module1
         *(int*)((nint)output + 32) = 1001;
         SetTranscodeInputFormat(property, input);
         SetTranscodeOutputFormat(property, output);
+        // The property keeps copies of the paths.
         ResetInputFormat(input);
         ResetOutputFormat(output);
         delete(input);
@@ -1393,13 +1391,13 @@ internal partial class Module1
         *(sbyte*)((nint)self + 12) = 1;
     }
 
-    // Transcodes the picture at the index into its converted file and counts it done.
     internal static unsafe void ConvertPictureItem(CPictureConvertor* self, int index)
     {
         if (index < 0 || (uint)index >= GetConvertItemCount((std.ConvertItemVector*)((nint)self + 68)))
         {
             return;
         }
+
         CConvertItem* item = *GetConvertItemAt((std.ConvertItemVector*)((nint)self + 68), (uint)index);
         *(int*)((nint)self + 248) = index;
         ResetPictureCache(self);
@@ -1423,8 +1421,8 @@ internal partial class Module1
             *(int*)((nint)self + 212) = 100;
             *(int*)((nint)self + 224) = *(int*)((nint)self + 224) + 1;
         }
+
         GetPictureProgressPercent(self);
         NotifyPictureStatus(self);
     }
-
 }
