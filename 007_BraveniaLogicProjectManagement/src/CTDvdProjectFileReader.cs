@@ -105,8 +105,9 @@ namespace Bravenia.Logic.ProjectManagement
             // The title is applied before the video-system check, so it stays set even when this
             // method returns the mismatch code.
             discModel.SetDiscTitle(m_discTitle);
-            // The disc format is taken from the current model, not from the file.
-            m_discType = discModel.GetDiscFormat().GetDiscFormat();
+            // A CTD project is a DVD project.
+            m_discType = DISC_FORMAT.DVD;
+            discModel.GetDiscFormat().SetDiscFormat(m_discType);
 
             // Type of confirming DVD type
             // Theme project

@@ -277,6 +277,24 @@ namespace Bravenia.Logic.ProjectManagement
                 if (trayData[i].PlayListIcons.Count == 0)
                     continue;
 
+                // A video shown as its chapters has a ContentDef per cut run, as the exporter
+                // writes it, with the IDs that its playlists' Content name.
+                if (trayData[i].State == FileState.Normal && trayData[i].ChapterList.Count > 0)
+                {
+                    ArrayList runs = new ArrayList();
+                    new ProjectConverter().AddDataToVideoList(runs, trayData[i], string.Empty, string.Empty);
+                    foreach (ExporterVideoData run in runs)
+                    {
+                        node = MakeContentDefNode(run);
+                        if (node != null)
+                        {
+                            root.AppendChild(node);
+                        }
+                    }
+                    node = null;
+                    continue;
+                }
+
                 node = MakeContentDefNode(trayData[i]);
                 if (node != null)
                 {
@@ -1145,7 +1163,7 @@ public XmlElement MakeAudioContentDefNode(MediaFileProperty mediaFileProperty, u
         /// <summary>
         /// The ContentDef of a tray file: its kind and contentId (the file's ID, which the
         /// playlists' Content refer to), the source, the GPS position, the chapters of a video
-        /// (whose IDs the playlists refer to) and, when estimating, the length.
+        /// and, when estimating, the length.
         /// </summary>
         public XmlElement MakeContentDefNode(MediaFileProperty mediaFileProperty)
         {
@@ -1271,11 +1289,14 @@ public XmlElement MakeAudioContentDefNode(MediaFileProperty mediaFileProperty, u
         }
 
         /// <summary>
-        /// The GPS node of a video of the exporter's list; the exporter writes it.
+        /// The GPS node of a video of the exporter's list, as for its file.
         /// </summary>
         public virtual XmlElement MakeGPSNode(ExporterVideoData videoData)
         {
-            return null;
+            MediaFileProperty position = new MediaFileProperty();
+            position.Longitude = videoData.Longitude;
+            position.Latitude = videoData.Latitude;
+            return MakeGPSNode(position);
         }
 
         /// <summary>

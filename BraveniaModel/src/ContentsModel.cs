@@ -149,10 +149,12 @@ namespace Bravenia.Model
         }
 
         /// <summary>
-        /// A project's file gets the kind, frame rate and length that the media-file manager
-        /// reads; its ID, chapters, metadata and a kind or length the project gave stay.
+        /// A project's file gets the name, kind, frame rate and length that the media-file manager
+        /// reads; its ID, metadata and a kind or length the project gave stay. Its chapters are
+        /// then held in frames and in milliseconds, a chapter without an ID gets one, and a video
+        /// with chapters gets its cut length.
         /// </summary>
-        private static void ReadProjectFileInfo(MediaFileProperty prop)
+        private void ReadProjectFileInfo(MediaFileProperty prop)
         {
             if (String.IsNullOrEmpty(prop.FileFullPath))
             {
@@ -160,6 +162,7 @@ namespace Bravenia.Model
             }
             MediaFileProperty read = new MediaFileProperty();
             MediaFileManager.GetInstance().GetMediaFileProperty(prop.FileFullPath, read, false);
+            prop.FileName = read.FileName;
             if (prop.Type == FileType.None)
             {
                 prop.Type = read.Type;
@@ -173,6 +176,32 @@ namespace Bravenia.Model
             if (prop.Duration == 0)
             {
                 prop.Duration = read.Duration;
+            }
+            foreach (Chapter chapter in prop.ChapterList)
+            {
+                if (chapter.ID == 0)
+                {
+                    chapter.ID = NextID();
+                }
+                if (prop.Framerate <= 0)
+                {
+                    continue;
+                }
+                if (chapter.StartPosition == 0 && chapter.EndPosition == 0)
+                {
+                    float rate = (float)prop.Framerate / prop.FramerateBase;
+                    chapter.StartPosition = Bravenia.Logic.ProjectManagement.DivisionFormatConverter.ConvertMsecToFrame(chapter.StartSec, rate);
+                    chapter.EndPosition = Bravenia.Logic.ProjectManagement.DivisionFormatConverter.ConvertMsecToFrame(chapter.EndSec, rate);
+                }
+                else if (chapter.StartSec == 0 && chapter.EndSec == 0)
+                {
+                    chapter.StartSec = (long)(chapter.StartPosition * 1000.0 * prop.FramerateBase / prop.Framerate);
+                    chapter.EndSec = (long)(chapter.EndPosition * 1000.0 * prop.FramerateBase / prop.Framerate);
+                }
+            }
+            if (prop.Framerate > 0 && prop.ChapterList.Count > 0)
+            {
+                UpdateVideoCutInfo(prop);
             }
         }
 
@@ -418,6 +447,24 @@ namespace Bravenia.Model
             {
                 return added;
             }
+            // A project's files keep their IDs and their chapters', so the counter goes past all
+            // of them before any chapter without an ID takes the next one.
+            if (isFromProject)
+            {
+                foreach (object item in fileList)
+                {
+                    MediaFileProperty project = item as MediaFileProperty;
+                    if (project == null)
+                    {
+                        continue;
+                    }
+                    m_curID = Math.Max(m_curID, project.ID);
+                    foreach (Chapter chapter in project.ChapterList)
+                    {
+                        m_curID = Math.Max(m_curID, chapter.ID);
+                    }
+                }
+            }
             for (int i = 0; i < fileList.Count && !m_cancelAdding; i++)
             {
                 MediaFileProperty prop = fileList[i] as MediaFileProperty;
@@ -442,7 +489,6 @@ namespace Bravenia.Model
                 {
                     if (isFromProject)
                     {
-                        m_curID = Math.Max(m_curID, prop.ID);
                         ReadProjectFileInfo(prop);
                     }
                     else
