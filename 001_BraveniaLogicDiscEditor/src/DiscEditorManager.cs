@@ -135,8 +135,8 @@ namespace Bravenia.Logic.DiscEditor
 			m_errType = 0;
 
 			m_powerManager = null;
-			// The power manager is obtained once here. SetCallBackImplInterface and SetUItype
-			// later use it to register and unregister this instance.
+			// The power manager is obtained once here. SetCallBackImplInterface later registers
+			// this instance with it, and Dispose unregisters it.
 			m_powerManager = PowerManager.GetPowermanager();
 
 			// 縮小プロセスの終了判定用のスレッド同期用オブジェクト
@@ -149,6 +149,9 @@ namespace Bravenia.Logic.DiscEditor
 
 		private void cr()
 		{
+			// サービスから取り消し
+			m_powerManager.Detach(this);
+			m_manualevent.Close();
 		}
 
 
@@ -221,11 +224,6 @@ namespace Bravenia.Logic.DiscEditor
 
 		public virtual Boolean SetUItype(Enum type)
 		{
-
-			// サービスから取り消し
-
-			m_powerManager.Detach(this);
-
 
 			m_pUIType = type;
 			bool lRetVal = true;

@@ -208,10 +208,10 @@ namespace Bravenia.Logic.DiscEditor
         public void SetAudioFile(ArrayList audioList)
         {
             // Unlike AddItem, a null list keeps the current audio files instead of clearing them.
-            if (audioList != null)
+            // Passing the stored list itself keeps it as it is.
+            if (audioList != null && audioList != m_audioFileList)
             {
-                // Clearing first makes the stored list equal the given one; passing this same list
-                // would empty it.
+                // Clearing first makes the stored list equal the given one.
                 m_audioFileList.Clear();
                 for (int i = 0; i < audioList.Count; i++)
                 {

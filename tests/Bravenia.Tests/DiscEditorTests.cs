@@ -74,10 +74,13 @@ namespace Bravenia.Tests
         public void TheSlideshowStartsWithTheFirstTransitionAndSavesTheChosenOne()
         {
             Assert.Equal(CatalogueID("/catalogue/transition[1]"), m_model.GetSlideShow().GetTransitionID());
+            m_model.GetSlideShow().SetAudioFile(new ArrayList { new MusicInfo { MusicPath = "song.mp3" } });
             m_editor.SetDiscFormat(Format(DISC_FORMAT.DVD));
             Assert.True(m_editor.InitlizeSlideShowCollection());
             SlideShowCollection slideShow = m_editor.GetSlideShowCollection();
             Assert.Equal(2, slideShow.GetSlideShowCollection().Count);
+            slideShow.SetAudioFile(slideShow.GetAudioFile());
+            Assert.Single(slideShow.GetAudioFile());
 
             slideShow.PictureSpan = 8;
             Assert.True(m_editor.ChangeTransitionType(1));
@@ -109,6 +112,24 @@ namespace Bravenia.Tests
             m_editor.SetDiscFormat(Format(DISC_FORMAT.BD));
             Assert.Equal(VIDEO_SYSTEM_MODEL.NTSC, m_model.GetDetailSetting().GetVideoSystemModel());
             Assert.Equal(Path.GetTempPath(), m_model.GetDetailSetting().ASPathWorkFolder);
+        }
+
+        private class StopRecorder : IDiscEditorCallBackImpl
+        {
+            public int Stops;
+            public void NotifyStopProgram(Bravenia.Logic.DiscExportor.stopProgram method) { Stops++; }
+        }
+
+        [Fact]
+        public void AShutdownStopsTheProgramUntilTheEditorIsDisposed()
+        {
+            StopRecorder recorder = new StopRecorder();
+            m_editor.SetCallBackImplInterface(recorder);
+            m_editor.SetUItype(DayOfWeek.Monday);
+            Bravenia.Utility.SystemPower.EndSession();
+            m_editor.Dispose();
+            Bravenia.Utility.SystemPower.EndSession();
+            Assert.Equal(1, recorder.Stops);
         }
 
         [Fact]
