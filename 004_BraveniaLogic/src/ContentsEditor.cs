@@ -660,11 +660,10 @@ namespace Bravenia.Logic
                                 // "NoLabel" and "NoLabel2" both match.
                                 if ((wcsstr(PLNamePtr, NoLabelPtr) != null)|| m_resultMap.ContainsKey(playlistData.Name))
                                 {
-                                    if (playlistData.ContentsData.Contains(mediafileprop))
+                                    // A file in several such playlists stays mapped to the
+                                    // first of them.
+                                    if (playlistData.ContentsData.Contains(mediafileprop) && !m_MediaPropPLMap.ContainsKey(mediafileprop))
                                     {
-                                        // Dictionary.Add throws if the same property is already a
-                                        // key. The catch below would then turn the whole call into
-                                        // a null result.
                                         m_MediaPropPLMap.Add(mediafileprop, playlistData.Name);
                                     }
                                 }
@@ -868,7 +867,12 @@ namespace Bravenia.Logic
                                     {
                                         if ((wcsstr(PLNamePtr, NoLabelPtr) != null))
                                         {
-                                            contentsArr.Add(filePath[j]);
+                                            // A mapped name such as "NoLabel 2" also contains
+                                            // "NoLabel", so the item may come here twice.
+                                            if (!contentsArr.Contains(filePath[j]))
+                                            {
+                                                contentsArr.Add(filePath[j]);
+                                            }
                                         }
                                         else
                                         {
