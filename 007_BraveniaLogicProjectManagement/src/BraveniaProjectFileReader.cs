@@ -381,7 +381,11 @@ namespace Bravenia.Logic.ProjectManagement
 				discModel.GetDiscTemplate().SetWideMenu(wideMenu);
 			}
 
-			// Reads menuInformationNode's children even when the block above was skipped.
+			// Without menu information there are no opening movie and slideshow to read.
+			if (menuInformationNode == null)
+			{
+				return 0;
+			}
 			menuChildNodes = menuInformationNode.ChildNodes;
 			// Two children are the opening movie followed by the slideshow. A single child is
 			// taken as the slideshow.

@@ -58,6 +58,11 @@ namespace Bravenia.Logic.ProjectManagement
         private Hashtable m_playlistTable;
         private MidFileXmlReader m_reader;
         private bool m_isThereConvertedFile;
+        /// <summary>
+        /// What the model threw on the UI thread while adding files, for the worker to see once
+        /// addTrayContentEvent is signalled.
+        /// </summary>
+        private Exception m_uiException;
 
         /// <summary>
         /// Delegate signatures passed to Dispatcher.BeginInvoke. The object[] after the
@@ -603,6 +608,11 @@ namespace Bravenia.Logic.ProjectManagement
                 m_uiDispatcher.BeginInvoke(DispatcherPriority.SystemIdle, new UpdateAddMediaSourceToTray(AddMediaSourceToTray), contentsModel, objectArray);
                 addTrayContentEvent.WaitOne();
 
+                if (m_uiException != null)
+                {
+                    throw m_uiException;
+                }
+
                 if (m_IsCancel)
                 {
                     return 0;
@@ -624,12 +634,17 @@ namespace Bravenia.Logic.ProjectManagement
 
                     m_uiDispatcher.BeginInvoke(DispatcherPriority.SystemIdle, new UpdateAddMediaSourceToPlayList(AddMediaSourceToPlayList), contentsModel, objectArray5);
                     addTrayContentEvent.WaitOne();
+
+                    if (m_uiException != null)
+                    {
+                        throw m_uiException;
+                    }
                 }
             }
             catch (Exception)
             {
-                // Any exception in the UI phase gives return code 7. Exceptions during parsing are
-                // not caught here.
+                // Any exception in the UI phase, here or in the model on the UI thread, gives
+                // return code 7. Exceptions during parsing are not caught here.
                 return 7;
             }
 
@@ -892,7 +907,14 @@ namespace Bravenia.Logic.ProjectManagement
             if (m_uiDispatcher.CheckAccess())
             {
                 // Errors reported through error are not examined here.
-                contentsModel.AddMediaSource(contentsTray, null, false, true, ref error);
+                try
+                {
+                    contentsModel.AddMediaSource(contentsTray, null, false, true, ref error);
+                }
+                catch (Exception ex)
+                {
+                    m_uiException = ex;
+                }
                 addTrayContentEvent.Set();
             }
             else
@@ -936,7 +958,14 @@ namespace Bravenia.Logic.ProjectManagement
         {
             if (m_uiDispatcher.CheckAccess())
             {
-                contentsModel.AddMediaFile(playList, pl, false);
+                try
+                {
+                    contentsModel.AddMediaFile(playList, pl, false);
+                }
+                catch (Exception ex)
+                {
+                    m_uiException = ex;
+                }
                 // Clears the last-created playlist once its files have been added.
                 playListData = null;
                 addTrayContentEvent.Set();

@@ -63,6 +63,7 @@ namespace Bravenia.Logic.ProjectManagement
                     exampleProperty2.Latitude = media.Latitude;
                     exampleProperty2.Longitude = media.Longitude;
                     exampleProperty2.m_isPMB = media.IsPMB;
+                    exampleProperty2.playListName = name;
                     videoList.Add(exampleProperty2);
                 }
                 //if the number of chapter is not 0

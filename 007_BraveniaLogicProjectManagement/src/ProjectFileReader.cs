@@ -134,6 +134,8 @@ namespace Bravenia.Logic.ProjectManagement
                     if (damagedFileListDisposable != null)
                         damagedFileListDisposable.Dispose();
                 }
+
+                this.addTrayContentEvent.Close();
             }
         }
         

@@ -78,6 +78,7 @@ namespace Bravenia.Logic.ProjectManagement
                 err = err1;
 
                 strerror = err.Message;
+                xw.Close();
                 
                 return null;
             }
@@ -214,6 +215,7 @@ namespace Bravenia.Logic.ProjectManagement
                 err = err1;
 
                 strerror = err.Message;
+                xw.Close();
 
                 return null;
             }
@@ -1003,7 +1005,7 @@ public XmlElement MakeAudioContentDefNode(MediaFileProperty mediaFileProperty, u
                             if (firstCutContent)  // 如果不是第一个剪切之后的content 放入playlist是将前一个content的outpointframe值，以便与主menu视频相吻合
                                 //  若为第一个剪切之后的content放入playlist的时候则存储chapter的ID，因此需要设置主菜单中的outpointframe值
                             {
-                                if (root.LastChild["outPointFrame"] != null)
+                                if (root.LastChild.Attributes["outPointFrame"] != null)
                                 {
                                     root.LastChild.Attributes["outPointFrame"].Value = Convert.ToString(chapter.EndPosition);
                                 }

@@ -96,8 +96,7 @@ namespace Bravenia.Logic.ProjectManagement
 			// xmlファイル保存
 			XmlTextWriter writer = new XmlTextWriter(XMLFileName, null);
 			writer.Formatting = Formatting.Indented;
-			// Any save failure returns null instead of throwing; the writer is only closed on
-			// success.
+			// Any save failure closes the writer and returns null instead of throwing.
 			try
 			{
 				this.m_writerDocument.Save(writer);
@@ -106,6 +105,7 @@ namespace Bravenia.Logic.ProjectManagement
 			catch (Exception exception)
 			{
 				string exceptionMessage = exception.Message;
+				writer.Close();
 				return null;
 			}
 

@@ -91,7 +91,7 @@ namespace Bravenia.Logic.ProjectManagement
 			// xmlファイル保存
 			XmlTextWriter writer = new XmlTextWriter(XMLFileName, null);
 			writer.Formatting = Formatting.Indented;
-			// A save failure returns null and the writer is not closed on that path.
+			// A save failure closes the writer and returns null.
 			try
 			{
 				this.m_writerDocument.Save(writer);
@@ -100,6 +100,7 @@ namespace Bravenia.Logic.ProjectManagement
 			catch (Exception exception)
 			{
 				string exceptionMessage = exception.Message;
+				writer.Close();
 				return null;
 			}
 

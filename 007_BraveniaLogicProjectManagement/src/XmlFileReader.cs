@@ -144,13 +144,14 @@ namespace Bravenia.Logic.ProjectManagement
             // Set by Parts and cleared by Option. Document order therefore decides the owner:
             // after the first Parts, commands go to parts until the next Option starts.
             bool isPartsElem = false;
-            // Same first-seen rule as menuFolderIsWorking. Only the first Parts in the whole file
-            // starts newPartsList and is attached to the current folder.
+            // Set again by each MenuFolder. Only the first Parts after it starts newPartsList and is
+            // attached to that folder.
             bool partsIsWorking = true;
             Parts newParts = null;
             Parts parentParts = null;
 
-            // Holds the parse error text, but nothing reads it after the catch block.
+            // Holds the parse error text, but nothing reads it after the catch block, which gives
+            // null.
             string message = null;
             try
             {
@@ -235,6 +236,9 @@ namespace Bravenia.Logic.ProjectManagement
 
                                 GetMenuFolderNodesData(newMenuFolder);
 
+                                // The first Parts of each folder is that folder's part.
+                                partsIsWorking = true;
+
                                 if (menuFolderIsWorking)
                                 {
                                     newMenuFolderList = new Collection<MenuFolder>();
@@ -286,9 +290,8 @@ namespace Bravenia.Logic.ProjectManagement
                             else
                             if (m_reader.Name == "PlayCommand")
                             {
-                                // On the parts side, a fresh CommandData is attached to the
-                                // current part first, and the command is then stored in it. This
-                                // replaces any CommandData already on that part.
+                                // On the parts side, the command is stored in the CommandData of
+                                // the current part, which is attached first if it has none.
                                 if (!isPartsElem)
                                 {
                                     GetCommandNodesData(newOption, subOptionListIsWorking, ref newCommand);
@@ -354,9 +357,9 @@ namespace Bravenia.Logic.ProjectManagement
 
                                     if (menuFolderListIsWorking.Count > 0)
                                     {
-                                        // The first Parts becomes the part of the innermost open
-                                        // folder. It is also held in newPartsList, which is never
-                                        // copied into the preview.
+                                        // The folder's first Parts becomes the part of the
+                                        // innermost open folder. It is also held in newPartsList,
+                                        // which is never copied into the preview.
                                         menuFolderListIsWorking[menuFolderListIsWorking.Count - 1].parts = newParts;
                                     }
                                 }
@@ -398,9 +401,8 @@ namespace Bravenia.Logic.ProjectManagement
                             else
                             if (m_reader.Name == "TitleEditCommand")
                             {
-                                // Every edit command creates its own CommandData. Several commands
-                                // on one part therefore replace each other, and only the last one
-                                // stays.
+                                // Every edit command goes to the CommandData of the current part,
+                                // so the commands of one part are kept together.
                                 GetCommandDataNodesData(partsListIsWorking, ref newCommandData);
 
                                 GetTitleEditCommandNodesData(newCommandData, ref newTitleEditCommand);
@@ -499,7 +501,9 @@ namespace Bravenia.Logic.ProjectManagement
             }
             catch (Exception ex)
             {
+                // A file that cannot be read to its end gives no preview.
                 message = ex.Message;
+                return null;
             }
             finally
             {
@@ -1489,13 +1493,16 @@ namespace Bravenia.Logic.ProjectManagement
             // itself. A CommandData outside any Parts is created but attached nowhere.
             if (null != partsListIsWorking && partsListIsWorking.Count > 0)
             {
+                // A part that already has a CommandData keeps it, and the commands are added to it.
                 if (partsListIsWorking[partsListIsWorking.Count - 1].partsList.Count > 0)
                 {
-                    partsListIsWorking[partsListIsWorking.Count - 1].partsList[partsListIsWorking[partsListIsWorking.Count - 1].partsList.Count - 1].commandData = commandData;
+                    partsListIsWorking[partsListIsWorking.Count - 1].partsList[partsListIsWorking[partsListIsWorking.Count - 1].partsList.Count - 1].commandData = partsListIsWorking[partsListIsWorking.Count - 1].partsList[partsListIsWorking[partsListIsWorking.Count - 1].partsList.Count - 1].commandData ?? commandData;
+                    commandData = partsListIsWorking[partsListIsWorking.Count - 1].partsList[partsListIsWorking[partsListIsWorking.Count - 1].partsList.Count - 1].commandData;
                 }
                 else
                 {
-                    partsListIsWorking[partsListIsWorking.Count - 1].commandData = commandData;
+                    partsListIsWorking[partsListIsWorking.Count - 1].commandData = partsListIsWorking[partsListIsWorking.Count - 1].commandData ?? commandData;
+                    commandData = partsListIsWorking[partsListIsWorking.Count - 1].commandData;
                 }
             }
         }

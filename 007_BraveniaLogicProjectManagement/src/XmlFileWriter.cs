@@ -351,6 +351,7 @@ namespace Bravenia.Logic.ProjectManagement
             // and the existing case run the same update path.
             if (!pathFile.Exists)
             {
+                XmlTextWriter tw = null;
                 try
                 {
                     if (!pathFile.Directory.Exists)
@@ -359,7 +360,7 @@ namespace Bravenia.Logic.ProjectManagement
                     }
                     root = CreateRoot(CONVERT_FILE_LIST);
                     SetNodeAttribute(root, "Version", "1.0");
-                    XmlTextWriter tw = new XmlTextWriter(path, null);
+                    tw = new XmlTextWriter(path, null);
                     tw.Formatting = Formatting.Indented;
                     m_writerDocument.Save(tw);
                     tw.Close();
@@ -370,6 +371,10 @@ namespace Bravenia.Logic.ProjectManagement
                 }
                 catch (Exception)
                 {
+                    if (tw != null)
+                    {
+                        tw.Close();
+                    }
                     return false;
                 }
             }
@@ -443,6 +448,7 @@ namespace Bravenia.Logic.ProjectManagement
             }
             catch (Exception)
             {
+                w.Close();
                 return false;
             }
 
@@ -497,6 +503,7 @@ namespace Bravenia.Logic.ProjectManagement
             }
             catch (Exception)
             {
+                w.Close();
                 return false;
             }
 
@@ -580,6 +587,7 @@ namespace Bravenia.Logic.ProjectManagement
             }
             catch (Exception)
             {
+                tw.Close();
                 return false;
             }
 
@@ -708,6 +716,7 @@ namespace Bravenia.Logic.ProjectManagement
             }
             catch (Exception)
             {
+                tw.Close();
                 return false;
             }
 

@@ -32,11 +32,13 @@ namespace Bravenia.Tests
         }
 
         [Fact]
-        public void PreviewDefinitionIsReadPastASecondTopLevelParts()
+        public void PreviewDefinitionGivesEachFolderItsPartsAndFailsOnABadNumber()
         {
             string path = WriteFile("preview.xml",
                 "<BDJAuthoringDefinition version=\"1.0\">" +
-                "<MenuFolder id=\"1\" type=\"Top\"><Parts><Rect top=\"10\"/></Parts><Parts><Rect top=\"20\"/></Parts></MenuFolder>" +
+                "<MenuFolder id=\"1\" type=\"Top\"><Parts><Rect top=\"10\"/></Parts><Parts><Rect top=\"20\"/></Parts>" +
+                "<MenuFolder id=\"2\"><Parts><Rect top=\"30\"/><CommandData><TitleEditCommand currentValue=\"Trip\"/>" +
+                "<TransitCommand linkedMenuFolderId=\"1\" enable=\"Yes\"/></CommandData></Parts></MenuFolder></MenuFolder>" +
                 "<PlayListData><PlayList id=\"3\" title=\"Trip\"><Content contentId=\"5\"/></PlayList></PlayListData>" +
                 "</BDJAuthoringDefinition>");
 
@@ -45,8 +47,17 @@ namespace Bravenia.Tests
                 preview = reader.ReadXmlFile(path);
 
             Assert.Single(preview.menuFolderList);
+            Assert.Equal(10, preview.menuFolderList[0].parts.rect.top);
+            Parts inner = preview.menuFolderList[0].menuFolderList[0].parts;
+            Assert.Equal(30, inner.rect.top);
+            Assert.Equal("Trip", inner.commandData.titleEditCommand.currentValue);
+            Assert.Equal(1, inner.commandData.transitCommand.linkedMenuFolderID);
             Assert.Equal("Trip", preview.playListData.playList[0].title);
             Assert.Equal(5, preview.playListData.playList[0].contentList[0].contentID);
+
+            File.WriteAllText(path, "<BDJAuthoringDefinition><MenuFolder id=\"1\"><Parts><Rect top=\"ten\"/></Parts></MenuFolder></BDJAuthoringDefinition>");
+            using (XmlFileReader reader = new XmlFileReader())
+                Assert.Null(reader.ReadXmlFile(path));
         }
 
         [Fact]
