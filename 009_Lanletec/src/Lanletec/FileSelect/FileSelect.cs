@@ -173,7 +173,8 @@ namespace Lanletec.FileSelect
                 {
                     // "_End" raises SelectionChanged once for the whole batch, with every item
                     // added since "_Begin". For example, "_Begin", "a", "b", "_End" raises one
-                    // event whose SelectedItems holds "a" and "b".
+                    // event whose SelectedItems holds "a" and "b", and SelectedItem the newest.
+                    m_Args.SelectedItem = m_SelectedItem;
                     raise_SelectionChanged(this, m_Args);
                 }
                 else
@@ -336,7 +337,13 @@ namespace Lanletec.FileSelect
         protected override unsafe void DestroyWindowCore(HandleRef hwnd)
         {
             HWND__* hwn = (HWND__*)hwnd.Handle.ToPointer();
-            Module1.DestroyWindow(hwn);
+            // Only a window that Cleanup has not destroyed yet; the handle is nulled so that
+            // Cleanup does not destroy it again.
+            if (hwn == m_hWnd)
+            {
+                Module1.DestroyWindow(hwn);
+                m_hWnd = null;
+            }
         }
 
         /// <summary>

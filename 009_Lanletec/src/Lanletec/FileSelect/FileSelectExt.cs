@@ -242,7 +242,13 @@ namespace Lanletec.FileSelect
             handle = hwnd.Handle;
             hwn = (HWND__*)handle.ToPointer();
 
-            Module1.DestroyWindow(hwn);
+            // Only a window that Cleanup has not destroyed yet; the handle is nulled so that
+            // Cleanup does not destroy it again.
+            if (hwn == m_hWnd)
+            {
+                Module1.DestroyWindow(hwn);
+                m_hWnd = null;
+            }
         }
 
         /// <summary>
