@@ -294,13 +294,14 @@ internal partial class Module1
                 break;
             }
 
-            // A set flag is cleared and the index stepped back one, so the same slot is converted
-            // again; the loop still runs exactly count times, so one retry consumes one pass and
-            // the last item may then go unconverted.
+            // A set flag is cleared and the item stepped back one, so the previous slot is
+            // converted again in a pass of its own; the pass is not counted, so every later item
+            // still gets its pass.
             if (1 == *(byte*)((nint)self + 1528))
             {
                 *(sbyte*)((nint)self + 1528) = 0;
                 item--;
+                index--;
                 ConvertMovieItem(self, (int)item);
             }
             else
@@ -420,8 +421,6 @@ internal partial class Module1
         // The error callback also receives a pointer four bytes into the convertor; owner is the
         // real object start.
         nint owner = (nint)self - 4;
-        // The waiter is released first, before status and counters change.
-        SetEvent((void*)*(int*)(owner + 92));
         *(int*)(owner + 1432) = 100;
         *(int*)(owner + 52) = (int)errorCode;
         *(int*)(owner + 1424) = 2;
@@ -442,6 +441,8 @@ internal partial class Module1
         }
 
         *(sbyte*)(owner + 56) = 1;
+        // The waiter is released last, once status and counters have changed.
+        SetEvent((void*)*(int*)(owner + 92));
     }
 
     internal static unsafe void DeleteMovieOutput(CMovieConvertor* self)
@@ -558,9 +559,10 @@ internal partial class Module1
                 if (1 == *(byte*)((nint)self + 268))
                 {
                     *(sbyte*)((nint)self + 268) = 0;
-                    // A set flag retries the previous slot in place of the next; the loop still
-                    // makes exactly count passes, so each retry drops one later item.
+                    // A set flag retries the previous slot in a pass that is not counted, so
+                    // every later item still gets its pass.
                     item--;
+                    index--;
                     ConvertPictureItem(self, (int)item);
                 }
                 else
