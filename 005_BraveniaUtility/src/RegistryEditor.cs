@@ -188,6 +188,7 @@ namespace Bravenia.Utility
                                 retValue = rKey.GetValue(name).ToString();
                             }
                             rString = retValue;
+                            rKey.Close();
                             return rString;
                         }
                         i++;
@@ -196,6 +197,7 @@ namespace Bravenia.Utility
 
                 // Used only when the user key exists but lacks the value; the machine key is
                 // opened read-only.
+                rKey.Close();
                 rKey = localMachine.OpenSubKey(sSubhKey, false);
                 if( rKey != null )
                 {
@@ -222,6 +224,7 @@ namespace Bravenia.Utility
                                 retValue = rKey.GetValue(name).ToString();
                             }
                             rString = retValue;
+                            rKey.Close();
                             return rString;
                         }
                         j++;
@@ -262,6 +265,7 @@ namespace Bravenia.Utility
                                     retValue = rKey.GetValue(name).ToString();
                                 }
                                 rString = retValue;
+                                rKey.Close();
                                 return rString;
                             }
                             q++;
@@ -270,6 +274,10 @@ namespace Bravenia.Utility
                 }
             }
             // Reached only when neither hive has the name, and then retValue is still empty.
+            if (rKey != null)
+            {
+                rKey.Close();
+            }
             rString = retValue;
             return rString;
         }
