@@ -13,9 +13,9 @@ namespace Bravenia.Logic.DiscEditor
     {
         /// <summary>
         /// The string must match the CategoryIndex property name exactly, or bindings on that
-        /// property never refresh; the constant's own spelling does not matter.
+        /// property never refresh.
         /// </summary>
-        private const string CATEGROYINDEX = "CategoryIndex";
+        private const string CATEGORYINDEX = "CategoryIndex";
         private const string CATEGORYNAME = "CategoryName";
 
         public CategoryInfo()
@@ -36,12 +36,11 @@ namespace Bravenia.Logic.DiscEditor
             set
             {
                 m_categoryIndex = value;
-                OnPropertyChanged(CATEGROYINDEX);
+                OnPropertyChanged(CATEGORYINDEX);
             }
             get
             {
-                uint temp = m_categoryIndex;
-                return temp;
+                return m_categoryIndex;
             }
         }
 
@@ -54,8 +53,7 @@ namespace Bravenia.Logic.DiscEditor
             }
             get
             {
-                string temp = m_pCategoryName;
-                return temp;
+                return m_pCategoryName;
             }
         }
 
@@ -71,8 +69,7 @@ namespace Bravenia.Logic.DiscEditor
             }
             get
             {
-                ObservableCollection<CategoryInfo> temp = m_SubCategoryList;
-                return temp;
+                return m_SubCategoryList;
             }
         }
 
@@ -84,8 +81,7 @@ namespace Bravenia.Logic.DiscEditor
             }
             get
             {
-                bool temp = m_hasSubCategory;
-                return temp;
+                return m_hasSubCategory;
             }
         }
 
@@ -97,8 +93,7 @@ namespace Bravenia.Logic.DiscEditor
             }
             get
             {
-                LGuid temp = m_guid;
-                return temp;
+                return m_guid;
             }
         }
 
@@ -196,8 +191,7 @@ namespace Bravenia.Logic.DiscEditor
         /// </summary>
         public uint GetCurrentCategoryIndex()
         {
-            uint temp = m_currentCategoryIndex;
-            return temp;
+            return m_currentCategoryIndex;
         }
 
         public void SetCurrentCategoryIndex(uint index)
@@ -207,14 +201,12 @@ namespace Bravenia.Logic.DiscEditor
 
         public ObservableCollection<CategoryInfo> GetCategoryCollection()
         {
-            ObservableCollection<CategoryInfo> temp = m_categoryCollection;
-            return temp;
+            return m_categoryCollection;
         }
 
         public LGuid GetCurrentCategoryLGuid()
         {
-            LGuid temp = m_currentCategoryLGuid;
-            return temp;
+            return m_currentCategoryLGuid;
         }
 
         public void SetCurrentCategoryLGuid(LGuid lguid)

@@ -147,7 +147,7 @@ namespace Bravenia.Logic.DiscEditor
 
 		// Destruction
 
-		private void cr()
+		private void ReleaseResources()
 		{
 			// サービスから取り消し
 			m_powerManager.Detach(this);
@@ -226,9 +226,7 @@ namespace Bravenia.Logic.DiscEditor
 		{
 
 			m_pUIType = type;
-			bool lRetVal = true;
-
-			return lRetVal;
+			return true;
 		}
 
 		/// <summary>
@@ -317,10 +315,6 @@ namespace Bravenia.Logic.DiscEditor
 			LGuid pCategoryLGuid = null; 
 			String pCategoryID = null;
 			String pTempID = null;
-			pTempID = null;
-
-			pCategoryID = null;
-			pCategoryLGuid = null;
 
 			LGuid pBDJCategoryLGuid = null;
 			LGuid pBDMVCategoryLGuid = null;
@@ -358,7 +352,7 @@ namespace Bravenia.Logic.DiscEditor
 
 			// This one index is shared by all three formats. Each call writes it before its value
 			// is stored in that format's own field.
-			UInt32 DVD_TemplateIndex = 0;
+			UInt32 templateIndex = 0;
 
 			// DVDのデフォルトテンプレートを設定
 			if (m_usableTemplates == 1 ||
@@ -375,10 +369,10 @@ namespace Bravenia.Logic.DiscEditor
 				// numbers that SetASDiscType stores in m_asDiscType. The DVD result goes into
 				// pCategoryLGuid; the other formats use their own LGuid objects, so each format
 				// keeps a separate category.
-				if (true == JudgeTemplateIndexThroughGuid(0, pCategoryID, pTempID, pCategoryLGuid, ref DVD_TemplateIndex))
+				if (true == JudgeTemplateIndexThroughGuid(0, pCategoryID, pTempID, pCategoryLGuid, ref templateIndex))
 				{
 					m_DVDCurrentLGuid = pCategoryLGuid;
-					DVD_TemplateID = DVD_TemplateIndex;
+					DVD_TemplateID = templateIndex;
 				}
 				else
 				{
@@ -398,10 +392,10 @@ namespace Bravenia.Logic.DiscEditor
 			{
 				m_discModel.LoadDefaultDiscTemplateInfo(DISC_FORMAT.DISC_FORMAT_HIGH_MAT, ref pCategoryID, ref pTempID);
 
-				if (true == JudgeTemplateIndexThroughGuid(1, pCategoryID, pTempID, pBDMVCategoryLGuid, ref DVD_TemplateIndex))
+				if (true == JudgeTemplateIndexThroughGuid(1, pCategoryID, pTempID, pBDMVCategoryLGuid, ref templateIndex))
 				{
 					m_BDMVCurrentLGuid = pBDMVCategoryLGuid;
-					HDMV_TemplateID = DVD_TemplateIndex;
+					HDMV_TemplateID = templateIndex;
 				}
 				else
 				{
@@ -419,10 +413,10 @@ namespace Bravenia.Logic.DiscEditor
 			{
 				m_discModel.LoadDefaultDiscTemplateInfo(DISC_FORMAT.DISC_FORMAT_BD_RE, ref pCategoryID, ref pTempID);
 
-				if (true == JudgeTemplateIndexThroughGuid(2, pCategoryID, pTempID, pBDJCategoryLGuid, ref DVD_TemplateIndex))
+				if (true == JudgeTemplateIndexThroughGuid(2, pCategoryID, pTempID, pBDJCategoryLGuid, ref templateIndex))
 				{
 					m_BDJCurrentLGuid = pBDJCategoryLGuid;
-					BDJ_TemplateID = DVD_TemplateIndex;
+					BDJ_TemplateID = templateIndex;
 				}
 				else
 				{
@@ -519,7 +513,6 @@ namespace Bravenia.Logic.DiscEditor
 		{
 			ASProxyTransitionInfo pTransitionInfo = null;
 			Boolean lRetVal;
-			LGuid pLGuid = null;
 			AuthoringServerResult retError = AuthoringServerResult.ERROR_INIT_AUTHORING_SERVER;
 			LGuid pLGuidForPlugID = null;
 			LGuid pLGuidForTransitionID = null;
@@ -588,9 +581,7 @@ namespace Bravenia.Logic.DiscEditor
 				throw new NotImplementedException();
 			}
 
-			DiscFormatSelect load;
-			load = m_discModel.GetDiscFormat();
-			return load;
+			return m_discModel.GetDiscFormat();
 		}
 
 
@@ -710,12 +701,7 @@ namespace Bravenia.Logic.DiscEditor
 				m_currentTemplateIndex = BDJ_TemplateID;
 
 			}
-			Boolean lRetVal = true;
-
-
-
-
-			return lRetVal;
+			return true;
 
 		}
 
@@ -731,7 +717,7 @@ namespace Bravenia.Logic.DiscEditor
 			Boolean lRetVal;
 			ASProxyCategoryInfo tempCategoryInfo;
 			UInt32 templateNumber;
-			UInt32 tempCategoryType;
+			UInt32 templateIndex;
 			ASProxyTemplateInfo tempTemplateInfo;
 			UInt32 currentCategoryIndex;
 			UInt32 numberOfCategory;
@@ -799,7 +785,7 @@ namespace Bravenia.Logic.DiscEditor
 
 							if (templateNumber > 0)
 							{
-								for (tempCategoryType = 0; tempCategoryType < templateNumber; ++tempCategoryType)
+								for (templateIndex = 0; templateIndex < templateNumber; ++templateIndex)
 								{
 									tempTemplateInfo = new ASProxyTemplateInfo();
 									if (null == tempTemplateInfo)
@@ -811,7 +797,7 @@ namespace Bravenia.Logic.DiscEditor
 									// (5) テンプレート情報取得
 									retError = m_pTemplateProxy.GetTemplateInfo(
 									tempCategoryInfo.GetCategoryID(),
-									tempCategoryType,
+									templateIndex,
 									tempTemplateInfo,
 									m_asDiscType);
 									if (retError != AuthoringServerResult.OK)
@@ -1050,8 +1036,7 @@ namespace Bravenia.Logic.DiscEditor
 
 		public virtual CategoryCollection GetCategoryCollection()
 		{
-			CategoryCollection catCol = m_pCategoryCollection;
-			return catCol;
+			return m_pCategoryCollection;
 		}
 
 		public void SetCategoryCollection(ObservableCollection<CategoryInfo> cateList)
@@ -1067,8 +1052,7 @@ namespace Bravenia.Logic.DiscEditor
 
 		public virtual TemplateCollection GetTemplateCollection()
 		{
-			TemplateCollection tempCol = m_pTemplateCollection;
-			return tempCol;
+			return m_pTemplateCollection;
 		}
 
 		public void SetTemplateCollection(ObservableCollection<TemplateInfo> tempList)
@@ -1191,9 +1175,7 @@ namespace Bravenia.Logic.DiscEditor
 
 			this.SetCategoryCollection(this.GetDVDCategoryList());
 
-			Boolean lRetVal = true;
-
-			return lRetVal;
+			return true;
 
 		}
 
@@ -1246,8 +1228,7 @@ namespace Bravenia.Logic.DiscEditor
 			// カレントインデックスを０にセット
 			m_currentTransitionIndex = 0;
 
-			bool lRetVal = true;
-			return lRetVal;
+			return true;
 		}
 
 
@@ -1397,8 +1378,7 @@ namespace Bravenia.Logic.DiscEditor
 
 		public virtual SlideShowCollection GetSlideShowCollection()
 		{
-			SlideShowCollection ssCol = m_pSlideShowCollection;
-			return ssCol;
+			return m_pSlideShowCollection;
 		}
 
 		public void SetSlideShowCollection(ObservableCollection<SlideShowData> slideShowList)
@@ -1446,7 +1426,7 @@ namespace Bravenia.Logic.DiscEditor
 		public virtual Boolean SaveSlideShow(SlideShowCollection slideShow)
 		{
 
-			SlideShowInfo m_slideShowInfo = null;
+			SlideShowInfo slideShowInfo = null;
 			Boolean lRetVal;
 			ASProxyTransitionInfo transitionInfo = null;
 
@@ -1454,25 +1434,25 @@ namespace Bravenia.Logic.DiscEditor
 			{
 				m_currentTransitionIndex = slideShow.GetCurrentTransitionIndex();
 
-				m_slideShowInfo = new SlideShowInfo();
-				if (null == m_slideShowInfo)
+				slideShowInfo = new SlideShowInfo();
+				if (null == slideShowInfo)
 				{
 					lRetVal = false;
 				}
 				else
 				{
-					m_slideShowInfo.SetAudioFile(slideShow.GetAudioFile());
-					m_slideShowInfo.SetAutoAdjustFlag(slideShow.AutoAdjust);
-					m_slideShowInfo.SetRandomtransitionUseCase(slideShow.RandomTransition);
-					m_slideShowInfo.SetShowingCaptionCase(slideShow.UseCaption);
-					m_slideShowInfo.SetShowPictureSpan(slideShow.PictureSpan);
+					slideShowInfo.SetAudioFile(slideShow.GetAudioFile());
+					slideShowInfo.SetAutoAdjustFlag(slideShow.AutoAdjust);
+					slideShowInfo.SetRandomtransitionUseCase(slideShow.RandomTransition);
+					slideShowInfo.SetShowingCaptionCase(slideShow.UseCaption);
+					slideShowInfo.SetShowPictureSpan(slideShow.PictureSpan);
 
 					// The shuffle state is saved only for BD_RE. Transition details are looked up
 					// from the proxy and saved only for DVD. Other formats keep just the audio and
 					// display options.
 					if (m_discModel.GetDiscFormat().GetDiscFormat() == DISC_FORMAT.DISC_FORMAT_BD_RE)
 					{
-						m_slideShowInfo.SetShufState(slideShow.ShufValue);
+						slideShowInfo.SetShufState(slideShow.ShufValue);
 					}
 
 					if (m_discModel.GetDiscFormat().GetDiscFormat() == DISC_FORMAT.DISC_FORMAT_DVD_VIDEO)
@@ -1490,14 +1470,14 @@ namespace Bravenia.Logic.DiscEditor
 							lRetVal = false;
 							return lRetVal;
 						}
-						m_slideShowInfo.SetName(transitionInfo.GetName());
+						slideShowInfo.SetName(transitionInfo.GetName());
 
-						m_slideShowInfo.SetPluginID(ConvertGuidToString(transitionInfo.GetPluginID()));
-						m_slideShowInfo.SetTransitionFilePath(transitionInfo.GetTransitionFilePath());
-						m_slideShowInfo.SetTransitionID(ConvertGuidToString(transitionInfo.GetTransitionID()));
+						slideShowInfo.SetPluginID(ConvertGuidToString(transitionInfo.GetPluginID()));
+						slideShowInfo.SetTransitionFilePath(transitionInfo.GetTransitionFilePath());
+						slideShowInfo.SetTransitionID(ConvertGuidToString(transitionInfo.GetTransitionID()));
 					}
 
-					this.SaveSlideShowInfo(m_slideShowInfo);
+					this.SaveSlideShowInfo(slideShowInfo);
 
 					lRetVal = true;
 
@@ -1621,20 +1601,18 @@ namespace Bravenia.Logic.DiscEditor
 				throw new NotImplementedException();
 			}
 
-			OpenningMovieInfo info = null;
-			info = m_discModel.GetOpenningMovie();
-			return info;
+			return m_discModel.GetOpenningMovie();
 
 		}
 
 
-		public virtual Boolean SaveTemplateDetailSetting(TemplateDetailSetting openningMovie)
+		public virtual Boolean SaveTemplateDetailSetting(TemplateDetailSetting templateDetailSetting)
 		{
 			Boolean lRetVal;
 
-			if (null != openningMovie)
+			if (null != templateDetailSetting)
 			{
-				if (m_discModel.SetTemplateDetailSetting(openningMovie))
+				if (m_discModel.SetTemplateDetailSetting(templateDetailSetting))
 				{
 					lRetVal = true;
 				}
@@ -1657,16 +1635,14 @@ namespace Bravenia.Logic.DiscEditor
 			{
 				throw new NotImplementedException();
 			}
-			TemplateDetailSetting info = m_discModel.GetTemplateDetailSetting();
-			return info;
+			return m_discModel.GetTemplateDetailSetting();
 
 		}
 
 		public virtual Boolean LoadAdjustBitrate()
 		{
 
-			Boolean flag = m_discModel.GetAdjustBitrate();
-			return flag;
+			return m_discModel.GetAdjustBitrate();
 		}
 
 		public virtual Boolean SaveAdjustBitrate(Boolean flag)
@@ -1692,8 +1668,7 @@ namespace Bravenia.Logic.DiscEditor
 
 
 			usableTemplates = m_usableTemplates;
-			Boolean lRetVal = true;
-			return lRetVal;
+			return true;
 
 		}
 
@@ -1776,7 +1751,6 @@ namespace Bravenia.Logic.DiscEditor
 		public void LoadSystemSettingForDetailSetting(UInt16 flag)
 		{
 			String strPath;
-			string strPathForMiddle;
 
 			// A zero flag returns before the region file is read and before anything is saved to
 			// the model.
@@ -1785,10 +1759,8 @@ namespace Bravenia.Logic.DiscEditor
 				return;
 			}
 
-			strPathForMiddle = AppDomain.CurrentDomain.BaseDirectory;
-
 			// The region file is looked up in the application's base directory.
-			strPath = strPathForMiddle + SYSTEM_SETTING_XML_PATH;
+			strPath = AppDomain.CurrentDomain.BaseDirectory + SYSTEM_SETTING_XML_PATH;
 
 			RegionConfig regionConfig = new RegionConfig(strPath);
 
@@ -1848,8 +1820,7 @@ namespace Bravenia.Logic.DiscEditor
 		/// </summary>
 		public string AutoAdjust(string str, int n)
 		{
-			string ret = null;
-			ret = str;
+			string ret = str;
 			if (str.Length != n)
 			{
 				int replenishCount = n - str.Length;
@@ -1868,7 +1839,6 @@ namespace Bravenia.Logic.DiscEditor
 		/// </summary>
 		public string ConvertGuidToString(LGuid lGuid)
 		{
-			String tempStr = null;
 			string pData1 = lGuid.GetData1().ToString("x").ToUpper();
 			pData1 = AutoAdjust(pData1, 8);
 			string pData2 = lGuid.GetData2().ToString("x").ToUpper();
@@ -1891,8 +1861,7 @@ namespace Bravenia.Logic.DiscEditor
 			pData46 = AutoAdjust(pData46, 2);
 			string pData47 = lGuid.GetData4()[7].ToString("x").ToUpper();
 			pData47 = AutoAdjust(pData47, 2);
-			tempStr = pData1 + "-" + pData2 + "-" + pData3 + "-" + pData40 + pData41 + "-" + pData42 + pData43 + pData44 + pData45 + pData46 + pData47;
-			return tempStr;
+			return pData1 + "-" + pData2 + "-" + pData3 + "-" + pData40 + pData41 + "-" + pData42 + pData43 + pData44 + pData45 + pData46 + pData47;
 		}
 
 		public virtual void GetLastError(ref Int32 errSource, ref Int32 errType)
@@ -1910,15 +1879,12 @@ namespace Bravenia.Logic.DiscEditor
 
 		public virtual Boolean Notify(UInt32 wParam)
 		{
-			Boolean lRetVal = true;
-			
-			return lRetVal;
+			return true;
 		}
 
 		public virtual string GetModelName()
 		{
-			string type = m_powerManagerType;
-			return type;
+			return m_powerManagerType;
 		}
 
 		public virtual void SleepOn()
@@ -1971,13 +1937,13 @@ namespace Bravenia.Logic.DiscEditor
 
 
 		/// <summary>
-		/// Only a call with true runs cr.
+		/// Only a call with true runs ReleaseResources.
 		/// </summary>
-		protected virtual void Dispose(Boolean n)
+		protected virtual void Dispose(Boolean disposing)
 		{
-			if (n)
+			if (disposing)
 			{
-				cr();
+				ReleaseResources();
 			}
 		}
 

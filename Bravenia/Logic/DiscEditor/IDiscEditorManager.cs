@@ -39,7 +39,7 @@ namespace Bravenia.Logic.DiscEditor
 		Boolean SetDiscState(DISC_STATE state);
 		Boolean SaveOpenningMovie(OpenningMovieInfo openningMovie);
 		OpenningMovieInfo LoadOpenningMovie();
-		Boolean SaveTemplateDetailSetting(TemplateDetailSetting openningMovie);
+		Boolean SaveTemplateDetailSetting(TemplateDetailSetting templateDetailSetting);
 		TemplateDetailSetting LoadTemplateDetailSetting();
 		Boolean LoadAdjustBitrate();
 		Boolean SaveAdjustBitrate(Boolean flag);

@@ -34,7 +34,7 @@ namespace Bravenia.Logic.DiscEditor
         }
 
 
-        #region Filed
+        #region Fields
         private ObservableCollection<TemplateInfo> m_pTemplateList;
         private ManualResetEvent m_manualevent = null;
 

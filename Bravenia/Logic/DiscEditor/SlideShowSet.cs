@@ -74,7 +74,7 @@ namespace Bravenia.Logic.DiscEditor
             }
         }
 
-        #region Filed
+        #region Fields
         private uint m_transitionIndex;
         private string m_transitionName;
         private string m_transitionFilePath; 
@@ -220,7 +220,7 @@ namespace Bravenia.Logic.DiscEditor
             }
         }
 
-        #region Filed
+        #region Fields
         private uint m_pictureSpan;
         private bool m_isUseCaption;
         private bool m_useAutoAdjust;

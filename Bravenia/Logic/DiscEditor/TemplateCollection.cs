@@ -55,8 +55,7 @@ namespace Bravenia.Logic.DiscEditor
             }
             get
             {
-                uint temp = m_templateIndex;
-                return temp;
+                return m_templateIndex;
             }
         }
 
@@ -69,8 +68,7 @@ namespace Bravenia.Logic.DiscEditor
             }
             get
             {
-                string temp = m_pTemplateName;
-                return temp;
+                return m_pTemplateName;
             }
         }
 
@@ -83,8 +81,7 @@ namespace Bravenia.Logic.DiscEditor
             }
             get
             {
-                string temp = m_pThumbnailStillPath;
-                return temp;
+                return m_pThumbnailStillPath;
             }
         }
 
@@ -101,8 +98,7 @@ namespace Bravenia.Logic.DiscEditor
             }
             get
             {
-                BitmapSource temp = m_pTemplateThumbnail;
-                return temp;
+                return m_pTemplateThumbnail;
             }
         }
 
@@ -115,8 +111,7 @@ namespace Bravenia.Logic.DiscEditor
             }
             get
             {
-                string temp = m_pThumbnailPath;
-                return temp;
+                return m_pThumbnailPath;
             }
         }
 
@@ -130,8 +125,7 @@ namespace Bravenia.Logic.DiscEditor
             }
             get
             {
-                string temp = m_AudioFilePath;
-                return temp;
+                return m_AudioFilePath;
             }
         }
 
@@ -143,8 +137,7 @@ namespace Bravenia.Logic.DiscEditor
             }
             get
             {
-                bool temp = m_canChangeAble;
-                return temp;
+                return m_canChangeAble;
             }
         }
 
@@ -156,8 +149,7 @@ namespace Bravenia.Logic.DiscEditor
             }
             get
             {
-                bool temp = m_isWideMenu;
-                return temp;
+                return m_isWideMenu;
             }
         }
         public LGuid TemplateGuid
@@ -168,8 +160,7 @@ namespace Bravenia.Logic.DiscEditor
             }
             get
             {
-                LGuid temp = m_guid;
-                return temp;
+                return m_guid;
             }
         }
 
@@ -286,8 +277,7 @@ namespace Bravenia.Logic.DiscEditor
         /// </summary>
         public uint GetCurrentTemplateIndex()
         {
-            uint temp = m_currentTemplateIndex;
-            return temp;
+            return m_currentTemplateIndex;
         }
 
         public void SetCurrentTemplateIndex(uint index)
@@ -301,8 +291,7 @@ namespace Bravenia.Logic.DiscEditor
         /// </summary>
         public ObservableCollection<TemplateInfo> GetTemplateCollection()
         {
-            ObservableCollection<TemplateInfo> temp = m_templateCollection;
-            return temp;
+            return m_templateCollection;
         }
     }
 }
