@@ -35,13 +35,10 @@ namespace PMBProxy
         /// Returns null when no info is created or the label lookup reports failure, so callers
         /// cannot tell a failed read from a file with no labels unless they check for null.
         /// </summary>
-        public ArrayList? GetOneContentLabelName(string mainfilepath)
+        public ArrayList GetOneContentLabelName(string mainfilepath)
         {
-            PmbContentInfo info = null;
-            ArrayList labellist = null;
-            info = null;
-            labellist = new ArrayList();
-            info = this.CreateContentInfoByPath(mainfilepath);
+            ArrayList labellist = new ArrayList();
+            PmbContentInfo info = this.CreateContentInfoByPath(mainfilepath);
             if ((null != info) && info.GetLabelNameListByFilePath(labellist))
             {
                 return labellist;
@@ -53,14 +50,11 @@ namespace PMBProxy
         /// Fills pathlabelmap as a side effect and returns a new label-to-paths index; only the
         /// first entry for a repeated path is kept in the map.
         /// </summary>
-        public Dictionary<string, ArrayList>? GetAllContentLabelNames(ArrayList filepathList, Dictionary<string, ArrayList> pathlabelmap)
+        public Dictionary<string, ArrayList> GetAllContentLabelNames(ArrayList filepathList, Dictionary<string, ArrayList> pathlabelmap)
         {
             string fullfilepath = null;
             ArrayList labellist = null;
-            Dictionary<string, ArrayList> labelpathlist = null;
-            fullfilepath = null;
-            labellist = null;
-            labelpathlist = new Dictionary<string, ArrayList>();
+            Dictionary<string, ArrayList> labelpathlist = new Dictionary<string, ArrayList>();
             for (int i = 0; i < filepathList.Count; i++)
             {
                 fullfilepath = (string) filepathList[i];
@@ -97,11 +91,9 @@ namespace PMBProxy
         /// <summary>
         /// Always returns a new object here; the result is tied to this instance's factory pointer.
         /// </summary>
-        public unsafe PmbContentInfo? CreateContentInfoByPath(string mainfilepath)
+        public unsafe PmbContentInfo CreateContentInfoByPath(string mainfilepath)
         {
-            PmbContentInfo info = null;
-            info = null;
-            info = new PmbContentInfo(mainfilepath);
+            PmbContentInfo info = new PmbContentInfo(mainfilepath);
             info.SetInstance(this.m_pFactory);
             return info;
         }
