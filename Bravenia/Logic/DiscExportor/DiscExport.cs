@@ -160,27 +160,23 @@ namespace Bravenia.Logic.DiscExportor {
 		/// </summary>
 		[return: MarshalAs(UnmanagedType.U1)]
 		public virtual bool DeleteTempFile() {
-			bool result = true;
 			this.m_powerManager.Detach(this);
 			this.m_powerManager.AllowScreen();
 			this.m_powerManager.AllowTimerPower(true);
-			return result;
+			return true;
 		}
 
 		[return: MarshalAs(UnmanagedType.U1)]
 		public virtual bool Notify(uint wParam) {
-			bool result = true;
-			return result;
+			return true;
 		}
 
 		public virtual string GetModelName() {
-			string result = "DiscExport";
-			return result;
+			return m_type;
 		}
 
 		public virtual int GetErrorDriveCount() {
-			int result = this.m_errorDriveCount;
-			return result;
+			return this.m_errorDriveCount;
 		}
 
 		[return: MarshalAs(UnmanagedType.U1)]
@@ -197,23 +193,19 @@ namespace Bravenia.Logic.DiscExportor {
 					info.requiredDiskSpace = this.m_pDiscSpaceCheckErrorInfo.requiredDiskSpace;
 				}
 			}
-			bool result = true;
-			return result;
+			return true;
 		}
 
 		public virtual uint GetLastError() {
-			uint result = this.m_LastErrorID;
-			return result;
+			return this.m_LastErrorID;
 		}
 
 		[return: MarshalAs(UnmanagedType.U1)]
 		private bool GetProjectData() {
-			bool result;
 			// Fills m_discFormat, the video system and whether the disc holds just one title (the
 			// bit rate is fitted to it).
 			this.m_pProjectConverter.GetDiscData(ref this.m_discFormat, ref this.m_ifNtsc, ref this.m_onlyOne);
-			result = true;
-			return result;
+			return true;
 		}
 
 		#region drive watcher
