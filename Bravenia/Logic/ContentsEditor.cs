@@ -19,7 +19,7 @@ namespace Bravenia.Logic
         private IContentsModel m_dataModel; // Contents Data
         private IUndoRedo m_undoRedo;       // Undo Redo
         private SortType m_preSortType;
-        private Boolean m_bSignleEventCluster = false;
+        private Boolean m_bSingleEventCluster = false;
 
         private const string Begin = "Begin";
         private const string End = "End";
@@ -30,7 +30,7 @@ namespace Bravenia.Logic
         private PMBWrapper m_PMBWrapper = new PMBWrapper();
         private Dictionary<string, ArrayList> m_pathlabelmap = new Dictionary<string, ArrayList>();
         private Dictionary<string, ArrayList> m_resultMap = new Dictionary<string, ArrayList>();
-        private ArrayList m_arryConverFileList = new ArrayList();
+        private ArrayList m_convertFileList = new ArrayList();
 
         /// <summary>
         /// Static and manual-reset, so it is shared by every ContentsEditor instance. Once Set, it
@@ -81,8 +81,7 @@ namespace Bravenia.Logic
             m_undoRedo.ClearUndoRedoCmd();
             UpdateState();
             objList.Clear();
-            SourceAddError error = m_dataModel.AddMediaFile(mediaFileList, playListName, isCopyModel);
-            return error;
+            return m_dataModel.AddMediaFile(mediaFileList, playListName, isCopyModel);
         }
 
         public virtual Boolean DeleteMediaFile(ArrayList fileList, PlaylistData playlistName)
@@ -91,8 +90,7 @@ namespace Bravenia.Logic
             m_undoRedo.ClearUndoRedoCmd();
             UpdateState();
             objList.Clear();
-            Boolean res=m_dataModel.DeleteMediaFile(fileList, playlistName);
-            return res;
+            return m_dataModel.DeleteMediaFile(fileList, playlistName);
                
               
         }
@@ -103,8 +101,7 @@ namespace Bravenia.Logic
             m_undoRedo.ClearUndoRedoCmd();
             UpdateState();
             objList.Clear();
-            Boolean res = m_dataModel.SortMediaFile(playlist, from, to);
-            return res;
+            return m_dataModel.SortMediaFile(playlist, from, to);
         }
 
 
@@ -115,8 +112,7 @@ namespace Bravenia.Logic
             m_undoRedo.ClearUndoRedoCmd();
             UpdateState();
             objList.Clear();
-            PlaylistData playListData = m_dataModel.CreatePlaylist(type, playlistName, isAddModel);
-            return playListData;
+            return m_dataModel.CreatePlaylist(type, playlistName, isAddModel);
 
 
         }
@@ -136,8 +132,7 @@ namespace Bravenia.Logic
             m_undoRedo.ClearUndoRedoCmd();
             UpdateState();
             objList.Clear();
-            Boolean rst = m_dataModel.DeletePlaylist(playList);
-            return rst;
+            return m_dataModel.DeletePlaylist(playList);
                
                
         }
@@ -148,8 +143,7 @@ namespace Bravenia.Logic
             m_undoRedo.ClearUndoRedoCmd();
             UpdateState();
             objList.Clear();
-            int rst = m_dataModel.RenamePlaylist(orgPlaylist, curPlaylistName);
-            return rst;
+            return m_dataModel.RenamePlaylist(orgPlaylist, curPlaylistName);
         }
 
         public virtual Boolean SortPlaylist(FileType type, int from, int to)
@@ -158,26 +152,25 @@ namespace Bravenia.Logic
             m_undoRedo.ClearUndoRedoCmd();
             UpdateState();
             objList.Clear();
-            Boolean res = m_dataModel.SortPlaylist(type, from, to); 
-            return res;
+            return m_dataModel.SortPlaylist(type, from, to);
           
         }
 
-        public virtual Boolean PictureRotate(ArrayList picList, int retotateDirection)
+        public virtual Boolean PictureRotate(ArrayList picList, int rotateDirection)
         {
            
             StateManager.GetStateManagerInstance().SetProjectChange(true);
 
             // The rotation is applied before the command is recorded. The command is pushed even
             // if the model reports failure.
-            Boolean res = m_dataModel.PictureRotate(picList,retotateDirection);
+            Boolean res = m_dataModel.PictureRotate(picList,rotateDirection);
             // for undo redo change started.
             RotateOperator rotateOperator = new RotateOperator();
             rotateOperator.PicList = picList;
-            rotateOperator.Degree = retotateDirection;
+            rotateOperator.Degree = rotateDirection;
             rotateOperator.SetContentsModel(m_dataModel);
             // Undo rotates by the negated direction, so undo and redo simply swap the sign.
-            rotateOperator.PreDegree = -retotateDirection;
+            rotateOperator.PreDegree = -rotateDirection;
             objList.Add(rotateOperator);
 
             DirectCmd directCmd = new DirectCmd();
@@ -191,19 +184,19 @@ namespace Bravenia.Logic
             // for undo redo change finished.
         }
 
-        public virtual Boolean PictureRotate(ArrayList picList, int rotateDirectio,PlaylistData playListDatat)
+        public virtual Boolean PictureRotate(ArrayList picList, int rotateDirection,PlaylistData playListData)
         {
             StateManager.GetStateManagerInstance().SetProjectChange(true);
-            Boolean res = m_dataModel.PictureRotate(picList, rotateDirectio);
+            Boolean res = m_dataModel.PictureRotate(picList, rotateDirection);
             // for undo redo change started.
             RotateOperator rotateOperator = new RotateOperator();
             rotateOperator.PicList = picList;
-            rotateOperator.Degree = rotateDirectio;
+            rotateOperator.Degree = rotateDirection;
             // Same as the overload above, but the operator also keeps the playlist so that undo
             // can target it.
-            rotateOperator.Playlist = playListDatat;
+            rotateOperator.Playlist = playListData;
             rotateOperator.SetContentsModel(m_dataModel);
-            rotateOperator.PreDegree = -rotateDirectio;
+            rotateOperator.PreDegree = -rotateDirection;
             objList.Add(rotateOperator);
 
             DirectCmd directCmd = new DirectCmd();
@@ -222,8 +215,7 @@ namespace Bravenia.Logic
             m_undoRedo.ClearUndoRedoCmd();
             UpdateState();
             objList.Clear();
-            ArrayList arr = m_dataModel.AddMediaSource(fileList, playlist, isFromImporter, isFromProject, ref error);
-            return arr;
+            return m_dataModel.AddMediaSource(fileList, playlist, isFromImporter, isFromProject, ref error);
         }
         /// <summary>
         /// Adds converted files without touching the undo history.
@@ -231,8 +223,7 @@ namespace Bravenia.Logic
         public virtual SourceAddError AddConvertedMediaSource(ArrayList fileList, PlaylistData playlist)
         {
             StateManager.GetStateManagerInstance().SetProjectChange(true);
-            SourceAddError error = m_dataModel.AddConvertedMediaSource(fileList, playlist);
-            return error;
+            return m_dataModel.AddConvertedMediaSource(fileList, playlist);
         }
         public virtual ArrayList DragDropAdd(ArrayList fileList, object playlist, ref SourceAddError error)
         {
@@ -240,8 +231,7 @@ namespace Bravenia.Logic
             m_undoRedo.ClearUndoRedoCmd();
             UpdateState();
             objList.Clear();
-            ArrayList arr = m_dataModel.DragDropAdd(fileList, playlist, ref error);
-            return arr;
+            return m_dataModel.DragDropAdd(fileList, playlist, ref error);
         }
         #endregion
         public virtual int DeleteMediaSource(ArrayList fileList)
@@ -250,8 +240,7 @@ namespace Bravenia.Logic
             m_undoRedo.ClearUndoRedoCmd();
             UpdateState();
             objList.Clear();
-            int rst = m_dataModel.DeleteMediaSource(fileList);
-            return rst;
+            return m_dataModel.DeleteMediaSource(fileList);
         }
       
         // UI
@@ -259,8 +248,7 @@ namespace Bravenia.Logic
         public virtual Boolean SetContentsModel(IContentsModel dataModel)
         {
             m_dataModel = dataModel;
-            Boolean res = true;
-            return res;
+            return true;
         }
 
 
@@ -268,37 +256,32 @@ namespace Bravenia.Logic
 
         public virtual ObservableCollection<PlaylistData> GetUIBindingData(FileType type)
         {
-            ObservableCollection<PlaylistData> arr = m_dataModel.GetUIBindingData(type);
-            return arr;
+            return m_dataModel.GetUIBindingData(type);
         }
 
         public virtual Boolean SetDiscType(DiscType type)
         {
             StateManager.GetStateManagerInstance().SetProjectChange(true);
-            Boolean res=m_dataModel.SetDiscType(type);
-            return res;
+            return m_dataModel.SetDiscType(type);
                  
                  
         }
 
         public virtual int GetPlaylistData(Collection<PlaylistData> playlistData)
         {
-            int rst = m_dataModel.GetPlaylistData(playlistData);
-            return rst;
+            return m_dataModel.GetPlaylistData(playlistData);
         }
         
         public virtual Boolean SetDefaultPlaylistName(String name, FileType type)
         {
             // do not carried out define name check to improve the systemic performance
-            Boolean res = m_dataModel.SetDefaultPlaylistName(name, type);
-            return res;
+            return m_dataModel.SetDefaultPlaylistName(name, type);
           
         }
 
         public virtual ObservableCollection<MediaFileProperty> GetTrayBindingData()
         {
-            ObservableCollection<MediaFileProperty> res = m_dataModel.GetTrayBindingData();
-            return res;
+            return m_dataModel.GetTrayBindingData();
         }
 
         public virtual int CutPasteContents(ArrayList fileList, PlaylistData from, PlaylistData to)
@@ -315,8 +298,7 @@ namespace Bravenia.Logic
             {
                 propList.Add(item);
             }
-            int rst = m_dataModel.CutPasteContents(propList, from, to);
-            return rst;
+            return m_dataModel.CutPasteContents(propList, from, to);
         }
 
         public virtual Boolean ResourceTraySort(TraySortType type, SortDirection dir)
@@ -326,8 +308,7 @@ namespace Bravenia.Logic
             // objList.
             m_undoRedo.ClearUndoRedoCmd();
 
-            Boolean res = m_dataModel.ResourceTraySort(type, dir);
-            return res;
+            return m_dataModel.ResourceTraySort(type, dir);
         }
 
         public virtual Boolean PlaylistContentsAutoSort(PlaylistData playlist, SortType type)
@@ -344,15 +325,14 @@ namespace Bravenia.Logic
            
             m_preSortType = type;
 
-            DirectCmd dirctOper = new DirectCmd();
-            dirctOper.CmdType=UndoRedoType.AutoSort;
-            dirctOper.SetOperator(sortOper);
+            DirectCmd directCmd = new DirectCmd();
+            directCmd.CmdType=UndoRedoType.AutoSort;
+            directCmd.SetOperator(sortOper);
             m_undoRedo.ClearRedoCmd();
-            m_undoRedo.AddIUndoRedoCmd(dirctOper);
+            m_undoRedo.AddIUndoRedoCmd(directCmd);
             // Unlike rotation, the command is pushed before the model sorts, and it stays recorded
             // whatever the result.
-            Boolean res = m_dataModel.PlaylistContentsAutoSort(playlist, type);
-            return res;
+            return m_dataModel.PlaylistContentsAutoSort(playlist, type);
           
         }
 
@@ -371,27 +351,23 @@ namespace Bravenia.Logic
             // for undo redo.
             m_undoRedo.ClearUndoRedoCmd();
             // The history is cleared, but objList is not reset here.
-            Boolean res = m_dataModel.UpdateVideoTakenTime(videoList);
-            return res;
+            return m_dataModel.UpdateVideoTakenTime(videoList);
 
         }
 
         public virtual int SetPlaylistIcons(ArrayList icons)
         {
-            int rst = m_dataModel.SetPlaylistIcons(icons);
-            return rst;
+            return m_dataModel.SetPlaylistIcons(icons);
         }
 
         public virtual int SetVideoIcon(BitmapSource icon)
         {
-            int result = m_dataModel.SetVideoIcon(icon);
-            return result;
+            return m_dataModel.SetVideoIcon(icon);
         }
 
         public virtual Boolean SetDisplayModel(DisplayModel model)
         {
-            Boolean res = m_dataModel.SetDisplayModel(model);
-            return res;
+            return m_dataModel.SetDisplayModel(model);
         }
 
         public virtual int CancelAddModel()
@@ -402,56 +378,47 @@ namespace Bravenia.Logic
 
         public virtual int SetFileAddInfoIf(MediaFileAddInfo info)
         {
-            int rst = m_dataModel.SetFileAddInfoIf(info);
-            return rst;
+            return m_dataModel.SetFileAddInfoIf(info);
         }
 
         public virtual int DelFileAddInfoIf(MediaFileAddInfo info)
         {
-            int rst = m_dataModel.DelFileAddInfoIf(info);
-            return rst;
+            return m_dataModel.DelFileAddInfoIf(info);
         }
 
         public virtual Boolean SetDiscChangeOpeType(DiscChangeOpeType opeType)
         {
-            Boolean rst = m_dataModel.SetDiscChangeOpeType(opeType);
-            return rst;
+            return m_dataModel.SetDiscChangeOpeType(opeType);
         }
 
         public virtual int SetSpecialIcons(ArrayList icons)
         {
-            int rst = m_dataModel.SetSpecialIcons(icons);
-            return rst;
+            return m_dataModel.SetSpecialIcons(icons);
          
         }
         public virtual int DeleteSamepathFiles(ArrayList files)
         {
-            int rst = m_dataModel.DeleteSamepathFiles(files);
-            return rst;
+            return m_dataModel.DeleteSamepathFiles(files);
         }
         
         public virtual int AddSamepathFiles(ArrayList files)
         {
-            int rst = m_dataModel.AddSamepathFiles(files);
-            return rst;
+            return m_dataModel.AddSamepathFiles(files);
         }
         
         public virtual ArrayList GetImageThumbnail(PlaylistData playlist, int startIndex, int endIndex)
         {
-            ArrayList rst = m_dataModel.GetImageThumbnail(playlist, startIndex, endIndex);
-            return rst;
+            return m_dataModel.GetImageThumbnail(playlist, startIndex, endIndex);
         }
 
         public virtual ArrayList SetStillMovieCount(int stillCount, int movieCount)
         {
-            ArrayList rst = m_dataModel.SetStillMovieCount(stillCount, movieCount);
-            return rst;
+            return m_dataModel.SetStillMovieCount(stillCount, movieCount);
         }
 
         public virtual ArrayList SetChapterNumber(int sourceTrayChapter, int playlistChapter)
         {
-            ArrayList rst = m_dataModel.SetChapterNumber(sourceTrayChapter, playlistChapter);
-            return rst;
+            return m_dataModel.SetChapterNumber(sourceTrayChapter, playlistChapter);
         }
         
         public virtual void  AttachProgressObj(ProgressInfo  obj)
@@ -466,16 +433,14 @@ namespace Bravenia.Logic
 
         public virtual PlaylistData CreateSpecPlaylist(FileType type, String playlistName, int existsChapterNumber, int existsContentsNumber)
         {
-            PlaylistData playlist=m_dataModel.CreateSpecPlaylist(type, playlistName, existsChapterNumber, existsContentsNumber);
-            return playlist;
+            return m_dataModel.CreateSpecPlaylist(type, playlistName, existsChapterNumber, existsContentsNumber);
         }
         
         public virtual Boolean CancelAddingFileOperation(CancleOperation operation)
         {
             // The add worker adds no further list once this is set.
             m_bCancelAdding = true;
-            Boolean rst = m_dataModel.CancelAddingFileOperation(operation);
-            return rst;
+            return m_dataModel.CancelAddingFileOperation(operation);
         }
 
         public virtual Boolean SetAutoSortType(SortType type)
@@ -488,15 +453,13 @@ namespace Bravenia.Logic
         }
         public virtual Boolean SystemShutdown()
         {
-            Boolean bValue = m_dataModel.SystemShutdown() ;
-            return bValue;
+            return m_dataModel.SystemShutdown();
         }
 
 
         public virtual Boolean KillTemStorage()
         {
-            Boolean bValue = m_dataModel.KillTemStorage();
-            return bValue;
+            return m_dataModel.KillTemStorage();
         }
 
         //for undo redo --s
@@ -527,38 +490,32 @@ namespace Bravenia.Logic
         //for undo redo --e
         public virtual MediaFileProperty GetChapterByID(int playlistId, int chapterId, ref Chapter chapter)
         {
-            MediaFileProperty prop = m_dataModel.GetChapterByID(playlistId, chapterId, ref chapter);
-            return prop;
+            return m_dataModel.GetChapterByID(playlistId, chapterId, ref chapter);
         }
 
         public virtual ArrayList GetChapterThumbnail(MediaFileProperty prop, Chapter chapter)
         {
-            ArrayList arrList = m_dataModel.GetChapterThumbnail(prop, chapter);
-            return arrList;
+            return m_dataModel.GetChapterThumbnail(prop, chapter);
         }
 
         public virtual int GetPlaylistCount(FileType type)
         {
-            int num = m_dataModel.GetPlaylistCount(type);
-            return num;
+            return m_dataModel.GetPlaylistCount(type);
         }
 
         public virtual Boolean AddOnlineContents(ArrayList contents, ref SourceAddError error, FileType type)
         {
-            Boolean res = m_dataModel.AddOnlineContents(contents, ref error, type); 
-            return res;
+            return m_dataModel.AddOnlineContents(contents, ref error, type);
         }
 
         public virtual Boolean AddOnlineContentsOneByOne(PlaylistData playlist, OnlineFileProperty prop)
         {
-            Boolean ret = m_dataModel.AddOnlineContentsOneByOne(playlist, prop);
-            return ret;
+            return m_dataModel.AddOnlineContentsOneByOne(playlist, prop);
         }
 
         public virtual Boolean RenamePlaylistByID(int playlistId, string newPlaylistName, ref FileType type)
         {
-            Boolean nRet = false;
-            nRet = m_dataModel.RenamePlaylistByID(playlistId, newPlaylistName, ref type);
+            Boolean nRet = m_dataModel.RenamePlaylistByID(playlistId, newPlaylistName, ref type);
             // The project is marked changed only when the rename succeeded.
             if (nRet)
             {
@@ -568,9 +525,9 @@ namespace Bravenia.Logic
             return nRet;
         }
 
-        public virtual Boolean GetItemTypeById(int machingId, ref FileType type)
+        public virtual Boolean GetItemTypeById(int matchingId, ref FileType type)
         {
-           return  m_dataModel.GetItemTypeById(machingId, ref type);
+           return  m_dataModel.GetItemTypeById(matchingId, ref type);
         }
 
         public virtual Boolean ProjectFlagSettingChanged(object flag)
@@ -581,18 +538,15 @@ namespace Bravenia.Logic
        
         public virtual PlaylistData CreateMTreePlaylist()
         {
-            PlaylistData playlist;
             // MTree playlists are always created without a label.
             const bool label = false;  //MTree label is false 
-            playlist = m_dataModel.CreateMTreePlaylist(label);
-            return playlist;
+            return m_dataModel.CreateMTreePlaylist(label);
         }
 
 
         public virtual ArrayList AddMTreeMediaSource(ArrayList fileList, PlaylistData playlist, Boolean isFromProject, ref SourceAddError error)
         {
-            ArrayList arr = m_dataModel.AddMTreeMediaSource(fileList, playlist, isFromProject ,ref error);
-            return arr;
+            return m_dataModel.AddMTreeMediaSource(fileList, playlist, isFromProject ,ref error);
         }
 
         #endregion Mtree
@@ -620,8 +574,7 @@ namespace Bravenia.Logic
                     System.Console.WriteLine("Get Label Time :" + (nCount2 - CreateBeginTime));
                     CreateBeginTime = System.Environment.TickCount;
                     //create playlist
-                    ObservableCollection<PlaylistData> tmplist = new ObservableCollection<PlaylistData>();
-                    tmplist = m_dataModel.GetUIBindingData(type);
+                    ObservableCollection<PlaylistData> tmplist = m_dataModel.GetUIBindingData(type);
                     int curListNum = 0;
                     if (null != tmplist)
                     {
@@ -738,16 +691,15 @@ namespace Bravenia.Logic
 
             ArrayList fileList = new ArrayList();
             ArrayList playListArr = new ArrayList();
-            ObservableCollection<PlaylistData> plList = new ObservableCollection<PlaylistData>();
-            plList = m_dataModel.GetUIBindingData(type);
+            ObservableCollection<PlaylistData> plList = m_dataModel.GetUIBindingData(type);
             int threadCount = 0;
             // With no playlists of this type yet, every file goes into one new no-label playlist
             // and is added synchronously. The result is kept for GetConvertFileList.
             if (0 == plList.Count)
             {
                 PlaylistData playlist = CreatePlaylist(type, m_strNoLabel, false);
-                m_arryConverFileList = AddMediaSource(filePath, playlist, isFromImporter,isFromProject, ref error);
-                return m_arryConverFileList;
+                m_convertFileList = AddMediaSource(filePath, playlist, isFromImporter,isFromProject, ref error);
+                return m_convertFileList;
             }
             else
             {
@@ -764,7 +716,6 @@ namespace Bravenia.Logic
                 foreach (PlaylistData playListData in plList)
                 {
                     fileList = new ArrayList();
-                    fileList.Clear();
                     for (int j = 0; j < filePath.Count; j++)
                     {
                         if (filePath[j].GetType().ToString().EndsWith("String"))
@@ -774,8 +725,8 @@ namespace Bravenia.Logic
                             // sends the path to the no-label contents instead.
                             if (null != m_pathlabelmap[(string)filePath[j]])     // label
                             {
-                                ArrayList lablArr = m_pathlabelmap[(string)filePath[j]];
-                                if (lablArr.Contains(playListData.Name))
+                                ArrayList labelList = m_pathlabelmap[(string)filePath[j]];
+                                if (labelList.Contains(playListData.Name))
                                 {
                                     // An empty playlist takes every path that carries its label
                                     // without further checks.
@@ -909,7 +860,7 @@ namespace Bravenia.Logic
                     // save contents data
                     for (int i = 0; i < plList.Count; i++)
                     {
-                        int epnum1 = 0;
+                        int fillCount = 0;
                         IntPtr nativeIntPtr = Marshal.StringToHGlobalUni(m_strNoLabel);
                         unsafe{
                             ushort* NoLabelPtr = (ushort*)nativeIntPtr.ToPointer();
@@ -924,9 +875,9 @@ namespace Bravenia.Logic
                                 foreach (MediaFileProperty o in plList[i].ContentsData)
                                 {
                                     if( FileType.Video == o.Type)
-                                        epnum1 += o.CutCount;
+                                        fillCount += o.CutCount;
                                     else
-                                        epnum1=epnum1+1;
+                                        fillCount=fillCount+1;
                                 }
 
                                 // An existing no-label playlist is reused only while its fill
@@ -934,7 +885,7 @@ namespace Bravenia.Logic
                                 // qualify, the last one in the list wins.
                                 if (type == FileType.Media)
                                 {
-                                    if (epnum1 < 300)
+                                    if (fillCount < 300)
                                     {
                                         m_noLabelPlaylist = plList[i];
                                         isOverflow = true;
@@ -942,7 +893,7 @@ namespace Bravenia.Logic
                                 }
                                 else if (type == FileType.Video)
                                 {
-                                    if (epnum1 < 98)
+                                    if (fillCount < 98)
                                     {
                                         m_noLabelPlaylist = plList[i];
                                         isOverflow = true;
@@ -950,7 +901,7 @@ namespace Bravenia.Logic
                                 }
                                 else if (type == FileType.Picture)
                                 {
-                                    if (epnum1 < 99)
+                                    if (fillCount < 99)
                                     {
                                         m_noLabelPlaylist = plList[i];
                                         isOverflow = true;
@@ -1030,15 +981,13 @@ namespace Bravenia.Logic
 
         public virtual BitmapSource GetImageThumbnailNoThread(string fileName, int degree)
         {
-            BitmapSource bmpsource = m_dataModel.GetImageThumbnailNoThread(fileName, degree, 0,0,1,false);
-            return bmpsource;
+            return m_dataModel.GetImageThumbnailNoThread(fileName, degree, 0,0,1,false);
               
         }
 
         public virtual ArrayList GetConvertFileList()
         {
-            ArrayList convertList = m_arryConverFileList;
-            return convertList;
+            return m_convertFileList;
            
         }
         #region Import PMBInfo Method
@@ -1052,13 +1001,13 @@ namespace Bravenia.Logic
                 // wins for a duplicate path.
                 if (null == playlist || null == filePath || filePath.Count == 0) return null;
                 m_FilepathMediaPropMap.Clear();
-                foreach (MediaFileProperty temMedaiaProper in playlist.ContentsData)
+                foreach (MediaFileProperty mediaFileProp in playlist.ContentsData)
                 {
-                    if ((FileType.Media == fileType) || (temMedaiaProper.Type == fileType))
+                    if ((FileType.Media == fileType) || (mediaFileProp.Type == fileType))
                     {
-                        if (!m_FilepathMediaPropMap.ContainsKey(temMedaiaProper.FileFullPath))
+                        if (!m_FilepathMediaPropMap.ContainsKey(mediaFileProp.FileFullPath))
                         {
-                            m_FilepathMediaPropMap.Add(temMedaiaProper.FileFullPath, temMedaiaProper);
+                            m_FilepathMediaPropMap.Add(mediaFileProp.FileFullPath, mediaFileProp);
                         }
                     }
                 }
@@ -1114,8 +1063,7 @@ namespace Bravenia.Logic
 
         public virtual Dictionary<string, ArrayList> GetresultMap()
         {
-              Dictionary<string, ArrayList> retStr = m_resultMap;
-              return retStr;
+              return m_resultMap;
         }
 
         public virtual void SetNoLableStringResource(string str)
@@ -1132,7 +1080,7 @@ namespace Bravenia.Logic
 
         public virtual void SetMTrayEventClusteringFlag(Boolean bFlag)
         {
-            m_bSignleEventCluster = bFlag;
+            m_bSingleEventCluster = bFlag;
             m_dataModel.SetMTrayEventClusteringFlag(bFlag);
         }
 
@@ -1299,7 +1247,7 @@ namespace Bravenia.Logic
             }
             finally
             {
-                m_arryConverFileList = converted;
+                m_convertFileList = converted;
                 Interlocked.Decrement(ref m_threadCount);
             }
         }

@@ -13,7 +13,7 @@ namespace Bravenia.Logic
     public class EventClusteringOperator : IOperator
     {
         private IContentsModel m_model;
-        private PlaylistData playlist;
+        private PlaylistData m_playlist;
         private Collection<PlaylistData> m_preData;
         private FileType m_type;
 
@@ -29,7 +29,7 @@ namespace Bravenia.Logic
         /// </summary>
         public virtual void Do()
         {
-            m_model.EventClustering(playlist, m_type);
+            m_model.EventClustering(m_playlist, m_type);
         }
 
         public virtual void Undo()
@@ -85,7 +85,7 @@ namespace Bravenia.Logic
 
         public PlaylistData Data
         {
-            set { playlist = value; }
+            set { m_playlist = value; }
         }
 
         public FileType Type

@@ -45,8 +45,8 @@ namespace Bravenia.Logic
         /// The rotation value is passed to the model as it stands. RotateOperator relies on this to
         /// undo, by passing the earlier value again.
         /// </summary>
-        bool PictureRotate(ArrayList picList, int retotateDirection);
-        bool PictureRotate(ArrayList picList, int rotateDirectio, PlaylistData playListDatat);
+        bool PictureRotate(ArrayList picList, int rotateDirection);
+        bool PictureRotate(ArrayList picList, int rotateDirection, PlaylistData playListData);
         /// <summary>
         /// Files can come from an importer or from a loaded project. Which source is given may
         /// change how the add is handled.
@@ -111,7 +111,7 @@ namespace Bravenia.Logic
         bool AddOnlineContents(ArrayList contents, ref SourceAddError error, FileType type);
         bool AddOnlineContentsOneByOne(PlaylistData playlist, OnlineFileProperty prop);
         bool RenamePlaylistByID(int playlistId, string newPlaylistName, ref FileType type);
-        bool GetItemTypeById(int machingId, ref FileType type);
+        bool GetItemTypeById(int matchingId, ref FileType type);
         bool ProjectFlagSettingChanged(Object flag);
         ObservableCollection<PlaylistData> CreatePlaylistByLabelFromPMB(FileType type, ArrayList filePath, bool isAddModel, ref SourceAddError error);
         ArrayList AddMediaSourceFromPMB(FileType type, ArrayList filePath, bool isFromImporter, bool isFromProject, ref SourceAddError error);

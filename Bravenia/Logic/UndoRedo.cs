@@ -136,23 +136,17 @@ namespace Bravenia.Logic
 
         private bool CheckLevel()
         {
-            bool bRet = false;
-            
-            return bRet;
+            return false;
         }
 
         private bool CanUndo()
         {
-            bool bRet = false;
-            
-            return bRet;
+            return false;
         }
 
         private bool CanRedo()
         {
-            bool bRet = false;
-
-            return bRet;
+            return false;
 
         }
     }
