@@ -14,7 +14,7 @@ namespace Bravenia.Utility
          
         }
 
-        protected new virtual void Dispose(bool disposing)
+        protected virtual void Dispose(bool disposing)
         {
             if (disposing)
             {
@@ -22,11 +22,7 @@ namespace Bravenia.Utility
                 return;
             }
         }
-        /// <summary>
-        /// Hides any inherited Dispose; calling through IDisposable reaches this method because the
-        /// class implements the interface directly.
-        /// </summary>
-        public new void Dispose()
+        public void Dispose()
         {
             this.Dispose(true);
             System.GC.SuppressFinalize(this);
@@ -38,8 +34,7 @@ namespace Bravenia.Utility
         /// </summary>
         public string PlayerErrorToString(uint drpError)
         {
-            string errorText = "";
-            return errorText;
+            return "";
         }
         #endregion
     }

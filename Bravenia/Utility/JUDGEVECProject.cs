@@ -26,7 +26,7 @@ namespace Bravenia.Utility
         /// <summary>
         /// Both branches do nothing at present, so disposing or finalizing releases no resources.
         /// </summary>
-        protected new virtual void Dispose(bool disposing)
+        protected virtual void Dispose(bool disposing)
         {
             if (disposing)
             {
@@ -35,7 +35,7 @@ namespace Bravenia.Utility
             }
             this.LocalFinalize();
         }
-        public new void Dispose()
+        public void Dispose()
         {
             this.Dispose(true);
             System.GC.SuppressFinalize(this);

@@ -8,7 +8,6 @@ namespace Bravenia.Utility
      {
         private unsafe LogWrite()
 		{
-			m_pLogWriter= null;
 			m_pLogWriter = NativeModule.CreateLogWriterProcess();
 		}
         #region Instance
@@ -54,7 +53,7 @@ namespace Bravenia.Utility
                 m_pLogWriter = null;
             }	
         }
-        protected new virtual void Dispose(bool disposing)
+        protected virtual void Dispose(bool disposing)
         {
             if (disposing)
             {
@@ -62,7 +61,7 @@ namespace Bravenia.Utility
                 return;
             }
         }
-        public new void Dispose()
+        public void Dispose()
         {
             this.Dispose(true);
             System.GC.SuppressFinalize(this);

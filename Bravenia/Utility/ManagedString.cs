@@ -40,7 +40,7 @@ namespace Bravenia.Utility
         /// Only the disposing path frees the buffer; no finalizer is declared here, so an
         /// undisposed instance keeps it.
         /// </summary>
-        protected new virtual void Dispose(bool disposing)
+        protected virtual void Dispose(bool disposing)
         {
             if (disposing)
             {
@@ -48,7 +48,7 @@ namespace Bravenia.Utility
                 return;
             }
         }
-        public new void Dispose()
+        public void Dispose()
         {
             this.Dispose(true);
             System.GC.SuppressFinalize(this);

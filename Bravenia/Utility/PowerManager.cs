@@ -106,7 +106,7 @@ namespace Bravenia.Utility
         }
         #endregion
         #region base Dispose
-        protected new virtual void Dispose(bool disposing)
+        protected virtual void Dispose(bool disposing)
         {
             if (disposing)
             {
@@ -114,7 +114,7 @@ namespace Bravenia.Utility
                 return;
             }
         }
-        public new void Dispose()
+        public void Dispose()
         {
             this.Dispose(true);
             System.GC.SuppressFinalize(this);

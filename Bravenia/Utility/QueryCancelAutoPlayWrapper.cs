@@ -25,7 +25,7 @@ namespace Bravenia.Utility
         {
         }
 
-        protected new virtual void Dispose(bool disposing)
+        protected virtual void Dispose(bool disposing)
         {
             if (disposing)
             {
@@ -33,7 +33,7 @@ namespace Bravenia.Utility
                 return;
             }
         }
-        public new void Dispose()
+        public void Dispose()
         {
             this.Dispose(true);
             System.GC.SuppressFinalize(this);

@@ -8,7 +8,7 @@ namespace Bravenia.Utility
         #region private member
 
         private const string SOFTWARE                   = "Software";
-        private const string COMPANYNNAME               = "Sony Corporation";
+        private const string COMPANYNAME                = "Sony Corporation";
         private const string PELVOVAN_VP_Common             = "PELVOVAN VP Common";
         private const string Click_to_Disc_Editor       = "Click to Disc Editor";
         private const string PELVOVAN_Disc_AuthoringServer  = "PELVOVAN Disc Authoring Server";
@@ -37,10 +37,10 @@ namespace Bravenia.Utility
 
         private const string ApplicationDir             = "ApplicationDir";
         private const string App                        = "App";
-        private const string m_ControlPanel             = "Control Panel";
-        private const string m_International            = @"International";
-        private const string m_sShortDate               = @"sShortDate";
-        private const string m_sTimeFormat              = "sTimeFormat";
+        private const string CONTROL_PANEL              = "Control Panel";
+        private const string INTERNATIONAL              = @"International";
+        private const string S_SHORT_DATE               = @"sShortDate";
+        private const string S_TIME_FORMAT              = "sTimeFormat";
         #endregion
         #region Constructor
         public RegistryEditor()
@@ -54,7 +54,7 @@ namespace Bravenia.Utility
         /// </summary>
         internal static string GetCompanyName()
         {
-            return COMPANYNNAME;
+            return COMPANYNAME;
         }
 
         /// <summary>
@@ -64,7 +64,7 @@ namespace Bravenia.Utility
         /// </summary>
         internal void CreateRegistryPath(PelvovanProject pelvovanProject, Enum braveniaModule, ref string sSubhKey)
         {
-            sSubhKey = SOFTWARE + PATH + COMPANYNNAME + PATH;
+            sSubhKey = SOFTWARE + PATH + COMPANYNAME + PATH;
             switch (pelvovanProject)
             {
                 case PelvovanProject.PELVOVAN_VP_Common:
@@ -127,18 +127,14 @@ namespace Bravenia.Utility
             string retValue = null;
             string[] sSubKeyNames, sValueNames;
             int i, j, n, h, q;
-            string rString;
-            string[] mvArr, cuArr, gezArr;
+            string[] multiStrings;
             RegistryKey currentUser;
             RegistryKey localMachine = null;
 
-            localMachine = null;
             rKey = null;
             sSubKeyNames = null;
             sValueNames = null;
-            gezArr = null;
-            mvArr = null;
-            cuArr = null;
+            multiStrings = null;
 
             retValue = String.Empty;
             string sSubhKey = String.Empty;
@@ -174,10 +170,10 @@ namespace Bravenia.Utility
                             // {"a","b"} gives "a\nb\n", with a trailing newline.
                             if( rKind == RegistryValueKind.MultiString )
                             {
-                                gezArr = (string[])rKey.GetValue(name);
-                                for (h = 0; h < gezArr.Length; h++)
+                                multiStrings = (string[])rKey.GetValue(name);
+                                for (h = 0; h < multiStrings.Length; h++)
                                 {
-                                    retValue += gezArr[h];
+                                    retValue += multiStrings[h];
                                     retValue += ENTER;
                                 }
                             }
@@ -187,9 +183,8 @@ namespace Bravenia.Utility
                                 // 5 gives "5".
                                 retValue = rKey.GetValue(name).ToString();
                             }
-                            rString = retValue;
                             rKey.Close();
-                            return rString;
+                            return retValue;
                         }
                         i++;
                     }
@@ -212,10 +207,10 @@ namespace Bravenia.Utility
 
                             if (rKind == RegistryValueKind.MultiString)
                             {
-                                mvArr = (string[])rKey.GetValue(name);
-                                for (n = 0; n < mvArr.Length; n++)
+                                multiStrings = (string[])rKey.GetValue(name);
+                                for (n = 0; n < multiStrings.Length; n++)
                                 {
-                                    retValue += mvArr[n];
+                                    retValue += multiStrings[n];
                                     retValue += ENTER;
                                 }
                             }
@@ -223,9 +218,8 @@ namespace Bravenia.Utility
                             {
                                 retValue = rKey.GetValue(name).ToString();
                             }
-                            rString = retValue;
                             rKey.Close();
-                            return rString;
+                            return retValue;
                         }
                         j++;
                     }
@@ -253,10 +247,10 @@ namespace Bravenia.Utility
 
                                 if (rKind == RegistryValueKind.MultiString)
                                 {
-                                    cuArr = (string[])rKey.GetValue(name);
-                                    for (int i1 = 0; i1 < cuArr.Length; i1++)
+                                    multiStrings = (string[])rKey.GetValue(name);
+                                    for (int i1 = 0; i1 < multiStrings.Length; i1++)
                                     {
-                                        retValue += cuArr[i1];
+                                        retValue += multiStrings[i1];
                                         retValue += ENTER;
                                     }
                                 }
@@ -264,9 +258,8 @@ namespace Bravenia.Utility
                                 {
                                     retValue = rKey.GetValue(name).ToString();
                                 }
-                                rString = retValue;
                                 rKey.Close();
-                                return rString;
+                                return retValue;
                             }
                             q++;
                         }
@@ -278,8 +271,7 @@ namespace Bravenia.Utility
             {
                 rKey.Close();
             }
-            rString = retValue;
-            return rString;
+            return retValue;
         }
 
         /// <summary>
@@ -288,67 +280,64 @@ namespace Bravenia.Utility
         /// </summary>
         public string GetRegEditCurrentSystemShortDate()
         {
-            RegistryKey m_IntKey, m_UserKey, rKey = null;
+            RegistryKey intKey, userKey, rKey = null;
             string sShortDate;
-            m_UserKey = null;
-            m_IntKey = null;
+            userKey = null;
+            intKey = null;
             sShortDate = null;
 
             rKey = Registry.CurrentUser;
-            m_UserKey = rKey.OpenSubKey(m_ControlPanel);
-            if (m_UserKey != null)
+            userKey = rKey.OpenSubKey(CONTROL_PANEL);
+            if (userKey != null)
             {
-                m_IntKey = m_UserKey.OpenSubKey(m_International);
+                intKey = userKey.OpenSubKey(INTERNATIONAL);
             }
             sShortDate = String.Empty;
-            if (m_IntKey != null)
+            if (intKey != null)
             {
-                sShortDate = (string)m_IntKey.GetValue(m_sShortDate);
-                m_IntKey.Close();
+                sShortDate = (string)intKey.GetValue(S_SHORT_DATE);
+                intKey.Close();
             }
-            if (m_UserKey != null)
+            if (userKey != null)
             {
-                m_UserKey.Close();
+                userKey.Close();
             }
             // Closing the root handle the registry class hands out does not affect later uses of
             // Registry.CurrentUser.
             rKey.Close();
 
-            string retString = sShortDate;
-            return retString;
+            return sShortDate;
         }
         /// <summary>
-        /// Same lookup as GetRegEditCurrentSystemShortDate, but reads sTimeFormat; the local is
-        /// named sShortDate even so.
+        /// Same lookup as GetRegEditCurrentSystemShortDate, but reads sTimeFormat.
         /// </summary>
         public string GetRegEditCurrentSystemTimeFormat()
         {
-            RegistryKey m_IntKey, m_UserKey, rKey = null;
-            string sShortDate;
-            m_UserKey = null;
-            m_IntKey = null;
-            sShortDate = null;
+            RegistryKey intKey, userKey, rKey = null;
+            string sTimeFormat;
+            userKey = null;
+            intKey = null;
+            sTimeFormat = null;
 
             rKey = Registry.CurrentUser;
-            m_UserKey = rKey.OpenSubKey(m_ControlPanel);
-            if (m_UserKey != null)
+            userKey = rKey.OpenSubKey(CONTROL_PANEL);
+            if (userKey != null)
             {
-                m_IntKey = m_UserKey.OpenSubKey(m_International);
+                intKey = userKey.OpenSubKey(INTERNATIONAL);
             }
-            sShortDate = String.Empty;
-            if (m_IntKey != null)
+            sTimeFormat = String.Empty;
+            if (intKey != null)
             {
-                sShortDate = (string)m_IntKey.GetValue(m_sTimeFormat);
-                m_IntKey.Close();
+                sTimeFormat = (string)intKey.GetValue(S_TIME_FORMAT);
+                intKey.Close();
             }
-            if (m_UserKey != null)
+            if (userKey != null)
             {
-                m_UserKey.Close();
+                userKey.Close();
             }
             rKey.Close();
 
-            string retString = sShortDate;
-            return retString;
+            return sTimeFormat;
         }
         #endregion
     }

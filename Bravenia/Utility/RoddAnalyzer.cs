@@ -35,7 +35,7 @@ namespace Bravenia.Utility
         /// <summary>
         /// Releases the parser this analyzer holds.
         /// </summary>
-        private unsafe void FreeSingletonInstance()
+        private unsafe void ReleaseXmlParser()
         {
             if (m_pxmlParser != null)
             {
@@ -45,23 +45,23 @@ namespace Bravenia.Utility
         }
         private void LocalDispose()
         {
-            this.FreeSingletonInstance();
+            this.ReleaseXmlParser();
         }
 
         /// <summary>
-        /// Both paths end in FreeSingletonInstance, so the shared parser is released whether
-        /// disposed or finalized.
+        /// Both paths end in ReleaseXmlParser, so the parser is released whether disposed or
+        /// finalized.
         /// </summary>
-        protected new virtual void Dispose(bool disposing)
+        protected virtual void Dispose(bool disposing)
         {
             if (disposing)
             {
                 this.LocalDispose();
                 return;
             }
-            this.FreeSingletonInstance();
+            this.ReleaseXmlParser();
         }
-        public new void Dispose()
+        public void Dispose()
         {
             this.Dispose(true);
             System.GC.SuppressFinalize(this);

@@ -161,7 +161,7 @@ namespace Bravenia.Utility
             else
             {
                 // The result is not checked, so a failed aspect read does not stop the parse.
-                bool getAspectty = GetAspectFromVmp();
+                GetAspectFromVmp();
 
                 szTempFile = String.Empty;
                 bool parseProject = parserVMSProjectFile(strFilename, ref szTempFile);
@@ -210,7 +210,7 @@ namespace Bravenia.Utility
         #endregion
 
         #region Dispose
-        protected new virtual void Dispose(bool disposing)
+        protected virtual void Dispose(bool disposing)
         {
             if (disposing)
             {
@@ -219,7 +219,7 @@ namespace Bravenia.Utility
             }
             this.LocalFinalize();
         }
-        public new void Dispose()
+        public void Dispose()
         {
             this.Dispose(true);
             System.GC.SuppressFinalize(this);

@@ -21,8 +21,7 @@ namespace Bravenia.Utility
         /// </summary>
         public unsafe bool Start(string appName, bool isWindows7)
         {
-            bool retValue = m_pVOFS->Start(appName, isWindows7);
-            return retValue;
+            return m_pVOFS->Start(appName, isWindows7);
         }
         #endregion
  
@@ -42,7 +41,7 @@ namespace Bravenia.Utility
         /// <summary>
         /// The disposing path returns early, so LocalFinalize runs only when disposing is false.
         /// </summary>
-        protected new virtual void Dispose(bool disposing)
+        protected virtual void Dispose(bool disposing)
         {
             if (disposing)
             {
@@ -51,7 +50,7 @@ namespace Bravenia.Utility
             }
             this.LocalFinalize();
         }
-        public new void Dispose()
+        public void Dispose()
         {
             this.Dispose(true);
             System.GC.SuppressFinalize(this);

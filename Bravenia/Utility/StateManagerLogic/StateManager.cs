@@ -30,25 +30,21 @@ namespace Bravenia.Utility.StateManagerLogic
             }
             return m_pStateManager;
         }
-        public void SetDiscType(System.Enum m_discEnum)
+        public void SetDiscType(System.Enum discEnum)
         {
-           this.m_discEnum = m_discEnum;
+           this.m_discEnum = discEnum;
         }
-        public void SetCurState(System.Enum m_stateEnum)
+        public void SetCurState(System.Enum stateEnum)
         {
-            this.m_stateEnum = m_stateEnum;
+            this.m_stateEnum = stateEnum;
         }
         public System.Enum GetDiscType()
         {
-            System.Enum retValue;
-            retValue = m_discEnum;
-            return retValue;
+            return m_discEnum;
         }
         public System.Enum GetCurState()
         {
-            System.Enum retValue;
-            retValue = m_stateEnum;
-            return retValue;
+            return m_stateEnum;
         }
         /// <summary>
         /// Setting true cascades: a project change also marks preview and project data as changed.
@@ -67,9 +63,7 @@ namespace Bravenia.Utility.StateManagerLogic
         [return: MarshalAs(UnmanagedType.U1)]
         public bool GetProjectChange()
         {
-            bool retValue;
-            retValue = m_projectChange;
-            return retValue;
+            return m_projectChange;
         }
         /// <summary>
         /// True also marks project data changed; false leaves the project data flag as it is.
@@ -85,9 +79,7 @@ namespace Bravenia.Utility.StateManagerLogic
         [return: MarshalAs(UnmanagedType.U1)]
         public bool GePreviewChange()
         {
-            bool retValue;
-            retValue = m_previewChange;
-            return retValue;
+            return m_previewChange;
         }
         /// <summary>
         /// Touches only this flag, with no cascade.
@@ -99,9 +91,7 @@ namespace Bravenia.Utility.StateManagerLogic
         [return: MarshalAs(UnmanagedType.U1)]
         public bool GetProjectDataChange()
         {
-            bool retValue;
-            retValue = m_projectDataChange;
-            return retValue;
+            return m_projectDataChange;
         }
         #region Constructor
         private StateManager()
@@ -119,8 +109,7 @@ namespace Bravenia.Utility.StateManagerLogic
         {
             if (StateManager.m_pStateManager != null)
             {
-                IDisposable disposable;
-                disposable = StateManager.m_pStateManager as IDisposable;
+                IDisposable disposable = StateManager.m_pStateManager as IDisposable;
                 StateManager.m_pStateManager = null;
                 if (disposable != null)
                 {
@@ -128,7 +117,7 @@ namespace Bravenia.Utility.StateManagerLogic
                 }
             }
         }
-        protected new virtual void Dispose(bool disposing)
+        protected virtual void Dispose(bool disposing)
         {
             if (disposing)
             {
@@ -136,7 +125,7 @@ namespace Bravenia.Utility.StateManagerLogic
                 return;
             }
         }
-        public new void Dispose()
+        public void Dispose()
         {
             this.Dispose(true);
             System.GC.SuppressFinalize(this);

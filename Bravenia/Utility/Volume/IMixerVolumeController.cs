@@ -59,7 +59,7 @@ namespace Bravenia.Utility.Volume
         /// Marked SpecialName so that it pairs with the event as its raise method.
         /// </summary>
         [SpecialName]
-        void raise_OnVolumeChangedEvent(object Sender, IVolumeEventArgs IVolumeEventArgs);
+        void raise_OnVolumeChangedEvent(object Sender, IVolumeEventArgs Args);
     }
     #endregion
 }

@@ -68,7 +68,7 @@ namespace Bravenia.Utility.Volume
         /// With disposing true, LocalDispose calls LocalFinalize, so both paths run the same
         /// cleanup.
         /// </summary>
-        protected new virtual void Dispose(bool disposing)
+        protected virtual void Dispose(bool disposing)
         {
             if (disposing)
             {
@@ -77,7 +77,7 @@ namespace Bravenia.Utility.Volume
             }
             this.LocalFinalize();
         }
-        public new void Dispose()
+        public void Dispose()
         {
             this.Dispose(true);
             System.GC.SuppressFinalize(this);
@@ -168,7 +168,7 @@ namespace Bravenia.Utility.Volume
             }
         }
         #endregion
-        #region evnet
+        #region event
         /// <summary>
         /// The public event forwards to the private one, whose add and remove accessors take the
         /// object lock.
@@ -186,10 +186,10 @@ namespace Bravenia.Utility.Volume
         }
        
         [SpecialName]
-        public virtual void raise_OnVolumeChangedEvent(object Sender, IVolumeEventArgs IVolumeEventArgs)
+        public virtual void raise_OnVolumeChangedEvent(object Sender, IVolumeEventArgs Args)
         {
             // Passes this as the sender whatever Sender was given.
-            this.raise_m_EventHandler(this, IVolumeEventArgs);
+            this.raise_m_EventHandler(this, Args);
         }
         /// <summary>
         /// Synchronized accessors lock this instance, so concurrent subscribe and unsubscribe
@@ -225,15 +225,14 @@ namespace Bravenia.Utility.Volume
             this.raise_OnVolumeChangedEvent(this, args);
         }
         [SpecialName]
-        protected void raise_m_EventHandler(object value0, IVolumeEventArgs value1)
+        protected void raise_m_EventHandler(object sender, IVolumeEventArgs args)
         {
             // Copies the delegate to a local first, so a handler removed between the check and the
             // call cannot cause a null call.
-            VolumeEventHandler volumeEventHandler = null;
-            volumeEventHandler = m_VolumeEventHandler;
+            VolumeEventHandler volumeEventHandler = m_VolumeEventHandler;
             if (volumeEventHandler != null)
             {
-                volumeEventHandler(value0, value1);
+                volumeEventHandler(sender, args);
             }
         }
         #endregion

@@ -31,7 +31,7 @@ namespace Bravenia.Utility.Volume
         private void LocalFinalize()
         {
         }
-        protected new virtual void Dispose(bool disposing)
+        protected virtual void Dispose(bool disposing)
         {
             if (disposing)
             {
@@ -40,7 +40,7 @@ namespace Bravenia.Utility.Volume
             }
             this.LocalFinalize();
         }
-        public new void Dispose()
+        public void Dispose()
         {
             this.Dispose(true);
             System.GC.SuppressFinalize(this);
@@ -56,9 +56,7 @@ namespace Bravenia.Utility.Volume
         {
             get
             {
-                int eturn;
-                eturn = m_MinVolume;
-                return eturn;
+                return m_MinVolume;
             }
             set
             {
@@ -69,9 +67,7 @@ namespace Bravenia.Utility.Volume
         {
             get
             {
-                int eturn;
-                eturn = m_MaxVolume;
-                return eturn;
+                return m_MaxVolume;
             }
             set
             {
@@ -82,9 +78,7 @@ namespace Bravenia.Utility.Volume
         {
             get
             {
-                int eturn;
-                eturn = m_Volume;
-                return eturn;
+                return m_Volume;
             }
             set
             {
@@ -100,9 +94,7 @@ namespace Bravenia.Utility.Volume
             [return: MarshalAs(UnmanagedType.U1)]
             get
             {
-                bool eturn;
-                eturn = m_IsMuting;
-                return eturn;
+                return m_IsMuting;
             }
             [param: MarshalAs(UnmanagedType.U1)]
             set
@@ -117,9 +109,7 @@ namespace Bravenia.Utility.Volume
         {
             get
             {
-                ChangedType eturn;
-                eturn = m_Type;
-                return eturn;
+                return m_Type;
             }
             set
             {

@@ -30,7 +30,7 @@ namespace Bravenia.Utility.Volume
         /// <summary>
         /// The finally block disposes the mixer control even if LocalDispose throws or returns.
         /// </summary>
-        protected new virtual void Dispose(bool disposing)
+        protected virtual void Dispose(bool disposing)
         {
             if (disposing)
             {
@@ -41,12 +41,12 @@ namespace Bravenia.Utility.Volume
                 }
                 finally
                 {
-                    ((System.IDisposable)this.m_VolumeControl).Dispose();
+                    this.m_VolumeControl.Dispose();
                 }
             }
             this.LocalFinalize();
         }
-        public new void Dispose()
+        public void Dispose()
         {
             this.Dispose(true);
             System.GC.SuppressFinalize(this);
@@ -59,9 +59,7 @@ namespace Bravenia.Utility.Volume
         /// </summary>
         public virtual IMixerVolumeController CreateMixerVolumeController()
         {
-            IMixerVolumeController controller;
-            controller = m_VolumeControl;
-            return controller;
+            return m_VolumeControl;
         }
         #endregion
         #region static method
@@ -83,8 +81,7 @@ namespace Bravenia.Utility.Volume
             {
                 if (m_pInstance is System.IDisposable)
                 {
-                    System.IDisposable disposable;
-                    disposable = m_pInstance as System.IDisposable;
+                    System.IDisposable disposable = m_pInstance as System.IDisposable;
                     if (disposable != null)
                     {
                         disposable.Dispose();
