@@ -29,22 +29,21 @@ namespace Bravenia.Logic.BraveniaApp
 
         public BraveniaApp(LangType language)
         {
-            string str;
+            string drpEditPath;
             m_isInitialize = false;
 
             // ここでPATHにDRPEditを登録する
-            str = null;
             // The library path is registered before any service object is created, so that
             // anything those constructors load from it can be found.
-            str = GetDrpCommonPath("DrpEditPath");
+            drpEditPath = GetDrpCommonPath("DrpEditPath");
             // When neither the registry value nor the application path yields a path, registration
             // is skipped and construction carries on without it.
-            if (!string.IsNullOrEmpty(str))
+            if (!string.IsNullOrEmpty(drpEditPath))
             {
                 // StringToHGlobalUni allocates unmanaged memory that the GC does not track, so
                 // the block must be freed with FreeHGlobal after addLibPath returns, or it leaks
                 // for the life of the process.
-                IntPtr ptr = System.Runtime.InteropServices.Marshal.StringToHGlobalUni(str);
+                IntPtr ptr = System.Runtime.InteropServices.Marshal.StringToHGlobalUni(drpEditPath);
                 unsafe
                 {
                     // The buffer is written and read as 16-bit characters.
@@ -151,10 +150,10 @@ namespace Bravenia.Logic.BraveniaApp
                 // Only the project manager and mid file manager are disposed directly; the other
                 // services are disposed only if the runtime object happens to implement
                 // IDisposable.
-                IDisposable test = m_pASProxy as IDisposable;
-                if (test != null)
+                IDisposable disposable = m_pASProxy as IDisposable;
+                if (disposable != null)
                 {
-                    test.Dispose();
+                    disposable.Dispose();
                 }
                 // Each field is nulled after disposal so a second call to CleanUp, for example
                 // Dispose followed by another Dispose, skips it.
@@ -166,10 +165,10 @@ namespace Bravenia.Logic.BraveniaApp
             /* -------------------------------------------------- */
             if (m_pDiscEditor != null)
             {
-                IDisposable test = m_pDiscEditor as IDisposable;
-                if (test != null)
+                IDisposable disposable = m_pDiscEditor as IDisposable;
+                if (disposable != null)
                 {
-                    test.Dispose();
+                    disposable.Dispose();
                 }
                 m_pDiscEditor = null;
             }
@@ -179,10 +178,10 @@ namespace Bravenia.Logic.BraveniaApp
             /* -------------------------------------------------- */
             if (m_pDiscPreview != null)
             {
-                IDisposable test = m_pDiscPreview as IDisposable;
-                if (test != null)
+                IDisposable disposable = m_pDiscPreview as IDisposable;
+                if (disposable != null)
                 {
-                    test.Dispose();
+                    disposable.Dispose();
                 }
                 m_pDiscPreview = null;
             }
@@ -192,10 +191,10 @@ namespace Bravenia.Logic.BraveniaApp
             /* -------------------------------------------------- */
             if (m_pDiscExporter != null)
             {
-                IDisposable test = m_pDiscExporter as IDisposable;
-                if (test != null)
+                IDisposable disposable = m_pDiscExporter as IDisposable;
+                if (disposable != null)
                 {
-                    test.Dispose();
+                    disposable.Dispose();
                 }
                 m_pDiscExporter = null;
             }
@@ -205,10 +204,10 @@ namespace Bravenia.Logic.BraveniaApp
             /* -------------------------------------------------- */
             if (m_pContentsEditor != null)
             {
-                IDisposable test = m_pContentsEditor as IDisposable;
-                if (test != null)
+                IDisposable disposable = m_pContentsEditor as IDisposable;
+                if (disposable != null)
                 {
-                    test.Dispose();
+                    disposable.Dispose();
                 }
                 m_pContentsEditor = null;
             }
@@ -227,10 +226,10 @@ namespace Bravenia.Logic.BraveniaApp
             /* -------------------------------------------------- */
             if (m_pProjectConverter != null)
             {
-                IDisposable test = m_pProjectConverter as IDisposable;
-                if (test != null)
+                IDisposable disposable = m_pProjectConverter as IDisposable;
+                if (disposable != null)
                 {
-                    test.Dispose();
+                    disposable.Dispose();
                 }
                 m_pProjectConverter = null;
             }
@@ -240,10 +239,10 @@ namespace Bravenia.Logic.BraveniaApp
             /* -------------------------------------------------- */
             if (m_pUndoRedo != null)
             {
-                IDisposable test = m_pUndoRedo as IDisposable;
-                if (test != null)
+                IDisposable disposable = m_pUndoRedo as IDisposable;
+                if (disposable != null)
                 {
-                    test.Dispose();
+                    disposable.Dispose();
                 }
                 m_pUndoRedo = null;
             }
@@ -264,11 +263,9 @@ namespace Bravenia.Logic.BraveniaApp
         /// <returns>プレイヤ用インタフェース</returns>
         public PlayerWrapper GetPlayerInterface()
         {
-            PlayerWrapper pPlayer = null;
             // A new player object is made on each call; it is not stored here and so is not
             // disposed by CleanUp.
-            pPlayer = new PlayerWrapper();
-            return pPlayer;
+            return new PlayerWrapper();
         }
 
         /// <summary>
@@ -366,13 +363,11 @@ namespace Bravenia.Logic.BraveniaApp
         /// </summary>
         public string GetDrpCommonPath(string name)
         {
-            string strRetPass;
+            string strRetPath;
             string strValue = null;
             RegistryEditor registry = null;
 
             // pelvovan_long0000系マシンの調査
-            strRetPass = null;
-            strValue = null;
             registry = new RegistryEditor();
             strValue = registry.ReadValue(PelvovanProject.Click_to_Disc_Editor,
                                                BraveniaModule.DiscEditor,
@@ -381,17 +376,16 @@ namespace Bravenia.Logic.BraveniaApp
             // pelvovan_long0000系マシン以外なのでここで判定、取得
             if (string.IsNullOrEmpty(strValue))
             {
-                strRetPass = null;
                 // Example: an application path of "C:\Tool" gives "C:\Tool\Common\DrpEdit".
-                strRetPass = this.GetAppPath();
-                if (!string.IsNullOrEmpty(strRetPass))
+                strRetPath = this.GetAppPath();
+                if (!string.IsNullOrEmpty(strRetPath))
                 {
                     // Bravenia本体からの相対パスを作成
-                    strRetPass += "\\Common\\DrpEdit";
+                    strRetPath += "\\Common\\DrpEdit";
                 }
 
                 // pelvovan_long0000系マシン以外はBravenia本体からの相対パスに
-                strValue = strRetPass;
+                strValue = strRetPath;
             }
 
             return strValue;
