@@ -420,16 +420,12 @@ namespace Bravenia.Logic.ProjectManagement
 		/// </summary>
 		protected override int ParseContentsModelPart(ContentsModel contentsModel, PlaylistData playlist)
 		{
-			int nRetCode;
-			nRetCode = 0;
-			return nRetCode;
+			return 0;
 		}
 
 		protected override int ParseContentsModelPart(ContentsModel contentsModel)
 		{
-			int nRetCode;
-			nRetCode = 0;
-			return nRetCode;
+			return 0;
 		}
 
 		[return: MarshalAs(UnmanagedType.U1)]
@@ -459,7 +455,7 @@ namespace Bravenia.Logic.ProjectManagement
 			playListData = null;
 		}
 
-		private void db()
+		private void ReleaseResources()
 		{
 		}
 
@@ -1349,7 +1345,7 @@ namespace Bravenia.Logic.ProjectManagement
 			{
 				try
 				{
-					db();
+					ReleaseResources();
 				}
 				finally
 				{

@@ -60,8 +60,7 @@ namespace Bravenia.Logic.ProjectManagement
    
         public override System.Collections.ArrayList GetVECData()
         {
-            ArrayList contentsModelBuf = this.m_mediaList;
-            return contentsModelBuf;
+            return this.m_mediaList;
         }
 
 
@@ -159,8 +158,7 @@ namespace Bravenia.Logic.ProjectManagement
         protected override int ParseContentsModelPart(ContentsModel contentsModel,
             PlaylistData playlist)
         {
-            int error = SUCCESS;
-            return error;
+            return SUCCESS;
         }
 
 
@@ -201,8 +199,7 @@ namespace Bravenia.Logic.ProjectManagement
         /// </summary>
         protected override bool JudgeProjectType()
         {
-            bool error = true;
-            return error;
+            return true;
         }
 
         #endregion

@@ -49,8 +49,7 @@ namespace Bravenia.Logic.ProjectManagement
    
         public override System.Collections.ArrayList GetVECData()
         {
-            ArrayList contentsModelBuf = this.m_mediaList;
-            return contentsModelBuf;
+            return this.m_mediaList;
         }
 
 
@@ -157,8 +156,7 @@ namespace Bravenia.Logic.ProjectManagement
 
         protected override int ParseContentsModelPart(ContentsModel contentsModel)
         {
-            int error = SUCCESS;
-            return error;
+            return SUCCESS;
         }
 
         /// <summary>
@@ -166,8 +164,7 @@ namespace Bravenia.Logic.ProjectManagement
         /// </summary>
         protected override bool JudgeProjectType()
         {
-            bool error = true;
-            return error;
+            return true;
         }
 
         #endregion

@@ -228,7 +228,6 @@ namespace Bravenia.Logic.ProjectManagement
             ConvertedFile videoBuf = null;
             ConvertedFile stillBuf = null;
             FileInfo fi;
-            FileInfo fi2 = null;
 
             if (true == ifVideo)
             {
@@ -256,8 +255,8 @@ namespace Bravenia.Logic.ProjectManagement
                     if (filePath == stillBuf.sourcePath)
                     {
                         convertedFilePath = stillBuf.convertedPath;
-                        fi2 = new System.IO.FileInfo(convertedFilePath);
-                        if (fi2.Exists)
+                        fi = new System.IO.FileInfo(convertedFilePath);
+                        if (fi.Exists)
                             return true;
                     }
 
@@ -291,8 +290,7 @@ namespace Bravenia.Logic.ProjectManagement
             {
                 if (xmlNode.Attributes[attrName] != null)
                 {
-                    string strValue = xmlNode.Attributes[attrName].Value;
-                    return strValue;
+                    return xmlNode.Attributes[attrName].Value;
                 }
             }
             // It doesn't do any processing when there is not a designated attribute

@@ -40,9 +40,7 @@ namespace Bravenia.Logic.ProjectManagement
 
                     // Adding 0.5 before truncating rounds to nearest. A negative result converts
                     // to uint outside a checked context, which does not give a meaningful frame.
-                    uint frame = (uint)(convRate + 0.5);
-
-                    return frame;
+                    return (uint)(convRate + 0.5);
                 }
             }
 

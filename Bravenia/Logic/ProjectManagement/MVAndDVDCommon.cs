@@ -17,7 +17,7 @@ namespace Bravenia.Logic.ProjectManagement
         public MVAndDVDCommon()
         {
         }
-        private void cr() {
+        private void ReleaseResources() {
 
         }
 
@@ -799,14 +799,14 @@ namespace Bravenia.Logic.ProjectManagement
 
 
         /// <summary>
-        /// Standard dispose pattern. When disposing is true, cr runs first, and the finally block
-        /// ensures the base class is disposed even if cr throws. The finalizer path skips cr and
-        /// disposes only the base.
+        /// Standard dispose pattern. When disposing is true, ReleaseResources runs first, and the
+        /// finally block ensures the base class is disposed even if it throws. The finalizer path
+        /// skips it and disposes only the base.
         /// </summary>
-        protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool t) {
-            if (t) {
+        protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing) {
+            if (disposing) {
 
-                try{cr();} finally{ base.Dispose(t);}
+                try{ReleaseResources();} finally{ base.Dispose(disposing);}
             } else {
                 base.Dispose(false);
             }

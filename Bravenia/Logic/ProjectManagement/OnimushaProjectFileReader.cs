@@ -124,8 +124,7 @@ namespace Bravenia.Logic.ProjectManagement
         /// <returns>VEC data</returns>
         public override ArrayList GetVECData()
         {
-            ArrayList mediaList = m_mediaList;
-            return mediaList;
+            return m_mediaList;
         }
 
         #endregion
@@ -302,8 +301,7 @@ namespace Bravenia.Logic.ProjectManagement
         protected override int ParseContentsModelPart(ContentsModel contentsModel, PlaylistData playlist)
         {
             // This overload does nothing and always returns 0.
-            int retVal = 0;
-            return retVal;
+            return 0;
         }
 
         /// <summary>
@@ -321,23 +319,12 @@ namespace Bravenia.Logic.ProjectManagement
             string type = null;
             string unit = null;
             int index;
-            int index1;
-            int index2;
-            int index3;
-            int index4;
+            int fileIndex;
             bool ifVideo = false;
 
             MediaFileProperty mediaFileProperty;
-            MediaFileProperty mediaFileProperty1;
-            MediaFileProperty mediaFileProperty2;
-            MediaFileProperty mediaFileProperty3;
 
             object[] objectArray;
-            object[] objectArray1;
-            object[] objectArray2;
-            object[] objectArray3;
-            object[] objectArray4;
-            object[] objectArray5;
 
             XmlNodeList contents;
             ArrayList playListItemIndexList = null;
@@ -398,14 +385,14 @@ namespace Bravenia.Logic.ProjectManagement
                 {
                     if (type == "contentTray")
                     {
-                        for (index1 = 0; index1 < playListNode.ChildNodes.Count; ++index1)
+                        for (fileIndex = 0; fileIndex < playListNode.ChildNodes.Count; ++fileIndex)
                         {
                             if (m_IsCancel)
                             {
                                 break;
                             }
 
-                            fileNode = playListNode.ChildNodes[index1];
+                            fileNode = playListNode.ChildNodes[fileIndex];
 
                             // Only child elements without text content count as file entries.
                             // Text-bearing children are skipped.
@@ -432,12 +419,12 @@ namespace Bravenia.Logic.ProjectManagement
                     }
                     else
                     {
-                        objectArray5 = new object[2];
-                        objectArray5[0] = FileType.MIXED;
-                        objectArray5[1] = name;
+                        objectArray = new object[2];
+                        objectArray[0] = FileType.MIXED;
+                        objectArray[1] = name;
                         // After WaitOne returns, playListData refers to this new playlist. The
                         // shared loop below uses it as the table key.
-                        m_uiDispatcher.BeginInvoke(DispatcherPriority.SystemIdle, new UpdateCreatPlayList(CreatPlayList), contentsModel, objectArray5);
+                        m_uiDispatcher.BeginInvoke(DispatcherPriority.SystemIdle, new UpdateCreatPlayList(CreatPlayList), contentsModel, objectArray);
                         addTrayContentEvent.WaitOne();
                     }
                 }
@@ -448,45 +435,45 @@ namespace Bravenia.Logic.ProjectManagement
                     // type is split by media kind.
                     if (type == "movie")
                     {
-                        objectArray4 = new object[2];
-                        objectArray4[0] = FileType.VIDEO;
-                        objectArray4[1] = name;
-                        m_uiDispatcher.BeginInvoke(DispatcherPriority.SystemIdle, new UpdateCreatPlayList(CreatPlayList), contentsModel, objectArray4);
+                        objectArray = new object[2];
+                        objectArray[0] = FileType.VIDEO;
+                        objectArray[1] = name;
+                        m_uiDispatcher.BeginInvoke(DispatcherPriority.SystemIdle, new UpdateCreatPlayList(CreatPlayList), contentsModel, objectArray);
                         addTrayContentEvent.WaitOne();
                     }
                     else if (type == "image")
                     {
-                        objectArray3 = new object[2];
-                        objectArray3[0] = FileType.IMAGE;
-                        objectArray3[1] = name;
-                        m_uiDispatcher.BeginInvoke(DispatcherPriority.SystemIdle, new UpdateCreatPlayList(CreatPlayList), contentsModel, objectArray3);
+                        objectArray = new object[2];
+                        objectArray[0] = FileType.IMAGE;
+                        objectArray[1] = name;
+                        m_uiDispatcher.BeginInvoke(DispatcherPriority.SystemIdle, new UpdateCreatPlayList(CreatPlayList), contentsModel, objectArray);
                         addTrayContentEvent.WaitOne();
                     }
                     else if (type == "contentTray")
                     {
-                        for (index2 = 0; index2 < playListNode.ChildNodes.Count; ++index2)
+                        for (fileIndex = 0; fileIndex < playListNode.ChildNodes.Count; ++fileIndex)
                         {
                             if (m_IsCancel)
                             {
                                 break;
                             }
 
-                            fileNode = playListNode.ChildNodes[index2];
+                            fileNode = playListNode.ChildNodes[fileIndex];
 
                             if (fileNode.InnerText != "")
                             {
                                 continue;
                             }
 
-                            mediaFileProperty2 = new MediaFileProperty();
+                            mediaFileProperty = new MediaFileProperty();
 
-                            if (AddDataToFile(fileNode, mediaFileProperty2, unit, ref ifVideo, contentsModel) == false)
+                            if (AddDataToFile(fileNode, mediaFileProperty, unit, ref ifVideo, contentsModel) == false)
                             {
                                 continue;
                             }
 
-                            mediaFileProperty2.ID = retVal;
-                            m_contentsTray.Add(mediaFileProperty2);
+                            mediaFileProperty.ID = retVal;
+                            m_contentsTray.Add(mediaFileProperty);
                             retVal = retVal + 1;
                         }
 
@@ -501,24 +488,24 @@ namespace Bravenia.Logic.ProjectManagement
                         picturelist = new ArrayList();
 
                         // Unlike the other loops, this one does not check m_IsCancel per file.
-                        for (index3 = 0; index3 < playListNode.ChildNodes.Count; ++index3)
+                        for (fileIndex = 0; fileIndex < playListNode.ChildNodes.Count; ++fileIndex)
                         {
-                            fileNode = playListNode.ChildNodes[index3];
+                            fileNode = playListNode.ChildNodes[fileIndex];
 
                             if (fileNode.InnerText != "")
                             {
                                 continue;
                             }
 
-                            mediaFileProperty1 = new MediaFileProperty();
+                            mediaFileProperty = new MediaFileProperty();
 
-                            if (AddDataToFile(fileNode, mediaFileProperty1, unit, ref ifVideo, contentsModel) == false)
+                            if (AddDataToFile(fileNode, mediaFileProperty, unit, ref ifVideo, contentsModel) == false)
                             {
                                 continue;
                             }
 
-                            mediaFileProperty1.ID = retVal;
-                            m_contentsTray.Add(mediaFileProperty1);
+                            mediaFileProperty.ID = retVal;
+                            m_contentsTray.Add(mediaFileProperty);
 
                             if (ifVideo)
                             {
@@ -534,10 +521,10 @@ namespace Bravenia.Logic.ProjectManagement
 
                         if (videolist.Count > 0)
                         {
-                            objectArray2 = new object[2];
-                            objectArray2[0] = FileType.VIDEO;
-                            objectArray2[1] = name;
-                            m_uiDispatcher.BeginInvoke(DispatcherPriority.SystemIdle, new UpdateCreatPlayList(CreatPlayList), contentsModel, objectArray2);
+                            objectArray = new object[2];
+                            objectArray[0] = FileType.VIDEO;
+                            objectArray[1] = name;
+                            m_uiDispatcher.BeginInvoke(DispatcherPriority.SystemIdle, new UpdateCreatPlayList(CreatPlayList), contentsModel, objectArray);
                             addTrayContentEvent.WaitOne();
                             // playListData was set by the CreatPlayList call just awaited.
                             // Hashtable.Add throws ArgumentException if that key is already
@@ -547,10 +534,10 @@ namespace Bravenia.Logic.ProjectManagement
 
                         if (picturelist.Count > 0)
                         {
-                            objectArray1 = new object[2];
-                            objectArray1[0] = FileType.IMAGE;
-                            objectArray1[1] = name;
-                            m_uiDispatcher.BeginInvoke(DispatcherPriority.SystemIdle, new UpdateCreatPlayList(CreatPlayList), contentsModel, objectArray1);
+                            objectArray = new object[2];
+                            objectArray[0] = FileType.IMAGE;
+                            objectArray[1] = name;
+                            m_uiDispatcher.BeginInvoke(DispatcherPriority.SystemIdle, new UpdateCreatPlayList(CreatPlayList), contentsModel, objectArray);
                             addTrayContentEvent.WaitOne();
                             m_playlistTable.Add(playListData, picturelist);
                         }
@@ -563,29 +550,29 @@ namespace Bravenia.Logic.ProjectManagement
                 // playlist created above, in document order.
                 playList = new ArrayList();
 
-                for (index4 = 0; index4 < playListNode.ChildNodes.Count; ++index4)
+                for (fileIndex = 0; fileIndex < playListNode.ChildNodes.Count; ++fileIndex)
                 {
                     if (m_IsCancel)
                     {
                         break;
                     }
 
-                    chapterNode = playListNode.ChildNodes[index4];
+                    chapterNode = playListNode.ChildNodes[fileIndex];
 
                     if (!string.IsNullOrEmpty(chapterNode.InnerText))
                     {
                         continue;
                     }
 
-                    mediaFileProperty3 = new MediaFileProperty();
+                    mediaFileProperty = new MediaFileProperty();
 
-                    if (AddDataToFile(chapterNode, mediaFileProperty3, unit, ref ifVideo, contentsModel) == false)
+                    if (AddDataToFile(chapterNode, mediaFileProperty, unit, ref ifVideo, contentsModel) == false)
                     {
                         continue;
                     }
 
-                    mediaFileProperty3.ID = retVal;
-                    m_contentsTray.Add(mediaFileProperty3);
+                    mediaFileProperty.ID = retVal;
+                    m_contentsTray.Add(mediaFileProperty);
                     playList.Add(retVal);
                     retVal = retVal + 1;
                 }
@@ -628,11 +615,11 @@ namespace Bravenia.Logic.ProjectManagement
                 {
                     playListItemIndexList = (ArrayList)m_playlistTable[playlistData];
 
-                    objectArray5 = new object[2];
-                    objectArray5[0] = playListItemIndexList;
-                    objectArray5[1] = playlistData;
+                    objectArray = new object[2];
+                    objectArray[0] = playListItemIndexList;
+                    objectArray[1] = playlistData;
 
-                    m_uiDispatcher.BeginInvoke(DispatcherPriority.SystemIdle, new UpdateAddMediaSourceToPlayList(AddMediaSourceToPlayList), contentsModel, objectArray5);
+                    m_uiDispatcher.BeginInvoke(DispatcherPriority.SystemIdle, new UpdateAddMediaSourceToPlayList(AddMediaSourceToPlayList), contentsModel, objectArray);
                     addTrayContentEvent.WaitOne();
 
                     if (m_uiException != null)
@@ -658,9 +645,7 @@ namespace Bravenia.Logic.ProjectManagement
         protected override bool JudgeProjectType()
         {
             // Always reports that the project fits.
-            bool retVal = false;
-            retVal = true;
-            return retVal;
+            return true;
         }
 
         /// <summary>

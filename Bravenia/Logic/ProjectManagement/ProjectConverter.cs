@@ -34,7 +34,7 @@ namespace Bravenia.Logic.ProjectManagement
         /// <param name="name"></param>
         public void AddDataToVideoList(ArrayList videoList, MediaFileProperty media, string rpVideo, string name)
         {
-            ExporterVideoData exampleProperty = null;
+            ExporterVideoData chapterRunData = null;
             Collection<Chapter> chapterCollection = null;
 
             //p1 videoちょキャピターリストは1つのときちょキャピター分けない
@@ -44,27 +44,27 @@ namespace Bravenia.Logic.ProjectManagement
                 //if the number of chapter is 0
                 if (chapterCollection.Count == 0)
                 {
-                    //new exampleProperty and set its member variables
-                    ExporterVideoData exampleProperty2 = new ExporterVideoData();
-                    exampleProperty2.isChanged = true;
-                    exampleProperty2.sourceFilePath = media.FileFullPath;
-                    exampleProperty2.title = media.FileName;
-                    exampleProperty2.type = media.Type;
-                    exampleProperty2.contentID = media.ID;
-                    exampleProperty2.direction = media.Direction;
-                    exampleProperty2.model = media.Model;
-                    exampleProperty2.recordingDateTime = media.TakenTime;
-                    exampleProperty2.channelName = media.ChannelName;
-                    exampleProperty2.programInformation = media.ProgramInfomation;
-                    exampleProperty2.thumbnailFrame = (uint)media.ThumbnailFrame;
-                    exampleProperty2.forceReEncodeIfMPEG = rpVideo;
-                    exampleProperty2.durationMilliSec = media.OriDuration;
-                    exampleProperty2.createNewMovieFolder = NO;
-                    exampleProperty2.Latitude = media.Latitude;
-                    exampleProperty2.Longitude = media.Longitude;
-                    exampleProperty2.m_isPMB = media.IsPMB;
-                    exampleProperty2.playListName = name;
-                    videoList.Add(exampleProperty2);
+                    //new videoData and set its member variables
+                    ExporterVideoData videoData = new ExporterVideoData();
+                    videoData.isChanged = true;
+                    videoData.sourceFilePath = media.FileFullPath;
+                    videoData.title = media.FileName;
+                    videoData.type = media.Type;
+                    videoData.contentID = media.ID;
+                    videoData.direction = media.Direction;
+                    videoData.model = media.Model;
+                    videoData.recordingDateTime = media.TakenTime;
+                    videoData.channelName = media.ChannelName;
+                    videoData.programInformation = media.ProgramInfomation;
+                    videoData.thumbnailFrame = (uint)media.ThumbnailFrame;
+                    videoData.forceReEncodeIfMPEG = rpVideo;
+                    videoData.durationMilliSec = media.OriDuration;
+                    videoData.createNewMovieFolder = NO;
+                    videoData.Latitude = media.Latitude;
+                    videoData.Longitude = media.Longitude;
+                    videoData.m_isPMB = media.IsPMB;
+                    videoData.playListName = name;
+                    videoList.Add(videoData);
                 }
                 //if the number of chapter is not 0
                 else
@@ -75,8 +75,8 @@ namespace Bravenia.Logic.ProjectManagement
                     int j = 0;
                     int i;
                     Chapter chapter = null;
-                    Chapter chapter1 = null;
-                    Chapter chapter2 = null;
+                    Chapter firstChapter = null;
+                    Chapter lastChapter = null;
                     for (i = 0; i < chapterCollection.Count; i++)
                     {
                         chapter = chapterCollection[i];
@@ -90,14 +90,14 @@ namespace Bravenia.Logic.ProjectManagement
                                 h++;
                                 continue;
                             }
-                            chapter1 = chapterCollection[h];
-                            chapter2 = null;
+                            firstChapter = chapterCollection[h];
+                            lastChapter = null;
                             // If the last chapter is kept it closes its own run. Otherwise the run
                             // ends just before it.
                             if (i == chapterCollection.Count - 1 && chapterCollection[i].CutState == true)
                             {
                                 j = i;
-                                chapter2 = chapterCollection[j];
+                                lastChapter = chapterCollection[j];
                             }
                             else
                             {
@@ -108,41 +108,41 @@ namespace Bravenia.Logic.ProjectManagement
                                 {
                                     continue;
                                 }
-                                chapter2 = chapterCollection[j];
+                                lastChapter = chapterCollection[j];
                             }
-                            //new exampleProperty and set its member variables
-                            exampleProperty = new ExporterVideoData();
-                            exampleProperty.isChanged = true;
+                            //new chapterRunData and set its member variables
+                            chapterRunData = new ExporterVideoData();
+                            chapterRunData.isChanged = true;
                             // Worked example with states T,T,F,T: at i=2 chapters 0..1 are emitted
                             // and h becomes 3. At i=3 (last, T) chapter 3 is emitted alone, giving
                             // two entries.
                             if (j > h)
                             {
-                                //clear exampleProperty's collection field
-                                exampleProperty.chapterCollection.Clear();
+                                //clear chapterRunData's collection field
+                                chapterRunData.chapterCollection.Clear();
                                 // The in and out points cover the run, from the first chapter's
                                 // start to the last chapter's end. They are cast to uint, so the
                                 // positions must be non-negative.
-                                exampleProperty.inPoint = (uint)(chapter1.StartPosition);
-                                exampleProperty.outPoint = (uint)(chapter2.EndPosition);
+                                chapterRunData.inPoint = (uint)(firstChapter.StartPosition);
+                                chapterRunData.outPoint = (uint)(lastChapter.EndPosition);
                                 int m;
                                 for (m = h; m <= j; m++)
                                 {
                                     chapter = chapterCollection[m];
-                                    exampleProperty.chapterCollection.Add(chapter);
+                                    chapterRunData.chapterCollection.Add(chapter);
                                 }
                             }
                             else if (j == h)
                             {
-                                exampleProperty.inPoint = (uint)(chapter1.StartPosition);
-                                exampleProperty.outPoint = (uint)(chapter2.EndPosition);
+                                chapterRunData.inPoint = (uint)(firstChapter.StartPosition);
+                                chapterRunData.outPoint = (uint)(lastChapter.EndPosition);
                                 if (h == 0)
                                 {
-                                    exampleProperty.chapterCollection.Add(chapterCollection[0]);
+                                    chapterRunData.chapterCollection.Add(chapterCollection[0]);
                                 }
                                 else
                                 {
-                                    exampleProperty.chapterCollection.Add(chapterCollection[j]);
+                                    chapterRunData.chapterCollection.Add(chapterCollection[j]);
                                 }
                             }
                             else
@@ -151,26 +151,26 @@ namespace Bravenia.Logic.ProjectManagement
                                 // precede it since h. No entry is added.
                                 continue;
                             }
-                            exampleProperty.sourceFilePath = media.FileFullPath;
-                            exampleProperty.type = media.Type;
+                            chapterRunData.sourceFilePath = media.FileFullPath;
+                            chapterRunData.type = media.Type;
                             // A chapter-run entry takes its first chapter's ID as contentID, not
                             // the media ID.
-                            exampleProperty.contentID = chapter1.ID;
-                            exampleProperty.title = media.FileName;
-                            exampleProperty.direction = media.Direction;
-                            exampleProperty.model = media.Model;
-                            exampleProperty.recordingDateTime = media.TakenTime;
-                            exampleProperty.channelName = media.ChannelName;
-                            exampleProperty.programInformation = media.ProgramInfomation;
-                            exampleProperty.thumbnailFrame = (uint)media.ThumbnailFrame;
-                            exampleProperty.forceReEncodeIfMPEG = rpVideo;
-                            exampleProperty.durationMilliSec = media.OriDuration;
-                            exampleProperty.createNewMovieFolder = NO;
-                            exampleProperty.playListName = name;
-                            exampleProperty.Latitude = media.Latitude;
-                            exampleProperty.Longitude = media.Longitude;
-                            exampleProperty.m_isPMB = media.IsPMB;
-                            videoList.Add(exampleProperty);
+                            chapterRunData.contentID = firstChapter.ID;
+                            chapterRunData.title = media.FileName;
+                            chapterRunData.direction = media.Direction;
+                            chapterRunData.model = media.Model;
+                            chapterRunData.recordingDateTime = media.TakenTime;
+                            chapterRunData.channelName = media.ChannelName;
+                            chapterRunData.programInformation = media.ProgramInfomation;
+                            chapterRunData.thumbnailFrame = (uint)media.ThumbnailFrame;
+                            chapterRunData.forceReEncodeIfMPEG = rpVideo;
+                            chapterRunData.durationMilliSec = media.OriDuration;
+                            chapterRunData.createNewMovieFolder = NO;
+                            chapterRunData.playListName = name;
+                            chapterRunData.Latitude = media.Latitude;
+                            chapterRunData.Longitude = media.Longitude;
+                            chapterRunData.m_isPMB = media.IsPMB;
+                            videoList.Add(chapterRunData);
                             // The next run can only start after the chapter that closed this one.
                             h = i + 1;
                         }
@@ -181,35 +181,35 @@ namespace Bravenia.Logic.ProjectManagement
             else
             {
                 Collection<Chapter> chaptersCollection = media.ChapterList;
-                ExporterVideoData exampleProperty4 = new ExporterVideoData();
-                exampleProperty4.isChanged = false;
-                exampleProperty4.sourceFilePath = media.FileFullPath;
-                exampleProperty4.title = media.FileName;
-                exampleProperty4.recordingDateTime = media.TakenTime;
-                exampleProperty4.type = media.Type;
-                exampleProperty4.contentID = media.ID;
-                exampleProperty4.direction = media.Direction;
-                exampleProperty4.model = media.Model;
-                exampleProperty4.channelName = media.ChannelName;
-                exampleProperty4.programInformation = media.ProgramInfomation;
-                exampleProperty4.thumbnailFrame = (uint)media.ThumbnailFrame;
-                exampleProperty4.forceReEncodeIfMPEG = rpVideo;
-                exampleProperty4.durationMilliSec = media.OriDuration;
-                exampleProperty4.createNewMovieFolder = NO;
-                exampleProperty4.playListName = name;
-                exampleProperty4.Latitude = media.Latitude;
-                exampleProperty4.Longitude = media.Longitude;
-                exampleProperty4.m_isPMB = media.IsPMB;
+                ExporterVideoData videoData = new ExporterVideoData();
+                videoData.isChanged = false;
+                videoData.sourceFilePath = media.FileFullPath;
+                videoData.title = media.FileName;
+                videoData.recordingDateTime = media.TakenTime;
+                videoData.type = media.Type;
+                videoData.contentID = media.ID;
+                videoData.direction = media.Direction;
+                videoData.model = media.Model;
+                videoData.channelName = media.ChannelName;
+                videoData.programInformation = media.ProgramInfomation;
+                videoData.thumbnailFrame = (uint)media.ThumbnailFrame;
+                videoData.forceReEncodeIfMPEG = rpVideo;
+                videoData.durationMilliSec = media.OriDuration;
+                videoData.createNewMovieFolder = NO;
+                videoData.playListName = name;
+                videoData.Latitude = media.Latitude;
+                videoData.Longitude = media.Longitude;
+                videoData.m_isPMB = media.IsPMB;
                 if (chaptersCollection.Count != 0)
                 {
                     int k;
                     for (k = 0; k < chaptersCollection.Count; k++)
                     {
                         Chapter chapter = chaptersCollection[k];
-                        exampleProperty4.chapterCollection.Add(chapter);
+                        videoData.chapterCollection.Add(chapter);
                     }
                 }
-                videoList.Add(exampleProperty4);
+                videoList.Add(videoData);
             }
             return;
         }
@@ -328,34 +328,34 @@ namespace Bravenia.Logic.ProjectManagement
             }
             m_videoList.Clear();
             int i;
-            ExporterVideoData exampleProperty1 = null;
-            ExporterVideoData exampleProperty2 = null;
+            ExporterVideoData sourceData = null;
+            ExporterVideoData copyData = null;
             for (i = 0; i < videoList.Count; i++)
             {
-                exampleProperty1 = (ExporterVideoData)videoList[i];
-                exampleProperty2 = new ExporterVideoData();
-                exampleProperty2.isChanged = exampleProperty1.isChanged;
-                exampleProperty2.inPoint = exampleProperty1.inPoint;
-                exampleProperty2.outPoint = exampleProperty1.outPoint;
-                exampleProperty2.convertedFilePath = exampleProperty1.convertedFilePath;
-                exampleProperty2.isNeedConverted = exampleProperty1.isNeedConverted;
-                exampleProperty2.sourceFilePath = exampleProperty1.sourceFilePath;
-                exampleProperty2.title = exampleProperty1.title;
-                exampleProperty2.type = exampleProperty1.type;
-                exampleProperty2.direction = exampleProperty1.direction;
-                exampleProperty2.model = exampleProperty1.model;
-                exampleProperty2.contentID = exampleProperty1.contentID;
-                exampleProperty2.recordingDateTime = exampleProperty1.recordingDateTime;
-                exampleProperty2.channelName = exampleProperty1.channelName;
-                exampleProperty2.programInformation = exampleProperty1.programInformation;
-                exampleProperty2.thumbnailFrame = exampleProperty1.thumbnailFrame;
-                exampleProperty2.forceReEncodeIfMPEG = exampleProperty1.forceReEncodeIfMPEG;
-                exampleProperty2.durationMilliSec = exampleProperty1.durationMilliSec;
-                exampleProperty2.createNewMovieFolder = exampleProperty1.createNewMovieFolder;
-                exampleProperty2.chapterCollection = exampleProperty1.chapterCollection;
-                exampleProperty2.playListName = exampleProperty1.playListName;
+                sourceData = (ExporterVideoData)videoList[i];
+                copyData = new ExporterVideoData();
+                copyData.isChanged = sourceData.isChanged;
+                copyData.inPoint = sourceData.inPoint;
+                copyData.outPoint = sourceData.outPoint;
+                copyData.convertedFilePath = sourceData.convertedFilePath;
+                copyData.isNeedConverted = sourceData.isNeedConverted;
+                copyData.sourceFilePath = sourceData.sourceFilePath;
+                copyData.title = sourceData.title;
+                copyData.type = sourceData.type;
+                copyData.direction = sourceData.direction;
+                copyData.model = sourceData.model;
+                copyData.contentID = sourceData.contentID;
+                copyData.recordingDateTime = sourceData.recordingDateTime;
+                copyData.channelName = sourceData.channelName;
+                copyData.programInformation = sourceData.programInformation;
+                copyData.thumbnailFrame = sourceData.thumbnailFrame;
+                copyData.forceReEncodeIfMPEG = sourceData.forceReEncodeIfMPEG;
+                copyData.durationMilliSec = sourceData.durationMilliSec;
+                copyData.createNewMovieFolder = sourceData.createNewMovieFolder;
+                copyData.chapterCollection = sourceData.chapterCollection;
+                copyData.playListName = sourceData.playListName;
 
-                m_videoList.Add(exampleProperty2);
+                m_videoList.Add(copyData);
             }
             return true;
         }
@@ -386,10 +386,7 @@ namespace Bravenia.Logic.ProjectManagement
         /// <returns></returns>
         public virtual bool MakeUpdateFile(ref string filePath)
         {
-            WriteExporterBDJXml writeXml = null;
-            writeXml = null;
-            
-            writeXml = new WriteExporterBDJXml();
+            WriteExporterBDJXml writeXml = new WriteExporterBDJXml();
             filePath = writeXml.WriteXMLFile();
             return true;
         }
@@ -440,14 +437,14 @@ namespace Bravenia.Logic.ProjectManagement
                                 int h = 0;
                                 //i is the next shortchapter's number in chapterCollection
                                 int i;
-                                Chapter chapter1 = null;
-                                Chapter chapter2 = null;
-                                Chapter chapter3 = null;
+                                Chapter firstChapter = null;
+                                Chapter lastChapter = null;
+                                Chapter chapter = null;
                                 for (i = 0; i < chapterCollection.Count; i++)
                                 {
-                                    chapter3 = chapterCollection[i];
+                                    chapter = chapterCollection[i];
                                     //if shortchaptercollection's cutstatus is false or it's the last shortchapter
-                                    if (chapter3.CutState != true || i == chapterCollection.Count - 1)
+                                    if (chapter.CutState != true || i == chapterCollection.Count - 1)
                                     {
                                         // A false chapter at the run start only advances h.
                                         if (h > i - 1 && i != chapterCollection.Count - 1)
@@ -456,15 +453,15 @@ namespace Bravenia.Logic.ProjectManagement
                                         }
                                         else
                                         {
-                                            chapter1 = chapterCollection[h];
-                                            chapter2 = null;
+                                            firstChapter = chapterCollection[h];
+                                            lastChapter = null;
                                             if (i == chapterCollection.Count - 1 && chapterCollection[i].CutState == true)
                                             {
-                                                chapter2 = chapterCollection[i];
+                                                lastChapter = chapterCollection[i];
                                             }
                                             else if (i - 1 >= h)
                                             {
-                                                chapter2 = chapterCollection[i - 1];
+                                                lastChapter = chapterCollection[i - 1];
                                             }
                                             else
                                             {
@@ -474,8 +471,8 @@ namespace Bravenia.Logic.ProjectManagement
                                             }
                                             EstimateVideoData videoProperty = new EstimateVideoData();
                                             videoProperty.sourcePath = fileProperty.FileFullPath;
-                                            videoProperty.inPoint = chapter1.StartSec;
-                                            videoProperty.outPoint = chapter2.EndSec;
+                                            videoProperty.inPoint = firstChapter.StartSec;
+                                            videoProperty.outPoint = lastChapter.EndSec;
                                             videoData.Add(videoProperty);
                                             h = i + 1;
                                         }

@@ -359,8 +359,7 @@ namespace Bravenia.Logic.ProjectManagement
             {
                 if (xmlNode.Attributes[attrName] != null)
                 {
-                    string strValue = xmlNode.Attributes[attrName].Value;
-                    return strValue;
+                    return xmlNode.Attributes[attrName].Value;
                 }
             }
             // It doesn't do any processing when there is not a designated attribute

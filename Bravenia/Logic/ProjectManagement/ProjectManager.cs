@@ -133,7 +133,7 @@ namespace Bravenia.Logic.ProjectManagement
                 return PROJECT_ERROR.CANT_FIND_FILES;
             }
 
-            PROJECT_ERROR temp_projectError = PROJECT_ERROR.SUCCESS;
+            PROJECT_ERROR projectError = PROJECT_ERROR.SUCCESS;
             m_Reader = new CTDvdProjectFileReader();
             if (m_Reader == null)
             {
@@ -141,9 +141,9 @@ namespace Bravenia.Logic.ProjectManagement
             }
 
             m_Reader.SetDispatcher(m_uiDispatcher);
-            temp_projectError = (PROJECT_ERROR)m_Reader.ReadProjectFile(m_projectData, filePath, ref needConvertedFileList);
+            projectError = (PROJECT_ERROR)m_Reader.ReadProjectFile(m_projectData, filePath, ref needConvertedFileList);
             m_Reader = null;
-            return temp_projectError;
+            return projectError;
         }
 
         /// <summary>
@@ -156,7 +156,7 @@ namespace Bravenia.Logic.ProjectManagement
                 return PROJECT_ERROR.CANT_FIND_FILES;
             }
 
-            PROJECT_ERROR temp_projectError = PROJECT_ERROR.SUCCESS;
+            PROJECT_ERROR projectError = PROJECT_ERROR.SUCCESS;
             m_Reader = new CTDvdProjectFileReaderVEC();
             if (null == m_Reader)
             {
@@ -167,12 +167,12 @@ namespace Bravenia.Logic.ProjectManagement
             // releases it.
             m_PlayList = playlist;
             m_Reader.SetDispatcher(m_uiDispatcher);
-            temp_projectError = (PROJECT_ERROR)m_Reader.ReadProjectFile(m_projectData, 
+            projectError = (PROJECT_ERROR)m_Reader.ReadProjectFile(m_projectData, 
                                           filePath, 
                                           ref needConvertedFileList, 
                                           m_PlayList);
 
-            return temp_projectError;
+            return projectError;
         }
 
         /// <summary>

@@ -1312,11 +1312,11 @@ public XmlElement MakeAudioContentDefNode(MediaFileProperty mediaFileProperty, u
         #endregion
 
         // protected:
-        protected override void Dispose(bool t)
+        protected override void Dispose(bool disposing)
         {
             // Disposing resets the content id counter before the base class releases its
             // resources. The base Dispose runs even if the reset throws.
-            if (t)
+            if (disposing)
             {
                 try
                 {
