@@ -26,11 +26,8 @@ namespace Bravenia.Logic.ProjectManagement
         /// </summary>
         public override string WriteXMLFile(BraveniaProjectData projectData)
         {
-            string returnValue;
-
             projectData = null;
-            returnValue = default(string);
-            return returnValue;
+            return null;
         }
 
         #region
@@ -39,24 +36,22 @@ namespace Bravenia.Logic.ProjectManagement
         /// </summary>
         public virtual XmlElement MakeMenuInformationNode(DiscModel discModel)
         {
-            XmlElement returnValue;
             XmlElement xmlElement;
             DiscTemplate discTemplate;
             TemplateDetailSetting templateDetailSetting;
             string strFont;
-            returnValue = default(XmlElement);
             xmlElement = null;
             discTemplate = null;
             templateDetailSetting = null;
             strFont = null;
             if (discModel == null) {
-                return returnValue;
+                return null;
             }
 
             xmlElement = m_writerDocument.CreateElement("MenuInformation");
 
             if (xmlElement == null) {
-                return returnValue;
+                return null;
             }
 
             discTemplate = discModel.GetDiscTemplate();
@@ -109,20 +104,18 @@ namespace Bravenia.Logic.ProjectManagement
         /// </summary>
         public virtual XmlElement MakeContentListNode(Collection<PlaylistData> playListData)
         {
-            XmlElement returnValue;
             XmlElement xmlElement;
             int count;
             int index;
             XmlElement xmlChildElement;
             Collection<MediaFileProperty> ContentsData;
-            returnValue = default(XmlElement);
             xmlElement = null;
             count = 0;
             index = 0;
             xmlChildElement = null;
             ContentsData = null;
             if (playListData == null) {
-                return returnValue;
+                return null;
             }
             //make node
             xmlElement = m_writerDocument.CreateElement("ContentList");
@@ -130,7 +123,7 @@ namespace Bravenia.Logic.ProjectManagement
 
 
             if (xmlElement == null) {
-                return returnValue;
+                return null;
             }
 
 
@@ -174,16 +167,14 @@ namespace Bravenia.Logic.ProjectManagement
         /// </summary>
         public XmlElement MakeBurnInformationNode(MediaFileProperty mediaFileProperty)
         {
-            XmlElement returnValue;
             XmlElement xmlElement;
-            returnValue = default(XmlElement);
             xmlElement = null;
             //make node
             xmlElement = m_writerDocument.CreateElement("BurnInformation");
 
 
             if (xmlElement == null) {
-                return returnValue;
+                return null;
             }
 
             // There is no null check on the argument, so a null property throws here. Frames are
@@ -200,15 +191,13 @@ namespace Bravenia.Logic.ProjectManagement
         /// </summary>
         public XmlElement MakeStillContentNode(MediaFileProperty mediaFileProperty)
         {
-            XmlElement returnValue;
             XmlElement xmlChildElement;
             XmlElement xmlElement;
-            returnValue = default(XmlElement);
             xmlChildElement = null;
             xmlElement = null;
 
             if (mediaFileProperty == null) {
-                return returnValue;
+                return null;
             }
 
             //make node
@@ -217,7 +206,7 @@ namespace Bravenia.Logic.ProjectManagement
 
 
             if (xmlElement == null) {
-                return returnValue;
+                return null;
             }
 
             // Title is written only when not null. matchingId is always written, from the ID's
@@ -251,9 +240,7 @@ namespace Bravenia.Logic.ProjectManagement
         /// <param name="filePath"></param>
         public XmlElement MakeSourceNode(string filePath)
         {
-            XmlElement returnValue;
             XmlElement xmlElement;
-            returnValue = default(XmlElement);
             xmlElement = null;
 
             //make node
@@ -261,7 +248,7 @@ namespace Bravenia.Logic.ProjectManagement
 
 
             if (xmlElement == null) {
-                return returnValue;
+                return null;
             }
 
             // The path is written as given, with no check for null or empty.
@@ -278,16 +265,14 @@ namespace Bravenia.Logic.ProjectManagement
         {
             int count;
             int index;
-            XmlElement returnValue;
             XmlElement xmlChildElement;
             XmlElement xmlElement;
             count = 0;
             index = 0;
-            returnValue = default(XmlElement);
             xmlChildElement = null;
             xmlElement = null;
             if (chapterList == null) {
-                return returnValue;
+                return null;
             }
 
             //make node
@@ -296,7 +281,7 @@ namespace Bravenia.Logic.ProjectManagement
 
 
             if (xmlElement == null) {
-                return returnValue;
+                return null;
             }
 
             count = chapterList.Count;
@@ -324,12 +309,10 @@ namespace Bravenia.Logic.ProjectManagement
         {
             long nStartPos;
             long nTumbnailPos;
-            XmlElement returnValue;
             XmlElement xmlElement;
             DetailSettingInfo detailSettingInfo;
             nStartPos = 0;
             nTumbnailPos = 0;
-            returnValue = default(XmlElement);
             xmlElement = null;
             detailSettingInfo = null;
 
@@ -338,7 +321,7 @@ namespace Bravenia.Logic.ProjectManagement
 
 
             if (xmlElement == null) {
-                return returnValue;
+                return null;
             }
 
             // This reads the m_discModel field, not a parameter, so that field must be set before
@@ -389,7 +372,6 @@ namespace Bravenia.Logic.ProjectManagement
         /// </summary>
         public virtual XmlElement MakeSlideShowInformationNode()
         {
-            XmlElement returnValue;
             SlideShowInfo slideShowInfo;
             XmlElement xmlElement;
             XmlElement xmlChildElement;
@@ -405,7 +387,6 @@ namespace Bravenia.Logic.ProjectManagement
             index = 0;
             detailSlideList = null;
             info = null;
-            returnValue = default(XmlElement);
  
             //make node
             xmlElement = m_writerDocument.CreateElement("SlideShowInformation");
@@ -413,7 +394,7 @@ namespace Bravenia.Logic.ProjectManagement
 
 
             if (xmlElement == null) {
-                return returnValue;
+                return null;
             }
 
             slideShowInfo = m_discModel.GetSlideShow();
@@ -488,9 +469,7 @@ namespace Bravenia.Logic.ProjectManagement
         /// </summary>
         public XmlElement MakeAudioNode(string filePath)
         {
-            XmlElement returnValue;
             XmlElement xmlElement;
-            returnValue = default(XmlElement);
             xmlElement = null;
 
             //make node
@@ -498,7 +477,7 @@ namespace Bravenia.Logic.ProjectManagement
 
 
             if (xmlElement == null) {
-                return returnValue;
+                return null;
             }
 
             SetNodeAttribute(xmlElement, "source", filePath);
@@ -514,10 +493,8 @@ namespace Bravenia.Logic.ProjectManagement
         /// </summary>
         public XmlElement MakeTransitionUnitNode()
         {
-            XmlElement returnValue;
             XmlElement xmlElement;
             SlideShowInfo slideShowInfo;
-            returnValue = default(XmlElement);
             xmlElement = null;
             slideShowInfo = null;
 
@@ -528,7 +505,7 @@ namespace Bravenia.Logic.ProjectManagement
             slideShowInfo = m_discModel.GetSlideShow();
 
             if (xmlElement == null) {
-                return returnValue;
+                return null;
             }
             if (slideShowInfo != null) {
                 // Plugin and transition IDs are wrapped in braces, like the menu theme IDs.
@@ -546,12 +523,10 @@ namespace Bravenia.Logic.ProjectManagement
         /// </summary>
         public virtual XmlElement MakeVideoContentListNode(PlaylistData playlistData)
         {
-            XmlElement returnValue;
             XmlElement xmlChildElement;
             XmlElement xmlElement;
             int index;
             Collection<MediaFileProperty> ContentsData;
-            returnValue = default(XmlElement);
             xmlChildElement = null;
             xmlElement = null;
 
@@ -593,12 +568,10 @@ namespace Bravenia.Logic.ProjectManagement
         /// </summary>
         public virtual XmlElement MakeStillContentListNode(PlaylistData playlistData)
         {
-            XmlElement returnValue;
             XmlElement xmlChildElement;
             XmlElement xmlElement;
             int index;
             Collection<MediaFileProperty> ContentsData;
-            returnValue = default(XmlElement);
             xmlChildElement = null;
             xmlElement = null;
 

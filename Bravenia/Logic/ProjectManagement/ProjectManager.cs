@@ -66,10 +66,10 @@ namespace Bravenia.Logic.ProjectManagement
         {
             if (null != m_projectData)
             {
-                IDisposable t = m_projectData as IDisposable;
-                if (null != t)
+                IDisposable disposable = m_projectData as IDisposable;
+                if (null != disposable)
                 {
-                    t.Dispose();
+                    disposable.Dispose();
                 }
             }
         }
@@ -266,8 +266,8 @@ namespace Bravenia.Logic.ProjectManagement
                 for (int i = 0; i < prop.Count; i++)
                 {
                     oldProperty = prop[i];
-                    ICollection t = fileTable.Keys;
-                    foreach (string fileString in t)
+                    ICollection keys = fileTable.Keys;
+                    foreach (string fileString in keys)
                     {
                         // Only the first key that matches is used; the break below stops the
                         // search for this entry.

@@ -36,7 +36,6 @@ namespace Bravenia.Logic.ProjectManagement
         {
             string newXmlPath = null;
             XmlElement root = null;
-            XmlElement node = null;
             string tempPath = null;
             XmlElement xEle = null;
             XmlTextWriter xw = null;
@@ -66,7 +65,7 @@ namespace Bravenia.Logic.ProjectManagement
             xEle = null;
                         
             xw = new XmlTextWriter(tempPath, null);
-            xw.WriteProcessingInstruction(Bravenia.Logic.ProjectManagement.XmlFileWriter.XML_NAME, Bravenia.Logic.ProjectManagement.XmlFileWriter.XM__UTF);
+            xw.WriteProcessingInstruction(Bravenia.Logic.ProjectManagement.XmlFileWriter.XML_NAME, Bravenia.Logic.ProjectManagement.XmlFileWriter.XML_UTF);
             xw.Formatting = System.Xml.Formatting.Indented;
             try
             {
@@ -201,7 +200,7 @@ namespace Bravenia.Logic.ProjectManagement
             #endregion
 
             xw = new XmlTextWriter(xmlPath, null);
-            xw.WriteProcessingInstruction(Bravenia.Logic.ProjectManagement.XmlFileWriter.XML_NAME, Bravenia.Logic.ProjectManagement.XmlFileWriter.XM__UTF);
+            xw.WriteProcessingInstruction(Bravenia.Logic.ProjectManagement.XmlFileWriter.XML_NAME, Bravenia.Logic.ProjectManagement.XmlFileWriter.XML_UTF);
             xw.Formatting = System.Xml.Formatting.Indented;
 
             // Any save failure returns null, so callers must treat null as "no file written".
@@ -426,7 +425,6 @@ namespace Bravenia.Logic.ProjectManagement
             int i = 0;
             XmlElement root = null;
             XmlElement node = null;
-            ObservableCollection<MediaFileProperty> mediafilesList = null;
 
             if (onlinePlaylistData == null)
             {
@@ -444,7 +442,6 @@ namespace Bravenia.Logic.ProjectManagement
                 return null;
             }
             node = null;
-            mediafilesList = null;
             for (i = 0; i < onlinePlaylistData.Count; i++)
             {
                 // Online entries flagged IsAddModel are not written.
@@ -941,7 +938,7 @@ public XmlElement MakeAudioContentDefNode(MediaFileProperty mediaFileProperty, u
 
 
             Chapter chapter;
-            MediaFileProperty tp = null;
+            MediaFileProperty mediaFile = null;
             if (playlistData == null)
             {
                 return null;
@@ -957,21 +954,21 @@ public XmlElement MakeAudioContentDefNode(MediaFileProperty mediaFileProperty, u
             mediafilesList = playlistData.ContentsData;
             SetNodeAttribute(root, "matchingId", playlistData.PlaylistID.ToString());
             SetNodeAttribute(root, "title", playlistData.Name);
-            tp = null;
+            mediaFile = null;
             for (i = 0; i < mediafilesList.Count; i++)
             {
-                tp = mediafilesList[i];
+                mediaFile = mediafilesList[i];
 
                 // Files not in Normal state are always written as one whole Content, whatever
                 // their chapters.
-                if (tp.State == FileState.Normal)
+                if (mediaFile.State == FileState.Normal)
                 {
                     childNodeContent = null;
                     chapter = null;
                     firstCutContent = false;
                     // A Normal file with no chapters is written as one Content carrying the file's
                     // ID.
-                    if (tp.ChapterList.Count == 0)          // 整个视频软文件 
+                    if (mediaFile.ChapterList.Count == 0)          // 整个视频软文件 
                     {
                         node = MakeContentNode(mediafilesList[i]);
                         if (node != null)
@@ -982,7 +979,7 @@ public XmlElement MakeAudioContentDefNode(MediaFileProperty mediaFileProperty, u
                     }
                     else        // 视频被切分了               
                     {
-                        for (j = 0; j < tp.ChapterList.Count; j++)
+                        for (j = 0; j < mediaFile.ChapterList.Count; j++)
                         {
                             chapter = mediafilesList[i].ChapterList[j];
 

@@ -64,12 +64,12 @@ namespace Bravenia.Logic.ProjectManagement
         /// <summary>
         /// XML节点文字信息
         /// </summary>
-        protected const string XM__TEXT = "version=\"1.0\" encoding=\"shift_jis\"";
+        protected const string XML_TEXT = "version=\"1.0\" encoding=\"shift_jis\"";
 
         /// <summary>
         /// XML节点文字信息
         /// </summary>
-        protected const string XM__UTF = "version=\"1.0\" encoding=\"UTF-8\"";
+        protected const string XML_UTF = "version=\"1.0\" encoding=\"UTF-8\"";
         /// <summary>
         /// DVDXML最基本的字符串
         /// </summary>
