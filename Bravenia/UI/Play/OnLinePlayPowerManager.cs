@@ -10,12 +10,12 @@ namespace Bravenia.UI.Play
         private Bravenia.Utility.PowerManager m_powerManager;
         public OnLinePlayPowerManager()
         {
-            ///Powermanagerをコントロールする
+            // Powermanagerをコントロールする
             m_powerManager = Bravenia.Utility.PowerManager.GetPowermanager();
         }
         public void StartPowerManager()
         {
-            /// 通知の開始
+            // 通知の開始
             m_powerManager.Attcach(this);
           
         }
@@ -82,7 +82,7 @@ namespace Bravenia.UI.Play
         }
         #endregion
 
-        #region IPowerObserverCLI メンバ
+        #region IPowerManager メンバ
 
 
         public event PowerManagerCallBackEventHandler PowerManagerCallBackEvent;
