@@ -96,7 +96,7 @@ internal unsafe partial class Module1
   [DllImport("msvcrt.dll", ExactSpelling = false, CallingConvention = CallingConvention.Cdecl, PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
-  public static extern void _amsg_exit(int p0);
+  public static extern void _amsg_exit(int rterrnum);
 
   [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
   [SuppressUnmanagedCodeSecurity]
@@ -105,16 +105,16 @@ internal unsafe partial class Module1
   [DllImport("kernel32.dll", ExactSpelling = false, CallingConvention = CallingConvention.StdCall, PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
-  public static extern void Sleep(uint p0);
+  public static extern void Sleep(uint dwMilliseconds);
 
-  internal static void ThrowModuleLoadException(string p0, Exception p1)
+  internal static void ThrowModuleLoadException(string message, Exception innerException)
   {
-    throw new TypeLoadException(p0, p1);
+    throw new TypeLoadException(message, innerException);
   }
 
-  internal static void ThrowModuleLoadException(string p0)
+  internal static void ThrowModuleLoadException(string message)
   {
-    throw new TypeLoadException(p0);
+    throw new TypeLoadException(message);
   }
 
   internal static void ThrowModuleLoadFailure()
@@ -122,25 +122,25 @@ internal unsafe partial class Module1
     throw new TypeLoadException("The C++ module failed to load.");
   }
 
-  internal static void ThrowNestedModuleLoadException(Exception p0, Exception p1)
+  internal static void ThrowNestedModuleLoadException(Exception innerException, Exception nestedException)
   {
     // Both the load error and the error of the cleanup after it are kept; either may be missing.
     System.Collections.Generic.List<Exception> errors = new System.Collections.Generic.List<Exception>();
-    if (p0 != null)
+    if (innerException != null)
     {
-      errors.Add(p0);
+      errors.Add(innerException);
     }
-    if (p1 != null)
+    if (nestedException != null)
     {
-      errors.Add(p1);
+      errors.Add(nestedException);
     }
     throw new TypeLoadException("The C++ module failed to load.", new AggregateException(errors));
   }
 
-  internal static void RegisterModuleUninitializer(EventHandler p0)
+  internal static void RegisterModuleUninitializer(EventHandler handler)
   {
-    AppDomain.CurrentDomain.DomainUnload += p0;
-    AppDomain.CurrentDomain.ProcessExit += p0;
+    AppDomain.CurrentDomain.DomainUnload += handler;
+    AppDomain.CurrentDomain.ProcessExit += handler;
   }
 
   [DllImport("msvcrt.dll", ExactSpelling = false, CallingConvention = CallingConvention.Cdecl, PreserveSig = true, SetLastError = true)]
@@ -153,66 +153,66 @@ internal unsafe partial class Module1
   [SuppressUnmanagedCodeSecurity]
   public static extern void terminate();
 
-  internal unsafe static std.locale.facet* InitFacet(std.locale.facet* p0)
+  internal unsafe static std.locale.facet* InitFacet(std.locale.facet* facet)
   {
     // A new facet has no references yet; the derived facet sets its vtable.
-    *(int*)((byte*)p0 + 4) = 0;
-    return p0;
+    *(int*)((byte*)facet + 4) = 0;
+    return facet;
   }
 
   [DllImport("msvcp90.dll", ExactSpelling = false, CallingConvention = CallingConvention.ThisCall, EntryPoint = "??0?$basic_string@DU?$char_traits@D@std@@V?$allocator@D@2@@std@@QAE@ABV01@@Z", PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
-  public unsafe static extern std.StdStringBase* ConstructNarrowString(std.StdStringBase* p0, std.StdStringBase* p1);
+  public unsafe static extern std.StdStringBase* ConstructNarrowString(std.StdStringBase* e, std.StdStringBase* other);
 
   [DllImport("msvcp90.dll", ExactSpelling = false, CallingConvention = CallingConvention.ThisCall, EntryPoint = "??1?$basic_string@DU?$char_traits@D@std@@V?$allocator@D@2@@std@@QAE@XZ", PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
-  public unsafe static extern void DestroyNarrowString(std.StdStringBase* p0);
+  public unsafe static extern void DestroyNarrowString(std.StdStringBase* e);
 
   [DllImport("msvcp90.dll", ExactSpelling = false, CallingConvention = CallingConvention.ThisCall, EntryPoint = "?c_str@?$basic_string@DU?$char_traits@D@std@@V?$allocator@D@2@@std@@QBEPBDXZ", PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
-  public unsafe static extern sbyte* NarrowStringCStr(std.StdStringBase* p0);
+  public unsafe static extern sbyte* NarrowStringCStr(std.StdStringBase* e);
 
-  internal unsafe static void* @new(uint p0)
+  internal unsafe static void* @new(uint size)
   {
     // Native objects of this module live in the process heap, freed by delete.
-    return Marshal.AllocHGlobal((int)p0).ToPointer();
+    return Marshal.AllocHGlobal((int)size).ToPointer();
   }
 
-  internal unsafe static void delete(void* p0)
+  internal unsafe static void delete(void* pointer)
   {
-    if (p0 != null)
+    if (pointer != null)
     {
-      Marshal.FreeHGlobal(new IntPtr(p0));
+      Marshal.FreeHGlobal(new IntPtr(pointer));
     }
   }
 
-  internal unsafe static void DeleteArray(void* p0)
+  internal unsafe static void DeleteArray(void* pointer)
   {
-    delete(p0);
+    delete(pointer);
   }
 
   [DllImport("msvcp90.dll", ExactSpelling = false, CallingConvention = CallingConvention.Cdecl, EntryPoint = "?_Lockit_ctor@_Lockit@std@@SAXH@Z", PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
-  public static extern void LockitEnter(int p0);
+  public static extern void LockitEnter(int _Kind);
 
   [DllImport("msvcp90.dll", ExactSpelling = false, CallingConvention = CallingConvention.Cdecl, EntryPoint = "?_Lockit_dtor@_Lockit@std@@SAXH@Z", PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
-  public static extern void LockitLeave(int p0);
+  public static extern void LockitLeave(int _Kind);
 
   [DllImport("msvcr90.dll", ExactSpelling = false, CallingConvention = CallingConvention.ThisCall, EntryPoint = "??0exception@std@@QAE@ABV01@@Z", PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
-  public unsafe static extern std.exception* ConstructException(std.exception* p0, std.exception* p1);
+  public unsafe static extern std.exception* ConstructException(std.exception* e, std.exception* other);
 
   [DllImport("msvcr90.dll", ExactSpelling = false, CallingConvention = CallingConvention.ThisCall, EntryPoint = "??1exception@std@@UAE@XZ", PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
-  public unsafe static extern void DestroyException(std.exception* p0);
+  public unsafe static extern void DestroyException(std.exception* e);
 
   [DllImport("msvcrt.dll", ExactSpelling = false, CallingConvention = CallingConvention.Cdecl, PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
@@ -222,12 +222,12 @@ internal unsafe partial class Module1
   [DllImport("msvcr90.dll", ExactSpelling = false, CallingConvention = CallingConvention.Cdecl, PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
-  public unsafe static extern void* _encode_pointer(void* p0);
+  public unsafe static extern void* _encode_pointer(void* ptr);
 
   [DllImport("msvcr90.dll", ExactSpelling = false, CallingConvention = CallingConvention.Cdecl, PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
-  public unsafe static extern void* _decode_pointer(void* p0);
+  public unsafe static extern void* _decode_pointer(void* ptr);
 
   [DllImport("msvcr90.dll", ExactSpelling = false, CallingConvention = CallingConvention.Cdecl, PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
@@ -237,57 +237,57 @@ internal unsafe partial class Module1
   [DllImport("msvcr90.dll", ExactSpelling = false, CallingConvention = CallingConvention.Cdecl, PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
-  public unsafe static extern int __FrameUnwindFilter(_EXCEPTION_POINTERS* p0);
+  public unsafe static extern int __FrameUnwindFilter(_EXCEPTION_POINTERS* pExPtrs);
 
   [DllImport("msvcp90.dll", ExactSpelling = false, CallingConvention = CallingConvention.ThisCall, EntryPoint = "??0?$basic_string@DU?$char_traits@D@std@@V?$allocator@D@2@@std@@QAE@PBD@Z", PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
-  public unsafe static extern std.StdStringBase* ConstructNarrowString(std.StdStringBase* p0, sbyte* p1);
+  public unsafe static extern std.StdStringBase* ConstructNarrowString(std.StdStringBase* e, sbyte* _Ptr);
 
   [DllImport("msvcp90.dll", ExactSpelling = false, CallingConvention = CallingConvention.ThisCall, EntryPoint = "??0?$basic_string@_WU?$char_traits@_W@std@@V?$allocator@_W@2@@std@@QAE@XZ", PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
-  public unsafe static extern std.StdString* ConstructWideString(std.StdString* p0);
+  public unsafe static extern std.StdString* ConstructWideString(std.StdString* e);
 
   [DllImport("msvcp90.dll", ExactSpelling = false, CallingConvention = CallingConvention.ThisCall, EntryPoint = "??0?$basic_string@_WU?$char_traits@_W@std@@V?$allocator@_W@2@@std@@QAE@PB_W@Z", PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
-  public unsafe static extern std.StdString* ConstructWideString(std.StdString* p0, char* p1);
+  public unsafe static extern std.StdString* ConstructWideString(std.StdString* e, char* _Ptr);
 
   [DllImport("msvcp90.dll", ExactSpelling = false, CallingConvention = CallingConvention.ThisCall, EntryPoint = "??1?$basic_string@_WU?$char_traits@_W@std@@V?$allocator@_W@2@@std@@QAE@XZ", PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
-  public unsafe static extern void DestroyWideString(std.StdString* p0);
+  public unsafe static extern void DestroyWideString(std.StdString* e);
 
   [DllImport("msvcp90.dll", ExactSpelling = false, CallingConvention = CallingConvention.ThisCall, EntryPoint = "?c_str@?$basic_string@_WU?$char_traits@_W@std@@V?$allocator@_W@2@@std@@QBEPB_WXZ", PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
-  public unsafe static extern char* WideStringCStr(std.StdString* p0);
+  public unsafe static extern char* WideStringCStr(std.StdString* e);
 
-  internal unsafe static std.NativeMoveHelper* AssignMoveHelper(std.NativeMoveHelper* p0, std.NativeMoveHelper* p1)
+  internal unsafe static std.NativeMoveHelper* AssignMoveHelper(std.NativeMoveHelper* e, std.NativeMoveHelper* other)
   {
-    return p0;
+    return e;
   }
 
   [DllImport("msvcr90.dll", ExactSpelling = false, CallingConvention = CallingConvention.ThisCall, EntryPoint = "?what@exception@std@@UBEPBDXZ", PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
-  public unsafe static extern sbyte* ExceptionWhat(std.exception* p0);
+  public unsafe static extern sbyte* ExceptionWhat(std.exception* e);
 
   [DllImport("oleaut32.dll", ExactSpelling = false, CallingConvention = CallingConvention.StdCall, PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
-  public unsafe static extern int VariantCopy(tagVARIANT* p0, tagVARIANT* p1);
+  public unsafe static extern int VariantCopy(tagVARIANT* pvargDest, tagVARIANT* pvargSrc);
 
   [DllImport("oleaut32.dll", ExactSpelling = false, CallingConvention = CallingConvention.StdCall, PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
-  public unsafe static extern char* SysAllocStringByteLen(sbyte* p0, uint p1);
+  public unsafe static extern char* SysAllocStringByteLen(sbyte* psz, uint len);
 
   [DllImport("oleaut32.dll", ExactSpelling = false, CallingConvention = CallingConvention.StdCall, PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
-  public unsafe static extern uint SysStringByteLen(char* p0);
+  public unsafe static extern uint SysStringByteLen(char* bstr);
 
   [DllImport("msvcr90.dll", ExactSpelling = false, CallingConvention = CallingConvention.Cdecl, PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
@@ -297,7 +297,7 @@ internal unsafe partial class Module1
   [DllImport("msvcr90.dll", ExactSpelling = false, CallingConvention = CallingConvention.Cdecl, PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
-  public unsafe static extern void __CxxUnregisterExceptionObject(void* p0, int p1);
+  public unsafe static extern void __CxxUnregisterExceptionObject(void* pObjectInfo, int exceptionNotRethrown);
 
   [DllImport("msvcr90.dll", ExactSpelling = false, CallingConvention = CallingConvention.Cdecl, PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
@@ -307,42 +307,42 @@ internal unsafe partial class Module1
   [DllImport("msvcr90.dll", ExactSpelling = false, CallingConvention = CallingConvention.Cdecl, PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
-  public unsafe static extern int __CxxDetectRethrow(void* p0);
+  public unsafe static extern int __CxxDetectRethrow(void* pExceptionPointers);
 
   [DllImport("msvcr90.dll", ExactSpelling = false, CallingConvention = CallingConvention.Cdecl, PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
-  public unsafe static extern int __CxxRegisterExceptionObject(void* p0, void* p1);
+  public unsafe static extern int __CxxRegisterExceptionObject(void* pExceptionPointers, void* pStorage);
 
   [DllImport("msvcr90.dll", ExactSpelling = false, CallingConvention = CallingConvention.Cdecl, PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
-  public unsafe static extern int __CxxExceptionFilter(void* p0, void* p1, int p2, void* p3);
+  public unsafe static extern int __CxxExceptionFilter(void* pExceptionPointers, void* pType, int adjectives, void* pBuildObj);
 
   [DllImport("msvcr90.dll", ExactSpelling = false, CallingConvention = CallingConvention.StdCall, PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
-  public unsafe static extern void _CxxThrowException(void* p0, _s__ThrowInfo* p1);
+  public unsafe static extern void _CxxThrowException(void* pExceptionObject, _s__ThrowInfo* pThrowInfo);
 
   [DllImport("msvcr90.dll", ExactSpelling = false, CallingConvention = CallingConvention.ThisCall, EntryPoint = "??0exception@std@@QAE@XZ", PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
-  public unsafe static extern std.exception* ConstructException(std.exception* p0);
+  public unsafe static extern std.exception* ConstructException(std.exception* e);
 
   [DllImport("msvcr90.dll", ExactSpelling = false, CallingConvention = CallingConvention.ThisCall, EntryPoint = "??0exception@std@@QAE@ABQBD@Z", PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
-  public unsafe static extern std.exception* ConstructException(std.exception* p0, sbyte** p1);
+  public unsafe static extern std.exception* ConstructException(std.exception* e, sbyte** _What);
 
-  internal unsafe static uint GetWideStringValue(char* p0)
+  internal unsafe static uint GetWideStringValue(char* str)
   {
-    return wcslen(p0);
+    return wcslen(str);
   }
 
   [return: MarshalAs(UnmanagedType.U1)]
-  internal unsafe static bool EqualWideChars(ushort* p0, ushort* p1)
+  internal unsafe static bool EqualWideChars(ushort* _Left, ushort* _Right)
   {
-    return *p0 == *p1;
+    return *_Left == *_Right;
   }
 
   internal static ushort GetDefaultWideChar()
@@ -355,93 +355,93 @@ internal unsafe partial class Module1
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
   [return: MarshalAs(UnmanagedType.U1)]
-  public unsafe static extern bool IosGood(std.ios_base* p0);
+  public unsafe static extern bool IosGood(std.ios_base* e);
 
   [DllImport("msvcp90.dll", ExactSpelling = false, CallingConvention = CallingConvention.ThisCall, EntryPoint = "?rdstate@ios_base@std@@QBEHXZ", PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
-  public unsafe static extern int IosRdState(std.ios_base* p0);
+  public unsafe static extern int IosRdState(std.ios_base* e);
 
   [DllImport("msvcp90.dll", ExactSpelling = false, CallingConvention = CallingConvention.ThisCall, EntryPoint = "?flags@ios_base@std@@QBEHXZ", PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
-  public unsafe static extern int IosFlags(std.ios_base* p0);
+  public unsafe static extern int IosFlags(std.ios_base* e);
 
   [DllImport("msvcp90.dll", ExactSpelling = false, CallingConvention = CallingConvention.ThisCall, EntryPoint = "?flags@ios_base@std@@QAEHH@Z", PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
-  public unsafe static extern int IosFlags(std.ios_base* p0, int p1);
+  public unsafe static extern int IosFlags(std.ios_base* e, int _Newfmtflags);
 
   [DllImport("msvcp90.dll", ExactSpelling = false, CallingConvention = CallingConvention.ThisCall, EntryPoint = "??_D?$basic_stringstream@_WU?$char_traits@_W@std@@V?$allocator@_W@2@@std@@QAEXXZ", PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
-  public unsafe static extern void DestroyStringStream(std.WideStringStream* p0);
+  public unsafe static extern void DestroyStringStream(std.WideStringStream* e);
 
   [DllImport("msvcp90.dll", ExactSpelling = false, CallingConvention = CallingConvention.ThisCall, EntryPoint = "?clear@?$basic_ios@_WU?$char_traits@_W@std@@@std@@QAEXH_N@Z", PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
-  public unsafe static extern void IosClear(std.WideIos* p0, int p1, [MarshalAs(UnmanagedType.U1)] bool p2);
+  public unsafe static extern void IosClear(std.WideIos* e, int _State, [MarshalAs(UnmanagedType.U1)] bool _Reraise);
 
   [DllImport("msvcp90.dll", ExactSpelling = false, CallingConvention = CallingConvention.ThisCall, EntryPoint = "?rdbuf@?$basic_ios@_WU?$char_traits@_W@std@@@std@@QBEPAV?$basic_streambuf@_WU?$char_traits@_W@std@@@2@XZ", PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
-  public unsafe static extern std.WideStreamBuf* IosRdBuf(std.WideIos* p0);
+  public unsafe static extern std.WideStreamBuf* IosRdBuf(std.WideIos* e);
 
   [DllImport("msvcp90.dll", ExactSpelling = false, CallingConvention = CallingConvention.ThisCall, EntryPoint = "??6?$basic_ostream@_WU?$char_traits@_W@std@@@std@@QAEAAV01@H@Z", PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
-  public unsafe static extern std.WideOStream* WriteInt(std.WideOStream* p0, int p1);
+  public unsafe static extern std.WideOStream* WriteInt(std.WideOStream* e, int _Val);
 
   [DllImport("msvcp90.dll", ExactSpelling = false, CallingConvention = CallingConvention.ThisCall, EntryPoint = "?flush@?$basic_ostream@_WU?$char_traits@_W@std@@@std@@QAEAAV12@XZ", PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
-  public unsafe static extern std.WideOStream* FlushStream(std.WideOStream* p0);
+  public unsafe static extern std.WideOStream* FlushStream(std.WideOStream* e);
 
   [DllImport("msvcp90.dll", ExactSpelling = false, CallingConvention = CallingConvention.ThisCall, EntryPoint = "??0?$basic_stringstream@_WU?$char_traits@_W@std@@V?$allocator@_W@2@@std@@QAE@H@Z", PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
-  public unsafe static extern std.WideStringStream* ConstructStringStream(std.WideStringStream* p0, int p1, int p2);
+  public unsafe static extern std.WideStringStream* ConstructStringStream(std.WideStringStream* e, int _Mode, int isMostDerived);
 
   [DllImport("msvcp90.dll", ExactSpelling = false, CallingConvention = CallingConvention.ThisCall, EntryPoint = "?str@?$basic_stringstream@_WU?$char_traits@_W@std@@V?$allocator@_W@2@@std@@QBE?AV?$basic_string@_WU?$char_traits@_W@std@@V?$allocator@_W@2@@2@XZ", PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
-  public unsafe static extern std.StdString* StringStreamStr(std.WideStringStream* p0, std.StdString* p1);
+  public unsafe static extern std.StdString* StringStreamStr(std.WideStringStream* e, std.StdString* result);
 
   [DllImport("msvcp90.dll", ExactSpelling = false, CallingConvention = CallingConvention.ThisCall, EntryPoint = "?sputc@?$basic_streambuf@_WU?$char_traits@_W@std@@@std@@QAEG_W@Z", PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
-  public unsafe static extern ushort StreamBufPutChar(std.WideStreamBuf* p0, [MarshalAs(UnmanagedType.U2)] char p1);
+  public unsafe static extern ushort StreamBufPutChar(std.WideStreamBuf* e, [MarshalAs(UnmanagedType.U2)] char _Ch);
 
   [DllImport("msvcp90.dll", ExactSpelling = false, CallingConvention = CallingConvention.ThisCall, EntryPoint = "?_Lock@?$basic_streambuf@_WU?$char_traits@_W@std@@@std@@UAEXXZ", PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
-  public unsafe static extern void StreamBufLock(std.WideStreamBuf* p0);
+  public unsafe static extern void StreamBufLock(std.WideStreamBuf* e);
 
   [DllImport("msvcp90.dll", ExactSpelling = false, CallingConvention = CallingConvention.ThisCall, EntryPoint = "?fill@?$basic_ios@_WU?$char_traits@_W@std@@@std@@QBE_WXZ", PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
   [return: MarshalAs(UnmanagedType.U2)]
-  public unsafe static extern char IosFill(std.WideIos* p0);
+  public unsafe static extern char IosFill(std.WideIos* e);
 
   [DllImport("msvcp90.dll", ExactSpelling = false, CallingConvention = CallingConvention.ThisCall, EntryPoint = "?_Unlock@?$basic_streambuf@_WU?$char_traits@_W@std@@@std@@UAEXXZ", PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
-  public unsafe static extern void StreamBufUnlock(std.WideStreamBuf* p0);
+  public unsafe static extern void StreamBufUnlock(std.WideStreamBuf* e);
 
   [DllImport("msvcp90.dll", ExactSpelling = false, CallingConvention = CallingConvention.ThisCall, EntryPoint = "?tie@?$basic_ios@_WU?$char_traits@_W@std@@@std@@QBEPAV?$basic_ostream@_WU?$char_traits@_W@std@@@2@XZ", PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
-  public unsafe static extern std.WideOStream* IosTie(std.WideIos* p0);
+  public unsafe static extern std.WideOStream* IosTie(std.WideIos* e);
 
   [DllImport("msvcp90.dll", ExactSpelling = false, CallingConvention = CallingConvention.ThisCall, EntryPoint = "?_Osfx@?$basic_ostream@_WU?$char_traits@_W@std@@@std@@QAEXXZ", PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
-  public unsafe static extern void StreamSuffix(std.WideOStream* p0);
+  public unsafe static extern void StreamSuffix(std.WideOStream* e);
 
   [DllImport("msvcp90.dll", ExactSpelling = false, CallingConvention = CallingConvention.ThisCall, EntryPoint = "?sputn@?$basic_streambuf@_WU?$char_traits@_W@std@@@std@@QAEHPB_WH@Z", PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
-  public unsafe static extern int StreamBufPutN(std.WideStreamBuf* p0, char* p1, int p2);
+  public unsafe static extern int StreamBufPutN(std.WideStreamBuf* e, char* _Ptr, int _Count);
 
   [DllImport("msvcp90.dll", ExactSpelling = false, CallingConvention = CallingConvention.Cdecl, EntryPoint = "?uncaught_exception@std@@YA_NXZ", PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
@@ -452,32 +452,32 @@ internal unsafe partial class Module1
   [DllImport("user32.dll", ExactSpelling = false, CallingConvention = CallingConvention.StdCall, PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
-  public unsafe static extern ushort RegisterClassW(tagWNDCLASSW* p0);
+  public unsafe static extern ushort RegisterClassW(tagWNDCLASSW* lpWndClass);
 
   [DllImport("gdi32.dll", ExactSpelling = false, CallingConvention = CallingConvention.StdCall, PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
-  public unsafe static extern void* GetStockObject(int p0);
+  public unsafe static extern void* GetStockObject(int i);
 
   [DllImport("user32.dll", ExactSpelling = false, CallingConvention = CallingConvention.StdCall, PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
-  public unsafe static extern HICON__* LoadCursorW(HINSTANCE__* p0, char* p1);
+  public unsafe static extern HICON__* LoadCursorW(HINSTANCE__* hInstance, char* lpCursorName);
 
   [DllImport("user32.dll", ExactSpelling = false, CallingConvention = CallingConvention.StdCall, PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
-  public unsafe static extern int GetClientRect(HWND__* p0, tagRECT* p1);
+  public unsafe static extern int GetClientRect(HWND__* hWnd, tagRECT* lpRect);
 
   [DllImport("kernel32.dll", ExactSpelling = false, CallingConvention = CallingConvention.StdCall, PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
-  public unsafe static extern HINSTANCE__* GetModuleHandleW(char* p0);
+  public unsafe static extern HINSTANCE__* GetModuleHandleW(char* lpModuleName);
 
   [DllImport("user32.dll", ExactSpelling = false, CallingConvention = CallingConvention.StdCall, PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
-  public unsafe static extern HWND__* CreateWindowExW(uint p0, char* p1, char* p2, uint p3, int p4, int p5, int p6, int p7, HWND__* p8, HMENU__* p9, HINSTANCE__* p10, void* p11);
+  public unsafe static extern HWND__* CreateWindowExW(uint dwExStyle, char* lpClassName, char* lpWindowName, uint dwStyle, int X, int Y, int nWidth, int nHeight, HWND__* hWndParent, HMENU__* hMenu, HINSTANCE__* hInstance, void* lpParam);
 
   [DllImport("kernel32.dll", ExactSpelling = false, CallingConvention = CallingConvention.StdCall, PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
@@ -487,241 +487,241 @@ internal unsafe partial class Module1
   [DllImport("user32.dll", ExactSpelling = false, CallingConvention = CallingConvention.StdCall, PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
-  public unsafe static extern int DefWindowProcW(HWND__* p0, uint p1, uint p2, int p3);
+  public unsafe static extern int DefWindowProcW(HWND__* hWnd, uint Msg, uint wParam, int lParam);
 
   [DllImport("user32.dll", ExactSpelling = false, CallingConvention = CallingConvention.StdCall, PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
-  public unsafe static extern int DestroyWindow(HWND__* p0);
+  public unsafe static extern int DestroyWindow(HWND__* hWnd);
 
   [DllImport("shlwapi.dll", ExactSpelling = false, CallingConvention = CallingConvention.StdCall, PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
-  public unsafe static extern int StrCmpIW(char* p0, char* p1);
+  public unsafe static extern int StrCmpIW(char* psz1, char* psz2);
 
   [DllImport("shell32.dll", ExactSpelling = false, CallingConvention = CallingConvention.StdCall, PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
-  public unsafe static extern int SHCreateItemFromParsingName(char* p0, IBindCtx* p1, _GUID* p2, void** p3);
+  public unsafe static extern int SHCreateItemFromParsingName(char* pszPath, IBindCtx* pbc, _GUID* riid, void** ppv);
 
   [DllImport("user32.dll", ExactSpelling = false, CallingConvention = CallingConvention.StdCall, PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
-  public unsafe static extern int SetWindowPos(HWND__* p0, HWND__* p1, int p2, int p3, int p4, int p5, uint p6);
+  public unsafe static extern int SetWindowPos(HWND__* hWnd, HWND__* hWndInsertAfter, int X, int Y, int cx, int cy, uint uFlags);
 
   [DllImport("kernel32.dll", ExactSpelling = false, CallingConvention = CallingConvention.StdCall, PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
-  public unsafe static extern int InterlockedDecrement(int* p0);
+  public unsafe static extern int InterlockedDecrement(int* Addend);
 
   [DllImport("kernel32.dll", ExactSpelling = false, CallingConvention = CallingConvention.StdCall, PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
-  public unsafe static extern int InterlockedIncrement(int* p0);
+  public unsafe static extern int InterlockedIncrement(int* Addend);
 
   [DllImport("shlwapi.dll", ExactSpelling = false, CallingConvention = CallingConvention.StdCall, PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
-  public unsafe static extern int QISearch(void* p0, QITAB* p1, _GUID* p2, void** p3);
+  public unsafe static extern int QISearch(void* that, QITAB* pqit, _GUID* riid, void** ppv);
 
   [DllImport("user32.dll", ExactSpelling = false, CallingConvention = CallingConvention.StdCall, PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
-  public static extern short GetKeyState(int p0);
+  public static extern short GetKeyState(int nVirtKey);
 
   [DllImport("msvcrt.dll", ExactSpelling = false, CallingConvention = CallingConvention.Cdecl, PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
-  public unsafe static extern int _wcsnicmp(char* p0, char* p1, uint p2);
+  public unsafe static extern int _wcsnicmp(char* string1, char* string2, uint count);
 
   [DllImport("ole32.dll", ExactSpelling = false, CallingConvention = CallingConvention.StdCall, PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
-  public unsafe static extern void CoTaskMemFree(void* p0);
+  public unsafe static extern void CoTaskMemFree(void* pv);
 
   [DllImport("shell32.dll", ExactSpelling = false, CallingConvention = CallingConvention.StdCall, PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
-  public unsafe static extern int SHCreateShellItem(_ITEMIDLIST* p0, IShellFolder* p1, _ITEMIDLIST* p2, IShellItem** p3);
+  public unsafe static extern int SHCreateShellItem(_ITEMIDLIST* pidlParent, IShellFolder* psfParent, _ITEMIDLIST* pidl, IShellItem** ppsi);
 
   [DllImport("comctl32.dll", ExactSpelling = false, CallingConvention = CallingConvention.StdCall, PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
-  public unsafe static extern int ImageList_Destroy(_IMAGELIST* p0);
+  public unsafe static extern int ImageList_Destroy(_IMAGELIST* himl);
 
   [DllImport("comctl32.dll", ExactSpelling = false, CallingConvention = CallingConvention.StdCall, PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
-  public unsafe static extern HICON__* ImageList_GetIcon(_IMAGELIST* p0, int p1, uint p2);
+  public unsafe static extern HICON__* ImageList_GetIcon(_IMAGELIST* himl, int i, uint flags);
 
   [DllImport("comctl32.dll", ExactSpelling = false, CallingConvention = CallingConvention.StdCall, PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
-  public unsafe static extern int ImageList_Add(_IMAGELIST* p0, HBITMAP__* p1, HBITMAP__* p2);
+  public unsafe static extern int ImageList_Add(_IMAGELIST* himl, HBITMAP__* hbmImage, HBITMAP__* hbmMask);
 
   [DllImport("comctl32.dll", ExactSpelling = false, CallingConvention = CallingConvention.StdCall, PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
-  public unsafe static extern _IMAGELIST* ImageList_Create(int p0, int p1, uint p2, int p3, int p4);
+  public unsafe static extern _IMAGELIST* ImageList_Create(int cx, int cy, uint flags, int cInitial, int cGrow);
 
   [DllImport("shell32.dll", ExactSpelling = false, CallingConvention = CallingConvention.StdCall, PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
-  public unsafe static extern uint SHGetFileInfoW(char* p0, uint p1, _SHFILEINFOW* p2, uint p3, uint p4);
+  public unsafe static extern uint SHGetFileInfoW(char* pszPath, uint dwFileAttributes, _SHFILEINFOW* psfi, uint cbFileInfo, uint uFlags);
 
   [DllImport("shlwapi.dll", ExactSpelling = false, CallingConvention = CallingConvention.StdCall, PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
-  public unsafe static extern int StrRetToBufW(_STRRET* p0, _ITEMIDLIST* p1, char* p2, uint p3);
+  public unsafe static extern int StrRetToBufW(_STRRET* pstr, _ITEMIDLIST* pidl, char* pszBuf, uint cchBuf);
 
   [DllImport("user32.dll", ExactSpelling = false, CallingConvention = CallingConvention.StdCall, PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
-  public unsafe static extern HWND__* SetFocus(HWND__* p0);
+  public unsafe static extern HWND__* SetFocus(HWND__* hWnd);
 
   [DllImport("kernel32.dll", ExactSpelling = false, CallingConvention = CallingConvention.StdCall, PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
-  public unsafe static extern void OutputDebugStringW(char* p0);
+  public unsafe static extern void OutputDebugStringW(char* lpOutputString);
 
   [DllImport("shell32.dll", ExactSpelling = false, CallingConvention = CallingConvention.StdCall, PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
-  public unsafe static extern int SHGetDesktopFolder(IShellFolder** p0);
+  public unsafe static extern int SHGetDesktopFolder(IShellFolder** ppshf);
 
   [DllImport("shell32.dll", ExactSpelling = false, CallingConvention = CallingConvention.StdCall, PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
-  public unsafe static extern int SHGetMalloc(IMalloc** p0);
+  public unsafe static extern int SHGetMalloc(IMalloc** ppMalloc);
 
   [DllImport("shell32.dll", ExactSpelling = false, CallingConvention = CallingConvention.StdCall, PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
-  public unsafe static extern int SHCreateItemFromIDList(_ITEMIDLIST* p0, _GUID* p1, void** p2);
+  public unsafe static extern int SHCreateItemFromIDList(_ITEMIDLIST* pidl, _GUID* riid, void** ppv);
 
   [DllImport("shell32.dll", ExactSpelling = false, CallingConvention = CallingConvention.StdCall, PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
-  public unsafe static extern void ILFree(_ITEMIDLIST* p0);
+  public unsafe static extern void ILFree(_ITEMIDLIST* pidl);
 
   [DllImport("user32.dll", ExactSpelling = false, CallingConvention = CallingConvention.StdCall, PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
-  public unsafe static extern int SendMessageW(HWND__* p0, uint p1, uint p2, int p3);
+  public unsafe static extern int SendMessageW(HWND__* hWnd, uint Msg, uint wParam, int lParam);
 
   [DllImport("user32.dll", ExactSpelling = false, CallingConvention = CallingConvention.StdCall, PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
-  public unsafe static extern HWND__* GetWindow(HWND__* p0, uint p1);
+  public unsafe static extern HWND__* GetWindow(HWND__* hWnd, uint uCmd);
 
   [DllImport("user32.dll", ExactSpelling = false, CallingConvention = CallingConvention.StdCall, PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
-  public unsafe static extern int ShowWindow(HWND__* p0, int p1);
+  public unsafe static extern int ShowWindow(HWND__* hWnd, int nCmdShow);
 
   [DllImport("user32.dll", ExactSpelling = false, CallingConvention = CallingConvention.StdCall, PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
-  public unsafe static extern HWND__* FindWindowExW(HWND__* p0, HWND__* p1, char* p2, char* p3);
+  public unsafe static extern HWND__* FindWindowExW(HWND__* hWndParent, HWND__* hWndChildAfter, char* lpszClass, char* lpszWindow);
 
   [DllImport("shell32.dll", ExactSpelling = false, CallingConvention = CallingConvention.StdCall, PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
-  public unsafe static extern int SHCreateItemInKnownFolder(_GUID* p0, uint p1, char* p2, _GUID* p3, void** p4);
+  public unsafe static extern int SHCreateItemInKnownFolder(_GUID* kfid, uint dwKFFlags, char* pszItem, _GUID* riid, void** ppv);
 
   [DllImport("user32.dll", ExactSpelling = false, CallingConvention = CallingConvention.StdCall, PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
-  public unsafe static extern int GetWindowRect(HWND__* p0, tagRECT* p1);
+  public unsafe static extern int GetWindowRect(HWND__* hWnd, tagRECT* lpRect);
 
   [DllImport("ole32.dll", ExactSpelling = false, CallingConvention = CallingConvention.StdCall, PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
-  public unsafe static extern int CoCreateInstance(_GUID* p0, IUnknown* p1, uint p2, _GUID* p3, void** p4);
+  public unsafe static extern int CoCreateInstance(_GUID* rclsid, IUnknown* pUnkOuter, uint dwClsContext, _GUID* riid, void** ppv);
 
   [DllImport("shlwapi.dll", ExactSpelling = false, CallingConvention = CallingConvention.StdCall, PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
-  public unsafe static extern int IUnknown_SetSite(IUnknown* p0, IUnknown* p1);
+  public unsafe static extern int IUnknown_SetSite(IUnknown* punk, IUnknown* punkSite);
 
   [DllImport("msvcrt.dll", ExactSpelling = false, CallingConvention = CallingConvention.Cdecl, PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
-  public unsafe static extern int memcmp(void* p0, void* p1, uint p2);
+  public unsafe static extern int memcmp(void* buffer1, void* buffer2, uint count);
 
   [DllImport("msvcrt.dll", ExactSpelling = false, CallingConvention = CallingConvention.Cdecl, PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
-  public unsafe static extern uint wcslen(char* p0);
+  public unsafe static extern uint wcslen(char* str);
 
   [DllImport("msvcrt.dll", ExactSpelling = false, CallingConvention = CallingConvention.Cdecl, PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
-  public unsafe static extern void* memset(void* p0, int p1, uint p2);
+  public unsafe static extern void* memset(void* dest, int c, uint count);
 
   [DllImport("msvcrt.dll", ExactSpelling = false, CallingConvention = CallingConvention.Cdecl, PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
-  public unsafe static extern uint wcsnlen(char* p0, uint p1);
+  public unsafe static extern uint wcsnlen(char* str, uint numberOfElements);
 
   [DllImport("msvcrt.dll", ExactSpelling = false, CallingConvention = CallingConvention.Cdecl, PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
-  public unsafe static extern int memcpy_s(void* p0, uint p1, void* p2, uint p3);
+  public unsafe static extern int memcpy_s(void* dest, uint destSize, void* src, uint count);
 
   [DllImport("msvcp90.dll", ExactSpelling = false, CallingConvention = CallingConvention.ThisCall, EntryPoint = "??0?$basic_string@_WU?$char_traits@_W@std@@V?$allocator@_W@2@@std@@QAE@ABV01@@Z", PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
-  public unsafe static extern std.StdString* ConstructWideString(std.StdString* p0, std.StdString* p1);
+  public unsafe static extern std.StdString* ConstructWideString(std.StdString* e, std.StdString* other);
 
   [return: MarshalAs(UnmanagedType.U1)]
-  internal unsafe static bool WideStringLess(std.StdString* p0, std.StdString* p1)
+  internal unsafe static bool WideStringLess(std.StdString* _Left, std.StdString* _Right)
   {
-    return string.CompareOrdinal(new string(WideStringCStr(p0)), new string(WideStringCStr(p1))) < 0;
+    return string.CompareOrdinal(new string(WideStringCStr(_Left)), new string(WideStringCStr(_Right))) < 0;
   }
 
   [DllImport("msvcrt.dll", ExactSpelling = false, CallingConvention = CallingConvention.Cdecl, PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
-  public unsafe static extern int _wcslwr_s(char* p0, uint p1);
+  public unsafe static extern int _wcslwr_s(char* str, uint numberOfElements);
 
   [DllImport("msvcrt.dll", ExactSpelling = false, CallingConvention = CallingConvention.Cdecl, PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
-  public unsafe static extern int wcscpy_s(char* p0, uint p1, char* p2);
+  public unsafe static extern int wcscpy_s(char* dest, uint destSize, char* src);
 
   [DllImport("msvcrt.dll", ExactSpelling = false, CallingConvention = CallingConvention.Cdecl, PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
-  public unsafe static extern int _wsplitpath_s(char* p0, char* p1, uint p2, char* p3, uint p4, char* p5, uint p6, char* p7, uint p8);
+  public unsafe static extern int _wsplitpath_s(char* path, char* drive, uint driveNumberOfElements, char* dir, uint dirNumberOfElements, char* fname, uint nameNumberOfElements, char* ext, uint extNumberOfElements);
 
-  internal unsafe static std.StdString* ConcatWideString(std.StdString* p0, char* p1, std.StdString* p2)
+  internal unsafe static std.StdString* ConcatWideString(std.StdString* e, char* _Left, std.StdString* _Right)
   {
-    fixed (char* text = new string(p1) + new string(WideStringCStr(p2)))
+    fixed (char* text = new string(_Left) + new string(WideStringCStr(_Right)))
     {
-      return ConstructWideString(p0, text);
+      return ConstructWideString(e, text);
     }
   }
 
   [DllImport("kernel32.dll", ExactSpelling = false, CallingConvention = CallingConvention.StdCall, PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
-  public unsafe static extern int lstrlenW(char* p0);
+  public unsafe static extern int lstrlenW(char* lpString);
 
   [DllImport("msvcrt.dll", ExactSpelling = false, CallingConvention = CallingConvention.Cdecl, EntryPoint = "wcschr", PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
-  public unsafe static extern char* FindWideCharNative(char* p0, [MarshalAs(UnmanagedType.U2)] char p1);
+  public unsafe static extern char* FindWideCharNative(char* str, [MarshalAs(UnmanagedType.U2)] char c);
 
   [DllImport("shell32.dll", ExactSpelling = false, CallingConvention = CallingConvention.StdCall, PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
-  public unsafe static extern _ITEMIDLIST* ILFindLastID(_ITEMIDLIST* p0);
+  public unsafe static extern _ITEMIDLIST* ILFindLastID(_ITEMIDLIST* pidl);
 
   [DllImport("shell32.dll", ExactSpelling = false, CallingConvention = CallingConvention.StdCall, PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
-  public unsafe static extern int SHILCreateFromPath(char* p0, _ITEMIDLIST** p1, uint* p2);
+  public unsafe static extern int SHILCreateFromPath(char* pszPath, _ITEMIDLIST** ppidl, uint* rgfInOut);
 
   [return: MarshalAs(UnmanagedType.U1)]
   internal static bool IsDllMainInitialized()
@@ -1367,9 +1367,9 @@ internal unsafe partial class Module1
     return e;
   }
 
-  internal static unsafe ATL.ComPtr* CopyComPtr(ATL.ComPtr* e, ATL.ComPtr* lp)
+  internal static unsafe ATL.CComPtr* CopyComPtr(ATL.CComPtr* e, ATL.CComPtr* lp)
   {
-    InitComPtrBase((ATL.ComPtrBase*)e, *(IUnknown**)lp);
+    InitComPtrBase((ATL.CComPtrBase*)e, *(IUnknown**)lp);
     return e;
   }
 
@@ -1388,7 +1388,7 @@ internal unsafe partial class Module1
   /// A source that is not empty but gives an empty copy means the allocation failed, and this is
   /// raised as E_OUTOFMEMORY.
   /// </summary>
-  internal static unsafe ATL.ComBstr* AssignComBstr(ATL.ComBstr* e, ATL.ComBstr* src)
+  internal static unsafe ATL.CComBSTR* AssignComBstr(ATL.CComBSTR* e, ATL.CComBSTR* src)
   {
     *(char**)e = ComBstrToWide(src);
     if (!IsComBstrEmpty(src) && IsComBstrEmpty(e))
@@ -1402,7 +1402,7 @@ internal unsafe partial class Module1
   /// An empty wrapper gives null. A non-empty one gets a fresh BSTR with the same byte length, so
   /// embedded nulls are kept.
   /// </summary>
-  internal static unsafe char* ComBstrToWide(ATL.ComBstr* e)
+  internal static unsafe char* ComBstrToWide(ATL.CComBSTR* e)
   {
     char* copy;
     if (IsComBstrEmpty(e))
@@ -1421,7 +1421,7 @@ internal unsafe partial class Module1
   }
 
   [return: MarshalAs(UnmanagedType.U1)]
-  internal static unsafe bool IsComBstrEmpty(ATL.ComBstr* e)
+  internal static unsafe bool IsComBstrEmpty(ATL.CComBSTR* e)
   {
     return *(char**)e == null;
   }
@@ -3096,9 +3096,9 @@ internal unsafe partial class Module1
     return e;
   }
 
-  internal static unsafe std.StringTree.iterator* IncrementTreeIterator(std.StringTree.iterator* e)
+  internal static unsafe std.StringTree.iterator* DecrementTreeIterator(std.StringTree.iterator* e)
   {
-    PreIncrementConstIterator((std.StringTree.const_iterator*)e);
+    PreDecrementConstIterator((std.StringTree.const_iterator*)e);
     return e;
   }
 
@@ -3167,11 +3167,11 @@ internal unsafe partial class Module1
   }
 
   /// <summary>
-  /// Despite its name, this moves the right child up into the place of _Wherenode. The parent link
+  /// Moves the right child up into the place of _Wherenode. The parent link
   /// (or the root when _Wherenode was the root) is updated before _Wherenode becomes the pivot's
   /// left child.
   /// </summary>
-  internal static unsafe void RotateRight(std.StringTree* e, TreeNode* _Wherenode)
+  internal static unsafe void RotateLeft(std.StringTree* e, TreeNode* _Wherenode)
   {
     TreeNode* pivot = *GetNodeRight(_Wherenode);
     *GetNodeRight(_Wherenode) = *GetNodeLeft(pivot);
@@ -3197,9 +3197,9 @@ internal unsafe partial class Module1
   }
 
   /// <summary>
-  /// This is the mirror of RotateRight: the left child moves up into the place of _Wherenode.
+  /// This is the mirror of RotateLeft: the left child moves up into the place of _Wherenode.
   /// </summary>
-  internal static unsafe void RotateLeft(std.StringTree* e, TreeNode* _Wherenode)
+  internal static unsafe void RotateRight(std.StringTree* e, TreeNode* _Wherenode)
   {
     TreeNode* pivot = *GetNodeLeft(_Wherenode);
     *GetNodeLeft(_Wherenode) = *GetNodeRight(pivot);
@@ -3256,9 +3256,9 @@ internal unsafe partial class Module1
     return e;
   }
 
-  internal static unsafe std.StringTree.const_iterator* PreIncrementConstIterator(std.StringTree.const_iterator* e)
+  internal static unsafe std.StringTree.const_iterator* PreDecrementConstIterator(std.StringTree.const_iterator* e)
   {
-    IncrementIterator(e);
+    DecrementIterator(e);
     return e;
   }
 
@@ -3281,7 +3281,7 @@ internal unsafe partial class Module1
   /// is rejected. Stepping back from the leftmost node reaches the sentinel, which is also
   /// rejected.
   /// </summary>
-  internal static unsafe void IncrementIterator(std.StringTree.const_iterator* e)
+  internal static unsafe void DecrementIterator(std.StringTree.const_iterator* e)
   {
     if (!IsIteratorValid((std._Iterator_base_aux*)e))
     {
@@ -3792,7 +3792,6 @@ internal unsafe partial class Module1
 
   /// <summary>
   /// Inserts a copy of the key unless the set holds it, then restores the red-black balance.
-  /// RotateRight turns left and RotateLeft turns right, as their comments say.
   /// </summary>
   internal static unsafe void InsertSetKey(std.StringSet* set, std.StdString* key)
   {
@@ -3871,11 +3870,11 @@ internal unsafe partial class Module1
         if (node == *GetNodeRight(parent))
         {
           node = parent;
-          RotateRight(e, node);
+          RotateLeft(e, node);
         }
         *GetNodeValueAddress(*GetNodeParent(node)) = 1;
         *GetNodeValueAddress(*GetNodeParent(*GetNodeParent(node))) = 0;
-        RotateLeft(e, *GetNodeParent(*GetNodeParent(node)));
+        RotateRight(e, *GetNodeParent(*GetNodeParent(node)));
       }
       else
       {
@@ -3891,11 +3890,11 @@ internal unsafe partial class Module1
         if (node == *GetNodeLeft(parent))
         {
           node = parent;
-          RotateLeft(e, node);
+          RotateRight(e, node);
         }
         *GetNodeValueAddress(*GetNodeParent(node)) = 1;
         *GetNodeValueAddress(*GetNodeParent(*GetNodeParent(node))) = 0;
-        RotateRight(e, *GetNodeParent(*GetNodeParent(node)));
+        RotateLeft(e, *GetNodeParent(*GetNodeParent(node)));
       }
     }
     *GetNodeValueAddress(*GetRootLink(e)) = 1;
@@ -3950,7 +3949,7 @@ internal unsafe partial class Module1
     }
   }
 
-  internal static unsafe ATL.ComPtrBase* InitComPtrBase(ATL.ComPtrBase* e, IUnknown* lp)
+  internal static unsafe ATL.CComPtrBase* InitComPtrBase(ATL.CComPtrBase* e, IUnknown* lp)
   {
     *(IUnknown**)e = lp;
     if (lp != null)
@@ -3962,7 +3961,7 @@ internal unsafe partial class Module1
 
   internal static unsafe ATL.UnknownPtrBase* InitUnknownPtrBase(ATL.UnknownPtrBase* e, IUnknown* lp)
   {
-    InitComPtrBase((ATL.ComPtrBase*)e, lp);
+    InitComPtrBase((ATL.CComPtrBase*)e, lp);
     return e;
   }
 
@@ -4049,7 +4048,7 @@ internal unsafe partial class Module1
   [DllImport("user32.dll", ExactSpelling = false, CallingConvention = CallingConvention.StdCall, PreserveSig = true, SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
-  public unsafe static extern int DestroyIcon(HICON__* p0);
+  public unsafe static extern int DestroyIcon(HICON__* hIcon);
 
   internal unsafe delegate int WindowProc(HWND__* hWnd, uint message, uint wParam, int lParam);
 

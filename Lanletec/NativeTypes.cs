@@ -281,7 +281,7 @@ namespace ATL
     /// CComBSTR: the BSTR.
     /// </summary>
     [StructLayout(LayoutKind.Sequential, Size = 4)]
-    internal struct ComBstr
+    internal struct CComBSTR
     {
     }
 
@@ -303,8 +303,8 @@ namespace ATL
 
     // CComPtr<T> and its bases hold the interface pointer at +0; the NoAddRef types are what
     // operator-> gives.
-    [StructLayout(LayoutKind.Sequential, Size = 4)] internal struct ComPtr { }
-    [StructLayout(LayoutKind.Sequential, Size = 4)] internal struct ComPtrBase { }
+    [StructLayout(LayoutKind.Sequential, Size = 4)] internal struct CComPtr { }
+    [StructLayout(LayoutKind.Sequential, Size = 4)] internal struct CComPtrBase { }
     [StructLayout(LayoutKind.Sequential, Size = 4)] internal struct UnknownPtr { }
     [StructLayout(LayoutKind.Sequential, Size = 4)] internal struct UnknownPtrBase { }
     [StructLayout(LayoutKind.Sequential, Size = 4)] internal struct UnknownQIPtr { }

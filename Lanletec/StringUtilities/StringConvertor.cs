@@ -60,7 +60,7 @@ namespace StringUtilities
         /// Runs only from the finalizer path, meaning Dispose was never called. It still frees the
         /// native vectors and logs a trace line.
         /// </summary>
-        private void OoooOoops()
+        private void Cleanup()
         {
             InternalCleanUp();			
             Trace.WriteLine("Finalizer should not have got called");
@@ -74,7 +74,7 @@ namespace StringUtilities
             }
             else
             {
-                OoooOoops();
+                Cleanup();
             }
         }
         public void Dispose()
@@ -194,17 +194,13 @@ namespace StringUtilities
 
         public override string ToString()
         {
-            String result;
-            result = m_String;
-            return result;
+            return m_String;
         }
 
         [System.Runtime.CompilerServices.SpecialName]
         public string op_Implicit()
         {
-            String result;
-            result = m_String;
-            return result;
+            return m_String;
         }
 
         /// <summary>
@@ -214,9 +210,7 @@ namespace StringUtilities
         {
             get
             {
-                char[] result;
-                result = m_String.ToCharArray();
-                return result;
+                return m_String.ToCharArray();
             }
         }
 

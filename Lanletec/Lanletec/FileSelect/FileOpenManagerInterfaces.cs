@@ -41,7 +41,7 @@ namespace Lanletec.FileSelect
         void SearchFile();
         void ChangeDirectory(IntPtr pidl);
         void ChangeDirectory(string path);
-        void ChangeFileFilter(string flterString);
+        void ChangeFileFilter(string filterString);
         void LoadFileOpenManager(string initDirectory, string initFilterString);
         void SelectFolder();
         void SelectAll();

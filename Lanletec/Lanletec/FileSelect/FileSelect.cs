@@ -71,9 +71,7 @@ namespace Lanletec.FileSelect
         {
             get
             {
-                String result;
-                result = m_StrFilename;
-                return result;
+                return m_StrFilename;
             }
             set
             {
@@ -85,9 +83,7 @@ namespace Lanletec.FileSelect
         {
             get
             {
-                IList<String> result;
-                result = m_Value;
-                return result;
+                return m_Value;
             }
         }
     }
@@ -529,13 +525,13 @@ namespace Lanletec.FileSelect
         /// <summary>
         /// Shows only the files whose extensions the patterns name, such as "*.mp3;*.wav".
         /// </summary>
-        public unsafe void ChangeFileFilter(string flterString)
+        public unsafe void ChangeFileFilter(string filterString)
         {
-            if (flterString == null)
+            if (filterString == null)
             {
                 RaiseError(0x80044101u);
             }
-            fixed (char* filter = flterString)
+            fixed (char* filter = filterString)
             {
                 Module1.SetFileFilter(m_pFileSelectOpetion, filter);
             }
@@ -565,9 +561,7 @@ namespace Lanletec.FileSelect
         {
             get
             {
-                CFileTree result;
-                result = m_FileTree;
-                return result;
+                return m_FileTree;
             }
         }
 
@@ -575,9 +569,7 @@ namespace Lanletec.FileSelect
         {
             get
             {
-                CFileList result;
-                result = m_FileList;
-                return result;
+                return m_FileList;
             }
         }
 

@@ -153,9 +153,7 @@ namespace Lanletec.FileSelect
         {
             get
             {
-                TreeItem result;
-                result = m_SelectedItem;
-                return result;
+                return m_SelectedItem;
             }
             set
             {
@@ -192,9 +190,7 @@ namespace Lanletec.FileSelect
 
         public unsafe HWND__* GetFileTreeHwnd()
         {
-            HWND__* result;
-            result = this.m_hWnd;
-            return result;
+            return this.m_hWnd;
         }
 
         /// <summary>

@@ -52,9 +52,7 @@ namespace Lanletec.FileSelect
         {
             get
             {
-                uint result;
-                result = m_ErrorId;
-                return result;
+                return m_ErrorId;
             }
             set
             {
@@ -66,9 +64,7 @@ namespace Lanletec.FileSelect
         {
             get
             {
-                uint result;
-                result = m_ObjectId;
-                return result;
+                return m_ObjectId;
             }
             set
             {
@@ -247,8 +243,7 @@ namespace Lanletec.FileSelect
         {
             // The delegate is read into a local first, so a concurrent unsubscribe cannot null it
             // between the check and the call.
-            ErrorHandler handler = null;
-            handler = m_ErrorHandlerList;
+            ErrorHandler handler = m_ErrorHandlerList;
             if(handler != null)
             {
                 handler(sender, param);
