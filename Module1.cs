@@ -25,8 +25,7 @@ internal partial class Module1
 
     internal static unsafe ushort* GetConvertPath(CConvertItem* self)
     {
-        ushort* result = (ushort*)*(int*)((nint)self + 4);
-        return result;
+        return (ushort*)*(int*)((nint)self + 4);
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
@@ -50,20 +49,17 @@ internal partial class Module1
 
     internal static unsafe ushort* GetConvertSource(CConvertItem* self)
     {
-        ushort* result = (ushort*)*(int*)self;
-        return result;
+        return (ushort*)*(int*)self;
     }
 
     internal static unsafe uint HandleTranscoderEvent(DrpTranscoder* self, uint eventCode, void* pInstance)
     {
-        uint result = 8u;
-        return result;
+        return 8u;
     }
 
     internal static unsafe uint GetMovieMiscValue(CMovieConvertor* self)
     {
-        uint result = (uint)(*(int*)((nint)self + 1464));
-        return result;
+        return (uint)(*(int*)((nint)self + 1464));
     }
 
     internal static unsafe void ReleaseDividerFiles(CFileDivider* self)
@@ -86,19 +82,19 @@ internal partial class Module1
         *(int*)((nint)self + 132) = (int)pNotify;
     }
 
-    internal static unsafe void SetMidFilePath(CFileDivider* self, ATL.PackedWord* MidFilePath)
+    internal static unsafe void SetMidFilePath(CFileDivider* self, ATL.CString* MidFilePath)
     {
-        AssignString((ATL.PackedWord*)((nint)self + 156), MidFilePath);
+        AssignString((ATL.CString*)((nint)self + 156), MidFilePath);
     }
 
-    internal static unsafe void SetMovieXmlFilePath(CFileDivider* self, ATL.PackedWord* MovieXMLFilePath)
+    internal static unsafe void SetMovieXmlFilePath(CFileDivider* self, ATL.CString* MovieXMLFilePath)
     {
-        AssignString((ATL.PackedWord*)((nint)self + 160), MovieXMLFilePath);
+        AssignString((ATL.CString*)((nint)self + 160), MovieXMLFilePath);
     }
 
-    internal static unsafe void SetStillXmlFilePath(CFileDivider* self, ATL.PackedWord* StillXMLFilePath)
+    internal static unsafe void SetStillXmlFilePath(CFileDivider* self, ATL.CString* StillXMLFilePath)
     {
-        AssignString((ATL.PackedWord*)((nint)self + 164), StillXMLFilePath);
+        AssignString((ATL.CString*)((nint)self + 164), StillXMLFilePath);
     }
 
     internal static unsafe uint DividerThreadProc(void* pParam)
@@ -232,7 +228,7 @@ internal partial class Module1
         *(int*)((nint)self + 16) = 0;
         *(int*)((nint)self + 20) = 0;
         *(int*)((nint)self + 24) = 0;
-        EmptyString((ATL.PackedWord*)((nint)self + 28));
+        EmptyString((ATL.CString*)((nint)self + 28));
     }
 
     internal static unsafe void SetMovieFinishEvent(CMovieConvertor* self, void* hEvent)
@@ -247,8 +243,7 @@ internal partial class Module1
 
     internal static unsafe long GetElapsedTicks(CMovieConvertor* self)
     {
-        long result = *(long*)((nint)self + 1472);
-        return result;
+        return *(long*)((nint)self + 1472);
     }
 
     internal static unsafe uint InitMovieConvertor(CMovieConvertor* self)
@@ -267,8 +262,7 @@ internal partial class Module1
     {
         long now = Environment.TickCount;
         // Milliseconds since InitMovieConvertor; depends on the start stamp written there.
-        long result = now - *(long*)((nint)self + 1504);
-        return result;
+        return now - *(long*)((nint)self + 1504);
     }
 
     internal static unsafe uint MovieConvertThreadProc(void* pParam)
@@ -276,8 +270,7 @@ internal partial class Module1
         CMovieConvertor* convertor = (CMovieConvertor*)pParam;
         RunMovieConversion(convertor);
         CheckMovieCompletion(convertor);
-        uint result = 1u;
-        return result;
+        return 1u;
     }
 
     internal static unsafe uint RunMovieConversion(CMovieConvertor* self)
@@ -411,8 +404,8 @@ internal partial class Module1
     internal static unsafe uint ResetMovieCache(CMovieConvertor* self)
     {
         int hr = 0;
-        EmptyString((ATL.PackedWord*)((nint)self + 1452));
-        SetString((ATL.PackedWord*)((nint)self + 1452), GetConvertSource(*GetConvertItemAt((std.ConvertItemVector*)((nint)self + 68), (uint)(*(int*)((nint)self + 1464)))));
+        EmptyString((ATL.CString*)((nint)self + 1452));
+        SetString((ATL.CString*)((nint)self + 1452), GetConvertSource(*GetConvertItemAt((std.ConvertItemVector*)((nint)self + 68), (uint)(*(int*)((nint)self + 1464)))));
         return (uint)hr;
     }
 
@@ -583,8 +576,8 @@ internal partial class Module1
         int hr = 0;
         try
         {
-            EmptyString((ATL.PackedWord*)((nint)self + 232));
-            SetString((ATL.PackedWord*)((nint)self + 232), GetConvertSource(*GetConvertItemAt((std.ConvertItemVector*)((nint)self + 68), (uint)(*(int*)((nint)self + 248)))));
+            EmptyString((ATL.CString*)((nint)self + 232));
+            SetString((ATL.CString*)((nint)self + 232), GetConvertSource(*GetConvertItemAt((std.ConvertItemVector*)((nint)self + 68), (uint)(*(int*)((nint)self + 248)))));
         }
         catch (Exception)
         {
@@ -647,8 +640,7 @@ internal partial class Module1
     internal static unsafe uint SetPictureNotifier(CPictureConvertThread* self, IDrpTransNotifier2* pNotify)
     {
         *(int*)((nint)self + 60) = (int)pNotify;
-        uint result = 0u;
-        return result;
+        return 0u;
     }
 
     internal static unsafe CRegisterTool* InitRegisterTool(CRegisterTool* self)
@@ -663,8 +655,7 @@ internal partial class Module1
     internal static unsafe uint TranscodeThreadProc(void* pParam)
     {
         RunTranscodeConverter((TranscodeConverter*)pParam);
-        uint result = 0u;
-        return result;
+        return 0u;
     }
 
     internal static unsafe TranscodeProperty* InitTranscodeProperty(TranscodeProperty* self)
@@ -685,34 +676,31 @@ internal partial class Module1
 
     internal static unsafe TRANSCODE_PROP* GetTranscodePropAsRaw(TranscodeProperty* self)
     {
-        TRANSCODE_PROP* result = (TRANSCODE_PROP*)self;
-        return result;
+        return (TRANSCODE_PROP*)self;
     }
 
     internal static unsafe TRANSCODE_PROP* GetTranscodeVideoPropPointer(TranscodeProperty* self)
     {
-        TRANSCODE_PROP* result = (TRANSCODE_PROP*)((nint)self + 64);
-        return result;
+        return (TRANSCODE_PROP*)((nint)self + 64);
     }
 
-    internal static unsafe uint SetTranscodeInputFormat(TranscodeProperty* self, FILE_INPUT_FORMAT* inPut)
+    internal static unsafe uint SetTranscodeInputFormat(TranscodeProperty* self, FILE_INPUT_FORMAT* input)
     {
-        CopyTranscodePath((TranscodeBuffer*)((nint)self + 240), GetString((ATL.PackedWord*)inPut));
+        CopyTranscodePath((TranscodeBuffer*)((nint)self + 240), GetString((ATL.CString*)input));
         *(int*)((nint)self + 4) = (int)((nint)self + 240);
-        uint result = 0u;
-        return result;
+        return 0u;
     }
 
-    internal static unsafe uint SetTranscodeOutputFormat(TranscodeProperty* self, FILE_OUTPUT_FORMAT* outPut)
+    internal static unsafe uint SetTranscodeOutputFormat(TranscodeProperty* self, FILE_OUTPUT_FORMAT* output)
     {
-        CopyTranscodePath((TranscodeBuffer*)((nint)self + 760), GetString((ATL.PackedWord*)outPut));
+        CopyTranscodePath((TranscodeBuffer*)((nint)self + 760), GetString((ATL.CString*)output));
         *(int*)((nint)self + 68) = (int)((nint)self + 760);
         CONTENTS_TYPE contentsType = default(CONTENTS_TYPE);
         VIDEO_CODEC videoCodec = default(VIDEO_CODEC);
         AUDIO_CODEC audioCodec = default(AUDIO_CODEC);
         // Any format other than 2 uses the alternate MPEG-2 and Layer II codecs; format 2 picks
         // standard ones only when the byte at offset 8 is set.
-        if (*(int*)((nint)outPut + 4) != 2)
+        if (*(int*)((nint)output + 4) != 2)
         {
             contentsType = CONTENTS_TYPE.CONTENTS_TYPE_MPEG2PS;
             videoCodec = VIDEO_CODEC.VIDEO_CODEC_MPEG2_ALT;
@@ -721,7 +709,7 @@ internal partial class Module1
         else
         {
             contentsType = CONTENTS_TYPE.CONTENTS_TYPE_MPEG2PS;
-            if (*(byte*)((nint)outPut + 8) != 0)
+            if (*(byte*)((nint)output + 8) != 0)
             {
                 videoCodec = VIDEO_CODEC.VIDEO_CODEC_MPEG2;
                 audioCodec = AUDIO_CODEC.AUDIO_CODEC_MPEG1L2;
@@ -735,56 +723,53 @@ internal partial class Module1
 
         *(int*)((nint)self + 64) = 0;
         *(int*)((nint)self + 92) = (int)contentsType;
-        ConfigureVideoCodec(self, videoCodec, outPut);
-        ConfigureAudioCodec(self, audioCodec, outPut);
-        uint result = 0u;
-        return result;
+        ConfigureVideoCodec(self, videoCodec, output);
+        ConfigureAudioCodec(self, audioCodec, output);
+        return 0u;
     }
 
-    internal static unsafe uint ConfigureVideoCodec(TranscodeProperty* self, VIDEO_CODEC eVideoCodece, FILE_OUTPUT_FORMAT* outPut)
+    internal static unsafe uint ConfigureVideoCodec(TranscodeProperty* self, VIDEO_CODEC eVideoCodec, FILE_OUTPUT_FORMAT* output)
     {
-        switch (eVideoCodece)
+        switch (eVideoCodec)
         {
             case VIDEO_CODEC.VIDEO_CODEC_MPEG2:
                 *(int*)((nint)self + 104) = (int)((nint)self + 128);
-                ConfigureMpeg2VideoProp(self, outPut);
+                ConfigureMpeg2VideoProp(self, output);
                 break;
             case VIDEO_CODEC.VIDEO_CODEC_MPEG2_ALT:
                 *(int*)((nint)self + 104) = (int)((nint)self + 128);
                 *(sbyte*)((nint)self + 165) = 0;
-                ConfigureMpeg2VideoProp(self, outPut);
+                ConfigureMpeg2VideoProp(self, output);
                 break;
         }
 
-        *(int*)((nint)self + 96) = (int)eVideoCodece;
-        uint result = 0u;
-        return result;
+        *(int*)((nint)self + 96) = (int)eVideoCodec;
+        return 0u;
     }
 
-    internal static unsafe uint ConfigureAudioCodec(TranscodeProperty* self, AUDIO_CODEC eAudioCodec, FILE_OUTPUT_FORMAT* outPut)
+    internal static unsafe uint ConfigureAudioCodec(TranscodeProperty* self, AUDIO_CODEC eAudioCodec, FILE_OUTPUT_FORMAT* output)
     {
         switch (eAudioCodec)
         {
             case AUDIO_CODEC.AUDIO_CODEC_MPEG1L2:
                 *(int*)((nint)self + 108) = (int)((nint)self + 184);
-                ConfigureMpeg1AudioProp(self, outPut);
+                ConfigureMpeg1AudioProp(self, output);
                 break;
             case AUDIO_CODEC.AUDIO_CODEC_MPEG1L2_ALT:
                 *(int*)((nint)self + 108) = (int)((nint)self + 184);
-                ConfigureMpeg1AudioProp(self, outPut);
+                ConfigureMpeg1AudioProp(self, output);
                 break;
         }
 
         *(int*)((nint)self + 100) = (int)eAudioCodec;
-        uint result = 0u;
-        return result;
+        return 0u;
     }
 
-    internal static unsafe uint ConfigureMpeg2VideoProp(TranscodeProperty* self, FILE_OUTPUT_FORMAT* outPut)
+    internal static unsafe uint ConfigureMpeg2VideoProp(TranscodeProperty* self, FILE_OUTPUT_FORMAT* output)
     {
         VIDEO_MPEG2V_PROP* prop = (VIDEO_MPEG2V_PROP*)((nint)self + 128);
-        *(int*)((nint)prop + 16) = *(int*)((nint)outPut + 12);
-        if (*(int*)((nint)outPut + 16) == 0)
+        *(int*)((nint)prop + 16) = *(int*)((nint)output + 12);
+        if (*(int*)((nint)output + 16) == 0)
         {
             *(int*)((nint)prop + 28) = 2;
         }
@@ -793,17 +778,16 @@ internal partial class Module1
             *(int*)((nint)prop + 28) = 3;
         }
 
-        *(int*)((nint)prop + 8) = *(int*)((nint)outPut + 28);
-        *(int*)((nint)prop + 12) = *(int*)((nint)outPut + 32);
-        *(int*)((nint)prop + 4) = *(int*)((nint)outPut + 24);
-        *(int*)prop = *(int*)((nint)outPut + 20);
+        *(int*)((nint)prop + 8) = *(int*)((nint)output + 28);
+        *(int*)((nint)prop + 12) = *(int*)((nint)output + 32);
+        *(int*)((nint)prop + 4) = *(int*)((nint)output + 24);
+        *(int*)prop = *(int*)((nint)output + 20);
         *(int*)((nint)prop + 20) = 1;
         *(int*)((nint)prop + 32) = 1;
-        uint result = 0u;
-        return result;
+        return 0u;
     }
 
-    internal static unsafe uint ConfigureMpeg1AudioProp(TranscodeProperty* self, FILE_OUTPUT_FORMAT* outPut)
+    internal static unsafe uint ConfigureMpeg1AudioProp(TranscodeProperty* self, FILE_OUTPUT_FORMAT* output)
     {
         AUDIO_MPEG1L2_PROP* prop = (AUDIO_MPEG1L2_PROP*)((nint)self + 184);
         *(int*)((nint)prop + 48) = 1;
@@ -815,8 +799,7 @@ internal partial class Module1
         *(int*)((nint)prop + 24) = 2;
         *(double*)((nint)prop + 32) = 1d;
         *(double*)((nint)prop + 40) = 1d;
-        uint result = 0u;
-        return result;
+        return 0u;
     }
 
     [DllImport("kernel32.dll")]
@@ -868,12 +851,12 @@ internal partial class Module1
 
     private static readonly IntPtr s_emptyString = Marshal.StringToHGlobalUni(string.Empty);
 
-    internal static unsafe ushort* GetString(ATL.PackedWord* self)
+    internal static unsafe ushort* GetString(ATL.CString* self)
     {
         return (ushort*)((*(int*)self != 0) ? (IntPtr)(*(int*)self) : s_emptyString);
     }
 
-    internal static unsafe void EmptyString(ATL.PackedWord* self)
+    internal static unsafe void EmptyString(ATL.CString* self)
     {
         if (*(int*)self != 0)
         {
@@ -882,25 +865,25 @@ internal partial class Module1
         }
     }
 
-    internal static unsafe void SetString(ATL.PackedWord* self, ushort* src)
+    internal static unsafe void SetString(ATL.CString* self, ushort* src)
     {
         string value = new string((char*)src);
         EmptyString(self);
         *(int*)self = (int)Marshal.StringToHGlobalUni(value);
     }
 
-    internal static unsafe void AssignString(ATL.PackedWord* self, ATL.PackedWord* src)
+    internal static unsafe void AssignString(ATL.CString* self, ATL.CString* src)
     {
         SetString(self, GetString(src));
     }
 
-    internal static unsafe void CopyPackedWord(ATL.PackedWord* destination, ATL.PackedWord* source)
+    internal static unsafe void CopyString(ATL.CString* destination, ATL.CString* source)
     {
         *(int*)destination = 0;
         SetString(destination, GetString(source));
     }
 
-    internal static unsafe void DestroyPackedWord(ATL.PackedWord* target)
+    internal static unsafe void DestroyString(ATL.CString* target)
     {
         EmptyString(target);
     }
@@ -926,37 +909,37 @@ internal partial class Module1
     internal static unsafe void CopyOutputFormat(FILE_OUTPUT_FORMAT* destination, FILE_OUTPUT_FORMAT* source)
     {
         Buffer.MemoryCopy((void*)((nint)source + 4), (void*)((nint)destination + 4), 48, 48);
-        CopyPackedWord((ATL.PackedWord*)destination, (ATL.PackedWord*)source);
+        CopyString((ATL.CString*)destination, (ATL.CString*)source);
     }
 
     internal static unsafe void ResetOutputFormat(FILE_OUTPUT_FORMAT* target)
     {
-        EmptyString((ATL.PackedWord*)target);
+        EmptyString((ATL.CString*)target);
         memset(target, 0, 52u);
     }
 
     internal static unsafe void CopyInputFormat(FILE_INPUT_FORMAT* destination, FILE_INPUT_FORMAT* source)
     {
         Buffer.MemoryCopy((void*)((nint)source + 4), (void*)((nint)destination + 4), 12, 12);
-        CopyPackedWord((ATL.PackedWord*)destination, (ATL.PackedWord*)source);
+        CopyString((ATL.CString*)destination, (ATL.CString*)source);
     }
 
     internal static unsafe void ResetInputFormat(FILE_INPUT_FORMAT* target)
     {
-        EmptyString((ATL.PackedWord*)target);
+        EmptyString((ATL.CString*)target);
         memset(target, 0, 16u);
     }
 
     internal static unsafe void CopyNotifyArg(tagMSNotifyArg* destination, tagMSNotifyArg* source)
     {
         Buffer.MemoryCopy(source, destination, 28, 28);
-        CopyPackedWord((ATL.PackedWord*)((nint)destination + 28), (ATL.PackedWord*)((nint)source + 28));
+        CopyString((ATL.CString*)((nint)destination + 28), (ATL.CString*)((nint)source + 28));
         *(byte*)((nint)destination + 32) = *(byte*)((nint)source + 32);
     }
 
     internal static unsafe void DestroyNotifyArg(tagMSNotifyArg* target)
     {
-        EmptyString((ATL.PackedWord*)((nint)target + 28));
+        EmptyString((ATL.CString*)((nint)target + 28));
     }
 
     internal static unsafe void ClearListItems(std.StringVector* self)
@@ -1115,9 +1098,9 @@ internal partial class Module1
         ReleaseDividerFiles(self);
         DestroyVector((std.StringVector*)((nint)self + 12));
         DestroyVector((std.StringVector*)((nint)self + 84));
-        EmptyString((ATL.PackedWord*)((nint)self + 156));
-        EmptyString((ATL.PackedWord*)((nint)self + 160));
-        EmptyString((ATL.PackedWord*)((nint)self + 164));
+        EmptyString((ATL.CString*)((nint)self + 156));
+        EmptyString((ATL.CString*)((nint)self + 160));
+        EmptyString((ATL.CString*)((nint)self + 164));
         if ((flags & 1u) != 0u)
         {
             delete(self);
@@ -1202,7 +1185,7 @@ internal partial class Module1
     internal static unsafe void ExecuteDivide(CFileDivider* self)
     {
         std.StringVector* inputs = (std.StringVector*)((nint)self + 12);
-        string folder = new string((char*)GetString((ATL.PackedWord*)((nint)self + 156)));
+        string folder = new string((char*)GetString((ATL.CString*)((nint)self + 156)));
         CMovieConvertor* movie = (CMovieConvertor*)(*(int*)((nint)self + 136));
         CPictureConvertor* picture = (CPictureConvertor*)(*(int*)((nint)self + 140));
         DestroyConvertItems((std.ConvertItemVector*)((nint)movie + 68));
@@ -1238,7 +1221,7 @@ internal partial class Module1
         InitNotifyArg((tagMSNotifyArg*)((nint)movie + 1424));
         SetPictureDuration(movie, (int)pictures);
         MovieConvertThreadProc(movie);
-        RecordConverted(self, (std.ConvertItemVector*)((nint)movie + 68), (ATL.PackedWord*)((nint)self + 160));
+        RecordConverted(self, (std.ConvertItemVector*)((nint)movie + 68), (ATL.CString*)((nint)self + 160));
 
         if (pictures == 0u)
         {
@@ -1251,10 +1234,10 @@ internal partial class Module1
         *(int*)((nint)picture + 220) = (int)(movies + pictures);
         *(int*)((nint)picture + 224) = *(int*)((nint)movie + 1444);
         PictureConvertThreadProc(picture);
-        RecordConverted(self, (std.ConvertItemVector*)((nint)picture + 68), (ATL.PackedWord*)((nint)self + 164));
+        RecordConverted(self, (std.ConvertItemVector*)((nint)picture + 68), (ATL.CString*)((nint)self + 164));
     }
 
-    private static unsafe void RecordConverted(CFileDivider* self, std.ConvertItemVector* items, ATL.PackedWord* record)
+    private static unsafe void RecordConverted(CFileDivider* self, std.ConvertItemVector* items, ATL.CString* record)
     {
         string recordPath = new string((char*)GetString(record));
         for (uint index = 0u; index < GetConvertItemCount(items); index++)
@@ -1360,8 +1343,8 @@ internal partial class Module1
         TranscodeProperty* property = InitTranscodeProperty((TranscodeProperty*)New(1280));
         FILE_INPUT_FORMAT* input = (FILE_INPUT_FORMAT*)New(16);
         FILE_OUTPUT_FORMAT* output = (FILE_OUTPUT_FORMAT*)New(52);
-        SetString((ATL.PackedWord*)input, GetConvertSource(item));
-        SetString((ATL.PackedWord*)output, GetConvertPath(item));
+        SetString((ATL.CString*)input, GetConvertSource(item));
+        SetString((ATL.CString*)output, GetConvertPath(item));
         // The output settings of DVD video, for a movie and for a still's frame alike: MPEG-2 at
         // 8 Mbps, 720 x 480, 30000/1001 frames a second.
         *(int*)((nint)output + 4) = 2;

@@ -5,16 +5,16 @@ namespace ATL
     /// engine's layout.
     /// </summary>
     [System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Sequential, Size = 4)]
-    internal unsafe struct PackedWord
+    internal unsafe struct CString
     {
-        public static void PackedWordCopy(PackedWord* destination, PackedWord* source)
+        public static void CStringCopy(CString* destination, CString* source)
         {
-            Module1.CopyPackedWord(destination, source);
+            Module1.CopyString(destination, source);
         }
 
-        public static void PackedWordDestroy(PackedWord* target)
+        public static void CStringDestroy(CString* target)
         {
-            Module1.DestroyPackedWord(target);
+            Module1.DestroyString(target);
         }
     }
 }
@@ -139,22 +139,22 @@ namespace Bravenia.Logic.Convertor
         /// </summary>
         public unsafe void SetMidFilePath(string midFilePath, string movieXmlFilePath, string stillXmlFilePath)
         {
-            ATL.PackedWord* pPath = (ATL.PackedWord*)Marshal.AllocHGlobal(4);
+            ATL.CString* pPath = (ATL.CString*)Marshal.AllocHGlobal(4);
             *(int*)pPath = 0;
-            SetPackedWord(pPath, midFilePath);
+            SetCString(pPath, midFilePath);
             Module1.SetMidFilePath(m_pFileDivider, pPath);
-            SetPackedWord(pPath, movieXmlFilePath);
+            SetCString(pPath, movieXmlFilePath);
             Module1.SetMovieXmlFilePath(m_pFileDivider, pPath);
-            SetPackedWord(pPath, stillXmlFilePath);
+            SetCString(pPath, stillXmlFilePath);
             Module1.SetStillXmlFilePath(m_pFileDivider, pPath);
-            Module1.DestroyPackedWord(pPath);
+            Module1.DestroyString(pPath);
             Marshal.FreeHGlobal((IntPtr)pPath);
         }
 
-        private unsafe void SetPackedWord(ATL.PackedWord* pWord, string s)
+        private unsafe void SetCString(ATL.CString* pCString, string s)
         {
             ushort* pString = GetUnmanagedString(s);
-            Module1.SetString(pWord, pString);
+            Module1.SetString(pCString, pString);
             Marshal.FreeHGlobal((IntPtr)pString);
         }
 
@@ -175,7 +175,7 @@ namespace Bravenia.Logic.Convertor
             arg.ulFilesNum = *(uint*)((nint)pArg + 16);
             arg.ulFinishedFilesNum = *(uint*)((nint)pArg + 20);
             arg.ulRemainTime = *(uint*)((nint)pArg + 24);
-            arg.fileConverting = new string((char*)Module1.GetString((ATL.PackedWord*)((nint)pArg + 28)));
+            arg.fileConverting = new string((char*)Module1.GetString((ATL.CString*)((nint)pArg + 28)));
             arg.bGifRight = *(byte*)((nint)pArg + 32) != 0;
             m_pNotify.OnNotifyStatus(arg);
         }
@@ -188,15 +188,11 @@ namespace Bravenia.Logic.Convertor
         {
             // The native divider is freed before the callback it may still call into, so a late
             // notification cannot reach a deleted callback object.
-            if(0 != (int)m_pFileDivider)
+            if (null != m_pFileDivider)
             {
-                CFileDivider* pFileDivider = m_pFileDivider;
-                if (pFileDivider != null)
-                {
-                    // The second argument 1 asks the native deleting destructor to free the memory
-                    // as well as destroy the object.
-                    Module1.DeleteFileDivider(pFileDivider, 1u);
-                }
+                // The second argument 1 asks the native deleting destructor to free the memory
+                // as well as destroy the object.
+                Module1.DeleteFileDivider(m_pFileDivider, 1u);
                 // Nulling the field makes a second Dispose skip the delete instead of freeing the
                 // same pointer twice.
                 m_pFileDivider = null;
@@ -204,11 +200,7 @@ namespace Bravenia.Logic.Convertor
 
             if (null != m_pCallback)
             {
-                MidFileManageCallback* pCallback = m_pCallback;
-                if (pCallback != null)
-                {
-                    Module1.DeleteMidFileCallback(pCallback, 1u);
-                }
+                Module1.DeleteMidFileCallback(m_pCallback, 1u);
                 m_pCallback = null;
             }
         }
@@ -244,19 +236,18 @@ namespace Bravenia.Logic.Convertor
         {
             // StringToHGlobalAuto allocates unmanaged memory that the garbage collector never
             // frees; the caller owns it and must release it with Marshal.FreeHGlobal.
-            ushort* destination = (ushort*)Marshal.StringToHGlobalAuto(s).ToPointer();
-            return destination;
+            return (ushort*)Marshal.StringToHGlobalAuto(s).ToPointer();
         }
 
         /// <summary>
-        /// Dispose(bool executing)由用户的代码直接调用Dispose时executing值为true，此时托管和非托管的资源都可以被释放。
+        /// Dispose(bool disposing)由用户的代码直接调用Dispose时disposing值为true，此时托管和非托管的资源都可以被释放。
         /// </summary>
-        /// <param name="executing">Specifies whether or not managed objects should be released.</param>
-        protected virtual void Dispose(bool executing)
+        /// <param name="disposing">Specifies whether or not managed objects should be released.</param>
+        protected virtual void Dispose(bool disposing)
         {
             // Native objects are released only on an explicit Dispose call; with no finalizer
             // declared here, an undisposed instance keeps its native memory.
-            if (executing)
+            if (disposing)
             {
                 //
                 // Call UnInit() to perform resource cleanup on managed objects
