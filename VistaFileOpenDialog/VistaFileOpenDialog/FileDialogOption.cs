@@ -48,9 +48,9 @@ namespace VistaFileOpenDialog
         /// Managed cleanup runs on Dispose, native cleanup only on the finalizer path; both are
         /// currently empty.
         /// </summary>
-        protected virtual void Dispose([MarshalAsAttribute(UnmanagedType.U1)] bool t)
+        protected virtual void Dispose([MarshalAsAttribute(UnmanagedType.U1)] bool disposing)
         {
-            if (t)
+            if (disposing)
             {
 				
                 CleanUpManagedResource();

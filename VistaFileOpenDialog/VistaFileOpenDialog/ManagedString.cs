@@ -15,7 +15,7 @@ namespace VistaFileOpenDialog
         public ManagedString(string str)
         {
             m_str = str;
-            m_pTStr = (UInt16*)0;
+            m_pTStr = null;
         }
 
         /// <summary>
@@ -23,7 +23,7 @@ namespace VistaFileOpenDialog
         /// </summary>
         public UInt16* GetUnManagedString()
         {
-            if (m_pTStr == (UInt16*)0 && m_str != null)
+            if (m_pTStr == null && m_str != null)
             {
                 m_pTStr = (UInt16*)Marshal.StringToHGlobalUni(m_str);
             }
@@ -32,19 +32,19 @@ namespace VistaFileOpenDialog
 
         private void FreeUnManagedString()
         {
-            if (m_pTStr != (UInt16*)0)
+            if (m_pTStr != null)
             {
                 Marshal.FreeHGlobal((IntPtr)m_pTStr);
-                m_pTStr = (UInt16*)0;
+                m_pTStr = null;
             }
         }
 
         /// <summary>
         /// Only the disposing path frees the native string; there is no finalizer path here.
         /// </summary>
-        protected virtual void Dispose([MarshalAsAttribute(UnmanagedType.U1)] bool t)
+        protected virtual void Dispose([MarshalAsAttribute(UnmanagedType.U1)] bool disposing)
         {
-            if (t)
+            if (disposing)
             {
 				
                 FreeUnManagedString();

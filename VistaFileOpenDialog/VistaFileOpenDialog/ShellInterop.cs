@@ -1,17 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
 
-namespace std
-{
-    /// <summary>
-    /// A native wide string: its first character.
-    /// </summary>
-    public struct w
-    {
-        public UInt16 c;
-    }
-}
-
 namespace VistaFileOpenDialog
 {
     /// <summary>
@@ -66,7 +55,7 @@ namespace VistaFileOpenDialog
         public static int SetOptions(IFileOpenDialog* p, UInt32 fos) { return ((delegate* unmanaged[Stdcall]<IFileOpenDialog*, UInt32, int>)p->lpVtbl[9])(p, fos); }
         public static int GetOptions(IFileOpenDialog* p, UInt32* pfos) { return ((delegate* unmanaged[Stdcall]<IFileOpenDialog*, UInt32*, int>)p->lpVtbl[10])(p, pfos); }
         public static int SetFolder(IFileOpenDialog* p, IShellItem* psi) { return ((delegate* unmanaged[Stdcall]<IFileOpenDialog*, IShellItem*, int>)p->lpVtbl[12])(p, psi); }
-        public static int SetTitle(IFileOpenDialog* p, std.w* pszTitle) { return ((delegate* unmanaged[Stdcall]<IFileOpenDialog*, std.w*, int>)p->lpVtbl[17])(p, pszTitle); }
+        public static int SetTitle(IFileOpenDialog* p, UInt16* pszTitle) { return ((delegate* unmanaged[Stdcall]<IFileOpenDialog*, UInt16*, int>)p->lpVtbl[17])(p, pszTitle); }
         public static int GetResults(IFileOpenDialog* p, IShellItemArray** ppenum) { return ((delegate* unmanaged[Stdcall]<IFileOpenDialog*, IShellItemArray**, int>)p->lpVtbl[27])(p, ppenum); }
     }
 
@@ -125,7 +114,7 @@ namespace VistaFileOpenDialog
         public static extern int CoCreateInstance(ref Guid rclsid, IntPtr pUnkOuter, UInt32 dwClsContext, ref Guid riid, void** ppv);
 
         [DllImport("shell32.dll")]
-        public static extern int SHCreateItemFromParsingName(std.w* pszPath, IntPtr pbc, ref Guid riid, void** ppv);
+        public static extern int SHCreateItemFromParsingName(UInt16* pszPath, IntPtr pbc, ref Guid riid, void** ppv);
 
         [DllImport("comdlg32.dll")]
         [return: MarshalAs(UnmanagedType.Bool)]

@@ -9,8 +9,8 @@ namespace VistaFileOpenDialog
     unsafe public partial class VistaDialog:IDisposable
     {
         private IFileOpenDialog* m_pfd;
-        private std.w * initDir;
-        private std.w * dlgtitle;
+        private UInt16* initDir;
+        private UInt16* dlgtitle;
 
         private UInt16* g_fileFilters;
         /// <summary>
@@ -32,16 +32,16 @@ namespace VistaFileOpenDialog
         [return: MarshalAs(UnmanagedType.U1)]
         public bool Init()
         {
-            bool _bValue = true;
+            bool succeeded = true;
             if (m_pfd == null)
             {
                 Guid clsid = IFileOpenDialog.CLSID;
                 Guid iid = IFileOpenDialog.IID;
                 IFileOpenDialog* pfd = null;
-                _bValue = ShellMethods.CoCreateInstance(ref clsid, IntPtr.Zero, ShellMethods.CLSCTX_INPROC_SERVER, ref iid, (void**)&pfd) >= 0;
+                succeeded = ShellMethods.CoCreateInstance(ref clsid, IntPtr.Zero, ShellMethods.CLSCTX_INPROC_SERVER, ref iid, (void**)&pfd) >= 0;
                 m_pfd = pfd;
             }
-            return _bValue;
+            return succeeded;
         }
 
         [return: MarshalAs(UnmanagedType.U1)]
@@ -50,8 +50,7 @@ namespace VistaFileOpenDialog
             // Only stores the options; nothing is sent to the dialog here and true is always
             // returned.
             m_dwAllowMultSel = (UInt32)dwOpt;
-            bool _bValue = true;
-            return _bValue;
+            return true;
         }
         [return: MarshalAs(UnmanagedType.U1)]
         public bool SetFileType(string strOpenTypes)
@@ -70,14 +69,11 @@ namespace VistaFileOpenDialog
                 System.Runtime.InteropServices.Marshal.FreeHGlobal((IntPtr)this.g_fileFilters);
                 g_fileFilters = null;
             }
-            bool _bValue;
             // Written as UTF-16, matching the UInt16 pointer it is stored in.
             IntPtr old = System.Runtime.InteropServices.Marshal.StringToHGlobalUni(strOpenTypes);//写入内存
             g_fileFilters = (UInt16*)old.ToPointer();
 
-            _bValue = true;
-
-            return _bValue;
+            return true;
         }
 
         /// <summary>
@@ -130,12 +126,12 @@ namespace VistaFileOpenDialog
             FreeStrings();
             if (strTitle != null)
             {
-                dlgtitle = (std.w*)Marshal.StringToHGlobalUni(strTitle);
+                dlgtitle = (UInt16*)Marshal.StringToHGlobalUni(strTitle);
                 IFileOpenDialog.SetTitle(m_pfd, dlgtitle);
             }
             if (strInitDir != null)
             {
-                initDir = (std.w*)Marshal.StringToHGlobalUni(strInitDir);
+                initDir = (UInt16*)Marshal.StringToHGlobalUni(strInitDir);
                 Guid iidItem = IShellItem.IID;
                 IShellItem* pFolder = null;
                 if (ShellMethods.SHCreateItemFromParsingName(initDir, IntPtr.Zero, ref iidItem, (void**)&pFolder) >= 0)
@@ -211,9 +207,7 @@ namespace VistaFileOpenDialog
         {
 			
             // Returns the live list rather than a copy, and null before any file is selected.
-            System.Collections.ArrayList _ArrayList = this.arrFileName;
-			
-            return _ArrayList;
+            return this.arrFileName;
         }
         public UInt32 GetFileNum()
         {
@@ -231,9 +225,9 @@ namespace VistaFileOpenDialog
 			
             return retNum;
         }
-        protected virtual void Dispose([MarshalAsAttribute(UnmanagedType.U1)] bool t)
+        protected virtual void Dispose([MarshalAsAttribute(UnmanagedType.U1)] bool disposing)
         {
-            if (t)
+            if (disposing)
             {
 				
                 CleanUpManagedResource();//在DISPOSE时调用

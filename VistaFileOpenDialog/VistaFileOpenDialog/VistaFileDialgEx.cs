@@ -7,8 +7,8 @@ namespace VistaFileOpenDialog
     //全局函数
     unsafe public class NativeMethods
     {
-        [DllImport("msvcrt.dll", CallingConvention = CallingConvention.Cdecl)] public static extern UInt16* wcsrchr([In] int ptr01, ushort chr);
-        [DllImport("msvcrt.dll", CallingConvention = CallingConvention.Cdecl)] public static extern int _wcsicmp([In] UInt16* ptr01, [In]UInt16* ptr02);
+        [DllImport("msvcrt.dll", CallingConvention = CallingConvention.Cdecl)] public static extern UInt16* wcsrchr([In] int str, ushort c);
+        [DllImport("msvcrt.dll", CallingConvention = CallingConvention.Cdecl)] public static extern int _wcsicmp([In] UInt16* string1, [In]UInt16* string2);
     }
 
     public partial class VistaFileDialgEx
@@ -17,18 +17,16 @@ namespace VistaFileOpenDialog
         /// Lazily created singleton; the check in GetInstance is not synchronized, so first use
         /// from two threads can create two instances.
         /// </summary>
-        private static VistaFileDialgEx m_intance = null;
+        private static VistaFileDialgEx m_instance = null;
 
         public static VistaFileDialgEx GetInstance()
         {
-            if (null == m_intance)
+            if (null == m_instance)
             {
 				
-                m_intance = new VistaFileDialgEx();
+                m_instance = new VistaFileDialgEx();
             }
-            VistaFileDialgEx _VistaFileDialgEx = m_intance;
-			
-            return _VistaFileDialgEx;
+            return m_instance;
         }
 
         public IList OpenFileDialog(FileDialogOption option)
@@ -36,28 +34,20 @@ namespace VistaFileOpenDialog
 			
             // The true flag selects the open dialog; SaveFileDialog passes false to the same
             // overload.
-            IList _IList = OpenFileDialog(option, true);
-			
-            return _IList;
+            return OpenFileDialog(option, true);
         }
         public string SaveFileDialog(FileDialogOption option)
         {
-            string __st = null;
-            IList __IList = null;
-
-            __st = null;
-            __IList = null;
-            __IList = OpenFileDialog(option, false);
-            if (null != __IList)
+            string path = null;
+            IList paths = OpenFileDialog(option, false);
+            if (null != paths)
             {
 				
                 // A save returns at most one path, so only the first entry is taken; a cancelled
                 // dialog gives null.
-                __st = (string)__IList[0];
+                path = (string)paths[0];
             }
-            string _string = __st;
-		
-            return _string;
+            return path;
         }
 
         private VistaFileDialgEx()
@@ -123,27 +113,23 @@ namespace VistaFileOpenDialog
         private unsafe IList SaveFileResult(tagOFNW* SaveResult)
         {
             UInt16* ptr = null;
-            string fileName;
-            IList __IList = null;
-
-            fileName = null;
-            __IList = null;
-            fileName = null;
-            UInt32 TempFlixNum;
-            IList _IList;
+            string fileName = null;
+            IList fileList = null;
+            UInt32 filterIndex;
+            IList result;
 
             // A zero first character of the file buffer means nothing was chosen, and null is
             // returned.
             if (*(UInt16*)((void*)((int)(SaveResult) + 56)) == 0)
             {
-                _IList = __IList;
+                result = fileList;
             }
             else
             {
                 //存储类型
-                TempFlixNum = (UInt32)(*(Int32*)((void*)((int)(SaveResult) + 24)));
+                filterIndex = (UInt32)(*(Int32*)((void*)((int)(SaveResult) + 24)));
                 ptr = (UInt16*)(*(int*)((int)(SaveResult) + 12));
-                while (TempFlixNum != 0)
+                while (filterIndex != 0)
                 {
                     // 41 is ')'; this walks to the end of each "(...)" description in the filter
                     // text.
@@ -151,7 +137,7 @@ namespace VistaFileOpenDialog
                     {
                         ptr = (UInt16*)((int)(ptr) + 2);
                     }
-                    TempFlixNum--;
+                    filterIndex--;
                     ptr = (UInt16*)((int)(ptr) + 2);
                 }
 
@@ -184,13 +170,13 @@ namespace VistaFileOpenDialog
                     fileName += "." + patterns[0];
                 }
 
-                __IList = new	 System.Collections.ArrayList();
+                fileList = new	 System.Collections.ArrayList();
 
-                __IList.Add(fileName);
+                fileList.Add(fileName);
 
-                _IList = __IList;
+                result = fileList;
             }
-            return _IList;
+            return result;
         }
     };
 }

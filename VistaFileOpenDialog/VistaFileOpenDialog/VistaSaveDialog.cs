@@ -32,9 +32,9 @@ namespace VistaFileOpenDialog
         /// <summary>
         /// Cleanup only runs from Dispose; the false path does nothing.
         /// </summary>
-        protected virtual void Dispose([MarshalAsAttribute(UnmanagedType.U1)] bool t)
+        protected virtual void Dispose([MarshalAsAttribute(UnmanagedType.U1)] bool disposing)
         {
-            if (t)
+            if (disposing)
             {
 				
                 CleanUpManagedResource();//在DISPOSE时调用
