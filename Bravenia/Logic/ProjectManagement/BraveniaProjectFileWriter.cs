@@ -438,7 +438,7 @@ namespace Bravenia.Logic.ProjectManagement
             XmlElement newElement = null;
 
             ArrayList audioFile = null;
-            XmlElement newElement1 = null;
+            XmlElement musicContentsElement = null;
             XmlElement musicElement = null;
             MusicInfo info = null;
 
@@ -491,8 +491,8 @@ namespace Bravenia.Logic.ProjectManagement
             newElement = m_xmlDocument.CreateElement("backGroundMusic", USE_NAMESPACE);
             slideShowElement.AppendChild(newElement);
 
-            newElement1 = m_xmlDocument.CreateElement("contents", USE_NAMESPACE);
-            newElement.AppendChild(newElement1);
+            musicContentsElement = m_xmlDocument.CreateElement("contents", USE_NAMESPACE);
+            newElement.AppendChild(musicContentsElement);
             for (i = 0; i < audioFile.Count; i++)
             {
                 musicElement = m_xmlDocument.CreateElement("content", USE_NAMESPACE);
@@ -515,7 +515,7 @@ namespace Bravenia.Logic.ProjectManagement
                         "sourcePath",
                         info.MusicPath
                     );
-                    newElement1.AppendChild(musicElement);
+                    musicContentsElement.AppendChild(musicElement);
                 }
             }
         }
