@@ -478,7 +478,7 @@ namespace Bravenia.Logic
             }
             finally
             {
-                IDisposable obj = enumerator as IDisposable;
+                IDisposable obj = enumerator;
                 if (obj != null) obj.Dispose();
             }
         }
