@@ -109,7 +109,7 @@ namespace Bravenia.Utility.StateManagerLogic
         {
             if (StateManager.m_pStateManager != null)
             {
-                IDisposable disposable = StateManager.m_pStateManager as IDisposable;
+                IDisposable disposable = StateManager.m_pStateManager;
                 StateManager.m_pStateManager = null;
                 if (disposable != null)
                 {
