@@ -355,7 +355,7 @@ namespace Bravenia.Logic.ProjectManagement
             // start. For example, start 300 and thumbnail 450 give ThumbnailFrame "150". A
             // thumbnail before the start is written as its own frame number, unchanged.
             if (chapter.ThumbnailFrameNum >= chapter.StartPosition) {
-                nStartPos = (long)(chapter.ThumbnailFrameNum - chapter.StartPosition);
+                nStartPos = chapter.ThumbnailFrameNum - chapter.StartPosition;
                 nTumbnailPos = nStartPos;
                 SetNodeAttribute(xmlElement, "ThumbnailFrame", Convert.ToString(nTumbnailPos.ToString()));
             }

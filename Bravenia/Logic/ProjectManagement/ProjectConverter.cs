@@ -56,7 +56,7 @@ namespace Bravenia.Logic.ProjectManagement
                     videoData.recordingDateTime = media.TakenTime;
                     videoData.channelName = media.ChannelName;
                     videoData.programInformation = media.ProgramInfomation;
-                    videoData.thumbnailFrame = (uint)media.ThumbnailFrame;
+                    videoData.thumbnailFrame = media.ThumbnailFrame;
                     videoData.forceReEncodeIfMPEG = rpVideo;
                     videoData.durationMilliSec = media.OriDuration;
                     videoData.createNewMovieFolder = NO;
@@ -162,7 +162,7 @@ namespace Bravenia.Logic.ProjectManagement
                             chapterRunData.recordingDateTime = media.TakenTime;
                             chapterRunData.channelName = media.ChannelName;
                             chapterRunData.programInformation = media.ProgramInfomation;
-                            chapterRunData.thumbnailFrame = (uint)media.ThumbnailFrame;
+                            chapterRunData.thumbnailFrame = media.ThumbnailFrame;
                             chapterRunData.forceReEncodeIfMPEG = rpVideo;
                             chapterRunData.durationMilliSec = media.OriDuration;
                             chapterRunData.createNewMovieFolder = NO;
@@ -192,7 +192,7 @@ namespace Bravenia.Logic.ProjectManagement
                 videoData.model = media.Model;
                 videoData.channelName = media.ChannelName;
                 videoData.programInformation = media.ProgramInfomation;
-                videoData.thumbnailFrame = (uint)media.ThumbnailFrame;
+                videoData.thumbnailFrame = media.ThumbnailFrame;
                 videoData.forceReEncodeIfMPEG = rpVideo;
                 videoData.durationMilliSec = media.OriDuration;
                 videoData.createNewMovieFolder = NO;

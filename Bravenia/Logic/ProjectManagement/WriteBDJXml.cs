@@ -701,7 +701,7 @@ public XmlElement MakeMovieContentDefNode(MediaFileProperty mediaFileProperty, u
             XmlElement root = null;
             XmlElement node = null;
 
-            if (mediaFileProperty == (MediaFileProperty)null)
+            if (mediaFileProperty == null)
             {
                 return null;
             }
@@ -752,7 +752,7 @@ public XmlElement MakeAudioContentDefNode(MediaFileProperty mediaFileProperty, u
             XmlElement root = null;
             XmlElement node = null;
 
-            if (mediaFileProperty == (MediaFileProperty)null)
+            if (mediaFileProperty == null)
             {
                 return null;
             }
@@ -1067,7 +1067,7 @@ public XmlElement MakeAudioContentDefNode(MediaFileProperty mediaFileProperty, u
         public XmlElement MakeContentNode(MediaFileProperty mediaFileProperty)
         {
             XmlElement root = null;
-            if (mediaFileProperty == (MediaFileProperty)null)
+            if (mediaFileProperty == null)
             {
                 return null;
             }
@@ -1169,7 +1169,7 @@ public XmlElement MakeAudioContentDefNode(MediaFileProperty mediaFileProperty, u
             XmlElement root = null;
             XmlElement node = null;
 
-            if (mediaFileProperty == (MediaFileProperty)null)
+            if (mediaFileProperty == null)
             {
                 return null;
             }
