@@ -963,7 +963,7 @@ internal unsafe partial class Module1
       {
         ExitAppDomainSafely(e, null);
       }
-      ThrowModuleLoadException(GetGCHandleMessage((StringRoot*)e), (Exception)null);
+      ThrowModuleLoadException(GetGCHandleMessage((StringRoot*)e), null);
     }
   }
 
