@@ -662,7 +662,7 @@ internal partial class Module1
     {
         // Both 64-byte halves are zeroed so every pointer field starts null before a format call
         // fills it.
-        memset((void*)self, 0, 64u);
+        memset(self, 0, 64u);
         *(int*)self = 0;
         memset((void*)((nint)self + 64), 0, 64u);
         *(int*)((nint)self + 64) = 0;
